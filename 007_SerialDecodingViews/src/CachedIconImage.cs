@@ -1,0 +1,19 @@
+using CoreGraphics;
+using Velbebex.Services.Themes;
+
+namespace SerialDecodingViews
+{
+	public class CachedIconImage : ThemedIconBase
+	{
+		private static readonly ThemedCGImageIconProvider iconProvider = global::Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<ThemedCGImageIconProvider>("VelbebexIoC.DefaultInstanceName");
+
+		/// <summary>
+		/// Renders through the shared themed provider, passing InterpolationQuality so an optional
+		/// colour reaches the image.
+		/// </summary>
+		protected override CGImage RenderImage(string iconName, ThemedIconState state)
+		{
+			return iconProvider.GetImage(iconName, state, base.InterpolationQuality);
+		}
+	}
+}

@@ -1,0 +1,23 @@
+namespace SerialDecodingViews
+{
+    using CoreGraphics;
+    using Velbebex.Common.Types.Drawing;
+    using Velbebex.MVVM.IoC;
+    using Velbebex.Services.Themes;
+
+    /// <summary>
+    /// Icon provider that renders through a shared resolved provider with no tint colour.
+    /// </summary>
+    public class ColoredIconProvider : ThemedIconBase
+    {
+        protected override CGImage RenderImage(string resourceKey, ThemedIconState state)
+        {
+            return cache.GetImage(resourceKey, state, default(Color?));
+        }
+
+        /// <summary>
+        /// Resolved once, and every instance shares it.
+        /// </summary>
+        private static readonly TitleBarIconProvider cache = VelbebexIoC.Default.Resolve<TitleBarIconProvider>("VelbebexIoC.DefaultInstanceName");
+    }
+}

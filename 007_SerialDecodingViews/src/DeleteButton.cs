@@ -1,0 +1,33 @@
+using System;
+
+using AppKit;
+using CoreGraphics;
+
+namespace SerialDecodingViews
+{
+    public class DeleteButton : StepperView
+    {
+        public DeleteButton(NSView container, bool disableDefaultStyle, CGSize size)
+          : base(container, true, false, false, disableDefaultStyle)
+        {
+            TranslatesAutoresizingMaskIntoConstraints = false;
+
+            // An empty title leaves only the delete icon visible.
+            AccessibilityIdentifier.Title = string.Empty;
+            AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+            AccessibilityIdentifier.ContentSize = size;
+            AccessibilityIdentifier.Caption = "IconsImages.Measurements_Delete_alpha_48x64";
+        }
+
+        // 
+        //   Events
+        //
+        public event EventHandler LabelText
+        {
+            // Handlers are forwarded to the inner Clicked event, so removing one needs the same
+            // delegate instance that was added.
+            add => AccessibilityIdentifier.Clicked += value;
+            remove => AccessibilityIdentifier.Clicked -= value;
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Reactive.Disposables;
+
+using AppKit;
+using Foundation;
+using Velbebex.MVVM.Cocoa;
+
+namespace SerialDecodingViews;
+
+public class SelectableTextField : ThemedTextField2 {
+	public event Action<nint> FocusReceived;
+	public event Action<nint> KeyReleased;
+	public event Action<NSRange> TextTheme;
+	public event Action<string> BackgroundTheme;
+
+	private CompositeDisposable disposable;
+
+	private bool HasEditor => CurrentEditor != null;
+
+	private nint _selectionPosition, _selectionLength;
+	private bool hasPendingSelection;
+
+	public nint SelectionStart {
+		get => SelectedRange.Location;
+		set {
+			// Compares against the cached position, not the editor's live one, so a value that
+			// only the editor moved to is skipped.
+			if (value != _selectionPosition) {
+				SelectedRange = new NSRange(value, SelectionLength);
+			}
+		}
+	}
+
+	public nint SelectionLength {
+		get => SelectedRange.Length;
+		set {
+			if (value != _selectionLength) {
+				SelectedRange = new NSRange(SelectionStart, value);
+			}
+		}
+	}
+
+	public NSRange SelectedRange {
+		get => HasEditor ? CurrentEditor.SelectedRange : new NSRange(_selectionPosition, _selectionLength);
+		set {
+			// Events fire only for the parts that differ from the cached range; an equal range
+			// raises nothing and changes nothing.
+			bool hasPosition = (value.Location != _selectionPosition);
+			bool hasLength = (value.Length != _selectionLength);
+			if (hasPosition) {
+				FocusReceived?.Invoke(value.Location);
+			}
+			if (hasLength) {
+				KeyReleased?.Invoke(value.Length);
+			}
+			if (hasPosition || hasLength) {
+				_selectionPosition = value.Location;
+				_selectionLength = value.Length;
+				// Without an editor the range is stored and applied on the next focus.
+				if (!HasEditor) {
+					hasPendingSelection = true;
+				} else {
+					CurrentEditor.SelectedRange = value;
+				}
+				TextTheme?.Invoke(value);
+			}
+		}
+	}
+
+	public SelectableTextField() {
+		SelectText(this);
+	}
+
+	public override bool BecomeFirstResponder() {
+		// The base call runs first so a field editor is attached before the pending selection is
+		// pushed into it.
+		bool result = base.BecomeFirstResponder();
+		observeEditor();
+		setPendingSelection();
+		return result;
+	}
+
+	private void observeEditor() {
+		// Subscribes once per instance: a non-null disposable blocks re-subscribing on later
+		// focus, and nothing happens until the current editor is an NSTextView.
+		if (disposable != null || CurrentEditor is not NSTextView editor) {
+			return;
+		}
+
+		disposable = new CompositeDisposable {
+			NSTextView.Notifications.ObserveDidChangeSelection(editor, TextEditor_DidChangeSelection),
+			NSText.Notifications.ObserveDidChange(editor, TextEditor_DidChange),
+		};
+	}
+
+	private void setPendingSelection() {
+		if (!hasPendingSelection) {
+			return;
+		}
+		if (HasEditor) {
+			CurrentEditor.SelectedRange = new NSRange(_selectionPosition, _selectionLength);
+			hasPendingSelection = false;
+		}
+	}
+
+	protected override void Dispose(bool disposing) {
+		if (disposing) {
+			disposable?.Dispose();
+		}
+		base.Dispose(disposing);
+	}
+
+	private void TextEditor_DidChangeSelection(object sender, NSTextViewDidChangeSelectionEventArgs e) {
+		// Reports the editor's range; the cached fields are not updated here.
+		TextTheme?.Invoke(SelectedRange);
+	}
+
+	private void TextEditor_DidChange(object sender, NSNotificationEventArgs e) {
+		BackgroundTheme?.Invoke(StringValue);
+	}
+}

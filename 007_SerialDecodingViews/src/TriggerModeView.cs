@@ -1,0 +1,159 @@
+#region Using Directives
+
+using System.Collections.Specialized;
+using System.Reactive.Disposables;
+
+using AppKit;
+
+using Velbebex.MVVM.Cocoa;
+using Velbebex.ViewModels.Triggers.Properties;
+
+#endregion
+
+namespace SerialDecodingViews
+{
+    public class TriggerModeView : ThemedView
+    {
+        #region Private Data Members
+
+        private TriggerModeViewModel viewModel;
+        private ThemedTextField2 el;
+        private CollectionGridView<TriggerModeViewModel> em;
+        private NSLayoutConstraint eo;
+        private CompositeDisposable r = new CompositeDisposable();
+
+        #endregion
+
+        #region Constructor
+
+        public TriggerModeView(TriggerModeViewModel vm)
+        {
+            viewModel = vm;
+
+            // Controls must exist before localisation and subscriptions touch them. The view model
+            // is invalidated last, once the subscription is in place.
+            InitialiseControls();
+            InitialiseLocalisation();
+            InitialiseSubscriptions();
+            viewModel.Invalidate();
+        }
+
+        #endregion
+
+        #region Initialise Methods
+
+        private void InitialiseControls()
+        {
+            el = new ThemedTextField2
+            {
+                TranslatesAutoresizingMaskIntoConstraints = false,
+                Enabled = true,
+                Editable = false,
+                Bezeled = false,
+                Bordered = false,
+                DrawsBackground = false,
+                Alignment = NSTextAlignment.Left,
+                Font = AppFonts.SystemFontMedium
+            };
+
+            AddSubview(el);
+
+            em = new CollectionGridView<TriggerModeViewModel>(
+                            viewModel,
+                            vm => vm.CurrentMode,
+                            vm => vm.AvailableModeCollection,
+                            x => $"Toolbars.TriggerMode.{x}",
+                            null,
+                            default(BindingMode),
+                            true,
+                            3,
+                            null,
+                            -1,
+                            -1);
+
+            AddSubview(em);
+            // The grid is owned by this view and is disposed together with the localisation
+            // subscription.
+            r.Add(em);
+
+            AddConstraints(new[]
+            {
+                NSLayoutConstraint.Create(el, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 1, 0),
+                NSLayoutConstraint.Create(el, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
+                NSLayoutConstraint.Create(el, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
+                NSLayoutConstraint.Create(em, NSLayoutAttribute.Top, NSLayoutRelation.Equal, el, NSLayoutAttribute.Bottom, 1, 5),
+                NSLayoutConstraint.Create(em, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
+                NSLayoutConstraint.Create(em, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
+                NSLayoutConstraint.Create(em, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, 0)
+            });
+
+            // This applies the right-edge rule for the initial mode count, because
+            // CollectionChanged only reports later changes.
+            InvalidateConstraints();
+        }
+
+        private void InitialiseLocalisation()
+        {
+            // The localisation handle is kept so that Dispose can release it.
+            r.Add(el.Localize("Triggers.TriggerMode"));
+        }
+
+        private void InitialiseSubscriptions()
+        {
+            viewModel.AvailableModeCollection.CollectionChanged += CollectionOfModes_OnCollectionChanged;
+        }
+
+        #endregion
+
+        #region Event Handler Methods
+
+        /// <summary>
+        /// Every kind of change, including reset, recomputes the rule from the current count.
+        /// </summary>
+        private void CollectionOfModes_OnCollectionChanged(object _, NotifyCollectionChangedEventArgs __) =>
+        InvalidateConstraints();
+
+        #endregion
+
+        #region Overridden Protected Methods
+
+        protected override void Dispose(bool disposing)
+        {
+            // Managed subscriptions are released only on explicit disposal, not from the
+            // finaliser.
+            if (disposing)
+            {
+                r.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        private void InvalidateConstraints()
+        {
+            // The previous right-edge constraint is removed before its replacement is added, so
+            // this method never leaves two of them in place. On the first call there is nothing to
+            // remove.
+            if (eo != null)
+            {
+                RemoveConstraint(eo);
+            }
+
+            // Fewer than three modes pin the grid's right edge to this view's right edge. Three or
+            // more let it fall short of that edge. For example, 2 modes give Equal and 3 modes
+            // give LessThanOrEqual.
+            var relation = viewModel.AvailableModeCollection.Count < 3
+                ? NSLayoutRelation.Equal
+                : NSLayoutRelation.LessThanOrEqual;
+
+            eo = NSLayoutConstraint.Create(em, NSLayoutAttribute.Right, relation, this, NSLayoutAttribute.Right, 1, 0);
+            AddConstraint(eo);
+        }
+
+        #endregion
+    }
+}
