@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Runtime.CompilerServices;
+
+namespace Velbebex.MVVM.Base
+{
+    /// <summary>
+    /// Base of the view models. A property change is raised both as
+    /// <see cref="PropertyChanged"/> and on <see cref="WhenPropertyChanged"/>, which gives the
+    /// name of the changed property.
+    /// </summary>
+    public abstract class ViewModelBase : INotifyPropertyChanged, IDisposable
+    {
+        private readonly ISubject<string> _propertyChanged = Subject.Synchronize(new Subject<string>());
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public IObservable<string> WhenPropertyChanged => _propertyChanged.AsObservable();
+
+        public bool IsDisposed { get; private set; }
+
+        protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            _propertyChanged.OnNext(propertyName);
+        }
+
+        /// <summary>
+        /// Stores the value and raises the change when it differs from the stored one.
+        /// </summary>
+        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return false;
+            field = value;
+            RaisePropertyChanged(propertyName);
+            return true;
+        }
+
+        public void Dispose()
+        {
+            if (IsDisposed)
+                return;
+            IsDisposed = true;
+            Dispose(true);
+            _propertyChanged.OnCompleted();
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Velbebex.MVVM.DialogService
+{
+    public enum Result
+    {
+        OK,
+        Cancel
+    }
+}
