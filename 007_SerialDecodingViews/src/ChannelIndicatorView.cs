@@ -167,13 +167,4 @@ namespace SerialDecodingViews
 			this.Layer.BackgroundColor = this.GetStatusColor(status);
 		}
 	}
-
-	internal static class IndicatorStyle
-	{
-		public static int PaddingX = ConstantTable.a(111);
-		public static int CornerRadius = ConstantTable.a(12);
-		public static int FontSizeLarge = 4;
-		public static int FontSizeMedium = 2;
-		public static int FontSizeSmall = 0;
-	}
 }

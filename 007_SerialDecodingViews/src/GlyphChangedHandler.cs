@@ -1,0 +1,6 @@
+using Velbebex.Common.Types.Views;
+
+namespace SerialDecodingViews
+{
+	internal delegate void GlyphChangedHandler(GlyphShape glyph);
+}

@@ -1,0 +1,8 @@
+namespace Velbebex.Common.Types.DataPresentation
+{
+    public enum SortDirection
+    {
+        Ascending,
+        Descending,
+    }
+}

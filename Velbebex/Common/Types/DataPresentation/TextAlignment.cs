@@ -1,0 +1,10 @@
+namespace Velbebex.Common.Types.DataPresentation
+{
+    public enum TextAlignment
+    {
+        Left,
+        Center,
+        Right,
+        Justified,
+    }
+}

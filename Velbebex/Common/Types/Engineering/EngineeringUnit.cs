@@ -1,0 +1,9 @@
+namespace Velbebex.Common.Types.Engineering
+{
+    public enum EngineeringUnit
+    {
+        Empty,
+        Bytes,
+        KFactor,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Velbebex.Common.Types.Views
+{
+    public enum SplitterHandleState
+    {
+        Pressed,
+        Starting,
+        Dragging,
+        Changed,
+        Finished,
+        Released,
+    }
+}

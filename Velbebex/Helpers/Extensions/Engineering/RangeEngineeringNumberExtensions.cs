@@ -1,0 +1,13 @@
+using Velbebex.Common.Types.Engineering;
+using Velbebex.Common.Types.Ranges;
+
+namespace Velbebex.Helpers.Extensions.Engineering
+{
+    public static class RangeEngineeringNumberExtensions
+    {
+        public static string ToResourceString(this Range<EngineeringNumber> range, int significantDigits, bool showSign)
+        {
+            return range.Min.ToResourceString(significantDigits, showSign) + " - " + range.Max.ToResourceString(significantDigits, showSign);
+        }
+    }
+}

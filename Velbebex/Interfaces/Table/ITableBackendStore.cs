@@ -1,0 +1,9 @@
+using System;
+
+namespace Velbebex.Interfaces.Table
+{
+    public interface ITableBackendStore
+    {
+        ITableBackend GetOrCreateTableBackend(Guid id);
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Velbebex.Services.PopupService
+{
+    public interface IPopupWindow
+    {
+        object Body { get; }
+        bool IsClosed { get; }
+        event Action Closed;
+        void Close();
+    }
+}

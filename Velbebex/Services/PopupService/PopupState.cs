@@ -1,0 +1,9 @@
+namespace Velbebex.Services.PopupService
+{
+    public enum PopupState
+    {
+        Hidden,
+        Shown,
+        PoppedOut,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Velbebex.Services.Themes
+{
+    public abstract class UpDownIcon<T> : ThemedIcon<T>
+    {
+        protected UpDownIcon(string resourceId)
+            : base(resourceId)
+        {
+        }
+    }
+}
