@@ -110,8 +110,12 @@ namespace CrashReporter.Common
             }
             catch (ResourceNotFoundException)
             {
-                // Unknown IDs with no default give null rather than an exception.
-                return _defaultValues.ContainsKey(resId) ? _defaultValues[resId] : null;
+                // Unknown IDs with no default give null rather than an exception. Defaults get
+                // "{ApplicationName}" replaced as found strings do.
+                var ret = _defaultValues.ContainsKey(resId) ? _defaultValues[resId] : null;
+                if (ret is string s)
+                    return s.Replace("{ApplicationName}", _appName);
+                return ret;
             }
         }
     }

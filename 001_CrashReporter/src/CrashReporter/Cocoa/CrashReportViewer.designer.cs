@@ -5,7 +5,7 @@ using CoreGraphics;
 
 namespace CrashReporter.Cocoa
 {
-	public class CrashReportViewer : NSWindow
+	public partial class CrashReportViewer : NSWindow
 	{
 		NSTextView textView;
 		NSScrollView scrollView;

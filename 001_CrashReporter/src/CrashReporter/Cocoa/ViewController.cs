@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using AppKit;
@@ -112,7 +113,8 @@ namespace CrashReporter.Cocoa
             // The report is handed on whichever button was pressed; the last argument alone
             // decides between upload and disposal, so leaving the dialog without a choice still
             // passes false and the report is not uploaded.
-            var crashReportRecipient = "https://crashreport.syrovex.com";
+            // The App.config setting CrashReportUrl can point the upload elsewhere.
+            var crashReportRecipient = ConfigurationManager.AppSettings["CrashReportUrl"] ?? "https://crashreport.syrovex.com";
             var applicationPath = "/api/upload";
 
             ReportBuilder.HandleReport(crashMessage, crashReportRecipient, applicationPath, useInternetTransfer);

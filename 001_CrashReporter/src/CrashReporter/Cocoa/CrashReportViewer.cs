@@ -1,0 +1,13 @@
+using AppKit;
+
+namespace CrashReporter.Cocoa
+{
+	public partial class CrashReportViewer
+	{
+		public CrashReportViewer (string title)
+		{
+			InitializeComponents ();
+			Title = title;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for the macOS framework type AppKit.NSButtonType, headless.
+namespace AppKit
+{
+	public enum NSButtonType : ulong
+	{
+		MomentaryLightButton = 0,
+		PushOnPushOff = 1,
+		Toggle = 2,
+		Switch = 3,
+		Radio = 4,
+		MomentaryChange = 5,
+		OnOff = 6,
+		MomentaryPushIn = 7
+	}
+}

@@ -1,0 +1,65 @@
+// Stand-in for the macOS framework type AppKit.NSTextField, headless: holds its text; the host types into it.
+using System;
+using CoreGraphics;
+
+namespace AppKit
+{
+	public partial class NSTextField : NSControl
+	{
+		public NSTextField ()
+		{
+		}
+
+		public NSTextField (CGRect frameRect) : base (frameRect)
+		{
+		}
+
+		public NSTextField (IntPtr handle) : base (handle)
+		{
+		}
+
+		public event EventHandler Changed;
+
+		public event EventHandler EditingEnded;
+
+		internal override NSCell CreateCell ()
+		{
+			return new NSTextFieldCell ();
+		}
+
+		public virtual bool Editable { get; set; } = true;
+
+		public virtual bool Selectable { get; set; } = true;
+
+		public virtual bool Bezeled { get; set; } = true;
+
+		public virtual bool Bordered { get; set; }
+
+		public virtual bool DrawsBackground { get; set; }
+
+		public virtual bool AllowsEditingTextAttributes { get; set; }
+
+		public virtual bool UsesSingleLineMode { get; set; }
+
+		public virtual nfloat PreferredMaxLayoutWidth { get; set; }
+
+		internal override string HostText => StringValue;
+
+		/// <summary>Typing replaces the text, then Return sends the action and ends the editing.</summary>
+		internal override bool HostType (string text)
+		{
+			if (!Editable || !Enabled)
+				return false;
+			StringValue = text;
+			Changed?.Invoke (this, EventArgs.Empty);
+			SendAction ();
+			EditingEnded?.Invoke (this, EventArgs.Empty);
+			return true;
+		}
+
+		/// <summary>Clicking a field starts editing it; it sends no action.</summary>
+		public override void MouseDown (NSEvent theEvent)
+		{
+		}
+	}
+}

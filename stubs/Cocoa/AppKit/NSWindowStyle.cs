@@ -1,0 +1,15 @@
+// Stand-in for the macOS framework type AppKit.NSWindowStyle, headless.
+using System;
+
+namespace AppKit
+{
+	[Flags]
+	public enum NSWindowStyle : ulong
+	{
+		Borderless = 0,
+		Titled = 1,
+		Closable = 2,
+		Miniaturizable = 4,
+		Resizable = 8
+	}
+}
