@@ -2,7 +2,12 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
 using CrashReporter.Common;
+using CrashReporter.Common.CrashPreferences;
+using CrashReportServer;
+using Velbebex.Common.Preferences;
 using Xunit;
 
 namespace Velbebex.Tests
@@ -44,6 +49,58 @@ namespace Velbebex.Tests
 				"File: info.xml", "Content:", "<report>", "  <a>1</a>", "</report>", "",
 				"File: log.txt", "Content:", "crashed here", "",
 				"File: dump.bin", "Content:", "Binary", "", ""), report);
+		}
+
+		[Fact]
+		public void ReportOfAFileThatIsNoZipGivesTheError ()
+		{
+			var path = Path.Combine (folder, "report.zip");
+			File.WriteAllText (path, "not a zip");
+
+			var report = ReportBuilder.BuildReport (path, new CrashReporterResourceManager (CultureInfo.InvariantCulture), out var error);
+
+			Assert.NotEqual ("", error);
+			Assert.Contains (error, report);
+		}
+
+		[Fact]
+		public void SendUploadsTheReportToTheServerAndKeepsIt ()
+		{
+			var zip = MakeReport (("log.txt", "crashed here"));
+			var listener = new TcpListener (IPAddress.Loopback, 0);
+			listener.Start ();
+			var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop ();
+			using var server = new ReportServer (port, Path.Combine (folder, "uploads"));
+			server.Start ();
+
+			ReportBuilder.HandleReport (zip, $"http://127.0.0.1:{port}", CrashReporterResourceManager.UploadPath, true);
+
+			Assert.Equal (File.ReadAllBytes (zip), File.ReadAllBytes (Path.Combine (server.Folder, "upload-1.zip")));
+		}
+
+		[Fact]
+		public void DontSendDeletesTheReport ()
+		{
+			var zip = MakeReport (("log.txt", "crashed here"));
+
+			ReportBuilder.HandleReport (zip, "http://127.0.0.1:1", CrashReporterResourceManager.UploadPath, false);
+
+			Assert.False (File.Exists (zip));
+		}
+
+		[Fact]
+		public void RestartChoiceIsSavedAndReadBack ()
+		{
+			var preferences = new CrashReporterPreferences ();
+			Assert.True (preferences.RestartApp);
+
+			preferences.RestartApp = false;
+			preferences.SavePreferences ();
+			UserPreferences.SetPreferenceFile ("crashpreferences");
+
+			Assert.False (new CrashReporterPreferences ().RestartApp);
+			Assert.StartsWith (folder, preferences.GetFilePath ());
 		}
 	}
 }
