@@ -211,16 +211,16 @@ namespace Velbebex.MVVM.Cocoa
 			#region Overrides
 
 
-			public override NSObject ObjectValueForItem(NSComboBox comboBox, System.nint index)
+			public override NSObject ObjectValueForItem(NSComboBox comboBox, nint index)
 				=> NSObject.FromObject(this.ItemAtIndex((int)index));
 
 
-			public override System.nint IndexOfItem(NSComboBox comboBox, string value) 
+			public override nint IndexOfItem(NSComboBox comboBox, string value) 
 				=> this.sortedSource.FindIndex(
 					sortedKey => sortedKey.Equals(value, StringComparison.InvariantCultureIgnoreCase));
 
 
-			public override System.nint ItemCount(NSComboBox comboBox) 
+			public override nint ItemCount(NSComboBox comboBox) 
 				=> this.sortedSource.Count();
 
 

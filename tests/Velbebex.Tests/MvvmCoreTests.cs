@@ -1,4 +1,6 @@
 using System;
+using System.Reactive.Concurrency;
+using System.Threading;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
@@ -63,6 +65,24 @@ namespace Velbebex.Tests
 
             Assert.False(container.IsRegistered<IService>());
             Assert.Throws<InvalidOperationException>(() => container.Resolve<IService>());
+        }
+
+        [Fact]
+        public void SynchronizerRunsWorkOnTheMainSchedulerAndHandsOnItsExceptions()
+        {
+            using (var main = new EventLoopScheduler())
+            using (var handled = new ManualResetEventSlim())
+            {
+                Exception caught = null;
+                var synchronizer = new Synchronizer(main, ThreadPoolScheduler.Instance, e => { caught = e; handled.Set(); });
+
+                Assert.True(synchronizer.InvokeOnMainThreadAsync(() => synchronizer.IsOnUiThread()).Result);
+                Assert.False(synchronizer.IsOnUiThread());
+
+                synchronizer.InvokeOnMainThread(() => throw new InvalidOperationException("on main"));
+                Assert.True(handled.Wait(5000));
+                Assert.Equal("on main", caught.Message);
+            }
         }
 
         [Fact]
