@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Velbebex.Common.Dal.Connection
+{
+    public interface IUsbCollectionProvider
+    {
+        IEnumerable<UsbInfo> DeviceCollection { get; }
+    }
+}

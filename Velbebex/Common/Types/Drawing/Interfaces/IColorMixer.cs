@@ -1,0 +1,6 @@
+namespace Velbebex.Common.Types.Drawing.Interfaces
+{
+    public interface IColorMixer
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Velbebex.Interfaces.ProcessLaunch
+{
+    public interface IProcessLaunch
+    {
+    }
+}

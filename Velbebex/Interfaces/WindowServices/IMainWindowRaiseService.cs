@@ -1,0 +1,6 @@
+namespace Velbebex.Interfaces.WindowServices
+{
+    public interface IMainWindowRaiseService
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Velbebex.Interfaces.ProcessLaunch;
+
+namespace Velbebex.Interop.MacOSX
+{
+    /// <summary>
+    /// Registered by the bootstrap; nothing in the code calls on it yet.
+    /// </summary>
+    public sealed class ProcessLaunchService : IProcessLaunch
+    {
+    }
+}
