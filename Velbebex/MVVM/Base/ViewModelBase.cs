@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace Velbebex.MVVM.Base
@@ -38,6 +39,16 @@ namespace Velbebex.MVVM.Base
             field = value;
             RaisePropertyChanged(propertyName);
             return true;
+        }
+
+        /// <summary>
+        /// Raises a change of every public property, so whatever is bound to the view model
+        /// takes its current values.
+        /// </summary>
+        public virtual void Invalidate()
+        {
+            foreach (var property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+                RaisePropertyChanged(property.Name);
         }
 
         public void Dispose()

@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Velbebex.GarraRio.Dialogs;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.DialogService;
+using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.Dialogs;
+using Velbebex.ViewModels.DockedPanel;
+using Velbebex.ViewModels.MoreTools;
+using Velbebex.ViewModels.MoreTools.OptionsPanel;
+using Velbebex.ViewModels.MoreTools.Toolbar;
+using Velbebex.ViewModels.MoreTools.ToolsPanel;
+using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.Toolbars;
+using Velbebex.ViewModels.Viewports.UtilityViewports;
+
+namespace Velbebex.ViewModels.MainWindow
+{
+    /// <summary>
+    /// The main window: it creates the toolbar tray, the properties sheet, the options panel, the
+    /// docked panel and the utility viewport grid, and the tools they show.
+    /// </summary>
+    public class MainWindowViewModel : ViewModelBase
+    {
+        private bool? maximized;
+        private string fileNameTitle = string.Empty;
+        private readonly MoreToolsOptionsPanelViewModel moreToolsOptionsPanel;
+
+        public MainWindowViewModel()
+        {
+            OptionsPanel = new OptionsPanelViewModel();
+            var settingsPanel = new SettingsOptionPanelViewModel();
+
+            // A tool whose press action is null opens what a later part brings in.
+            var tools = new[]
+            {
+                Tool("About", ShowAboutBox, t => new AboutToolbarViewModel(t), t => new AboutToolViewModel(t), t => new AboutToolsPanelViewModel(t)),
+                Tool("AutoSetup", null, t => new AutoSetupToolbarViewModel(t), t => new AutoSetupToolViewModel(t), t => new AutoSetupToolsPanelViewModel(t)),
+                Tool("ChannelLabels", null, t => new ChannelLabelsToolbarViewModel(t), t => new ChannelLabelsToolViewModel(t), t => new ChannelLabelsToolsPanelViewModel(t)),
+                Tool("ConnectDetect", null, t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
+                Tool("ConnectDevice", null, t => new ConnectDeviceToolbarViewModel(t), t => new ConnectDeviceToolViewModel(t), t => new ConnectDeviceToolsPanelViewModel(t)),
+                Tool("CopyAsImage", null, t => new CopyAsImageToolbarViewModel(t), t => new CopyAsImageToolViewModel(t), t => new CopyAsImageToolsPanelViewModel(t)),
+                Tool("CopyAsText", null, t => new CopyAsTextToolbarViewModel(t), t => new CopyAsTextToolViewModel(t), t => new CopyAsTextToolsPanelViewModel(t)),
+                Tool("FullscreenMode", null, t => new FullscreenModeToolbarViewModel(t), t => new FullscreenModeToolViewModel(t), t => new FullscreenModeToolsPanelViewModel(t)),
+                Tool("GuidedTests", null, t => new GuidedTestsToolbarViewModel(t), t => new GuidedTestsToolViewModel(t), t => new GuidedTestsToolsPanelViewModel(t)),
+                Tool("Help", null, t => new HelpToolbarViewModel(t), t => new HelpToolViewModel(t), t => new HelpToolsPanelViewModel(t)),
+                Tool("Instruments", null, t => new InstrumentsToolbarViewModel(t), t => new InstrumentsToolViewModel(t), t => new InstrumentsToolsPanelViewModel(t)),
+                Tool("Masks", null, t => new MasksToolbarViewModel(t), t => new MasksToolViewModel(t), t => new MasksToolsPanelViewModel(t)),
+                Tool("MathChannels", null, t => new MathChannelsToolbarViewModel(t), t => new MathChannelsToolViewModel(t), t => new MathChannelsToolsPanelViewModel(t)),
+                Tool("Measurements", null, t => new MeasurementsToolbarViewModel(t), t => new MeasurementsToolViewModel(t), t => new MeasurementsToolsPanelViewModel(t)),
+                Tool("Notes", null, t => new NotesToolbarViewModel(t), t => new NotesToolViewModel(t), t => new NotesToolsPanelViewModel(t)),
+                Tool("OpenFile", null, t => new OpenDialogToolbarViewModel(t), t => new OpenFileToolViewModel(t), t => new OpenFileToolsPanelViewModel(t)),
+                Tool("Print", null, t => new PrintToolbarViewModel(t), t => new PrintToolViewModel(t), t => new PrintToolsPanelViewModel(t)),
+                Tool("ReferenceWaveforms", null, t => new ReferenceWaveformToolbarViewModel(t), t => new ReferenceWaveformsToolViewModel(t), t => new ReferenceWaveformsToolsPanelViewModel(t)),
+                Tool("ResetConfiguration", null, t => new ResetConfigurationToolbarViewModel(t), t => new ResetConfigurationToolViewModel(t), t => new ResetConfigurationToolsPanelViewModel(t)),
+                Tool("Rulers", null, t => new RulersToolbarViewModel(t), t => new RulersToolViewModel(t), t => new RulersToolsPanelViewModel(t)),
+                Tool("SaveFile", null, t => new SaveDialogToolbarViewModel(t), t => new SaveFileToolViewModel(t), t => new SaveFileToolsPanelViewModel(t)),
+                Tool("SendFeedback", null, t => new SendFeedbackToolbarViewModel(t), t => new SendFeedbackToolViewModel(t), t => new SendFeedbackToolsPanelViewModel(t)),
+                Tool("SerialDecoding", null, t => new SerialDecodingToolbarViewModel(t), t => new SerialDecodingToolViewModel(t), t => new SerialDecodingToolsPanelViewModel(t)),
+                Tool("Settings", () => OptionsPanel.Show(settingsPanel), t => new SettingsToolbarViewModel(t), t => new SettingsToolViewModel(t), t => new SettingsToolsPanelViewModel(t)),
+                Tool("VehicleDetails", null, t => new VehicleDetailsToolbarViewModel(t), t => new VehicleDetailsToolViewModel(t), t => new VehicleDetailsToolsPanelViewModel(t)),
+                Tool("Viewports", null, t => new ViewportsToolbarViewModel(t), t => new ViewportsToolViewModel(t), t => new ViewportsToolsPanelViewModel(t)),
+                Tool("WaveformLibrary", null, t => new WaveformLibraryToolbarViewModel(t), t => new WaveformLibraryToolViewModel(t), t => new WaveformLibraryToolsPanelViewModel(t)),
+            };
+
+            moreToolsOptionsPanel = new MoreToolsOptionsPanelViewModel(tools.Select(t => t.Item).ToArray());
+            Action showMoreTools = () => OptionsPanel.Show(moreToolsOptionsPanel);
+
+            ToolbarTray = new ToolbarTrayViewModel(
+                new FavouritesToolbarTrayViewModel(tools.Select(t => t.ToolbarButton).ToArray()),
+                new MoreToolsToolbarViewModel(showMoreTools),
+                new NotificationLogoToolbarViewModel());
+            PropertiesSheet = new PropertiesSheetViewModel(new ToolsPanelViewModel(
+                tools.Select(t => t.PanelTile).ToArray(),
+                new MoreToolsToolsPanelViewModel(new MoreTool("MoreTools", showMoreTools))));
+            DockedPanelViewModel = new DockedPanelViewModel();
+            UtilityViewportGridViewModel = new UtilityViewportGridViewModel();
+
+            Bootstrap.Track(this);
+        }
+
+        public ToolbarTrayViewModel ToolbarTray { get; }
+
+        public PropertiesSheetViewModel PropertiesSheet { get; }
+
+        public OptionsPanelViewModel OptionsPanel { get; }
+
+        public DockedPanelViewModel DockedPanelViewModel { get; }
+
+        public UtilityViewportGridViewModel UtilityViewportGridViewModel { get; }
+
+        /// <summary>
+        /// Whether the window is zoomed; null until the window says.
+        /// </summary>
+        public bool? Maximized
+        {
+            get => maximized;
+            set => SetProperty(ref maximized, value);
+        }
+
+        /// <summary>
+        /// The name of the open file, shown in the window title.
+        /// </summary>
+        public string FileNameTitle
+        {
+            get => fileNameTitle;
+            private set => SetProperty(ref fileNameTitle, value);
+        }
+
+        /// <summary>
+        /// Told the path of each file opened at launch: the window title names it.
+        /// </summary>
+        public void SetupDialogs(string path)
+        {
+            FileNameTitle = Path.GetFileName(path);
+        }
+
+        private static void ShowAboutBox()
+        {
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new AboutBoxViewModel(new AboutBoxModel()));
+        }
+
+        private static (MoreToolsViewModelBase ToolbarButton, MoreToolsViewModelBase Item, MoreToolsViewModelBase PanelTile) Tool(
+            string name, Action press,
+            Func<MoreTool, MoreToolsViewModelBase> toolbarButton,
+            Func<MoreTool, MoreToolsViewModelBase> item,
+            Func<MoreTool, MoreToolsViewModelBase> panelTile)
+        {
+            var tool = new MoreTool(name, press);
+            return (toolbarButton(tool), item(tool), panelTile(tool));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                ToolbarTray.Dispose();
+                PropertiesSheet.Dispose();
+                OptionsPanel.Dispose();
+                DockedPanelViewModel.Dispose();
+                UtilityViewportGridViewModel.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

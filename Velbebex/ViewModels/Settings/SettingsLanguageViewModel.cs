@@ -1,0 +1,11 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.Settings
+{
+    /// <summary>
+    /// The languages tab of the settings options panel.
+    /// </summary>
+    public class SettingsLanguageViewModel : ViewModelBase
+    {
+    }
+}
