@@ -69,7 +69,7 @@ namespace Velbebex.MVVM.Cocoa
 			if (shortcutKeys.StartsWith("Alt", StringComparison.Ordinal))
 			{
 				KeyEquivalentModifierMask = NSEventModifierMask.AlternateKeyMask;
-				shortcutKeys = shortcutKeys.Substring(1);
+				shortcutKeys = shortcutKeys.Substring(3);
 			}
 			KeyEquivalent = shortcutKeys;
 		}

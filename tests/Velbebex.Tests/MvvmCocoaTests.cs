@@ -9,7 +9,9 @@ using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Cocoa;
 using Velbebex.MVVM.Cocoa.Binding;
 using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Menus;
 using Velbebex.MVVM.Resources;
+using Velbebex.MVVM.ViewLocation;
 using Xunit;
 
 namespace Velbebex.Tests
@@ -32,6 +34,7 @@ namespace Velbebex.Tests
         {
             _localizer.Culture = _culture;
             VelbebexIoC.Default.UnRegister<Localizer>();
+            VelbebexIoC.Default.UnRegister<IViewLocator>();
         }
 
         /// <summary>Resources holding a text only for French: "fr:" and the key.</summary>
@@ -143,6 +146,25 @@ namespace Velbebex.Tests
                 _localizer.Culture = French;
                 Assert.Equal("fr:Choice.a", comboBox.StringValue);
             }
+        }
+
+        [Fact]
+        public void MenuItemViewMakesItsSubmenuAndRunsTheItemsCommand()
+        {
+            VelbebexIoC.Default.Register<IViewLocator, ViewLocator>();
+            VelbebexIoC.Default.Resolve<IViewLocator>().Register<MenuItemViewModel, MenuItemView>();
+            var command = new SampleCommand();
+            command.Allow(true);
+            var quit = new MenuItemViewModel("Quit", "Toolbars.QuitLabel", command, "AltQ");
+
+            var menu = new MenuItemView(new MenuItemViewModel("App", "Toolbars.App", null, null, quit));
+            var item = Assert.Single(menu.Submenu.Items);
+            item.PerformActivate();
+
+            Assert.Equal("Toolbars.QuitLabel", item.Title);
+            Assert.Equal("Q", item.KeyEquivalent);
+            Assert.Equal(NSEventModifierMask.AlternateKeyMask, item.KeyEquivalentModifierMask);
+            Assert.Equal(1, command.Executed);
         }
     }
 }
