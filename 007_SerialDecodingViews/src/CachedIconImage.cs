@@ -5,6 +5,11 @@ namespace SerialDecodingViews
 {
 	public class CachedIconImage : ThemedIconBase
 	{
+		public CachedIconImage(string iconName, int width, int height)
+			: base(null, null, iconName, width, height)
+		{
+		}
+
 		private static readonly ThemedCGImageIconProvider iconProvider = global::Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<ThemedCGImageIconProvider>("VelbebexIoC.DefaultInstanceName");
 
 		/// <summary>

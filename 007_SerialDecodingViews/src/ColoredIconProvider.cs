@@ -10,6 +10,11 @@ namespace SerialDecodingViews
     /// </summary>
     public class ColoredIconProvider : ThemedIconBase
     {
+        public ColoredIconProvider(string iconName, int width, int height)
+            : base(null, null, iconName, width, height)
+        {
+        }
+
         protected override CGImage RenderImage(string resourceKey, ThemedIconState state)
         {
             return cache.GetImage(resourceKey, state, default(Color?));

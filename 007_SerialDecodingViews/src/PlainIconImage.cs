@@ -7,6 +7,11 @@ namespace SerialDecodingViews
 {
 	public class PlainIconImage : ThemedIconBase
 	{
+		public PlainIconImage(string iconName, int width, int height)
+			: base(null, null, iconName, width, height)
+		{
+		}
+
 		private static readonly UpDownIconProvider iconProvider = VelbebexIoC.Default.Resolve<UpDownIconProvider>("VelbebexIoC.DefaultInstanceName");
 
 		protected override CGImage RenderImage(string iconName, ThemedIconState state)

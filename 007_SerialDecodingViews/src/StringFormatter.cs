@@ -1,5 +1,4 @@
 using System;
-using Velbebex.MVVM.Extensions.ViewModelUI;
 using Velbebex.MVVM.IoC;
 
 namespace SerialDecodingViews

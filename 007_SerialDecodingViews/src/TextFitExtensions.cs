@@ -135,7 +135,7 @@ namespace SerialDecodingViews
         /// <param name="input">The text</param>
         /// <param name="maxWidth">The max width of the text</param>
         /// <param name="font">The font</param>
-        /// <returns>The <see cref="System.nfloat"/> height of the wrapped text</returns>
+        /// <returns>The <see cref="nfloat"/> height of the wrapped text</returns>
         static nfloat VerifiedFontHeight(string input, nfloat maxWidth, NSFont font)
         {
             var space = " ";

@@ -7,6 +7,11 @@ namespace SerialDecodingViews
 
     public class ThemedIconBaseProvider : ThemedIconBase
     {
+        public ThemedIconBaseProvider(string iconName, int width, int height)
+            : base(null, null, iconName, width, height)
+        {
+        }
+
         /// <summary>
         /// Renders through a shared resolved provider, passing this item's interpolation quality.
         /// </summary>

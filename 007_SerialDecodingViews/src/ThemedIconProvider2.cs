@@ -11,6 +11,11 @@ namespace SerialDecodingViews
     /// </summary>
     public class ThemedIconProvider2 : ThemedIconBase
     {
+        public ThemedIconProvider2(string iconName, int width, int height)
+            : base(null, null, iconName, width, height)
+        {
+        }
+
         protected override CGImage RenderImage(string resourceKey, ThemedIconState state)
         {
             return cache.GetImage(resourceKey, state, default(Color?));

@@ -136,14 +136,14 @@ namespace SerialDecodingViews
         /// <summary>
         /// Conversion helper
         /// </summary>
-        private static T Convert<T>(Color color, Func<System.nfloat, System.nfloat, System.nfloat, System.nfloat, T> factory)
+        private static T Convert<T>(Color color, Func<nfloat, nfloat, nfloat, nfloat, T> factory)
         {
             // All four channels use the same divisor, so they stay on one common scale before the
             // factory builds the native colour.
-            System.nfloat red = color.R / ConstantTable.c(44);
-            System.nfloat green = color.G / ConstantTable.c(44);
-            System.nfloat blue = color.B / ConstantTable.c(44);
-            System.nfloat alpha = color.A / ConstantTable.c(44);
+            nfloat red = color.R / ConstantTable.c(44);
+            nfloat green = color.G / ConstantTable.c(44);
+            nfloat blue = color.B / ConstantTable.c(44);
+            nfloat alpha = color.A / ConstantTable.c(44);
             return factory(red, green, blue, alpha);
         }
 

@@ -1,0 +1,11 @@
+// Stand-in for the macOS framework type AppKit.NSFont, headless: the further members the infrastructure views call.
+namespace AppKit
+{
+	public partial class NSFont
+	{
+		public static NSFont FromFontName (string fontName, nfloat fontSize)
+		{
+			return new NSFont (fontName, fontSize);
+		}
+	}
+}

@@ -1,0 +1,86 @@
+// Stand-in for the macOS framework type AppKit.NSView, headless: layers, sizing, drawing and layout hooks of the infrastructure views.
+using CoreAnimation;
+using CoreGraphics;
+
+namespace AppKit
+{
+	public partial class NSView
+	{
+		CALayer layer;
+
+		/// <summary>Every view has its layer here, so a layer property set before WantsLayer holds.</summary>
+		public virtual CALayer Layer {
+			get => layer ??= new CALayer ();
+			set => layer = value;
+		}
+
+		public virtual bool WantsLayer { get; set; }
+
+		public virtual bool NeedsDisplay { get; set; }
+
+		public virtual bool NeedsLayout { get; set; }
+
+		public virtual bool IsFlipped => false;
+
+		public virtual CGSize IntrinsicContentSize => new CGSize (-1, -1);
+
+		public virtual void InvalidateIntrinsicContentSize ()
+		{
+		}
+
+		public virtual void SetFrameSize (CGSize newSize)
+		{
+			Frame = new CGRect (Frame.Location, newSize);
+		}
+
+		public virtual void SetFrameOrigin (CGPoint newOrigin)
+		{
+			Frame = new CGRect (newOrigin, Frame.Size);
+		}
+
+		public virtual void DrawRect (CGRect dirtyRect)
+		{
+		}
+
+		public virtual void Layout ()
+		{
+		}
+
+		public virtual void UpdateLayer ()
+		{
+		}
+
+		public NSLayoutXAxisAnchor LeftAnchor => new NSLayoutXAxisAnchor (this, NSLayoutAttribute.Left);
+
+		public NSLayoutXAxisAnchor RightAnchor => new NSLayoutXAxisAnchor (this, NSLayoutAttribute.Right);
+
+		public NSLayoutXAxisAnchor CenterXAnchor => new NSLayoutXAxisAnchor (this, NSLayoutAttribute.CenterX);
+
+		public NSLayoutYAxisAnchor TopAnchor => new NSLayoutYAxisAnchor (this, NSLayoutAttribute.Top);
+
+		public NSLayoutYAxisAnchor BottomAnchor => new NSLayoutYAxisAnchor (this, NSLayoutAttribute.Bottom);
+
+		public NSLayoutYAxisAnchor CenterYAnchor => new NSLayoutYAxisAnchor (this, NSLayoutAttribute.CenterY);
+
+		public NSLayoutDimension WidthAnchor => new NSLayoutDimension (this, NSLayoutAttribute.Width);
+
+		public NSLayoutDimension HeightAnchor => new NSLayoutDimension (this, NSLayoutAttribute.Height);
+
+		public virtual void AddConstraints (NSLayoutConstraint [] constraints)
+		{
+			foreach (var constraint in constraints)
+				AddConstraint (constraint);
+		}
+
+		public virtual void RemoveConstraints (NSLayoutConstraint [] constraints)
+		{
+			foreach (var constraint in constraints)
+				RemoveConstraint (constraint);
+		}
+
+		public virtual NSView HitTest (CGPoint aPoint)
+		{
+			return Hidden ? null : this;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for the macOS framework type CoreGraphics.CGPoint, headless: the further members the infrastructure views call.
+namespace CoreGraphics
+{
+	public partial struct CGPoint
+	{
+		public CGPoint (double x, double y) : this ((nfloat) x, (nfloat) y)
+		{
+		}
+
+		public static CGPoint Add (CGPoint point, CGSize size)
+		{
+			return new CGPoint (point.X + size.Width, point.Y + size.Height);
+		}
+	}
+}
