@@ -42,6 +42,12 @@ namespace AppKit
 		{
 		}
 
+		public virtual bool MouseDownCanMoveWindow => false;
+
+		public virtual void DidChangeBackingProperties ()
+		{
+		}
+
 		public virtual void Layout ()
 		{
 		}

@@ -7,6 +7,10 @@ namespace Foundation
 	{
 		Dictionary<string, NSObject> values;
 
+		public virtual void AwakeFromNib ()
+		{
+		}
+
 		public virtual NSObject ValueForKey (NSString key)
 		{
 			NSObject value = null;

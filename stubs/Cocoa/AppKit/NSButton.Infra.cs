@@ -1,0 +1,14 @@
+// Stand-in for the macOS framework type AppKit.NSButton, headless: the further members the themed buttons call.
+using Foundation;
+
+namespace AppKit
+{
+	public partial class NSButton
+	{
+		public NSButton (NSCoder coder)
+		{
+		}
+
+		public virtual string AlternateTitle { get; set; } = string.Empty;
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the macOS framework type AppKit.NSControl, headless: the further members the infrastructure controls call.
+namespace AppKit
+{
+	public partial class NSControl
+	{
+		public virtual NSControlSize ControlSize { get; set; }
+	}
+}
