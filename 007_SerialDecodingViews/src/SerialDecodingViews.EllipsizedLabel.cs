@@ -27,6 +27,17 @@ namespace SerialDecodingViews {
 		bool showEllipsis;
 		string lineBreakMultilineString;
 
+		/// <summary>
+		/// The text is shown in the font and shrunk, down to minimumFontSize, to fit.
+		/// </summary>
+		public EllipsizedLabel(NSFont font, float minimumFontSize) {
+			ellipsisAlert = font.FontName;
+			defaultFontSize = font.PointSize;
+			ellipsisFontSize = minimumFontSize;
+			defaultStringValue = string.Empty;
+			Font = font;
+		}
+
 		public CGSize TextSize {
 			get => actualStringSize;
 			private set => actualStringSize = value;

@@ -42,6 +42,22 @@ namespace SerialDecodingViews
             Initialize();
         }
 
+        /// <summary>
+        /// A stepper around the container view, showing the buttons and split the flags name.
+        /// </summary>
+        public StepperView(NSView container, bool bShowRight, bool bShowLeft, bool bShowCenter, bool bShowSplit)
+        {
+            m_nWidth = 20;
+            m_bEnabled = true;
+            m_bSliderLeftwards = true;
+
+            Initialize(bShowRight, bShowLeft, bShowCenter, bShowSplit);
+            if (container != null)
+            {
+                AddToContainer(container);
+            }
+        }
+
         private void Initialize(bool bShowRight = true, bool bShowLeft = true, bool bShowCenter = false, bool bShowSplit = false)
         {
             // The split flag reaches base.Offset as 1 or 0. This is the base member, not this

@@ -309,6 +309,17 @@ namespace SerialDecodingViews
     public static class AppFonts
     {
         /// <summary>
+        /// The system font at the standard (medium) size.
+        /// </summary>
+        public static NSFont SystemFont
+        {
+            get
+            {
+                return NSFont.SystemFontOfSize((nfloat)(Fonts.Medium * StandardSizes.Scale));
+            }
+        }
+
+        /// <summary>
         /// Each getter builds a new NSFont on every access.
         /// </summary>
         public static NSFont SystemFontExtraSmall

@@ -41,8 +41,8 @@ namespace SerialDecodingViews {
 		Velbebex.Services.Themes.ThemeArgs iconTheme = Velbebex.Services.Themes.ThemeArgs.ButtonBackgroundAlert;
 		AppKit.NSColor imageThemeColor = ThemeColorExtensions.ToNSColor (Velbebex.Services.Themes.ThemeArgs.ButtonBackgroundControlActive);
 		Velbebex.Services.Themes.ThemeArgs imageTheme = Velbebex.Services.Themes.ThemeArgs.ButtonBackgroundControlActive;
-		Velbebex.Services.Themes.ThemedIconState normalIconState = Velbebex.Services.Themes.ThemedIconState.any;
-		Velbebex.Services.Themes.ThemedIconState pressedIconState = Velbebex.Services.Themes.ThemedIconState.normal;
+		Velbebex.Services.Themes.ThemedIconState normalIconState = Velbebex.Services.Themes.ThemedIconState.Normal;
+		Velbebex.Services.Themes.ThemedIconState pressedIconState = Velbebex.Services.Themes.ThemedIconState.Highlighted;
 		bool alternateTitleHidden;
 		string titleKey;
 		string alternateTitleKey;

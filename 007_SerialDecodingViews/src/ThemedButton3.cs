@@ -98,7 +98,7 @@ namespace SerialDecodingViews {
 			_title = "Button";
 			// NaN means no explicit size, so layout falls back to the image's own dimensions.
 			_imageSize = new CGSize( nfloat.NaN, nfloat.NaN );
-			_enabledBorderWidth = nfloat.Zero;
+			_enabledBorderWidth = 0;
 
 			ForcesRedraw = true;
 			TextPadding = ConstantTable.c( 7 );

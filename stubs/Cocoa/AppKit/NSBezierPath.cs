@@ -62,6 +62,17 @@ namespace AppKit
 			elements.AddRange (path.elements);
 		}
 
+		/// <summary>Lines through the points, from a move to the first when the path is empty.</summary>
+		public void Append (CGPoint [] points)
+		{
+			foreach (var point in points) {
+				if (elements.Count == 0)
+					MoveTo (point);
+				else
+					LineTo (point);
+			}
+		}
+
 		public void RemoveAllPoints ()
 		{
 			elements.Clear ();

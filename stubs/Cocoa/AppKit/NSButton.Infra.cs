@@ -10,5 +10,9 @@ namespace AppKit
 		}
 
 		public virtual string AlternateTitle { get; set; } = string.Empty;
+
+		public virtual bool Bordered { get; set; } = true;
+
+		public virtual NSCellImagePosition ImagePosition { get; set; }
 	}
 }

@@ -1,10 +1,28 @@
 // Stand-in for the macOS framework type AppKit.NSCell, headless: the drawing hooks the infrastructure cells override.
 using CoreGraphics;
+using Foundation;
 
 namespace AppKit
 {
 	public partial class NSCell
 	{
+		public virtual string StringValue { get; set; } = string.Empty;
+
+		public virtual NSAttributedString AttributedStringValue {
+			get => new NSAttributedString (StringValue);
+			set => StringValue = value?.Value ?? string.Empty;
+		}
+
+		public virtual NSFont Font { get; set; }
+
+		public virtual NSCellStateValue State { get; set; }
+
+		/// <summary>The text's measured size, as the text stand-in measures it.</summary>
+		public virtual CGSize CellSizeForBounds (CGRect bounds)
+		{
+			return StringValue.StringSize (new NSStringAttributes { Font = Font });
+		}
+
 		public virtual CGRect DrawingRectForBounds (CGRect theRect)
 		{
 			return theRect;

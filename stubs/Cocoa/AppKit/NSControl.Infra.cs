@@ -4,5 +4,12 @@ namespace AppKit
 	public partial class NSControl
 	{
 		public virtual NSControlSize ControlSize { get; set; }
+
+		public virtual NSLineBreakMode LineBreakMode {
+			get => Cell.LineBreakMode;
+			set => Cell.LineBreakMode = value;
+		}
+
+		public virtual double DoubleValue { get; set; }
 	}
 }

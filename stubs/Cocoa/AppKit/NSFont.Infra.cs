@@ -3,6 +3,11 @@ namespace AppKit
 {
 	public partial class NSFont
 	{
+		public static NSFont SystemFontOfSize (double fontSize)
+		{
+			return SystemFontOfSize ((nfloat) fontSize);
+		}
+
 		public static NSFont FromFontName (string fontName, nfloat fontSize)
 		{
 			return new NSFont (fontName, fontSize);

@@ -8,6 +8,7 @@ namespace AppKit
 		Clipping = 2,
 		TruncatingHead = 3,
 		TruncatingTail = 4,
-		TruncatingMiddle = 5
+		TruncatingMiddle = 5,
+		WordWrapping = ByWordWrapping
 	}
 }

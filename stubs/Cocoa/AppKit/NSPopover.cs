@@ -8,6 +8,10 @@ namespace AppKit
 	{
 		public NSPopoverBehavior Behavior { get; set; }
 
+		public bool Animates { get; set; } = true;
+
+		public CGSize ContentSize { get; set; }
+
 		public NSViewController ContentViewController { get; set; }
 
 		public bool Shown { get; private set; }

@@ -13,6 +13,17 @@ namespace AppKit
 		{
 		}
 
+		public virtual nfloat KnobProportion { get; set; }
+
+		/// <summary>Without a window nothing of the scroller is shown, so none of its parts is usable.</summary>
+		public virtual NSUsableScrollerParts UsableParts => NSUsableScrollerParts.NoScrollerParts;
+
+		/// <summary>Every part covers the whole scroller here.</summary>
+		public virtual CGRect RectForPart (NSScrollerPart partCode)
+		{
+			return Bounds;
+		}
+
 		public virtual void DrawKnob ()
 		{
 		}

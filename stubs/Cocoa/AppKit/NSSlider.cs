@@ -12,5 +12,7 @@ namespace AppKit
 		public NSSlider (CGRect frameRect) : base (frameRect)
 		{
 		}
+
+		public virtual NSColor TrackFillColor { get; set; }
 	}
 }

@@ -18,6 +18,12 @@ namespace AppKit
 		}
 
 		// A view removed from the stack is no longer arranged.
+		public virtual NSUserInterfaceLayoutOrientation Orientation { get; set; }
+
+		public virtual NSStackViewDistribution Distribution { get; set; }
+
+		public virtual nfloat Spacing { get; set; } = 8;
+
 		public NSView [] ArrangedSubviews => arrangedSubviews.Where (view => view.Superview == this).ToArray ();
 
 		public virtual void AddArrangedSubview (NSView view)

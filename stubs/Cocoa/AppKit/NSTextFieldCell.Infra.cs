@@ -4,5 +4,7 @@ namespace AppKit
 	public partial class NSTextFieldCell
 	{
 		public virtual NSColor TextColor { get; set; }
+
+		public virtual NSColor BackgroundColor { get; set; }
 	}
 }

@@ -20,6 +20,10 @@ namespace AppKit
 
 		public virtual bool NeedsLayout { get; set; }
 
+		public virtual nfloat AlphaValue { get; set; } = 1;
+
+		public virtual bool PostsBoundsChangedNotifications { get; set; }
+
 		public virtual bool IsFlipped => false;
 
 		public virtual CGSize IntrinsicContentSize => new CGSize (-1, -1);
@@ -48,6 +52,31 @@ namespace AppKit
 		{
 		}
 
+		public virtual void UpdateConstraints ()
+		{
+		}
+
+		public bool IsMouseInRect (CGPoint aPoint, CGRect aRect)
+		{
+			return aRect.Contains (aPoint);
+		}
+
+		/// <summary>A point in aView's coordinates (the window's when null) in this view's: frames are offsets from the superview.</summary>
+		public CGPoint ConvertPointFromView (CGPoint aPoint, NSView aView)
+		{
+			var own = OriginInWindow ();
+			var other = aView?.OriginInWindow () ?? CGPoint.Empty;
+			return new CGPoint (aPoint.X + other.X - own.X, aPoint.Y + other.Y - own.Y);
+		}
+
+		CGPoint OriginInWindow ()
+		{
+			var origin = CGPoint.Empty;
+			for (var view = this; view != null; view = view.Superview)
+				origin = new CGPoint (origin.X + view.Frame.X, origin.Y + view.Frame.Y);
+			return origin;
+		}
+
 		public virtual void Layout ()
 		{
 		}
@@ -72,7 +101,7 @@ namespace AppKit
 
 		public NSLayoutDimension HeightAnchor => new NSLayoutDimension (this, NSLayoutAttribute.Height);
 
-		public virtual void AddConstraints (NSLayoutConstraint [] constraints)
+		public virtual void AddConstraints (params NSLayoutConstraint [] constraints)
 		{
 			foreach (var constraint in constraints)
 				AddConstraint (constraint);

@@ -7,6 +7,8 @@ namespace CoreGraphics
 		{
 		}
 
+		public bool IsEmpty => X == 0 && Y == 0;
+
 		public static CGPoint Add (CGPoint point, CGSize size)
 		{
 			return new CGPoint (point.X + size.Width, point.Y + size.Height);

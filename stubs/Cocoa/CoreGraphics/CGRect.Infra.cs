@@ -7,6 +7,34 @@ namespace CoreGraphics
 		{
 		}
 
+		public nfloat Left => X;
+
+		public nfloat Right => X + Width;
+
+		public nfloat Top => Y;
+
+		public nfloat Bottom => Y + Height;
+
+		public static bool operator == (CGRect left, CGRect right)
+		{
+			return left.Location.X == right.Location.X && left.Location.Y == right.Location.Y && left.Size == right.Size;
+		}
+
+		public static bool operator != (CGRect left, CGRect right)
+		{
+			return !(left == right);
+		}
+
+		public override bool Equals (object obj)
+		{
+			return obj is CGRect other && this == other;
+		}
+
+		public override int GetHashCode ()
+		{
+			return (X, Y, Width, Height).GetHashCode ();
+		}
+
 		public bool Contains (nfloat x, nfloat y)
 		{
 			return x >= X && x < X + Width && y >= Y && y < Y + Height;

@@ -3,6 +3,26 @@ namespace CoreGraphics
 {
 	public partial struct CGSize
 	{
+		public static bool operator == (CGSize left, CGSize right)
+		{
+			return left.Width == right.Width && left.Height == right.Height;
+		}
+
+		public static bool operator != (CGSize left, CGSize right)
+		{
+			return !(left == right);
+		}
+
+		public override bool Equals (object obj)
+		{
+			return obj is CGSize other && this == other;
+		}
+
+		public override int GetHashCode ()
+		{
+			return (Width, Height).GetHashCode ();
+		}
+
 		public CGSize (CGSize size) : this (size.Width, size.Height)
 		{
 		}
