@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Velbebex.GarraRio.Channels;
 using Velbebex.GarraRio.Dialogs;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.DialogService;
 using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.DockedPanel;
 using Velbebex.ViewModels.MoreTools;
@@ -75,6 +77,8 @@ namespace Velbebex.ViewModels.MainWindow
             PropertiesSheet = new PropertiesSheetViewModel(new ToolsPanelViewModel(
                 tools.Select(t => t.PanelTile).ToArray(),
                 new MoreToolsToolsPanelViewModel(new MoreTool("MoreTools", showMoreTools))));
+            foreach (var channel in StandInChannels.Create())
+                PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, OptionsPanel));
             DockedPanelViewModel = new DockedPanelViewModel();
             UtilityViewportGridViewModel = new UtilityViewportGridViewModel();
 

@@ -1,4 +1,6 @@
+using System.Collections.ObjectModel;
 using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Toolbars;
 
 namespace Velbebex.ViewModels.MainWindow
@@ -15,10 +17,19 @@ namespace Velbebex.ViewModels.MainWindow
 
         public ToolsPanelViewModel ToolsPanelViewModel { get; }
 
+        /// <summary>
+        /// The input channels, each shown as its channel group.
+        /// </summary>
+        public ObservableCollection<ChannelOptionsViewModel> ChannelList { get; } = new ObservableCollection<ChannelOptionsViewModel>();
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
+            {
                 ToolsPanelViewModel.Dispose();
+                foreach (var channel in ChannelList)
+                    channel.Dispose();
+            }
             base.Dispose(disposing);
         }
     }

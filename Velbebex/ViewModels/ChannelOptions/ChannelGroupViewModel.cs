@@ -1,0 +1,192 @@
+using System;
+using System.Windows.Input;
+using Velbebex.Common.Types.Drawing;
+using Velbebex.Common.Types.Engineering;
+using Velbebex.Common.Types.Ranges;
+using Velbebex.GarraRio.Channels;
+using Velbebex.Interfaces.DalDefinitions;
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.ChannelOptions
+{
+    /// <summary>
+    /// One input channel's settings as the toolbar's channel group shows them. The option view
+    /// models of the channel's panel change them here, so the group and the panel always agree.
+    /// </summary>
+    public class ChannelGroupViewModel : ViewModelBase
+    {
+        private readonly StandInChannel channel;
+        private readonly Action showPanel;
+        private bool isEnabled = true;
+        private bool isAutoRange;
+        private Coupling coupling = Coupling.Choice1;
+        private bool isDataInverted;
+        private EngineeringNumber analogOffset = new EngineeringNumber(0, EngineeringUnit.Empty);
+        private BandwidthFilter bwFilter;
+        private bool isFilterEnabled;
+        private int resEnhanceIndex;
+        private bool isZeroOffsetActive;
+        private Color color;
+        private string probeName = string.Empty;
+        private bool isPanelOpen;
+
+        public ChannelGroupViewModel(StandInChannel channel, Color color, Action showPanel)
+        {
+            this.channel = channel;
+            this.color = color;
+            this.showPanel = showPanel;
+            Next = new ActionCommand(() => SelectRange(channel.RangeIndex + 1), () => IsEnabled && channel.RangeIndex < channel.Ranges.Count - 1);
+            Previous = new ActionCommand(() => SelectRange(channel.RangeIndex - 1), () => IsEnabled && channel.RangeIndex > 0);
+            ShowPanel = new ActionCommand(() => this.showPanel?.Invoke(), () => IsChannelAvailable);
+        }
+
+        public StandInChannel Channel => channel;
+
+        public ICommand Next { get; }
+
+        public ICommand Previous { get; }
+
+        /// <summary>
+        /// Opens the channel's options panel.
+        /// </summary>
+        public ICommand ShowPanel { get; }
+
+        public string ChannelName
+        {
+            get => channel.Name;
+            internal set
+            {
+                if (channel.Name == value)
+                    return;
+                channel.Name = value;
+                RaisePropertyChanged();
+            }
+        }
+
+        public bool IsEnabled
+        {
+            get => isEnabled;
+            internal set
+            {
+                if (SetProperty(ref isEnabled, value))
+                    RaisePropertyChanged(nameof(CurrentRange));
+            }
+        }
+
+        public bool IsAutoRange
+        {
+            get => isAutoRange;
+            internal set => SetProperty(ref isAutoRange, value);
+        }
+
+        public int RangeIndex => channel.RangeIndex;
+
+        public Range<EngineeringNumber> CurrentRange => RangeAt(channel.RangeIndex);
+
+        public Range<EngineeringNumber> RangeAt(int index)
+        {
+            var fullScale = channel.Ranges[index];
+            return new Range<EngineeringNumber>(new EngineeringNumber(-fullScale, EngineeringUnit.Empty), new EngineeringNumber(fullScale, EngineeringUnit.Empty));
+        }
+
+        /// <summary>
+        /// Selects the range at the index; an index past either end is ignored.
+        /// </summary>
+        public void SelectRange(int index)
+        {
+            if (index < 0 || index >= channel.Ranges.Count || index == channel.RangeIndex)
+                return;
+            channel.RangeIndex = index;
+            RaisePropertyChanged(nameof(RangeIndex));
+            RaisePropertyChanged(nameof(CurrentRange));
+        }
+
+        public Coupling Coupling
+        {
+            get => coupling;
+            internal set => SetProperty(ref coupling, value);
+        }
+
+        public bool IsDataInverted
+        {
+            get => isDataInverted;
+            internal set => SetProperty(ref isDataInverted, value);
+        }
+
+        public EngineeringNumber AnalogOffset
+        {
+            get => analogOffset;
+            internal set => SetProperty(ref analogOffset, value);
+        }
+
+        public BandwidthFilter BwFilter
+        {
+            get => bwFilter;
+            internal set
+            {
+                if (SetProperty(ref bwFilter, value))
+                    RaisePropertyChanged(nameof(IsBwFilterEnabled));
+            }
+        }
+
+        public bool IsBwFilterEnabled => bwFilter != BandwidthFilter.Full;
+
+        public bool IsFilterEnabled
+        {
+            get => isFilterEnabled;
+            internal set => SetProperty(ref isFilterEnabled, value);
+        }
+
+        /// <summary>
+        /// The index of the chosen resolution enhancement; 0 is none.
+        /// </summary>
+        public int ResEnhanceIndex
+        {
+            get => resEnhanceIndex;
+            internal set
+            {
+                if (SetProperty(ref resEnhanceIndex, value))
+                    RaisePropertyChanged(nameof(IsResEnhanceEnabled));
+            }
+        }
+
+        public bool IsResEnhanceEnabled => resEnhanceIndex != 0;
+
+        public bool IsZeroOffsetActive
+        {
+            get => isZeroOffsetActive;
+            internal set => SetProperty(ref isZeroOffsetActive, value);
+        }
+
+        public Color Color
+        {
+            get => color;
+            internal set => SetProperty(ref color, value);
+        }
+
+        public string ProbeName
+        {
+            get => probeName;
+            internal set => SetProperty(ref probeName, value);
+        }
+
+        /// <summary>
+        /// The stand-in device has no probe that reports itself, so no connected probe is shown.
+        /// </summary>
+        public string VelbebexConnectProbe => null;
+
+        public bool ProbeIsVelbebexConnect => false;
+
+        public bool IsChannelAvailable => true;
+
+        public ChannelUnavailableStatus ChannelUnavailableStatus => ChannelUnavailableStatus.Available;
+
+        public bool HasInformationIcon => !IsChannelAvailable;
+
+        public bool IsPanelOpen
+        {
+            get => isPanelOpen;
+            internal set => SetProperty(ref isPanelOpen, value);
+        }
+    }
+}

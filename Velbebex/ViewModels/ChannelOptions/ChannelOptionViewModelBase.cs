@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.ChannelOptions
+{
+    /// <summary>
+    /// Base of the options of one channel: each option shows and changes part of the channel's
+    /// settings, and raises its own properties again when the settings they rest on change.
+    /// </summary>
+    public abstract class ChannelOptionViewModelBase : ViewModelBase
+    {
+        private readonly Dictionary<string, string[]> forwarded = new Dictionary<string, string[]>();
+        private readonly IDisposable subscription;
+
+        protected ChannelOptionViewModelBase(ChannelGroupViewModel channel)
+        {
+            Channel = channel;
+            subscription = channel.WhenPropertyChanged.Subscribe(OnChannelChanged);
+        }
+
+        protected ChannelGroupViewModel Channel { get; }
+
+        /// <summary>
+        /// Raises the named properties of this option whenever the channel's property changes.
+        /// </summary>
+        protected void Forward(string channelProperty, params string[] properties)
+        {
+            forwarded[channelProperty] = properties;
+        }
+
+        private void OnChannelChanged(string name)
+        {
+            if (name != null && forwarded.TryGetValue(name, out var properties))
+            {
+                foreach (var property in properties)
+                    RaisePropertyChanged(property);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                subscription.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+}

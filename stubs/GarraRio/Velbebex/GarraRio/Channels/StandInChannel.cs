@@ -1,0 +1,76 @@
+// Stand-in for one input channel of the engine and its device: it holds the settings it is given
+// and reports them back; its ranges and choices are those of the stand-in device.
+using System;
+using System.Collections.Generic;
+
+namespace Velbebex.GarraRio.Channels
+{
+    public class StandInChannel
+    {
+        private static readonly double[] FullScaleVolts = { 0.01, 0.02, 0.05, 0.1, 0.2, 0.5, 1, 2, 5, 10, 20 };
+        private static readonly uint[] Colours = { 0xFF0000FF, 0xFFFF0000, 0xFF008000, 0xFFFFD700 };
+
+        public StandInChannel(int index)
+        {
+            Index = index;
+            Name = ((char)('A' + index)).ToString();
+            RangeIndex = FullScaleVolts.Length - 1;
+        }
+
+        public int Index { get; }
+
+        /// <summary>
+        /// The colour the channel is drawn in at first, as ARGB.
+        /// </summary>
+        public uint Argb => Colours[Index % Colours.Length];
+
+        public string Name { get; set; }
+
+        /// <summary>
+        /// The full-scale voltages the device offers, smallest first.
+        /// </summary>
+        public IReadOnlyList<double> Ranges => FullScaleVolts;
+
+        public int RangeIndex { get; set; }
+
+        public double FullScale => FullScaleVolts[RangeIndex];
+
+        /// <summary>
+        /// The resolution enhancements the engine offers, in bits; the first is none.
+        /// </summary>
+        public IReadOnlyList<double> ResolutionEnhancementBits { get; } = new[] { 0, 0.5, 1, 1.5, 2, 2.5, 3, 3.5, 4 };
+
+        /// <summary>
+        /// The highest cut-off of the engine's low-pass filter, in hertz: half the stand-in
+        /// device's sample rate.
+        /// </summary>
+        public double MaxLowPassCutoff => 5e6;
+
+        /// <summary>
+        /// Measures the offset with the input shorted: the stand-in device reads only the analog
+        /// offset applied to it. A reading at or past the current range's full scale is over range
+        /// and measures nothing.
+        /// </summary>
+        public bool TryMeasureZeroOffset(double appliedOffset, out double offset)
+        {
+            offset = appliedOffset;
+            return Math.Abs(appliedOffset) < FullScale;
+        }
+    }
+
+    /// <summary>
+    /// The stand-in device's input channels.
+    /// </summary>
+    public static class StandInChannels
+    {
+        public const int Count = 4;
+
+        public static StandInChannel[] Create()
+        {
+            var channels = new StandInChannel[Count];
+            for (var i = 0; i < Count; i++)
+                channels[i] = new StandInChannel(i);
+            return channels;
+        }
+    }
+}
