@@ -1,0 +1,92 @@
+using System;
+using Velbebex.Common.Types.Engineering;
+using Velbebex.Common.Types.Ranges;
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.Triggers
+{
+    /// <summary>
+    /// A view model of one trigger setting: it tells every change of the settings to the view, so
+    /// values and availability follow what the other settings make of them.
+    /// </summary>
+    public abstract class TriggerPropertyViewModelBase : ViewModelBase
+    {
+        protected TriggerPropertyViewModelBase(TriggerModel model)
+        {
+            Model = model;
+            Model.Changed += OnModelChanged;
+        }
+
+        protected TriggerModel Model { get; }
+
+        /// <summary>
+        /// Whether the setting applies: only while the trigger is on.
+        /// </summary>
+        public virtual bool IsAvailable => Model.IsOn;
+
+        protected virtual void OnModelChanged(string setting)
+        {
+            Invalidate();
+        }
+
+        protected static EngineeringNumber Number(double value)
+        {
+            return new EngineeringNumber(value, EngineeringUnit.Empty);
+        }
+
+        protected static Range<EngineeringNumber> Limits(double min, double max)
+        {
+            return new Range<EngineeringNumber>(Number(min), Number(max));
+        }
+
+        protected static double Clamp(EngineeringNumber value, Range<EngineeringNumber> range)
+        {
+            return Math.Max(range.Min.Value, Math.Min(range.Max.Value, value?.Value ?? range.Min.Value));
+        }
+
+        /// <summary>
+        /// The next value up or down in steps of the given size, within the range.
+        /// </summary>
+        protected static double Step(double value, double step, Range<EngineeringNumber> range, int direction)
+        {
+            var next = Math.Round(value / step + direction) * step;
+            return Math.Max(range.Min.Value, Math.Min(range.Max.Value, next));
+        }
+
+        /// <summary>
+        /// The next value up or down in 1, 2, 5 steps (1 ms, 2 ms, 5 ms, 10 ms), within the range;
+        /// below the range's smallest step lies only zero, when the range starts there.
+        /// </summary>
+        protected static double Step125(double value, double smallest, Range<EngineeringNumber> range, int direction)
+        {
+            double next;
+            if (direction > 0)
+            {
+                next = smallest;
+                while (next <= value * (1 + 1e-9))
+                    next = Next125(next);
+            }
+            else
+            {
+                next = value <= smallest * (1 + 1e-9) ? 0 : smallest;
+                for (var candidate = smallest; candidate < value * (1 - 1e-9); candidate = Next125(candidate))
+                    next = candidate;
+            }
+            return Math.Max(range.Min.Value, Math.Min(range.Max.Value, next));
+        }
+
+        private static double Next125(double value)
+        {
+            var decade = Math.Pow(10, Math.Floor(Math.Log10(value) + 1e-9));
+            var mantissa = Math.Round(value / decade);
+            return mantissa < 2 ? 2 * decade : mantissa < 5 ? 5 * decade : 10 * decade;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                Model.Changed -= OnModelChanged;
+            base.Dispose(disposing);
+        }
+    }
+}

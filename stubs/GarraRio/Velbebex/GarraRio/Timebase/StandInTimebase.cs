@@ -1,0 +1,90 @@
+// Stand-in for the engine's timebase: it holds the collection time and sample count it is given
+// and reports back the sample interval and rate the stand-in device would use.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Velbebex.GarraRio.Timebase
+{
+    public class StandInTimebase
+    {
+        public const int Divisions = 10;
+
+        private int timePerDivisionIndex;
+        private int samples = 10000;
+        private int streamingTransitionIndex;
+
+        public StandInTimebase()
+        {
+            // Times per division in 1, 2, 5 steps from 1 ns to 1000 s.
+            var choices = new List<double>();
+            for (var decade = -9; decade <= 2; decade++)
+                foreach (var step in new[] { 1, 2, 5 })
+                    choices.Add(step * Math.Pow(10, decade));
+            choices.Add(1000);
+            TimesPerDivision = choices;
+            timePerDivisionIndex = choices.IndexOf(choices.First(c => c >= 1e-3 - 1e-12));
+            streamingTransitionIndex = choices.IndexOf(choices.First(c => c >= 0.1 - 1e-12));
+        }
+
+        /// <summary>
+        /// Raised after any setting changes.
+        /// </summary>
+        public event Action Changed;
+
+        public IReadOnlyList<double> TimesPerDivision { get; }
+
+        /// <summary>
+        /// The device's fastest sampling, in samples a second.
+        /// </summary>
+        public double MaxSampleRate => 1e9;
+
+        public int MaxSamples => 100_000_000;
+
+        public int TimePerDivisionIndex
+        {
+            get => timePerDivisionIndex;
+            set => Update(ref timePerDivisionIndex, Math.Max(0, Math.Min(TimesPerDivision.Count - 1, value)));
+        }
+
+        public double TimePerDivision => TimesPerDivision[timePerDivisionIndex];
+
+        public double CollectionTime => TimePerDivision * Divisions;
+
+        /// <summary>
+        /// The samples asked for; the device takes fewer when it cannot sample that fast.
+        /// </summary>
+        public int Samples
+        {
+            get => samples;
+            set => Update(ref samples, Math.Max(1, Math.Min(MaxSamples, value)));
+        }
+
+        public int ActualSamples => (int)Math.Max(1, Math.Min(samples, Math.Round(CollectionTime * MaxSampleRate)));
+
+        public double SampleInterval => CollectionTime / ActualSamples;
+
+        public double SampleRate => 1 / SampleInterval;
+
+        /// <summary>
+        /// The time per division from which the device streams instead of capturing blocks.
+        /// </summary>
+        public int StreamingTransitionIndex
+        {
+            get => streamingTransitionIndex;
+            set => Update(ref streamingTransitionIndex, Math.Max(0, Math.Min(TimesPerDivision.Count - 1, value)));
+        }
+
+        public double StreamingTransition => TimesPerDivision[streamingTransitionIndex];
+
+        public bool IsStreaming => TimePerDivision >= StreamingTransition;
+
+        private void Update(ref int field, int value)
+        {
+            if (field == value)
+                return;
+            field = value;
+            Changed?.Invoke();
+        }
+    }
+}
