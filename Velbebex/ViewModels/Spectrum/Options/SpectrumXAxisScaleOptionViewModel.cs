@@ -1,0 +1,12 @@
+namespace Velbebex.ViewModels.Spectrum.Options
+{
+    /// <summary>
+    /// The scale of the spectrum's x (frequency) axis.
+    /// </summary>
+    public class SpectrumXAxisScaleOptionViewModel : SpectrumScaleOptionViewModelBase
+    {
+        public SpectrumXAxisScaleOptionViewModel() : base(SpectrumScaleOption.Linear)
+        {
+        }
+    }
+}

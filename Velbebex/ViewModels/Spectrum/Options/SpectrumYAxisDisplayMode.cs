@@ -1,0 +1,12 @@
+namespace Velbebex.ViewModels.Spectrum.Options
+{
+    /// <summary>
+    /// How successive spectra are combined on the y axis.
+    /// </summary>
+    public enum SpectrumYAxisDisplayMode
+    {
+        Magnitude,
+        Average,
+        PeakHold,
+    }
+}
