@@ -4,7 +4,11 @@ using AppKit;
 
 using Foundation;
 
+using System.Collections.ObjectModel;
+using Velbebex.Common.Types.Collections;
 using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.ViewLocation;
 
 namespace SerialDecodingViews
 {
@@ -82,6 +86,39 @@ namespace SerialDecodingViews
 		}
 
 		private readonly ISynchronizer synchronizer;
+
+		/// <summary>
+		/// A table of one view per item, made by createRow or, when that is null, by the view
+		/// locator from the item's type; the views follow the collection's changes.
+		/// </summary>
+		public DataTableView(ISynchronizedCollection<T0> items, Func<T0, NSView> createRow, bool reverseList)
+			: this(new ItemViewDataSource<T0>(items, createRow ?? CreateLocatedView, reverseList))
+		{
+		}
+
+		public DataTableView(ObservableCollection<T0> items, Func<T0, NSView> createRow, bool reverseList)
+			: this(new ItemViewDataSource<T0>(items, createRow ?? CreateLocatedView, reverseList))
+		{
+		}
+
+		public DataTableView(T0[] items, Func<T0, NSView> createRow, bool reverseList)
+			: this(new ItemViewDataSource<T0>(items, createRow ?? CreateLocatedView, reverseList))
+		{
+		}
+
+		private DataTableView(ItemViewDataSource<T0> itemSource)
+		{
+			synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
+			dataSource = itemSource;
+			tableDelegate = new TableDelegate<T0>(itemSource);
+			Configure();
+		}
+
+		private static NSView CreateLocatedView(T0 item)
+		{
+			var viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
+			return viewLocator.CreateView(item.GetType(), item) as NSView;
+		}
 
 		public event EventHandler SelectionChanged;
 

@@ -263,7 +263,7 @@ namespace SerialDecodingViews
         private void UpdateRowData(ITableRow[] rowsCollection)
         {
             // Call the wrapper to update its items.
-            this.TableWrapper.UpdateItems(rowsCollection);
+            this.TableWrapper.SetRows(rowsCollection);
             // Check whether the table view has been already set.
             if (this.TableView == null)
                 return;
@@ -405,7 +405,7 @@ namespace SerialDecodingViews
             // This reads the wrapper's FixedRows, which UpdateRows replaces. Indexes from the
             // table view, such as ClickedRow in HandleRowDoubleClick, are used directly as indexes
             // into this array.
-            get { return this.TableWrapper.FixedRows; }
+            get { return this.TableWrapper.Rows; }
         }
 
         /// <summary>

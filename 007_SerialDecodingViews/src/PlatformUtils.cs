@@ -101,17 +101,25 @@ namespace SerialDecodingViews
         {
             // The resource key is "<theme>Theme.<variant>", for example
             // "DarkTheme.ApplicationForegroundColor" for a theme named Dark.
-            var data = localizer.GetObject($"{theme.ToString()}Theme.{colorVariant.ToString()}") as string;
+            var data = FindColor($"{theme.ToString()}Theme.{colorVariant.ToString()}");
             if (data == null)
             {
-                data = (localizer.GetObject($"DefaultTheme.{colorVariant.ToString()}") as string) ??
-                    localizer.GetObject("DefaultTheme.ApplicationForegroundColor") as string;
+                data = FindColor($"DefaultTheme.{colorVariant.ToString()}") ??
+                    FindColor("DefaultTheme.ApplicationForegroundColor");
             }
             if (data == null)
             {
                 data = "rgba(255, 255, 255, 1.000)";
             }
             return data;
+        }
+
+        // The localizer hands back the key itself for a resource it does not hold, so that
+        // counts as not found here.
+        private static string FindColor(string key)
+        {
+            var data = localizer.GetObject(key) as string;
+            return data == key ? null : data;
         }
 
         private static NSColor ToNSColor(this byte[] bytes)

@@ -52,6 +52,11 @@ namespace AppKit
 			elements.Add ((NSBezierPathElement.LineTo, new [] { point }));
 		}
 
+		public void CurveTo (CGPoint endPoint, CGPoint controlPoint1, CGPoint controlPoint2)
+		{
+			elements.Add ((NSBezierPathElement.CurveTo, new [] { controlPoint1, controlPoint2, endPoint }));
+		}
+
 		public void ClosePath ()
 		{
 			elements.Add ((NSBezierPathElement.ClosePath, new CGPoint [0]));

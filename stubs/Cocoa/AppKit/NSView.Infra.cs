@@ -22,6 +22,10 @@ namespace AppKit
 
 		public virtual nfloat AlphaValue { get; set; } = 1;
 
+		public virtual NSFocusRingType FocusRingType { get; set; }
+
+		public virtual bool AutoresizesSubviews { get; set; } = true;
+
 		public virtual bool PostsBoundsChangedNotifications { get; set; }
 
 		public virtual bool IsFlipped => false;
