@@ -5,13 +5,12 @@ namespace Velbebex.Helpers.Extensions.Engineering
     public static class EngineeringNumberExtension
     {
         /// <summary>
-        /// The number as shown in the views, with its unit; a positive value gets a plus sign when
-        /// showSign is set.
+        /// The number as shown in the views, with its unit; trailing zeros of the fraction are
+        /// dropped when trimZeros is set.
         /// </summary>
-        public static string ToResourceString(this EngineeringNumber number, int significantDigits, bool showSign)
+        public static string ToResourceString(this EngineeringNumber number, int significantDigits, bool trimZeros)
         {
-            var text = number.ToString(significantDigits, true, false);
-            return showSign && number.Value > 0 ? "+" + text : text;
+            return number.ToString(significantDigits, true, trimZeros);
         }
     }
 }

@@ -5,9 +5,9 @@ namespace Velbebex.Helpers.Extensions.Engineering
 {
     public static class RangeEngineeringNumberExtensions
     {
-        public static string ToResourceString(this Range<EngineeringNumber> range, int significantDigits, bool showSign)
+        public static string ToResourceString(this Range<EngineeringNumber> range, int significantDigits, bool trimZeros)
         {
-            return range.Min.ToResourceString(significantDigits, showSign) + " - " + range.Max.ToResourceString(significantDigits, showSign);
+            return range.Min.ToResourceString(significantDigits, trimZeros) + " - " + range.Max.ToResourceString(significantDigits, trimZeros);
         }
     }
 }

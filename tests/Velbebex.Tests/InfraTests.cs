@@ -1,0 +1,150 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Collections.Generic;
+using System.Reactive.Concurrency;
+using AppKit;
+using SerialDecodingViews;
+using Velbebex.Common.Types.Drawing;
+using Velbebex.Common.Types.Engineering;
+using Velbebex.Common.Types.Ranges;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.Services.PopupService;
+using Velbebex.Services.Themes;
+using Xunit;
+
+namespace Velbebex.Tests
+{
+    [Collection("Host")]
+    public class InfraTests
+    {
+        public InfraTests()
+        {
+            var container = VelbebexIoC.Default;
+            if (!container.IsRegistered<ISynchronizer>())
+                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
+            if (!container.IsRegistered<Localizer>())
+                container.Register<Localizer>().Factory(type => new Localizer());
+            if (!container.IsRegistered<ThemedCGImageIconProvider>())
+                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
+        }
+
+        [Fact]
+        public void ValueConvertersWriteEngineeringNumbersWithPrefix()
+        {
+            var text = ValueConverters.FormatEngineeringNumber(new object[] { new EngineeringNumber(0.00153, EngineeringUnit.Empty) });
+            var range = ValueConverters.FormatEngineeringRange(new object[] { new Range<EngineeringNumber>(new EngineeringNumber(2, EngineeringUnit.Bytes), new EngineeringNumber(2048, EngineeringUnit.Bytes)) });
+
+            Assert.Equal(1.5.ToString("F1") + " m", text);
+            Assert.Equal("2 B - 2.048 kB".Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), range);
+            Assert.Equal("CommonTerms.Empty", ValueConverters.FormatEngineeringNumber(new object[] { "not a number" }));
+        }
+
+        [Fact]
+        public void ThemedButtonTogglesOnPressAndClicksOnRelease()
+        {
+            var button = new ThemedButton3 { Title = "Run" };
+            var clicks = 0;
+            button.Clicked += (sender, e) => clicks++;
+
+            button.MouseDown(null);
+            Assert.Equal(NSCellStateValue.On, button.State);
+            button.MouseUp(null);
+            Assert.Equal(NSCellStateValue.Off, button.State);
+            Assert.Equal(1, clicks);
+
+            button.Enabled = false;
+            button.RaiseClicked();
+            Assert.Null(button.HitTest(default));
+            Assert.Equal(1, clicks);
+        }
+
+        [Fact]
+        public void ThemedButtonTakesItsColoursAgainWhenTheThemeChanges()
+        {
+            var button = new ThemedButton3 { ShadowThemeProperty = ThemeArgs.ButtonBackground };
+            var before = button.Layer.BackgroundColor;
+            var theme = Theme.CurrentTheme;
+            try
+            {
+                Theme.CurrentTheme = theme == ThemeSetting.Dark ? ThemeSetting.Light : ThemeSetting.Dark;
+
+                Assert.NotSame(before, button.Layer.BackgroundColor);
+                Assert.Equal(ThemeArgs.ButtonBackground.ToCGColor(), button.Layer.BackgroundColor);
+            }
+            finally
+            {
+                Theme.CurrentTheme = theme;
+            }
+        }
+
+        [Fact]
+        public void DataTableShowsAViewPerItemAndFollowsTheCollection()
+        {
+            var items = new ObservableCollection<string> { "a", "b", "c" };
+            var table = new DataTableView<string>(items, item => new NSTextField { StringValue = item }, false) { TargetColumnCount = 2 };
+
+            Assert.Equal(3, table.Subviews.Length);
+            items.Add("d");
+            Assert.Equal(new[] { "a", "b", "c", "d" }, Array.ConvertAll(table.Subviews, view => ((NSTextField)view).StringValue));
+        }
+
+        [Fact]
+        public void PopupIsPlacedAgainstItsAnchorOrTheNextPlacementThatFits()
+        {
+            var anchor = new Anchor { Left = 100, Top = 200, Right = 300, Bottom = 240 };
+            var settings = new Settings
+            {
+                Positions = new List<IPopupPosition>
+                {
+                    new PopupPosition(anchor, 0) { ParentRelation = PopupRelation.Bottom, ChildRelation = PopupRelation.Top, Offset = 4 },
+                    new PopupPosition(anchor, 0) { ParentRelation = PopupRelation.TopLeft, ChildRelation = PopupRelation.TopLeft },
+                }
+            };
+            var service = new Placement();
+
+            Assert.Equal(new Point(150, 244), service.Place(settings, 100, 50));
+            // Centred under the anchor, a 500-wide popup would start left of the screen.
+            Assert.Equal(new Point(100, 200), service.Place(settings, 500, 50));
+            settings.Positions.RemoveAt(1);
+            Assert.Throws<PositionNotResolvable>(() => service.Place(settings, 500, 50));
+        }
+
+        private sealed class Anchor : IPopupParent
+        {
+            public int Left { get; set; }
+            public int Top { get; set; }
+            public int Right { get; set; }
+            public int Bottom { get; set; }
+        }
+
+        private sealed class Settings : PopupSettingsBase
+        {
+        }
+
+        private sealed class Placement : PopupServiceBase
+        {
+            public Point Place(IPopupSettings settings, int width, int height) => ComputeNewPopupPosition(settings, new Size(width, height));
+
+            public override void ShowPopup(ViewModelBase vm, IPopupSettings settings, PopupRelation popupRelation = PopupRelation.None) => throw new NotSupportedException();
+
+            public override IPopupWindow ShowPopupWindow(object body, IPopupSettings settings) => throw new NotSupportedException();
+
+            public override void PopDown(IPopupWindow popup) => throw new NotSupportedException();
+
+            private sealed class Size : IPopupSize
+            {
+                public Size(int width, int height)
+                {
+                    Width = width;
+                    Height = height;
+                }
+
+                public int Width { get; }
+                public int Height { get; }
+            }
+        }
+    }
+}
