@@ -6,6 +6,7 @@ using Velbebex.MVVM.Base;
 using Velbebex.MVVM.DialogService;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.ChannelOptions.Probes;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.ZeroOffset;
 using Velbebex.ViewModels.MainWindow;
@@ -188,6 +189,46 @@ namespace Velbebex.Tests
             Assert.Equal(3, dialogs.Count);
             Assert.True(dialogs.All(d => d.HasFinished));
             Assert.False(group.IsZeroOffsetActive);
+        }
+
+        [Fact]
+        public void ProbeListChoosesProbeOfAnOpenedKind()
+        {
+            var (_, group, panel) = OpenChannel();
+            var probes = panel.ProbesTabViewModel.ProbeOptionViewModel;
+            var row = Assert.Single(probes.ProbeGroupRowViewModels);
+            var parents = row.ButtonRowViewModels.Current.Cast<ProbeParentButtonViewModelBase>().ToArray();
+
+            Assert.True(parents[0].Selected);
+            parents[1].SelectProbe.Execute(null);
+            var x10 = row.CollapsibleViewModels.Cast<ProbeChildButtonViewModel>().First();
+            x10.SelectProbe.Execute(null);
+
+            Assert.Equal("x10", group.ProbeName);
+            Assert.True(x10.Selected && parents[1].Selected);
+            Assert.False(parents[0].Selected);
+        }
+
+        [Fact]
+        public void ManageProbesAddsCustomProbeWithKFactorAndDeletesIt()
+        {
+            var (_, group, panel) = OpenChannel();
+            var tab = panel.ProbesTabViewModel;
+            var kFactor = tab.ProbeOptionViewModel.ProbeGroupRowViewModels[0].ProbeKFactorViewModel;
+
+            Assert.False(tab.ManageProbesViewModel.DeleteProbe.CanExecute(null));
+            Assert.False(kFactor.IncreaseKFactor.CanExecute(null));
+            tab.ManageProbesViewModel.AddProbe.Execute(null);
+            tab.ManageProbesViewModel.AddProbe.Execute(null);
+            kFactor.IncreaseKFactor.Execute(null);
+            kFactor.KFactor = new Common.Types.Engineering.EngineeringNumber(50, Common.Types.Engineering.EngineeringUnit.KFactor);
+
+            Assert.Equal("2", group.ProbeName);
+            Assert.True(tab.ManageProbesViewModel.EditVisible);
+            Assert.Equal(10, kFactor.KFactor.Value);
+            tab.ManageProbesViewModel.DeleteProbe.Execute(null);
+            Assert.Equal("x1", group.ProbeName);
+            Assert.Equal(4, tab.ProbeOptionViewModel.Library.Probes.Count);
         }
 
         private static List<MessageViewModelBase> UseDialogs(Action<ViewModelBase> answer)

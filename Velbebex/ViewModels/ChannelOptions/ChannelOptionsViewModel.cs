@@ -1,6 +1,7 @@
 using System;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.GarraRio.Channels;
+using Velbebex.GarraRio.Reactive.Probes;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.OptionsPanel;
 
@@ -15,13 +16,13 @@ namespace Velbebex.ViewModels.ChannelOptions
         private readonly OptionsPanelViewModel optionsPanel;
         private readonly IDisposable subscription;
 
-        public ChannelOptionsViewModel(StandInChannel channel, OptionsPanelViewModel optionsPanel)
+        public ChannelOptionsViewModel(StandInChannel channel, ProbeLibrary probes, OptionsPanelViewModel optionsPanel)
         {
             this.optionsPanel = optionsPanel;
             var argb = channel.Argb;
             var colour = Color.FromArgb((int)(argb >> 24), (int)((argb >> 16) & 0xFF), (int)((argb >> 8) & 0xFF), (int)(argb & 0xFF));
             ChannelGroupViewModel = new ChannelGroupViewModel(channel, colour, () => optionsPanel.Show(PanelViewModel));
-            PanelViewModel = new ChannelOptionsPanelViewModel(ChannelGroupViewModel);
+            PanelViewModel = new ChannelOptionsPanelViewModel(ChannelGroupViewModel, probes);
             subscription = optionsPanel.WhenPropertyChanged.Subscribe(name =>
             {
                 if (name == nameof(OptionsPanelViewModel.CurrentOption))

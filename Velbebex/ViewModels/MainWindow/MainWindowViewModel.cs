@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Velbebex.GarraRio.Channels;
 using Velbebex.GarraRio.Dialogs;
+using Velbebex.GarraRio.Reactive.Probes;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.DialogService;
 using Velbebex.MVVM.IoC;
@@ -77,8 +78,9 @@ namespace Velbebex.ViewModels.MainWindow
             PropertiesSheet = new PropertiesSheetViewModel(new ToolsPanelViewModel(
                 tools.Select(t => t.PanelTile).ToArray(),
                 new MoreToolsToolsPanelViewModel(new MoreTool("MoreTools", showMoreTools))));
+            var probes = new ProbeLibrary();
             foreach (var channel in StandInChannels.Create())
-                PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, OptionsPanel));
+                PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, probes, OptionsPanel));
             DockedPanelViewModel = new DockedPanelViewModel();
             UtilityViewportGridViewModel = new UtilityViewportGridViewModel();
 

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using Velbebex.GarraRio.Reactive.Probes;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.ChannelOptions.Tabs;
@@ -15,10 +16,11 @@ namespace Velbebex.ViewModels.OptionsPanel
         private readonly IDisposable subscription;
         private string selectedTab = "ChannelOptionsPanelVerticalTab";
 
-        public ChannelOptionsPanelViewModel(ChannelGroupViewModel channel)
+        public ChannelOptionsPanelViewModel(ChannelGroupViewModel channel, ProbeLibrary probes)
         {
             this.channel = channel;
             VerticalTabViewModel = new ChannelOptionsPanelVerticalTabViewModel(channel);
+            ProbesTabViewModel = new ChannelOptionsPanelProbesTabViewModel(channel, probes);
             DspTabViewModel = new ChannelOptionsPanelDspTabViewModel(channel);
             DisplayTabViewModel = new ChannelOptionsPanelDisplayTabViewModel(channel);
             TabSelected = new ActionCommand<string>(tab => SelectedTab = tab);
@@ -32,6 +34,8 @@ namespace Velbebex.ViewModels.OptionsPanel
         public string ChannelName => channel.ChannelName;
 
         public ChannelOptionsPanelVerticalTabViewModel VerticalTabViewModel { get; }
+
+        public ChannelOptionsPanelProbesTabViewModel ProbesTabViewModel { get; }
 
         public ChannelOptionsPanelDspTabViewModel DspTabViewModel { get; }
 
@@ -54,6 +58,7 @@ namespace Velbebex.ViewModels.OptionsPanel
             {
                 subscription.Dispose();
                 VerticalTabViewModel.Dispose();
+                ProbesTabViewModel.Dispose();
                 DspTabViewModel.Dispose();
                 DisplayTabViewModel.Dispose();
             }
