@@ -18,7 +18,7 @@ namespace Velbebex.ViewModels.Dialogs
 
         protected void Finish()
         {
-            HasFinished = true;
+            Finish();
         }
     }
 }

@@ -1,0 +1,12 @@
+namespace Velbebex.Common.Types.Messaging
+{
+    /// <summary>
+    /// The kind of a message shown to the user.
+    /// </summary>
+    public enum MessageType
+    {
+        Error,
+        Warning,
+        Question
+    }
+}
