@@ -41,7 +41,6 @@ namespace SerialDecodingViews
             // the value is null if the variable is unset.
             FolderName = Environment.GetEnvironmentVariable(CER_DEFAULT_DOCUMENT_FOLDER);
             _VM = vm;
-            ShowDialog();
             // Settings applied here limit the panel to picking a single folder, never a file, and
             // let the user create new folders.
             _dialog = new NSOpenPanel
@@ -53,6 +52,7 @@ namespace SerialDecodingViews
                 Directory = FolderName,
                 Message = loc.GetString(CER_FOLDERDIALOG_SEELCTED)
             };
+            ShowDialog();
         }
         #endregion
 

@@ -5,11 +5,13 @@ using System.Linq;
 using Velbebex.GarraRio.Channels;
 using Velbebex.GarraRio.Dialogs;
 using Velbebex.GarraRio.Reactive.Probes;
+using Velbebex.GarraRio.Reactive.SaveLoad;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.DialogService;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Dialogs;
+using Velbebex.ViewModels.Dialogs.File;
 using Velbebex.ViewModels.DockedPanel;
 using Velbebex.ViewModels.MoreTools;
 using Velbebex.ViewModels.MoreTools.OptionsPanel;
@@ -54,12 +56,12 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("MathChannels", null, t => new MathChannelsToolbarViewModel(t), t => new MathChannelsToolViewModel(t), t => new MathChannelsToolsPanelViewModel(t)),
                 Tool("Measurements", null, t => new MeasurementsToolbarViewModel(t), t => new MeasurementsToolViewModel(t), t => new MeasurementsToolsPanelViewModel(t)),
                 Tool("Notes", null, t => new NotesToolbarViewModel(t), t => new NotesToolViewModel(t), t => new NotesToolsPanelViewModel(t)),
-                Tool("OpenFile", null, t => new OpenDialogToolbarViewModel(t), t => new OpenFileToolViewModel(t), t => new OpenFileToolsPanelViewModel(t)),
+                Tool("OpenFile", OpenFile, t => new OpenDialogToolbarViewModel(t), t => new OpenFileToolViewModel(t), t => new OpenFileToolsPanelViewModel(t)),
                 Tool("Print", null, t => new PrintToolbarViewModel(t), t => new PrintToolViewModel(t), t => new PrintToolsPanelViewModel(t)),
                 Tool("ReferenceWaveforms", null, t => new ReferenceWaveformToolbarViewModel(t), t => new ReferenceWaveformsToolViewModel(t), t => new ReferenceWaveformsToolsPanelViewModel(t)),
                 Tool("ResetConfiguration", null, t => new ResetConfigurationToolbarViewModel(t), t => new ResetConfigurationToolViewModel(t), t => new ResetConfigurationToolsPanelViewModel(t)),
                 Tool("Rulers", null, t => new RulersToolbarViewModel(t), t => new RulersToolViewModel(t), t => new RulersToolsPanelViewModel(t)),
-                Tool("SaveFile", null, t => new SaveDialogToolbarViewModel(t), t => new SaveFileToolViewModel(t), t => new SaveFileToolsPanelViewModel(t)),
+                Tool("SaveFile", SaveFile, t => new SaveDialogToolbarViewModel(t), t => new SaveFileToolViewModel(t), t => new SaveFileToolsPanelViewModel(t)),
                 Tool("SendFeedback", null, t => new SendFeedbackToolbarViewModel(t), t => new SendFeedbackToolViewModel(t), t => new SendFeedbackToolsPanelViewModel(t)),
                 Tool("SerialDecoding", null, t => new SerialDecodingToolbarViewModel(t), t => new SerialDecodingToolViewModel(t), t => new SerialDecodingToolsPanelViewModel(t)),
                 Tool("Settings", () => OptionsPanel.Show(settingsPanel), t => new SettingsToolbarViewModel(t), t => new SettingsToolViewModel(t), t => new SettingsToolsPanelViewModel(t)),
@@ -121,6 +123,29 @@ namespace Velbebex.ViewModels.MainWindow
         public void SetupDialogs(string path)
         {
             FileNameTitle = Path.GetFileName(path);
+        }
+
+        /// <summary>
+        /// The open dialog: the file chosen is loaded by the engine and named in the title.
+        /// </summary>
+        private void OpenFile()
+        {
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new OpenDialogViewModel(path =>
+            {
+                if (!VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.es(LoadFileSettings.CreateDefault(path), out _))
+                    return false;
+                SetupDialogs(path);
+                return true;
+            }));
+        }
+
+        /// <summary>
+        /// The save dialog: the engine saves to the path chosen.
+        /// </summary>
+        private static void SaveFile()
+        {
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveDialogViewModel(path =>
+                VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Save(path)));
         }
 
         private static void ShowAboutBox()

@@ -26,7 +26,7 @@ namespace AppKit
 
 		public virtual nint SelectedIndex { get; private set; } = -1;
 
-		public virtual nint Count => UsesDataSource && DataSource != null ? DataSource.ItemCount (this) : 0;
+		public virtual nint Count => UsesDataSource ? (DataSource != null ? DataSource.ItemCount (this) : 0) : items.Count;
 
 		/// <summary>Nothing is cached: the items are read from the data source when needed; a selection past the end is cleared.</summary>
 		public virtual void ReloadData ()
@@ -40,7 +40,7 @@ namespace AppKit
 		{
 			SelectedIndex = index >= 0 && index < Count ? index : -1;
 			if (SelectedIndex >= 0)
-				StringValue = DataSource.ObjectValueForItem (this, SelectedIndex)?.ToString () ?? string.Empty;
+				StringValue = ItemAt (SelectedIndex)?.ToString () ?? string.Empty;
 		}
 
 		/// <summary>Typing an item's text chooses that item, as picking it from the list would.</summary>

@@ -10,6 +10,7 @@ namespace AppKit
 		Titled = 1,
 		Closable = 2,
 		Miniaturizable = 4,
-		Resizable = 8
+		Resizable = 8,
+		DocModal = 64
 	}
 }

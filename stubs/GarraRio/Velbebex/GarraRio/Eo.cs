@@ -4,7 +4,7 @@ using Velbebex.GarraRio.Reactive.SaveLoad;
 
 namespace Velbebex.GarraRio
 {
-    public class Eo
+    public partial class Eo
     {
         /// <summary>
         /// The settings of the last file loaded, held as given.

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.Dialogs.GuidedFlow
+{
+    /// <summary>
+    /// A guided flow: its steps, the one selected, and Back, Next, Finish and Cancel. Next and
+    /// Finish need the selected step to be valid; Finish runs the given action. Finishing or
+    /// cancelling ends the flow (IsClosed).
+    /// </summary>
+    public class TabbedLightboxViewModel : ViewModelBase
+    {
+        private int selectedTabIndex;
+        private bool isClosed;
+
+        public TabbedLightboxViewModel(IEnumerable<ValidatingTabViewModelBase> viewModels, Action finish)
+        {
+            ViewModels = viewModels.ToArray();
+            BackCommand = new ActionCommand(() => SelectedTabIndex--, () => selectedTabIndex > 0);
+            NextCommand = new ActionCommand(() => SelectedTabIndex++, () => !IsLastTab && Selected.IsValid);
+            FinishCommand = new ActionCommand(() =>
+            {
+                finish?.Invoke();
+                IsClosed = true;
+            }, () => IsLastTab && Selected.IsValid);
+            CancelCommand = new ActionCommand(() => IsClosed = true);
+        }
+
+        public IReadOnlyList<ValidatingTabViewModelBase> ViewModels { get; }
+
+        public int SelectedTabIndex
+        {
+            get => selectedTabIndex;
+            private set
+            {
+                if (SetProperty(ref selectedTabIndex, value))
+                    RaisePropertyChanged(nameof(IsLastTab));
+            }
+        }
+
+        public bool IsLastTab => selectedTabIndex == ViewModels.Count - 1;
+
+        public bool IsClosed
+        {
+            get => isClosed;
+            private set => SetProperty(ref isClosed, value);
+        }
+
+        public ICommand BackCommand { get; }
+
+        public ICommand NextCommand { get; }
+
+        public ICommand FinishCommand { get; }
+
+        public ICommand CancelCommand { get; }
+
+        private ValidatingTabViewModelBase Selected => ViewModels[selectedTabIndex];
+    }
+}

@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reactive.Concurrency;
+using System.Threading.Tasks;
+using AppKit;
+using SerialDecodingViews;
+using Velbebex.Interfaces.UI;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.DialogService;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.ViewModels.Dialogs;
+using Velbebex.ViewModels.Dialogs.File;
+using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.OptionsPanel;
+using Xunit;
+
+namespace Velbebex.Tests
+{
+    [Collection("Host")]
+    public class DialogsTests : IDisposable
+    {
+        private readonly string folder = Directory.CreateTempSubdirectory("dialogs").FullName;
+        private readonly PlayedDialogs dialogs = new PlayedDialogs();
+
+        public DialogsTests()
+        {
+            var container = VelbebexIoC.Default;
+            container.Register<Localizer>().Factory(type => new Localizer());
+            container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, e => throw e));
+            container.Register<IDialogService>().Factory(type => dialogs);
+            Velbebex.GarraRio.Bootstrap.CreateDeviceController();
+            Velbebex.ViewModels.Bootstrap.RegisterModelTypes();
+        }
+
+        public void Dispose()
+        {
+            VelbebexIoC.Default.UnRegister<IDialogService>();
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// Plays a file dialog's part: the path given is the one chosen, and the dialog's
+        /// command is run with it.
+        /// </summary>
+        private sealed class PlayedDialogs : IDialogService
+        {
+            public string Path;
+            public bool Done;
+            public ViewModelBase Shown;
+
+            public void Show(ViewModelBase viewModel) => Shown = viewModel;
+
+            public Result ShowModal(ViewModelBase viewModel)
+            {
+                Shown = viewModel;
+                if (viewModel is FileDialogViewModelBase file)
+                {
+                    file.FilePath = Path;
+                    var done = new TaskCompletionSource<bool>();
+                    file.Execute.Execute(done);
+                    Done = done.Task.Result;
+                }
+                return Result.OK;
+            }
+        }
+
+        /// <summary>
+        /// Presses the named tool in More Tools, as the program's options panel does.
+        /// </summary>
+        private static MainWindowViewModel PressTool(string name)
+        {
+            var main = new MainWindowViewModel();
+            main.ToolbarTray.Toolbars.OfType<Velbebex.ViewModels.MoreTools.Toolbar.MoreToolsToolbarViewModel>().Single().ShowPanel.Execute(null);
+            var panel = (MoreToolsOptionsPanelViewModel)main.OptionsPanel.CurrentOption;
+            panel.Items.Single(i => i.Tool.Name == name).PressButton.Execute(null);
+            return main;
+        }
+
+        [Fact]
+        public void OpenFileToolLoadsChosenFileAndNamesIt()
+        {
+            var path = Path.Combine(folder, "capture.data");
+            File.WriteAllText(path, "data");
+            dialogs.Path = path;
+
+            var main = PressTool("OpenFile");
+
+            Assert.IsType<OpenDialogViewModel>(dialogs.Shown);
+            Assert.True(dialogs.Done);
+            Assert.Equal("capture.data", main.FileNameTitle);
+            Assert.Equal(path, Velbebex.GarraRio.Bootstrap.b().bt.jp.eo.Loaded.Path);
+        }
+
+        [Fact]
+        public void OpeningMissingFileFailsAndKeepsTitle()
+        {
+            dialogs.Path = Path.Combine(folder, "missing.data");
+
+            var main = PressTool("OpenFile");
+
+            Assert.False(dialogs.Done);
+            Assert.Equal(string.Empty, main.FileNameTitle);
+        }
+
+        [Fact]
+        public void SaveFileToolSavesThroughEngine()
+        {
+            dialogs.Path = Path.Combine(folder, "saved.data");
+
+            PressTool("SaveFile");
+
+            Assert.IsType<SaveDialogViewModel>(dialogs.Shown);
+            Assert.True(dialogs.Done);
+            Assert.True(File.Exists(dialogs.Path));
+        }
+
+        [Fact]
+        public void CancelledOpenPanelLeavesViewModelUnset()
+        {
+            var viewModel = new OpenDialogViewModel(path => true);
+            var dialog = new MacOpenFileDialog(viewModel);
+
+            Assert.Equal(DialogResults.Cancel, dialog.ShowDialog());
+            Assert.Null(viewModel.FilePath);
+        }
+
+        [Fact]
+        public void FilterExtensionsAreTakenFromPatternParts()
+        {
+            Assert.Equal(new[] { "txt", "log" }, MacOpenFileDialog.ParseFilterExtensions("Text|*.txt; *.log|All|*.*"));
+        }
+
+        [Fact]
+        public void ConfirmationYesRunsActionOnceAndClosesDialog()
+        {
+            int yes = 0;
+            var viewModel = new ConfirmationViewModel("Header", "Message", () => yes++);
+            var dialog = new ConfirmationDialog(viewModel);
+
+            Button(dialog, "CommonTerms.Yes").RaiseClicked();
+            viewModel.Yes.Execute(null);
+
+            Assert.Equal(1, yes);
+            Assert.True(viewModel.HasFinished);
+            Assert.Equal(Result.OK, viewModel.Answered);
+            Assert.False(dialog.IsVisible);
+        }
+
+        [Fact]
+        public void ClosingConfirmationWithoutAnswerCancels()
+        {
+            int yes = 0;
+            var viewModel = new ConfirmationViewModel("Header", "Message", () => yes++);
+            var dialog = new ConfirmationDialog(viewModel);
+
+            dialog.PerformClose(null);
+
+            Assert.Equal(0, yes);
+            Assert.Equal(Result.Cancel, viewModel.Answered);
+        }
+
+        [Fact]
+        public void FinishedMessageClosesItsWindow()
+        {
+            var viewModel = new MessageViewModel(Velbebex.Common.Types.Messaging.MessageType.Warning, "Message");
+            var window = new MessageDialogWindow(viewModel);
+            window.MakeKeyAndOrderFront(null);
+
+            viewModel.HasFinished = true;
+
+            Assert.False(window.IsVisible);
+            Assert.True(viewModel.MessageDismissed);
+        }
+
+        private static ThemedButton3 Button(NSWindow window, string title)
+        {
+            return Views(window.ContentView).OfType<ThemedButton3>().Single(b => b.Title == title);
+        }
+
+        private static System.Collections.Generic.IEnumerable<NSView> Views(NSView view)
+        {
+            return new[] { view }.Concat(view.Subviews.SelectMany(Views));
+        }
+    }
+}
