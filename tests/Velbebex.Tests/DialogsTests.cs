@@ -163,16 +163,16 @@ namespace Velbebex.Tests
         }
 
         [Fact]
-        public void FinishedMessageClosesItsWindow()
+        public void AcknowledgingPowerIssueFinishesMessageAndClosesWindow()
         {
-            var viewModel = new MessageViewModel(Velbebex.Common.Types.Messaging.MessageType.Warning, "Message");
-            var window = new MessageDialogWindow(viewModel);
+            var viewModel = new PowerIssuesViewModel(Velbebex.Interfaces.DalDefinitions.Probes.ProbePowerState.Disconnected);
+            var window = new PowerIssuesWindow(viewModel);
             window.MakeKeyAndOrderFront(null);
 
-            viewModel.HasFinished = true;
+            Button(window, "CommonTerms.OK").RaiseClicked();
 
+            Assert.True(viewModel.HasFinished);
             Assert.False(window.IsVisible);
-            Assert.True(viewModel.MessageDismissed);
         }
 
         private static ThemedButton3 Button(NSWindow window, string title)

@@ -18,7 +18,7 @@ namespace Velbebex.ViewModels.Dialogs
 
         protected void Finish()
         {
-            Finish();
+            HasFinished = true;
         }
     }
 }
