@@ -118,7 +118,7 @@ namespace Velbebex.MVVM.Cocoa
             return VelbebexIoC.Default.Resolve<Localizer>("Localizer").Localize(widgetObject, widgetObjectProperty, path, setup);
         }
 
-        public static IDisposable Localize(this NSObject widgetObject, Expression<Func<object>> widgetObjectProperty, string path, ViewModelBase context, Expression<Func<object>>[] formatParameters)
+        public static IDisposable Localize(this NSObject widgetObject, Expression<Func<object>> widgetObjectProperty, string path, ViewModelBase context, params Expression<Func<object>>[] formatParameters)
         {
             return VelbebexIoC.Default.Resolve<Localizer>("Localizer").Localize(widgetObject, widgetObjectProperty, path, context, formatParameters);
         }

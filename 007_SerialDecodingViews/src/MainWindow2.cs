@@ -2,7 +2,6 @@ using Velbebex.MVVM;
 using Velbebex.MVVM.Cocoa;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
-using Velbebex.MVVM.Synchronization;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.Services.EventPublishers;
 using Velbebex.Services.Themes;
@@ -106,7 +105,7 @@ namespace SerialDecodingViews
 
             // The colour is black with the alpha taken from the constant table, giving a
             // translucent dimming.
-            _lightBox.Layer.BackgroundColor = new CoreGraphics.CGColor(0, 0, 0, (System.nfloat)ConstantTable.GetSingle(0));
+            _lightBox.Layer.BackgroundColor = new CoreGraphics.CGColor(0, 0, 0, (nfloat)ConstantTable.GetSingle(0));
 
             _disposables.Add(_lightBox);
 
@@ -123,30 +122,30 @@ namespace SerialDecodingViews
             // The toolbar tray's top sits below the custom title field. Its offset is the title
             // height plus a fixed gap. The full-screen handlers keep a reference to this
             // constraint so they can drop or restore the title height.
-            _titleFieldLayoutAttribute = AppKit.NSLayoutConstraint.Create(toolbarTrayNSView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Top, 1, _titleField.Frame.Height + (System.nfloat)ConstantTable.GetDouble(7));
+            _titleFieldLayoutAttribute = AppKit.NSLayoutConstraint.Create(toolbarTrayNSView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Top, 1, _titleField.Frame.Height + (nfloat)ConstantTable.GetDouble(7));
 
             ContentView.AddConstraints(new[]
             {
                 _titleFieldLayoutAttribute,
                 AppKit.NSLayoutConstraint.Create(toolbarTrayNSView, AppKit.NSLayoutAttribute.Height, AppKit.NSLayoutRelation.Equal, 1f, ConstantTable.GetInt32(55)),
-                AppKit.NSLayoutConstraint.Create(ContentView, AppKit.NSLayoutAttribute.Height, AppKit.NSLayoutRelation.GreaterThanOrEqual, 1f, ConstantTable.GetInt32(74) + toolbarTrayNSView.Frame.Height + (System.nfloat)ConstantTable.GetDouble(8)),
+                AppKit.NSLayoutConstraint.Create(ContentView, AppKit.NSLayoutAttribute.Height, AppKit.NSLayoutRelation.GreaterThanOrEqual, 1f, ConstantTable.GetInt32(74) + toolbarTrayNSView.Frame.Height + (nfloat)ConstantTable.GetDouble(8)),
                 AppKit.NSLayoutConstraint.Create(toolbarTrayNSView, AppKit.NSLayoutAttribute.Left, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Left, 1f, 9),
                 AppKit.NSLayoutConstraint.Create(toolbarTrayNSView, AppKit.NSLayoutAttribute.Right, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Right, 1f, ConstantTable.GetInt32(75)),
-                AppKit.NSLayoutConstraint.Create(viewportGridNSView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, toolbarTrayNSView, AppKit.NSLayoutAttribute.Bottom, 1f, (System.nfloat)ConstantTable.GetDouble(7)),
-                AppKit.NSLayoutConstraint.Create(viewportGridNSView, AppKit.NSLayoutAttribute.Right, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Right, 1f, (System.nfloat)ConstantTable.GetDouble(9)),
+                AppKit.NSLayoutConstraint.Create(viewportGridNSView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, toolbarTrayNSView, AppKit.NSLayoutAttribute.Bottom, 1f, (nfloat)ConstantTable.GetDouble(7)),
+                AppKit.NSLayoutConstraint.Create(viewportGridNSView, AppKit.NSLayoutAttribute.Right, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Right, 1f, (nfloat)ConstantTable.GetDouble(9)),
                 AppKit.NSLayoutConstraint.Create(viewportGridNSView, AppKit.NSLayoutAttribute.Left, AppKit.NSLayoutRelation.Equal, optionsPanelNSView, AppKit.NSLayoutAttribute.Right, 1f, 5),
                 AppKit.NSLayoutConstraint.Create(_lightBox, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Top, 1f, 0),
                 AppKit.NSLayoutConstraint.Create(_lightBox, AppKit.NSLayoutAttribute.Right, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Right, 1f, 0),
                 AppKit.NSLayoutConstraint.Create(_lightBox, AppKit.NSLayoutAttribute.Bottom, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Bottom, 1f, 0),
                 AppKit.NSLayoutConstraint.Create(_lightBox, AppKit.NSLayoutAttribute.Left, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Left, 1f, 0),
-                AppKit.NSLayoutConstraint.Create(propertiesSheetNSView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, toolbarTrayNSView, AppKit.NSLayoutAttribute.Bottom, 1f, (System.nfloat)ConstantTable.GetDouble(10)),
+                AppKit.NSLayoutConstraint.Create(propertiesSheetNSView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, toolbarTrayNSView, AppKit.NSLayoutAttribute.Bottom, 1f, (nfloat)ConstantTable.GetDouble(10)),
                 AppKit.NSLayoutConstraint.Create(propertiesSheetNSView, AppKit.NSLayoutAttribute.Left, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Left, 1f, 9),
                 AppKit.NSLayoutConstraint.Create(propertiesSheetNSView, AppKit.NSLayoutAttribute.Bottom, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Bottom, 1f, ConstantTable.GetInt32(76)),
-                AppKit.NSLayoutConstraint.Create(optionsPanelNSView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, toolbarTrayNSView, AppKit.NSLayoutAttribute.Bottom, 1f, (System.nfloat)ConstantTable.GetDouble(7)),
+                AppKit.NSLayoutConstraint.Create(optionsPanelNSView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, toolbarTrayNSView, AppKit.NSLayoutAttribute.Bottom, 1f, (nfloat)ConstantTable.GetDouble(7)),
                 AppKit.NSLayoutConstraint.Create(optionsPanelNSView, AppKit.NSLayoutAttribute.Left, AppKit.NSLayoutRelation.Equal, propertiesSheetNSView, AppKit.NSLayoutAttribute.Right, 1f, ConstantTable.GetInt32(75)),
                 AppKit.NSLayoutConstraint.Create(optionsPanelNSView, AppKit.NSLayoutAttribute.Bottom, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Bottom, 1f, ConstantTable.GetInt32(76)),
-                AppKit.NSLayoutConstraint.Create(dockedPanelNSView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, viewportGridNSView, AppKit.NSLayoutAttribute.Bottom, 1f, (System.nfloat)ConstantTable.GetDouble(11)),
-                AppKit.NSLayoutConstraint.Create(dockedPanelNSView, AppKit.NSLayoutAttribute.Left, AppKit.NSLayoutRelation.Equal, optionsPanelNSView, AppKit.NSLayoutAttribute.Right, 1f, (System.nfloat)ConstantTable.GetDouble(11)),
+                AppKit.NSLayoutConstraint.Create(dockedPanelNSView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, viewportGridNSView, AppKit.NSLayoutAttribute.Bottom, 1f, (nfloat)ConstantTable.GetDouble(11)),
+                AppKit.NSLayoutConstraint.Create(dockedPanelNSView, AppKit.NSLayoutAttribute.Left, AppKit.NSLayoutRelation.Equal, optionsPanelNSView, AppKit.NSLayoutAttribute.Right, 1f, (nfloat)ConstantTable.GetDouble(11)),
                 AppKit.NSLayoutConstraint.Create(dockedPanelNSView, AppKit.NSLayoutAttribute.Bottom, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Bottom, 1f, 1),
                 AppKit.NSLayoutConstraint.Create(dockedPanelNSView, AppKit.NSLayoutAttribute.Right, AppKit.NSLayoutRelation.Equal, ContentView, AppKit.NSLayoutAttribute.Right, 1f, 1),
             });
@@ -276,7 +275,7 @@ namespace SerialDecodingViews
                 _viewModel,
                 () => _viewModel.FileNameTitle));
 
-            Appearance = Theme.CurrentTheme == Theme.ThemeTypes.DarkTheme ?
+            Appearance = Theme.CurrentTheme == ThemeSetting.Dark ?
                 AppKit.NSAppearance.GetAppearance(AppKit.NSAppearance.NameVibrantDark) :
                 AppKit.NSAppearance.GetAppearance(AppKit.NSAppearance.NameVibrantLight);
         }
@@ -289,7 +288,7 @@ namespace SerialDecodingViews
         {
             _titleField.Hidden = true;
 
-            _titleFieldLayoutAttribute.Constant = (System.nfloat)ConstantTable.GetDouble(7);
+            _titleFieldLayoutAttribute.Constant = (nfloat)ConstantTable.GetDouble(7);
         }
 
         /// <summary>
@@ -299,7 +298,7 @@ namespace SerialDecodingViews
         {
             _titleField.Hidden = false;
 
-            _titleFieldLayoutAttribute.Constant = _titleField.Frame.Height + (System.nfloat)ConstantTable.GetDouble(7);
+            _titleFieldLayoutAttribute.Constant = _titleField.Frame.Height + (nfloat)ConstantTable.GetDouble(7);
         }
 
         void OnThemeChange(Theme _)
@@ -323,7 +322,7 @@ namespace SerialDecodingViews
 
                 BackgroundColor = ThemeColorExtensions.ToNSColor(ThemeArgs.BackgroundDarkGray);
 
-                Appearance = Theme.CurrentTheme == Theme.ThemeTypes.DarkTheme ?
+                Appearance = Theme.CurrentTheme == ThemeSetting.Dark ?
                 AppKit.NSAppearance.GetAppearance(AppKit.NSAppearance.NameVibrantDark) :
                 AppKit.NSAppearance.GetAppearance(AppKit.NSAppearance.NameVibrantLight);
 

@@ -95,7 +95,7 @@ namespace SerialDecodingViews
             });
         }
 
-        public System.nfloat ButtonScale
+        public nfloat ButtonScale
         {
             get => _button.RoundedCornerRadius;
             set => _button.RoundedCornerRadius = value;

@@ -79,7 +79,7 @@ namespace Velbebex.ViewModels.MainWindow
                 new NotificationLogoToolbarViewModel());
             PropertiesSheet = new PropertiesSheetViewModel(new ToolsPanelViewModel(
                 tools.Select(t => t.PanelTile).ToArray(),
-                new MoreToolsToolsPanelViewModel(new MoreTool("MoreTools", showMoreTools))));
+                new MoreToolsToolsPanelViewModel(showMoreTools)));
             var probes = new ProbeLibrary();
             foreach (var channel in StandInChannels.Create())
                 PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, probes, OptionsPanel));

@@ -99,6 +99,8 @@ namespace AppKit
 		/// <summary>What the window's close button does.</summary>
 		public virtual void PerformClose (NSObject sender)
 		{
+			if (WindowShouldClose != null && !WindowShouldClose (sender))
+				return;
 			Close ();
 		}
 

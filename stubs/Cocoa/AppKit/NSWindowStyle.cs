@@ -11,6 +11,7 @@ namespace AppKit
 		Closable = 2,
 		Miniaturizable = 4,
 		Resizable = 8,
-		DocModal = 64
+		DocModal = 64,
+		FullSizeContentView = 32768
 	}
 }

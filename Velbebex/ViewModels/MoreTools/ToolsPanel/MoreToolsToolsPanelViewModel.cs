@@ -1,12 +1,19 @@
+using System;
+using System.Windows.Input;
+using Velbebex.MVVM.Base;
+
 namespace Velbebex.ViewModels.MoreTools.ToolsPanel
 {
     /// <summary>
-    /// The tile of the tools panel that opens the More Tools options panel.
+    /// The tile of the tools panel that shows the More Tools options panel.
     /// </summary>
-    public class MoreToolsToolsPanelViewModel : MoreToolsViewModelBase
+    public class MoreToolsToolsPanelViewModel : ViewModelBase
     {
-        public MoreToolsToolsPanelViewModel(MoreTool tool) : base(tool)
+        public MoreToolsToolsPanelViewModel(Action showPanel)
         {
+            ShowPanel = new ActionCommand(showPanel);
         }
+
+        public ICommand ShowPanel { get; }
     }
 }
