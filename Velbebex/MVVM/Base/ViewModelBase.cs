@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reflection;
@@ -16,6 +17,7 @@ namespace Velbebex.MVVM.Base
     public abstract class ViewModelBase : INotifyPropertyChanged, IDisposable
     {
         private readonly ISubject<string> _propertyChanged = Subject.Synchronize(new Subject<string>());
+        private readonly CompositeDisposable _shouldDispose = new CompositeDisposable();
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -51,12 +53,22 @@ namespace Velbebex.MVVM.Base
                 RaisePropertyChanged(property.Name);
         }
 
+        /// <summary>
+        /// Ties what a view made for this view model (its subscriptions, or the view itself) to
+        /// the view model's life: it is disposed with the view model.
+        /// </summary>
+        public void ShouldDispose(IDisposable disposable)
+        {
+            _shouldDispose.Add(disposable);
+        }
+
         public void Dispose()
         {
             if (IsDisposed)
                 return;
             IsDisposed = true;
             Dispose(true);
+            _shouldDispose.Dispose();
             _propertyChanged.OnCompleted();
         }
 

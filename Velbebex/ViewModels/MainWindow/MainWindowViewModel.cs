@@ -6,12 +6,17 @@ using Velbebex.GarraRio.Channels;
 using Velbebex.GarraRio.Dialogs;
 using Velbebex.GarraRio.Reactive.Probes;
 using Velbebex.GarraRio.Reactive.SaveLoad;
+using Velbebex.GarraRio.Timebase;
+using Velbebex.Common.Types.Engineering;
+using Velbebex.Common.Types.Ranges;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.DialogService;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.File;
+using Velbebex.ViewModels.Graph;
+using Velbebex.ViewModels.Measurements;
 using Velbebex.ViewModels.DockedPanel;
 using Velbebex.ViewModels.MoreTools;
 using Velbebex.ViewModels.MoreTools.OptionsPanel;
@@ -32,11 +37,25 @@ namespace Velbebex.ViewModels.MainWindow
         private bool? maximized;
         private string fileNameTitle = string.Empty;
         private readonly MoreToolsOptionsPanelViewModel moreToolsOptionsPanel;
+        private readonly MeasurementMainGridViewModel measurementGrid;
 
         public MainWindowViewModel()
         {
             OptionsPanel = new OptionsPanelViewModel();
             var settingsPanel = new SettingsOptionPanelViewModel();
+            var channels = StandInChannels.Create();
+            DockedPanelViewModel = new DockedPanelViewModel();
+            measurementGrid = new MeasurementMainGridViewModel();
+            var measurementsPanel = new MeasurementsOptionsPanelViewModel(channels, measurementGrid);
+            var measurementDockedPanel = new MeasurementDockedPanelViewModel(measurementGrid);
+            measurementGrid.Measurements.CollectionChanged += (s, e) =>
+                DockedPanelViewModel.CurrentOption = measurementGrid.Measurements.Count > 0 ? measurementDockedPanel : null;
+            var timebase = new StandInTimebase();
+            var signalLimit = channels.Max(c => c.Ranges.Max());
+            Rulers = new RulersMeasurementViewModel(
+                new Range<EngineeringNumber>(new EngineeringNumber(0, EngineeringUnit.Empty), new EngineeringNumber(timebase.TimesPerDivision.Max() * StandInTimebase.Divisions, EngineeringUnit.Empty)),
+                new Range<EngineeringNumber>(new EngineeringNumber(-signalLimit, EngineeringUnit.Empty), new EngineeringNumber(signalLimit, EngineeringUnit.Empty)));
+            var rulersPanel = new RulersOptionsPanelViewModel(Rulers);
 
             // A tool whose press action is null opens what a later part brings in.
             var tools = new[]
@@ -54,13 +73,13 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("Instruments", null, t => new InstrumentsToolbarViewModel(t), t => new InstrumentsToolViewModel(t), t => new InstrumentsToolsPanelViewModel(t)),
                 Tool("Masks", null, t => new MasksToolbarViewModel(t), t => new MasksToolViewModel(t), t => new MasksToolsPanelViewModel(t)),
                 Tool("MathChannels", null, t => new MathChannelsToolbarViewModel(t), t => new MathChannelsToolViewModel(t), t => new MathChannelsToolsPanelViewModel(t)),
-                Tool("Measurements", null, t => new MeasurementsToolbarViewModel(t), t => new MeasurementsToolViewModel(t), t => new MeasurementsToolsPanelViewModel(t)),
+                Tool("Measurements", () => OptionsPanel.Show(measurementsPanel), t => new MeasurementsToolbarViewModel(t), t => new MeasurementsToolViewModel(t), t => new MeasurementsToolsPanelViewModel(t)),
                 Tool("Notes", null, t => new NotesToolbarViewModel(t), t => new NotesToolViewModel(t), t => new NotesToolsPanelViewModel(t)),
                 Tool("OpenFile", OpenFile, t => new OpenDialogToolbarViewModel(t), t => new OpenFileToolViewModel(t), t => new OpenFileToolsPanelViewModel(t)),
                 Tool("Print", null, t => new PrintToolbarViewModel(t), t => new PrintToolViewModel(t), t => new PrintToolsPanelViewModel(t)),
                 Tool("ReferenceWaveforms", null, t => new ReferenceWaveformToolbarViewModel(t), t => new ReferenceWaveformsToolViewModel(t), t => new ReferenceWaveformsToolsPanelViewModel(t)),
                 Tool("ResetConfiguration", null, t => new ResetConfigurationToolbarViewModel(t), t => new ResetConfigurationToolViewModel(t), t => new ResetConfigurationToolsPanelViewModel(t)),
-                Tool("Rulers", null, t => new RulersToolbarViewModel(t), t => new RulersToolViewModel(t), t => new RulersToolsPanelViewModel(t)),
+                Tool("Rulers", () => OptionsPanel.Show(rulersPanel), t => new RulersToolbarViewModel(t), t => new RulersToolViewModel(t), t => new RulersToolsPanelViewModel(t)),
                 Tool("SaveFile", SaveFile, t => new SaveDialogToolbarViewModel(t), t => new SaveFileToolViewModel(t), t => new SaveFileToolsPanelViewModel(t)),
                 Tool("SendFeedback", null, t => new SendFeedbackToolbarViewModel(t), t => new SendFeedbackToolViewModel(t), t => new SendFeedbackToolsPanelViewModel(t)),
                 Tool("SerialDecoding", null, t => new SerialDecodingToolbarViewModel(t), t => new SerialDecodingToolViewModel(t), t => new SerialDecodingToolsPanelViewModel(t)),
@@ -81,9 +100,8 @@ namespace Velbebex.ViewModels.MainWindow
                 tools.Select(t => t.PanelTile).ToArray(),
                 new MoreToolsToolsPanelViewModel(showMoreTools)));
             var probes = new ProbeLibrary();
-            foreach (var channel in StandInChannels.Create())
+            foreach (var channel in channels)
                 PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, probes, OptionsPanel));
-            DockedPanelViewModel = new DockedPanelViewModel();
             UtilityViewportGridViewModel = new UtilityViewportGridViewModel();
 
             Bootstrap.Track(this);
@@ -98,6 +116,11 @@ namespace Velbebex.ViewModels.MainWindow
         public DockedPanelViewModel DockedPanelViewModel { get; }
 
         public UtilityViewportGridViewModel UtilityViewportGridViewModel { get; }
+
+        /// <summary>
+        /// The rulers of the graph, shown or hidden from the rulers options.
+        /// </summary>
+        public RulersMeasurementViewModel Rulers { get; }
 
         /// <summary>
         /// Whether the window is zoomed; null until the window says.
@@ -172,6 +195,8 @@ namespace Velbebex.ViewModels.MainWindow
                 OptionsPanel.Dispose();
                 DockedPanelViewModel.Dispose();
                 UtilityViewportGridViewModel.Dispose();
+                measurementGrid.Dispose();
+                Rulers.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -6,7 +6,7 @@ namespace Velbebex.ViewModels.Spectrum.Options
     /// <summary>
     /// A choice among the names of an enum: the chosen value and the list of names.
     /// </summary>
-    internal static class EnumChoice
+    public static class EnumChoice
     {
         public static ObservableCollection<string> Names<T>() where T : struct, Enum
         {

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Windows.Input;
+using Velbebex.Measurements.Helpers;
+using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Spectrum.Options;
+
+namespace Velbebex.ViewModels.Measurements
+{
+    /// <summary>
+    /// The measurements shown in the docked panel, as lozenges of one style chosen from
+    /// <see cref="ValueLozengeStyle"/>; only the summary style shows statistics, so only it
+    /// offers to reset them.
+    /// </summary>
+    public class MeasurementMainGridViewModel : ViewModelBase
+    {
+        private ValueLozengeStyle lozengeStyle = ValueLozengeStyle.Minimum;
+        private double sizeRatio;
+
+        public MeasurementMainGridViewModel()
+        {
+            ResetAllMeasurementStatisticsCommand = new ActionCommand(() =>
+            {
+                foreach (var measurement in Measurements)
+                    measurement.ResetStatistics();
+            });
+            SizeRatioChangeRequest = new ActionCommand<double>(ratio => SizeRatio = ratio);
+        }
+
+        public ObservableCollection<MeasurementLozengeViewModel> Measurements { get; } = new ObservableCollection<MeasurementLozengeViewModel>();
+
+        public ObservableCollection<string> AvailableLozengeStyleCollection { get; } = EnumChoice.Names<ValueLozengeStyle>();
+
+        public ValueLozengeStyle ValueLozengeStyle => lozengeStyle;
+
+        public string CurrentLozengeStyle
+        {
+            get => lozengeStyle.ToString();
+            set
+            {
+                if (!SetProperty(ref lozengeStyle, EnumChoice.Parse(value, lozengeStyle)))
+                    return;
+                RaisePropertyChanged(nameof(ValueLozengeStyle));
+                RaisePropertyChanged(nameof(IsCompact));
+                RaisePropertyChanged(nameof(IsDetailed));
+                RaisePropertyChanged(nameof(IsLarge));
+                RaisePropertyChanged(nameof(ResetStatisticsButtonRequired));
+                foreach (var measurement in Measurements)
+                    measurement.LozengeStyle = lozengeStyle;
+            }
+        }
+
+        public bool IsCompact => lozengeStyle == ValueLozengeStyle.Minimum;
+
+        public bool IsDetailed => lozengeStyle == ValueLozengeStyle.Summary;
+
+        public bool IsLarge => lozengeStyle == ValueLozengeStyle.Basic;
+
+        public bool ResetStatisticsButtonRequired => lozengeStyle == ValueLozengeStyle.Summary;
+
+        public ICommand ResetAllMeasurementStatisticsCommand { get; }
+
+        /// <summary>
+        /// The share of the window's height the grid asks the docked panel for.
+        /// </summary>
+        public double SizeRatio
+        {
+            get => sizeRatio;
+            private set => SetProperty(ref sizeRatio, value);
+        }
+
+        public ICommand SizeRatioChangeRequest { get; }
+
+        public void Add(MeasurementLozengeViewModel measurement)
+        {
+            measurement.LozengeStyle = lozengeStyle;
+            Measurements.Add(measurement);
+        }
+
+        public void Remove(MeasurementLozengeViewModel measurement)
+        {
+            if (Measurements.Remove(measurement))
+                measurement.Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                foreach (var measurement in Measurements)
+                    measurement.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

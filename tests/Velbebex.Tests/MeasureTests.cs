@@ -1,0 +1,161 @@
+using System.Linq;
+using Velbebex.Common.Types.Engineering;
+using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.DockedPanel;
+using Velbebex.ViewModels.Graph;
+using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.Measurements;
+using Velbebex.ViewModels.Measurements.MeasurementEditSettings;
+using Velbebex.ViewModels.MoreTools.Toolbar;
+using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.Rulers.Phase;
+using Velbebex.ViewModels.Spectrum;
+using Xunit;
+
+namespace Velbebex.Tests
+{
+    [Collection("Host")]
+    public class MeasureTests
+    {
+        private static T OpenTool<T>(MainWindowViewModel main, string name) where T : ViewModelBase
+        {
+            main.ToolbarTray.Toolbars.OfType<MoreToolsToolbarViewModel>().Single().ShowPanel.Execute(null);
+            var moreTools = Assert.IsType<MoreToolsOptionsPanelViewModel>(main.OptionsPanel.CurrentOption);
+            moreTools.Items.Single(i => i.Tool.Name == name).PressButton.Execute(null);
+            return Assert.IsType<T>(main.OptionsPanel.CurrentOption);
+        }
+
+        private static EngineeringNumber N(double value) => new EngineeringNumber(value, EngineeringUnit.Empty);
+
+        [Fact]
+        public void MeasurementAddedFromPanelShowsInDockedGridAndIsRemoved()
+        {
+            var main = new MainWindowViewModel();
+            var panel = OpenTool<MeasurementsOptionsPanelViewModel>(main, "Measurements");
+
+            panel.ChannelChoices[1].Select.Execute(null);
+            panel.TimeMeasurements.Single(m => m.Kind == MeasurementKind.RiseTime).AddMeasurementCommand.Execute(null);
+
+            var docked = Assert.IsType<MeasurementDockedPanelViewModel>(main.DockedPanelViewModel.CurrentOption);
+            var lozenge = docked.MeasurementMainGridViewModel.Measurements.Single();
+            Assert.Equal("B", lozenge.ChannelAndRulerViewName);
+            var settings = Assert.IsType<MeasurementEditSettingsViewModel>(lozenge.EditSettingsViewModel);
+            Assert.True(settings.ThresholdUsed && settings.IsSignalMeasurement);
+            lozenge.DeleteCommand.Execute(null);
+            Assert.Empty(docked.MeasurementMainGridViewModel.Measurements);
+            Assert.Null(main.DockedPanelViewModel.CurrentOption);
+        }
+
+        [Fact]
+        public void EditSettingsAskForRulersViewOnlyWhenRulersAreUsed()
+        {
+            var main = new MainWindowViewModel();
+            var panel = OpenTool<MeasurementsOptionsPanelViewModel>(main, "Measurements");
+            panel.BasicMeasurements.Single(m => m.Kind == MeasurementKind.Frequency).AddMeasurementCommand.Execute(null);
+            panel.SpectrumMeasurements.Single(m => m.Kind == MeasurementKind.TotalHarmonicDistortion).AddMeasurementCommand.Execute(null);
+            var grid = ((MeasurementDockedPanelViewModel)main.DockedPanelViewModel.CurrentOption).MeasurementMainGridViewModel;
+            var settings = (MeasurementEditSettingsViewModel)grid.Measurements[0].EditSettingsViewModel;
+
+            Assert.False(settings.IsMeasurementWindowOptionVisible);
+            settings.SetRulerThreshold.Execute(null);
+            Assert.True(settings.IsMeasurementWindowOptionVisible);
+            settings.SetAutomaticThreshold.Execute(null);
+            settings.SelectedScope = "BetweenRulers";
+            Assert.True(settings.IsMeasurementWindowOptionVisible);
+            Assert.Equal("A Scope", grid.Measurements[0].ChannelAndRulerViewName);
+            var harmonics = Assert.IsType<SpectrumMeasurementWithHarmonicsEditViewModel>(grid.Measurements[1].EditSettingsViewModel);
+            harmonics.PeakSpanVm.PeakSpan = N(1000);
+            Assert.Equal(100, harmonics.PeakSpanVm.PeakSpan.Value);
+        }
+
+        [Fact]
+        public void LozengeStyleOffersResetOnlyWithStatistics()
+        {
+            var grid = new MeasurementMainGridViewModel();
+            grid.CurrentLozengeStyle = "Summary";
+            Assert.True(grid.IsDetailed && grid.ResetStatisticsButtonRequired);
+            grid.CurrentLozengeStyle = "Nothing";
+            Assert.Equal("Summary", grid.CurrentLozengeStyle);
+            grid.CurrentLozengeStyle = "Basic";
+            Assert.False(grid.ResetStatisticsButtonRequired);
+        }
+
+        [Fact]
+        public void RulersPanelHidesAndShowsAllRulers()
+        {
+            var main = new MainWindowViewModel();
+            var panel = OpenTool<RulersOptionsPanelViewModel>(main, "Rulers");
+            main.Rulers.TimeRuler.First = N(0.001);
+
+            Assert.True(main.Rulers.IsAnyActive);
+            panel.RulersHideShowAllViewModel.HideAll.Execute(null);
+            Assert.True(panel.RulersHideShowAllViewModel.RulersAllHidden);
+            Assert.False(main.Rulers.IsAnyActive);
+            panel.RulersHideShowAllViewModel.ShowAll.Execute(null);
+            Assert.True(panel.RulersHideShowAllViewModel.RulersAnyVisible);
+        }
+
+        [Fact]
+        public void TimeRulersGiveFrequencyAndLockMovesBoth()
+        {
+            var rulers = new RulersMeasurementViewModel(new Common.Types.Ranges.Range<EngineeringNumber>(N(0), N(10)), new Common.Types.Ranges.Range<EngineeringNumber>(N(-1), N(1)));
+            var time = rulers.TimeRuler;
+            time.LockCommand.Execute(null);
+            Assert.False(time.IsLocked);
+
+            time.First = N(1);
+            time.Second = N(1.5);
+            Assert.Equal(2, rulers.FrequencyRulerViewModel.Frequency.Value);
+            Assert.Equal(120f, rulers.FrequencyRulerViewModel.RpmValue);
+            time.LockCommand.Execute(null);
+            time.First = N(2);
+            Assert.Equal(2.5, time.Second.Value);
+            rulers.ResetRulers.Execute(null);
+            Assert.False(rulers.IsAnyActive);
+            Assert.Null(rulers.FrequencyRulerViewModel.Frequency);
+        }
+
+        [Fact]
+        public void PhaseRulerOptionsFollowEnabledAndCustomMode()
+        {
+            var main = new MainWindowViewModel();
+            var phase = OpenTool<RulersOptionsPanelViewModel>(main, "Rulers").PhaseRulersViewModel;
+            var custom = phase.CustomOptionsViewModel;
+
+            phase.PartitionsOptionViewModel.Next.Execute(null);
+            Assert.Equal(4, phase.PartitionsOptionViewModel.PartitionsValue.Value);
+            phase.EnabledOptionViewModel.Enable.Execute(null);
+            phase.PartitionsOptionViewModel.Next.Execute(null);
+            Assert.Equal(5, phase.PartitionsOptionViewModel.PartitionsValue.Value);
+            Assert.False(custom.LowerOptionViewModel.IsEnabled);
+            phase.BoundaryModeOptionViewModel.CurrentBoundaryMode = "Custom";
+            Assert.True(custom.LowerOptionViewModel.IsEnabled && custom.UnitOptionViewModel.IsEnabled);
+            custom.UpperOptionViewModel.Previous.Execute(null);
+            Assert.Equal(359, custom.UpperOptionViewModel.BoundaryValue.Value);
+            custom.UnitOptionViewModel.CurrentUnit = "turns";
+            Assert.Equal("turn", custom.UnitOptionViewModel.CurrentUnit);
+            phase.WrapOptionViewModel.EnableWrap.Execute(null);
+            Assert.True(phase.WrapOptionViewModel.IsWrapEnabled);
+        }
+
+        [Fact]
+        public void SpectrumAxisOptionsFollowScales()
+        {
+            var axis = new SpectrumAxisConfigViewModel();
+            var unit = axis.SpectrumLogarithmicUnitOptionVm;
+
+            unit.CurrentScaleUnit = "Dbm";
+            Assert.True(unit.IsDbmSelected && unit.IsCustomValueEnabled);
+            unit.IncreaseDbm.Execute(null);
+            Assert.Equal(51, unit.DbmValue.Value);
+            axis.SpectrumYAxisScaleOptionVm.CurrentScaleOption = "Linear";
+            Assert.False(unit.IsCustomValueEnabled);
+            Assert.False(axis.SpectrumNumberOfDecadesOptionVm.IsEnabled);
+            axis.SpectrumXAxisScaleOptionVm.CurrentScaleOption = "Log";
+            axis.SpectrumNumberOfDecadesOptionVm.DecadesNumber = 20;
+            Assert.Equal(8, axis.SpectrumNumberOfDecadesOptionVm.DecadesNumber);
+            axis.SpectrumYAxisDisplayModeOptionVm.CurrentDisplayMode = "PeakHold";
+            Assert.Equal("PeakHold", axis.SpectrumYAxisDisplayModeOptionVm.CurrentDisplayMode);
+        }
+    }
+}
