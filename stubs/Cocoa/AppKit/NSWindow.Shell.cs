@@ -19,8 +19,6 @@ namespace AppKit
 
 		public CGSize MinSize { get; set; }
 
-		public NSColor BackgroundColor { get; set; }
-
 		public NSAppearance Appearance { get; set; }
 
 		public NSWindowTitleVisibility TitleVisibility { get; set; }
