@@ -9,6 +9,7 @@ using Velbebex.GarraRio.Reactive.SaveLoad;
 using Velbebex.GarraRio.Timebase;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
+using Velbebex.GarraRio.SerialDecoding;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.DialogService;
 using Velbebex.MVVM.IoC;
@@ -23,6 +24,7 @@ using Velbebex.ViewModels.MoreTools.OptionsPanel;
 using Velbebex.ViewModels.MoreTools.Toolbar;
 using Velbebex.ViewModels.MoreTools.ToolsPanel;
 using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.SerialDecoding;
 using Velbebex.ViewModels.Toolbars;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
 
@@ -82,7 +84,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("Rulers", () => OptionsPanel.Show(rulersPanel), t => new RulersToolbarViewModel(t), t => new RulersToolViewModel(t), t => new RulersToolsPanelViewModel(t)),
                 Tool("SaveFile", SaveFile, t => new SaveDialogToolbarViewModel(t), t => new SaveFileToolViewModel(t), t => new SaveFileToolsPanelViewModel(t)),
                 Tool("SendFeedback", null, t => new SendFeedbackToolbarViewModel(t), t => new SendFeedbackToolViewModel(t), t => new SendFeedbackToolsPanelViewModel(t)),
-                Tool("SerialDecoding", null, t => new SerialDecodingToolbarViewModel(t), t => new SerialDecodingToolViewModel(t), t => new SerialDecodingToolsPanelViewModel(t)),
+                Tool("SerialDecoding", () => SerialDecoders.AddDecoder(), t => new SerialDecodingToolbarViewModel(t), t => new SerialDecodingToolViewModel(t), t => new SerialDecodingToolsPanelViewModel(t)),
                 Tool("Settings", () => OptionsPanel.Show(settingsPanel), t => new SettingsToolbarViewModel(t), t => new SettingsToolViewModel(t), t => new SettingsToolsPanelViewModel(t)),
                 Tool("VehicleDetails", null, t => new VehicleDetailsToolbarViewModel(t), t => new VehicleDetailsToolViewModel(t), t => new VehicleDetailsToolsPanelViewModel(t)),
                 Tool("Viewports", null, t => new ViewportsToolbarViewModel(t), t => new ViewportsToolViewModel(t), t => new ViewportsToolsPanelViewModel(t)),
@@ -102,6 +104,7 @@ namespace Velbebex.ViewModels.MainWindow
             var probes = new ProbeLibrary();
             foreach (var channel in channels)
                 PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, probes, OptionsPanel));
+            SerialDecoders = new SerialDecodersViewModel(new SerialDecodingEngine(), PropertiesSheet.SerialDecoderList);
             UtilityViewportGridViewModel = new UtilityViewportGridViewModel();
 
             Bootstrap.Track(this);
@@ -110,6 +113,8 @@ namespace Velbebex.ViewModels.MainWindow
         public ToolbarTrayViewModel ToolbarTray { get; }
 
         public PropertiesSheetViewModel PropertiesSheet { get; }
+
+        public SerialDecodersViewModel SerialDecoders { get; }
 
         public OptionsPanelViewModel OptionsPanel { get; }
 
@@ -192,6 +197,7 @@ namespace Velbebex.ViewModels.MainWindow
             {
                 ToolbarTray.Dispose();
                 PropertiesSheet.Dispose();
+                SerialDecoders.Dispose();
                 OptionsPanel.Dispose();
                 DockedPanelViewModel.Dispose();
                 UtilityViewportGridViewModel.Dispose();

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.SerialDecoding;
 using Velbebex.ViewModels.Toolbars;
 
 namespace Velbebex.ViewModels.MainWindow
@@ -21,6 +22,11 @@ namespace Velbebex.ViewModels.MainWindow
         /// The input channels, each shown as its channel group.
         /// </summary>
         public ObservableCollection<ChannelOptionsViewModel> ChannelList { get; } = new ObservableCollection<ChannelOptionsViewModel>();
+
+        /// <summary>
+        /// The serial decoders added, each shown as its decoder group.
+        /// </summary>
+        public ObservableCollection<SerialDecoderGroupViewModel> SerialDecoderList { get; } = new ObservableCollection<SerialDecoderGroupViewModel>();
 
         protected override void Dispose(bool disposing)
         {
