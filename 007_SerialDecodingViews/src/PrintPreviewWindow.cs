@@ -18,7 +18,7 @@ namespace SerialDecodingViews
     /// <summary>
     /// Printing window, used to generate a print preview and invokes NSPrintOperation 
     /// </summary>
-    public class PrintPreviewWindow : NSWindow
+    public partial class PrintPreviewWindow : NSWindow
     {
         private const NSWindowStyle WindowStyle = NSWindowStyle.DocModal;
         private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");

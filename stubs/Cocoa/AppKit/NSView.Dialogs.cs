@@ -4,5 +4,10 @@ namespace AppKit
 	public partial class NSView
 	{
 		public virtual bool CanDrawSubviewsIntoLayer { get; set; }
+
+		/// <summary>Nothing is drawn here.</summary>
+		public virtual void Display ()
+		{
+		}
 	}
 }

@@ -1,0 +1,18 @@
+namespace Velbebex.Common.Types.Drawing
+{
+    public struct RectangleF
+    {
+        public RectangleF(float x, float y, float width, float height)
+        {
+            X = x;
+            Y = y;
+            Width = width;
+            Height = height;
+        }
+
+        public float X { get; set; }
+        public float Y { get; set; }
+        public float Width { get; set; }
+        public float Height { get; set; }
+    }
+}
