@@ -50,7 +50,8 @@ namespace Velbebex.Tests
             var tab = panel.VerticalTabViewModel;
 
             tab.RangeOptionsViewModel.RangeList[3].SelectRange.Execute(null);
-            tab.CouplingOptionViewModel.Coupling = Coupling.Choice0;
+            tab.CouplingOptionViewModel.Coupling = "Choice0";
+            tab.CouplingOptionViewModel.Coupling = "AC";
             tab.InvertOptionViewModel.On.Execute(null);
             tab.EnabledViewModel.SetAuto.Execute(null);
 
@@ -110,7 +111,7 @@ namespace Velbebex.Tests
             var (_, group, panel) = OpenChannel();
             var lowPass = panel.DspTabViewModel.LowPassFilterOptionViewModel;
 
-            panel.VerticalTabViewModel.BandwidthFilterOptionViewModel.BwFilter = BandwidthFilter.Limited;
+            panel.VerticalTabViewModel.BandwidthFilterOptionViewModel.BwFilter = "Limited";
             lowPass.On.Execute(null);
 
             Assert.True(group.IsBwFilterEnabled);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 
 namespace Velbebex.ViewModels.ChannelOptions
 {
@@ -14,13 +15,20 @@ namespace Velbebex.ViewModels.ChannelOptions
             Forward(nameof(ChannelGroupViewModel.IsEnabled), nameof(IsAvailable));
         }
 
-        public BandwidthFilter BwFilter
+        /// <summary>
+        /// The limit's name; a name that is no limit is ignored.
+        /// </summary>
+        public string BwFilter
         {
-            get => Channel.BwFilter;
-            set => Channel.BwFilter = value;
+            get => Channel.BwFilter.ToString();
+            set
+            {
+                if (Enum.TryParse(value, out BandwidthFilter filter) && Enum.IsDefined(typeof(BandwidthFilter), filter))
+                    Channel.BwFilter = filter;
+            }
         }
 
-        public BandwidthFilter[] BwFilterChoices { get; } = (BandwidthFilter[])Enum.GetValues(typeof(BandwidthFilter));
+        public ObservableCollection<string> BwFilterChoices { get; } = new ObservableCollection<string>(Enum.GetNames(typeof(BandwidthFilter)));
 
         public bool IsAvailable => Channel.IsEnabled;
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using Velbebex.Interfaces.DalDefinitions;
 
 namespace Velbebex.ViewModels.ChannelOptions
@@ -15,13 +16,20 @@ namespace Velbebex.ViewModels.ChannelOptions
             Forward(nameof(ChannelGroupViewModel.IsEnabled), nameof(IsAvailable));
         }
 
-        public Coupling Coupling
+        /// <summary>
+        /// The coupling's name; a name that is no coupling is ignored.
+        /// </summary>
+        public string Coupling
         {
-            get => Channel.Coupling;
-            set => Channel.Coupling = value;
+            get => Channel.Coupling.ToString();
+            set
+            {
+                if (Enum.TryParse(value, out Coupling coupling) && Enum.IsDefined(typeof(Coupling), coupling))
+                    Channel.Coupling = coupling;
+            }
         }
 
-        public Coupling[] CouplingChoices { get; } = (Coupling[])Enum.GetValues(typeof(Coupling));
+        public ObservableCollection<string> CouplingChoices { get; } = new ObservableCollection<string>(Enum.GetNames(typeof(Coupling)));
 
         public bool IsAvailable => Channel.IsEnabled;
     }

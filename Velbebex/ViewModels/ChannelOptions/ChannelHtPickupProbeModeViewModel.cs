@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 
 namespace Velbebex.ViewModels.ChannelOptions
 {
@@ -15,13 +16,20 @@ namespace Velbebex.ViewModels.ChannelOptions
         {
         }
 
-        public HtPickupProbeMode ProbeMode
+        /// <summary>
+        /// The mode's name; a name that is no mode is ignored.
+        /// </summary>
+        public string ProbeMode
         {
-            get => probeMode;
-            set => SetProperty(ref probeMode, value);
+            get => probeMode.ToString();
+            set
+            {
+                if (Enum.TryParse(value, out HtPickupProbeMode mode) && Enum.IsDefined(typeof(HtPickupProbeMode), mode))
+                    SetProperty(ref probeMode, mode);
+            }
         }
 
-        public HtPickupProbeMode[] ProbeModeChoices { get; } = (HtPickupProbeMode[])Enum.GetValues(typeof(HtPickupProbeMode));
+        public ObservableCollection<string> ProbeModeChoices { get; } = new ObservableCollection<string>(Enum.GetNames(typeof(HtPickupProbeMode)));
 
         /// <summary>
         /// None of the probes the stand-in engine knows is a high-tension pickup probe.

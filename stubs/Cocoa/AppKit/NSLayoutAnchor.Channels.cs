@@ -1,0 +1,11 @@
+// Stand-in for the macOS framework type AppKit.NSLayoutAnchor, headless: the members the channel views call.
+namespace AppKit
+{
+	public partial class NSLayoutAnchor<AnchorType>
+	{
+		public NSLayoutConstraint ConstraintLessThanOrEqualToAnchor (NSLayoutAnchor<AnchorType> anchor, nfloat constant)
+		{
+			return Make (NSLayoutRelation.LessThanOrEqual, anchor, constant);
+		}
+	}
+}
