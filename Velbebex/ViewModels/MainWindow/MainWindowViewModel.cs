@@ -100,7 +100,8 @@ namespace Velbebex.ViewModels.MainWindow
                 new NotificationLogoToolbarViewModel());
             PropertiesSheet = new PropertiesSheetViewModel(new ToolsPanelViewModel(
                 tools.Select(t => t.PanelTile).ToArray(),
-                new MoreToolsToolsPanelViewModel(showMoreTools)));
+                new MoreToolsToolsPanelViewModel(showMoreTools)),
+                OptionsPanel);
             var probes = new ProbeLibrary();
             foreach (var channel in channels)
                 PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, probes, OptionsPanel));

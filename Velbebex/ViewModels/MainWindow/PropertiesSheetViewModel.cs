@@ -1,19 +1,34 @@
 using System.Collections.ObjectModel;
+using System.Linq;
+using Velbebex.Common.Types.Collections;
+using Velbebex.GarraRio;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.DigitalChannels;
+using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.SerialDecoding;
+using Velbebex.ViewModels.SignalGenerator;
 using Velbebex.ViewModels.Toolbars;
 
 namespace Velbebex.ViewModels.MainWindow
 {
     /// <summary>
-    /// The properties sheet down the left of the main window, which holds the tools panel.
+    /// The properties sheet down the left of the main window, which holds the tools panel, the
+    /// signal generator, the digital ports and the digital groups; each opens its options in the
+    /// options panel.
     /// </summary>
     public class PropertiesSheetViewModel : ViewModelBase
     {
-        public PropertiesSheetViewModel(ToolsPanelViewModel toolsPanelViewModel)
+        private bool visible = true;
+
+        public PropertiesSheetViewModel(ToolsPanelViewModel toolsPanelViewModel, OptionsPanelViewModel optionsPanel)
         {
             ToolsPanelViewModel = toolsPanelViewModel;
+            SignalGeneratorGroupViewModel = new SignalGeneratorGroupViewModel(new Velbebex.GarraRio.SignalGenerator(), optionsPanel.Show);
+            DigitalGroupsList = new SynchronizedCollection<DigitalGroupViewModel>();
+            var ports = DigitalPort.CreateDevicePorts();
+            var createDigitalGroup = new CreateDigitalGroupViewModel(DigitalGroupsList, ports.SelectMany(port => port.Pins).ToArray(), optionsPanel.Show);
+            DigitalPortsList = new SynchronizedCollection<DigitalPortGroupViewModel>(ports.Select(port => new DigitalPortGroupViewModel(port, createDigitalGroup, optionsPanel.Show)));
         }
 
         public ToolsPanelViewModel ToolsPanelViewModel { get; }
@@ -28,6 +43,18 @@ namespace Velbebex.ViewModels.MainWindow
         /// </summary>
         public ObservableCollection<SerialDecoderGroupViewModel> SerialDecoderList { get; } = new ObservableCollection<SerialDecoderGroupViewModel>();
 
+        public bool Visible
+        {
+            get => visible;
+            set => SetProperty(ref visible, value);
+        }
+
+        public SignalGeneratorGroupViewModel SignalGeneratorGroupViewModel { get; }
+
+        public ISynchronizedCollection<DigitalPortGroupViewModel> DigitalPortsList { get; }
+
+        public ISynchronizedCollection<DigitalGroupViewModel> DigitalGroupsList { get; }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
@@ -35,6 +62,9 @@ namespace Velbebex.ViewModels.MainWindow
                 ToolsPanelViewModel.Dispose();
                 foreach (var channel in ChannelList)
                     channel.Dispose();
+                SignalGeneratorGroupViewModel.Dispose();
+                foreach (var port in DigitalPortsList)
+                    port.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace Velbebex.Common.Types.Collections
@@ -7,5 +8,13 @@ namespace Velbebex.Common.Types.Collections
     /// </summary>
     public class SynchronizedCollection<T> : ObservableCollection<T>, ISynchronizedCollection<T>
     {
+        public SynchronizedCollection()
+        {
+        }
+
+        public SynchronizedCollection(IEnumerable<T> items)
+            : base(items)
+        {
+        }
     }
 }

@@ -1,0 +1,112 @@
+// Stand-in for the device's signal generator, digital ports and stored waveforms: no hardware is
+// present, so each part holds the settings it is given and reports them back.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Velbebex.GarraRio
+{
+    /// <summary>
+    /// The device's signal generator: the stand-in device has one, off until switched on.
+    /// </summary>
+    public class SignalGenerator
+    {
+        public bool IsPresent => true;
+
+        public bool Enabled { get; set; }
+    }
+
+    /// <summary>
+    /// One digital input of a port.
+    /// </summary>
+    public class DigitalPin
+    {
+        public DigitalPin(int number)
+        {
+            Number = number;
+        }
+
+        public int Number { get; }
+
+        public string Name => "D" + Number;
+
+        public bool Enabled { get; set; }
+    }
+
+    /// <summary>
+    /// A digital port of eight pins and the logic threshold, in volts, they share.
+    /// </summary>
+    public class DigitalPort
+    {
+        public const double MinimumThreshold = -5;
+        public const double MaximumThreshold = 5;
+        public const double ThresholdStep = 0.1;
+
+        private double threshold = 1.5;
+
+        public DigitalPort(int index)
+        {
+            Index = index;
+            Pins = Enumerable.Range(index * 8, 8).Select(n => new DigitalPin(n)).ToArray();
+        }
+
+        public int Index { get; }
+
+        public string Name => "Port " + Index;
+
+        public IReadOnlyList<DigitalPin> Pins { get; }
+
+        /// <summary>
+        /// The threshold, kept within the port's limits.
+        /// </summary>
+        public double Threshold
+        {
+            get => threshold;
+            set => threshold = Math.Max(MinimumThreshold, Math.Min(MaximumThreshold, value));
+        }
+
+        /// <summary>
+        /// The stand-in device's two ports, D0 to D15.
+        /// </summary>
+        public static IReadOnlyList<DigitalPort> CreateDevicePorts()
+        {
+            return new[] { new DigitalPort(0), new DigitalPort(1) };
+        }
+    }
+
+    /// <summary>
+    /// A waveform kept as a reference: where it came from and the samples it holds.
+    /// </summary>
+    public class StoredWaveform
+    {
+        public StoredWaveform(string source, double[] samples)
+        {
+            Source = source;
+            Samples = samples;
+        }
+
+        public string Source { get; }
+
+        public double[] Samples { get; }
+
+        /// <summary>
+        /// The last capture of an input channel. The stand-in device captures nothing, so the
+        /// waveform holds no samples.
+        /// </summary>
+        public static StoredWaveform FromChannel(string channel)
+        {
+            return new StoredWaveform(channel, new double[0]);
+        }
+
+        /// <summary>
+        /// A waveform loaded from a saved file, named after it; null when there is no such file.
+        /// The stand-in engine reads no samples from it.
+        /// </summary>
+        public static StoredWaveform FromFile(string path)
+        {
+            if (!System.IO.File.Exists(path))
+                return null;
+            return new StoredWaveform(System.IO.Path.GetFileNameWithoutExtension(path), new double[0]);
+        }
+    }
+}
