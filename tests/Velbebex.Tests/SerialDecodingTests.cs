@@ -46,6 +46,22 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void TheGuidedFlowAddsTheDecoderAtFinish()
+        {
+            var (main, editor) = PressSerialDecoding();
+            var flow = editor.Lightbox;
+
+            flow.NextCommand.Execute(null);
+            Assert.False(flow.NextCommand.CanExecute(null));
+            ChooseChannel(editor);
+            flow.NextCommand.Execute(null);
+            flow.FinishCommand.Execute(null);
+
+            Assert.Single(main.PropertiesSheet.SerialDecoderList);
+            Assert.Null(main.SerialDecoders.Editor);
+        }
+
+        [Fact]
         public void ChoosingAProtocolShowsItsDataSourcesAndOptions()
         {
             var (_, editor) = PressSerialDecoding();
@@ -63,8 +79,8 @@ namespace Velbebex.Tests
             var (_, editor) = PressSerialDecoding();
 
             Assert.Equal(new[] { typeof(BaudRateAdvancedOptionViewModel), typeof(IntegerAdvancedOptionViewModel), typeof(FloatAdvancedOptionViewModel),
-                    typeof(ShortEnumAdvancedOptionViewModel), typeof(BoolAdvancedOptionViewModel), typeof(AdvancedOptionItemViewModel), typeof(PlaceholderAdvancedOptionViewModel) },
-                editor.Configuration.AdvancedOptions.Where(o => o.Option.Kind != SerialOptionKind.LongEnum).Select(o => o.GetType()));
+                    typeof(ShortEnumAdvancedOptionViewModel), typeof(LongEnumAdvancedOptionViewModel), typeof(BoolAdvancedOptionViewModel), typeof(AdvancedOptionItemViewModel), typeof(PlaceholderAdvancedOptionViewModel) },
+                editor.Configuration.AdvancedOptions.Select(o => o.GetType()));
         }
 
         [Fact]
@@ -94,6 +110,10 @@ namespace Velbebex.Tests
             var parity = editor.Configuration.AdvancedOptions.OfType<ShortEnumAdvancedOptionViewModel>().Single();
             var idleHigh = editor.Configuration.AdvancedOptions.OfType<BoolAdvancedOptionViewModel>().Single();
             var timeout = editor.Configuration.AdvancedOptions.OfType<AdvancedOptionItemViewModel>().Single();
+
+            var bitOrder = editor.Configuration.AdvancedOptions.OfType<LongEnumAdvancedOptionViewModel>().Single().AutoCompleteListBoxViewModel;
+            bitOrder.SelectedItem = bitOrder.ItemSource[1];
+            Assert.Equal(1, editor.Decoder.Options[4].Value);
 
             parity.SelectedValue = "Even";
             parity.SelectedValue = "Unknown";

@@ -2,12 +2,16 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Velbebex.GarraRio.SerialDecoding;
 using Velbebex.MVVM.Base;
+using Velbebex.MVVM.DialogService;
+using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.SerialDecoding.Table;
 using Velbebex.ViewModels.SerialDecoding.Wizard;
 
 namespace Velbebex.ViewModels.SerialDecoding
 {
     /// <summary>
-    /// The program's serial decoders: adding one through its editor, editing and deleting one.
+    /// The program's serial decoders: adding one through its editor, editing and deleting one;
+    /// each decoder has its decoding table.
     /// </summary>
     public class SerialDecodersViewModel : ViewModelBase
     {
@@ -28,6 +32,11 @@ namespace Velbebex.ViewModels.SerialDecoding
         public ObservableCollection<SerialDecoderGroupViewModel> SerialDecoderList { get; }
 
         /// <summary>
+        /// The decoding table of each decoder added.
+        /// </summary>
+        public ObservableCollection<SerialDecodingTableViewModel> Tables { get; } = new ObservableCollection<SerialDecodingTableViewModel>();
+
+        /// <summary>
         /// The editor open, or null.
         /// </summary>
         public SerialDecoderEditor Editor
@@ -37,7 +46,7 @@ namespace Velbebex.ViewModels.SerialDecoding
         }
 
         /// <summary>
-        /// Opens the editor on a new decoder of the first protocol.
+        /// Opens the editor, and shows its pages, on a new decoder of the first protocol.
         /// </summary>
         public SerialDecoderEditor AddDecoder()
         {
@@ -63,10 +72,12 @@ namespace Velbebex.ViewModels.SerialDecoding
             {
                 Engine.Add(Editor.Decoder);
                 SerialDecoderList.Add(new SerialDecoderGroupViewModel(Editor.Decoder, SerialDecoderList.Count, g => Edit(g), Delete));
+                Tables.Add(new SerialDecodingTableViewModel(Editor.Decoder, Engine));
             }
             else
             {
                 SerialDecoderList.First(g => g.Decoder == Editor.Decoder).Invalidate();
+                TableOf(Editor.Decoder).Refresh();
             }
             Close();
             return true;
@@ -82,13 +93,20 @@ namespace Velbebex.ViewModels.SerialDecoding
             if (!SerialDecoderList.Remove(group))
                 return;
             Engine.Remove(group.Decoder);
+            var table = TableOf(group.Decoder);
+            Tables.Remove(table);
+            table.Dispose();
             group.Dispose();
         }
+
+        public SerialDecodingTableViewModel TableOf(SerialDecoder decoder) => Tables.First(t => t.MemberId == decoder.Id);
 
         private SerialDecoderEditor Open(SerialDecoder decoder)
         {
             Close();
-            Editor = new SerialDecoderEditor(decoder, Engine);
+            Editor = new SerialDecoderEditor(decoder, Engine, () => Finish(), Close);
+            if (VelbebexIoC.Default.IsRegistered<IDialogService>())
+                VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(Editor.Lightbox);
             return Editor;
         }
 
@@ -106,6 +124,8 @@ namespace Velbebex.ViewModels.SerialDecoding
                 Close();
                 foreach (var group in SerialDecoderList)
                     group.Dispose();
+                foreach (var table in Tables)
+                    table.Dispose();
             }
             base.Dispose(disposing);
         }

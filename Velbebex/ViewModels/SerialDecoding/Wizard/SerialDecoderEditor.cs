@@ -1,6 +1,7 @@
 using System;
 using Velbebex.GarraRio.SerialDecoding;
 using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Decoders;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Display;
@@ -10,13 +11,15 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard
     /// <summary>
     /// The pages that set up a decoder: its protocol, then its data sources and options, then how
     /// it is shown. Choosing another protocol sets the decoder to it and shows its data sources
-    /// and options.
+    /// and options. The pages are shown as one guided flow, whose Finish and Cancel close the
+    /// editor.
     /// </summary>
     public class SerialDecoderEditor : ViewModelBase
     {
         private readonly IDisposable protocolChanges;
+        private readonly IDisposable closing;
 
-        public SerialDecoderEditor(SerialDecoder decoder, SerialDecodingEngine engine)
+        public SerialDecoderEditor(SerialDecoder decoder, SerialDecodingEngine engine, Action finish, Action closed)
         {
             Decoder = decoder;
             Decoders = new SerialDecodingDecodersViewModel(decoder.Protocol);
@@ -30,6 +33,12 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard
                 Configuration.Load(Decoder);
                 Display.SerialDecodingNameOptionViewModel.Invalidate();
             });
+            Lightbox = new TabbedLightboxViewModel(new ValidatingTabViewModelBase[] { Decoders, Configuration, Display }, finish);
+            closing = Lightbox.WhenPropertyChanged.Subscribe(name =>
+            {
+                if (name == nameof(TabbedLightboxViewModel.IsClosed))
+                    closed();
+            });
         }
 
         public SerialDecoder Decoder { get; }
@@ -40,17 +49,17 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard
 
         public SerialDecodingDisplayViewModel Display { get; }
 
-        /// <summary>
-        /// The decoder can be added once it has a valid name and a channel on its first data
-        /// source.
-        /// </summary>
-        public bool CanFinish => Display.SerialDecodingNameOptionViewModel.IsValid && Decoder.Sources.Length > 0 && Decoder.Sources[0] != null;
+        public TabbedLightboxViewModel Lightbox { get; }
+
+        public bool CanFinish => Configuration.IsValid && Display.IsValid;
 
         protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
                 protocolChanges.Dispose();
+                closing.Dispose();
+                Lightbox.Dispose();
                 Decoders.Dispose();
                 Configuration.Dispose();
                 Display.Dispose();

@@ -1,19 +1,23 @@
 using System.Collections.ObjectModel;
 using Velbebex.GarraRio.SerialDecoding;
-using Velbebex.MVVM.Base;
+using System;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.DataSource;
 
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration
 {
     /// <summary>
-    /// The configuration page: the data sources and advanced options of the decoder's protocol.
+    /// The configuration page: the data sources and advanced options of the decoder's protocol;
+    /// it is complete once the first data source has a channel.
     /// </summary>
-    public class SerialDecodingConfigurationViewModel : ViewModelBase
+    public class SerialDecodingConfigurationViewModel : ValidatingTabViewModelBase
     {
         private readonly SerialDecodingEngine engine;
+        private IDisposable channelChanges;
 
         public SerialDecodingConfigurationViewModel(SerialDecoder decoder, SerialDecodingEngine engine)
+            : base("SerialDecoding.Configuration", "IconsImages.SerialDecoding_Configuration")
         {
             this.engine = engine;
             Load(decoder);
@@ -31,6 +35,7 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration
         public void Load(SerialDecoder decoder)
         {
             Decoder = decoder;
+            channelChanges?.Dispose();
             foreach (var item in DataSources)
                 item.Dispose();
             foreach (var item in AdvancedOptions)
@@ -41,6 +46,22 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration
                 DataSources.Add(AnalogSerialDataSourceViewModel.Create(decoder, i, engine));
             foreach (var option in decoder.Options)
                 AdvancedOptions.Add(AdvancedOptionViewModelBase.Create(option));
+            var first = DataSources[0];
+            IsValid = first.HasChannel;
+            channelChanges = first.WhenPropertyChanged.Subscribe(_ => IsValid = first.HasChannel);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                channelChanges.Dispose();
+                foreach (var item in DataSources)
+                    item.Dispose();
+                foreach (var item in AdvancedOptions)
+                    item.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 }

@@ -2,18 +2,19 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Velbebex.GarraRio.SerialDecoding;
-using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Decoders
 {
     /// <summary>
     /// The decoders page: the engine's protocols, one of which is chosen.
     /// </summary>
-    public class SerialDecodingDecodersViewModel : ViewModelBase
+    public class SerialDecodingDecodersViewModel : ValidatingTabViewModelBase
     {
         private SerialProtocol selected;
 
         public SerialDecodingDecodersViewModel(SerialProtocol selected)
+            : base("SerialDecoding.Decoders", "IconsImages.SerialDecoding_Decoders")
         {
             foreach (var protocol in SerialDecodingEngine.Protocols)
                 SerialDecoders.Add(new SerialDecoderChoiceViewModel(protocol, Select));

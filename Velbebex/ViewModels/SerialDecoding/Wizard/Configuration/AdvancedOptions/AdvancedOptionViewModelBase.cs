@@ -31,6 +31,7 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOption
                 case SerialOptionKind.Integer: return new IntegerAdvancedOptionViewModel(option);
                 case SerialOptionKind.Float: return new FloatAdvancedOptionViewModel(option);
                 case SerialOptionKind.ShortEnum: return new ShortEnumAdvancedOptionViewModel(option);
+                case SerialOptionKind.LongEnum: return new LongEnumAdvancedOptionViewModel(option);
                 case SerialOptionKind.BaudRate: return new BaudRateAdvancedOptionViewModel(option);
                 case SerialOptionKind.Time: return new AdvancedOptionItemViewModel(option);
                 default: return new PlaceholderAdvancedOptionViewModel(option);
