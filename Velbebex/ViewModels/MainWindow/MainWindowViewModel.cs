@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Velbebex.GarraRio.Channels;
+using Velbebex.GarraRio.Capture;
 using Velbebex.GarraRio.Dialogs;
 using Velbebex.GarraRio.Reactive.Probes;
 using Velbebex.GarraRio.Reactive.SaveLoad;
@@ -10,6 +11,7 @@ using Velbebex.GarraRio.Timebase;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
 using Velbebex.GarraRio.SerialDecoding;
+using Velbebex.GarraRio.Triggers;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.DialogService;
 using Velbebex.MVVM.IoC;
@@ -25,8 +27,11 @@ using Velbebex.ViewModels.MoreTools.Toolbar;
 using Velbebex.ViewModels.MoreTools.ToolsPanel;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.SerialDecoding;
+using Velbebex.ViewModels.Timebase;
 using Velbebex.ViewModels.Toolbars;
+using Velbebex.ViewModels.Triggers;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
+using Velbebex.ViewModels.WaveformNavigator;
 
 namespace Velbebex.ViewModels.MainWindow
 {
@@ -40,6 +45,8 @@ namespace Velbebex.ViewModels.MainWindow
         private string fileNameTitle = string.Empty;
         private readonly MoreToolsOptionsPanelViewModel moreToolsOptionsPanel;
         private readonly MeasurementMainGridViewModel measurementGrid;
+        private readonly StandInCapture capture;
+        private readonly WaveformBufferModel waveformBuffers;
 
         public MainWindowViewModel()
         {
@@ -94,7 +101,19 @@ namespace Velbebex.ViewModels.MainWindow
             moreToolsOptionsPanel = new MoreToolsOptionsPanelViewModel(tools.Select(t => t.Item).ToArray());
             Action showMoreTools = () => OptionsPanel.Show(moreToolsOptionsPanel);
 
+            capture = new StandInCapture();
+            waveformBuffers = new WaveformBufferModel(capture);
+            var timebaseModel = new TimebaseModel(timebase);
+            var thumbnailSize = new ThumbnailSizeViewModel();
+            var captureTime = new CaptureTimeVisibilityOptionViewModel();
+            ThumbnailViewer = new ThumbnailViewerViewModel(waveformBuffers, thumbnailSize, captureTime);
+
             ToolbarTray = new ToolbarTrayViewModel(
+                new CapturePlaybackToolbarViewModel(capture),
+                new TimebaseToolbarViewModel(timebaseModel, OptionsPanel, new TimebaseOptionsPanelViewModel(timebaseModel)),
+                new TriggerOptionsToolbarViewModel(new TriggerModel(new StandInTrigger()), OptionsPanel),
+                new WaveformBufferToolbarViewModel(waveformBuffers, OptionsPanel,
+                    new WaveformNavigatorOptionsPanelViewModel(thumbnailSize, captureTime, new MaxBuffersViewModel(capture))),
                 new FavouritesToolbarTrayViewModel(tools.Select(t => t.ToolbarButton).ToArray()),
                 new MoreToolsToolbarViewModel(showMoreTools),
                 new NotificationLogoToolbarViewModel());
@@ -112,6 +131,11 @@ namespace Velbebex.ViewModels.MainWindow
         }
 
         public ToolbarTrayViewModel ToolbarTray { get; }
+
+        /// <summary>
+        /// The waveform navigator's thumbnails of the capture's buffers.
+        /// </summary>
+        public ThumbnailViewerViewModel ThumbnailViewer { get; }
 
         public PropertiesSheetViewModel PropertiesSheet { get; }
 
@@ -196,7 +220,10 @@ namespace Velbebex.ViewModels.MainWindow
         {
             if (disposing)
             {
+                capture.Dispose();
                 ToolbarTray.Dispose();
+                ThumbnailViewer.Dispose();
+                waveformBuffers.Dispose();
                 PropertiesSheet.Dispose();
                 SerialDecoders.Dispose();
                 OptionsPanel.Dispose();

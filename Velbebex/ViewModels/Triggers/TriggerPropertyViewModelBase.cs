@@ -1,6 +1,7 @@
 using System;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
+using Velbebex.Helpers.Extensions.Engineering;
 using Velbebex.MVVM.Base;
 
 namespace Velbebex.ViewModels.Triggers
@@ -54,32 +55,11 @@ namespace Velbebex.ViewModels.Triggers
         }
 
         /// <summary>
-        /// The next value up or down in 1, 2, 5 steps (1 ms, 2 ms, 5 ms, 10 ms), within the range;
-        /// below the range's smallest step lies only zero, when the range starts there.
+        /// The next value up or down in 1, 2, 5 steps, within the range.
         /// </summary>
         protected static double Step125(double value, double smallest, Range<EngineeringNumber> range, int direction)
         {
-            double next;
-            if (direction > 0)
-            {
-                next = smallest;
-                while (next <= value * (1 + 1e-9))
-                    next = Next125(next);
-            }
-            else
-            {
-                next = value <= smallest * (1 + 1e-9) ? 0 : smallest;
-                for (var candidate = smallest; candidate < value * (1 - 1e-9); candidate = Next125(candidate))
-                    next = candidate;
-            }
-            return Math.Max(range.Min.Value, Math.Min(range.Max.Value, next));
-        }
-
-        private static double Next125(double value)
-        {
-            var decade = Math.Pow(10, Math.Floor(Math.Log10(value) + 1e-9));
-            var mantissa = Math.Round(value / decade);
-            return mantissa < 2 ? 2 * decade : mantissa < 5 ? 5 * decade : 10 * decade;
+            return Math.Max(range.Min.Value, Math.Min(range.Max.Value, OneTwoFiveSteps.Step(value, smallest, direction)));
         }
 
         protected override void Dispose(bool disposing)

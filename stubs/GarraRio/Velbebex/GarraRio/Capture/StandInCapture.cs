@@ -122,18 +122,31 @@ namespace Velbebex.GarraRio.Capture
     }
 
     /// <summary>
-    /// One captured waveform: its number in the run and when it was taken.
+    /// One captured waveform: its number in the run, when it was taken, and its samples, which
+    /// the stand-in device makes a sine wave of two cycles starting at a phase that moves on with
+    /// each capture.
     /// </summary>
     public class StandInBuffer
     {
+        public const int Length = 256;
+
         public StandInBuffer(int number, DateTime timestamp)
         {
             Number = number;
             Timestamp = timestamp;
+            var samples = new double[Length];
+            for (var i = 0; i < Length; i++)
+                samples[i] = Math.Sin(4 * Math.PI * i / Length + number * 0.5);
+            Samples = samples;
         }
 
         public int Number { get; }
 
         public DateTime Timestamp { get; }
+
+        /// <summary>
+        /// The samples, between -1 and 1.
+        /// </summary>
+        public IReadOnlyList<double> Samples { get; }
     }
 }

@@ -13,6 +13,7 @@ namespace Velbebex.GarraRio.Timebase
         private int timePerDivisionIndex;
         private int samples = 10000;
         private int streamingTransitionIndex;
+        private int spectrumBinsIndex = 7;
 
         public StandInTimebase()
         {
@@ -78,6 +79,19 @@ namespace Velbebex.GarraRio.Timebase
         public double StreamingTransition => TimesPerDivision[streamingTransitionIndex];
 
         public bool IsStreaming => TimePerDivision >= StreamingTransition;
+
+        /// <summary>
+        /// The spectrum's bin counts the engine offers: powers of two from 128.
+        /// </summary>
+        public IReadOnlyList<uint> SpectrumBinChoices { get; } = Enumerable.Range(7, 14).Select(p => 1u << p).ToArray();
+
+        public int SpectrumBinsIndex
+        {
+            get => spectrumBinsIndex;
+            set => Update(ref spectrumBinsIndex, Math.Max(0, Math.Min(SpectrumBinChoices.Count - 1, value)));
+        }
+
+        public uint SpectrumBins => SpectrumBinChoices[spectrumBinsIndex];
 
         private void Update(ref int field, int value)
         {

@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using Velbebex.GarraRio.Capture;
+
+namespace Velbebex.ViewModels.WaveformNavigator
+{
+    /// <summary>
+    /// The buffers of the capture and the one shown: while capturing the newest, once stopped the
+    /// one stepped to for playback. The waveform buffer toolbar and the navigator share it.
+    /// </summary>
+    public class WaveformBufferModel : IDisposable
+    {
+        private int selectedIndex = -1;
+
+        public WaveformBufferModel(StandInCapture capture)
+        {
+            Capture = capture;
+            Capture.Changed += OnCaptureChanged;
+        }
+
+        public StandInCapture Capture { get; }
+
+        /// <summary>
+        /// Raised after the buffers or the one shown change.
+        /// </summary>
+        public event Action Changed;
+
+        public IReadOnlyList<StandInBuffer> Buffers => Capture.Buffers;
+
+        public int Count => Capture.Buffers.Count;
+
+        /// <summary>
+        /// The index of the buffer shown, oldest first; -1 with none.
+        /// </summary>
+        public int SelectedIndex
+        {
+            get => selectedIndex;
+            set
+            {
+                value = Math.Max(Count == 0 ? -1 : 0, Math.Min(Count - 1, value));
+                if (selectedIndex == value)
+                    return;
+                selectedIndex = value;
+                Changed?.Invoke();
+            }
+        }
+
+        private void OnCaptureChanged()
+        {
+            selectedIndex = Capture.IsRunning || selectedIndex >= Count ? Count - 1 : selectedIndex;
+            Changed?.Invoke();
+        }
+
+        public void Dispose()
+        {
+            Capture.Changed -= OnCaptureChanged;
+        }
+    }
+}
