@@ -17,7 +17,7 @@ namespace Velbebex.MVVM.Cocoa
             return Localize(field, () => field.StringValue, path);
         }
 
-        public static IDisposable Localize(this NSTextField field, string path, ViewModelBase context, Expression<Func<object>>[] formatParameters)
+        public static IDisposable Localize(this NSTextField field, string path, ViewModelBase context, params Expression<Func<object>>[] formatParameters)
         {
             return Localize(field, () => field.StringValue, path, context, formatParameters);
         }

@@ -98,7 +98,7 @@ namespace SerialDecodingViews
         private void CreateBindings()
         {
             // The button's IsOn state follows the view model's IsRunning value.
-            this.disposables.Add(this.button.AttachPropertyUp<bool>(() => this.button.IsOn, this.viewModel, () => this.viewModel.IsRunning));
+            this.disposables.Add(this.button.AttachPropertyUp<bool>(() => this.button.IsChecked, this.viewModel, () => this.viewModel.IsRunning));
 
             this.disposables.Add(this.button.Localize(() => this.button.OffTitle, "CommonTerms.Stopped"));
             this.disposables.Add(this.button.Localize(() => this.button.ContentView, "CommonTerms.Running"));

@@ -81,11 +81,11 @@ namespace SerialDecodingViews
 			_spinner = new ScrollButtons(container, true)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				MarginAboveView = 0
+				IsEnabled = 0
 			};
 
-			_spinner.Increment.BezelStyle = NSBezelStyle.RegularSquare;
-			_spinner.Decrement.BezelStyle = NSBezelStyle.RegularSquare;
+			_spinner.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+			_spinner.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 
 			_disposables.Add(_spinner);
 		}
@@ -163,10 +163,10 @@ namespace SerialDecodingViews
 			// Increment and Decrement step the value through the view model's commands; the view
 			// never writes MaxBuffers itself.
 			_disposables.Add(
-				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_spinner.Increment, _viewModel.NextMaxBuffers));
+				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_spinner.AccessibilityIdentifier, _viewModel.NextMaxBuffers));
 
 			_disposables.Add(
-				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_spinner.Decrement, _viewModel.PreviousMaxBuffers));
+				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_spinner.OffTitle, _viewModel.PreviousMaxBuffers));
 		}
 
 		/// <summary>

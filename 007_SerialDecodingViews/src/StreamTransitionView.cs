@@ -111,13 +111,13 @@ namespace SerialDecodingViews
 
 			_sampleModeStepper = new ScrollButtons(wrapperView99, true)
 			{
-				ButtonSize = 20,
+				IsEnabled = 20,
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
 
-			_sampleModeStepper.UpButton.BezelStyle = NSBezelStyle.RegularSquare;
+			_sampleModeStepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
 
-			_sampleModeStepper.DownButton.BezelStyle = NSBezelStyle.RegularSquare;
+			_sampleModeStepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 
 			AddSubview(view);
 
@@ -155,11 +155,11 @@ namespace SerialDecodingViews
 			_disposables.Add(_sampleModeLabel.Localize("CommonTerms.StreamingTransition"));
 
 			_disposables.Add(
-				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_sampleModeStepper.DownButton,
+				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_sampleModeStepper.OffTitle,
 					_viewModel.Decrease));
 
 			_disposables.Add(
-				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_sampleModeStepper.UpButton,
+				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_sampleModeStepper.AccessibilityIdentifier,
 					_viewModel.Increase));
 
 			// The text field shows SelectedValue in engineering notation and is bound again

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using AppKit;
-using Velbebex.Common.Log;
 using Velbebex.Helpers.Extensions.Engineering;
-using Velbebex.Interop.CoreGraphics;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Cocoa;
 using Velbebex.MVVM.IoC;
@@ -12,7 +10,6 @@ using Velbebex.GarraRio;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Interfaces;
 using Velbebex.ViewModels.Timebase;
-using Velbebex.ViewModels.Timebase.EnumeratedViewModels;
 using Velbebex.Services.Themes;
 
 namespace SerialDecodingViews

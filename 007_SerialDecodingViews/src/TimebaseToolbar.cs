@@ -63,8 +63,8 @@ namespace SerialDecodingViews
 		{
 			base.IsEnabled = 20;
 			((ThemedView)this).IsEnabled = (nfloat)IndicatorStyle.CornerRadius;
-			NextButton.BezelStyle = NSBezelStyle.RegularSquare;
-			PreviousButton.BezelStyle = NSBezelStyle.RegularSquare;
+			AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+			OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 
 			_timebaseValue        = CreateTextField(AppFonts.SystemFontLarge, NSTextAlignment.Left, (ThemeArgs)ConstantTable.GetInt(73));
 
@@ -176,8 +176,8 @@ namespace SerialDecodingViews
 			_disposable.Add(_timebaseTitle.Localize("Toolbars.TimebaseLabel"));
 			_disposable.Add(_spectrumTitle.Localize("Spectrum.SpectrumLabel"));
 
-			_disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(PreviousButton, _viewModel.Previous));
-			_disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(NextButton, _viewModel.Next));
+			_disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(OffTitle, _viewModel.Previous));
+			_disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(AccessibilityIdentifier, _viewModel.Next));
 
 			// DisplayValue and Current both feed the same handler, which rewrites _timebaseValue.
 			// Whichever of them notifies last decides the text shown.

@@ -102,7 +102,7 @@ namespace SerialDecodingViews
 		{
 			// Keeps the grid tied to IsAvailable, so it is enabled only when the setting is
 			// available.
-			_compositeDisposable.Add((IDisposable)_comboBox.AttachPropertyUp(() => _comboBox.aa, _viewModel, () => _viewModel.IsAvailable));
+			_compositeDisposable.Add((IDisposable)_comboBox.AttachPropertyUp(() => _comboBox.IsActive, _viewModel, () => _viewModel.IsAvailable));
 
 			_compositeDisposable.Add(_textField.Localize(() => _textField.StringValue, _viewModel, new Expression<Func<object>>[] { () => _viewModel.CurrentTriggerType },
 				values => "\\{}" + Localizer.GetString(TriggerLocalisations.DirectionLabelConverter(_viewModel.CurrentTriggerType))));

@@ -64,11 +64,11 @@ namespace SerialDecodingViews
         private void BuildLayout()
         {
             IsEnabled = ConstantTable.a(24);
-            IsEnabled = (nfloat)IndicatorStyle.CornerRadius;
+            ((ThemedView)this).IsEnabled = (nfloat)IndicatorStyle.CornerRadius;
             TranslatesAutoresizingMaskIntoConstraints = ConstantTable.a(0) != 0;
 
-            e.BezelStyle = (NSBezelStyle)ConstantTable.a(1);
-            d.BezelStyle = (NSBezelStyle)ConstantTable.a(1);
+            AccessibilityIdentifier.BezelStyle = (NSBezelStyle)ConstantTable.a(1);
+            OffTitle.BezelStyle = (NSBezelStyle)ConstantTable.a(1);
 
             this.button = new NSButton()
             {
@@ -194,7 +194,7 @@ namespace SerialDecodingViews
                 this.FormatTriggerType));
 
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.Available, this.OnAvailableChanged));
-            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(e, viewModel.NextThreshold));
+            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(AccessibilityIdentifier, viewModel.NextThreshold));
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.Threshold2, this.OnThreshold2Changed));
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.Source, this.OnSourceChanged));
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.IsTriggerOn, this.OnTriggerOnChanged));
@@ -209,7 +209,7 @@ namespace SerialDecodingViews
                 this.FormatTriggerMode));
 
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.Direction, this.OnDirectionChanged));
-            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(d, viewModel.PreviousThreshold));
+            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(OffTitle, viewModel.PreviousThreshold));
 
             this.disposables.Add(CocoaLocalisationExtensions.Localize(
                 this.offsetLabel,

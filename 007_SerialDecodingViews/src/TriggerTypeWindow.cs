@@ -9,7 +9,7 @@ using Velbebex.Services.Themes;
 using Velbebex.ViewModels.Triggers;
 
 namespace SerialDecodingViews {
-	public class TriggerTypeWindow : NSWindow {
+	public partial class TriggerTypeWindow : NSWindow {
 		const NSWindowStyle STYLE = NSWindowStyle.Closable | NSWindowStyle.Titled | NSWindowStyle.DocModal;
 		
 		readonly CompositeDisposable _disposables;

@@ -16,7 +16,7 @@ namespace Velbebex.ViewModels.Timebase
         public TimebaseModel(StandInTimebase engine)
         {
             Engine = engine;
-            Choices = engine.TimesPerDivision.Select(Number).ToList();
+            Choices = engine.TimesPerDivision.Select(Seconds).ToList();
         }
 
         public StandInTimebase Engine { get; }
@@ -51,6 +51,11 @@ namespace Velbebex.ViewModels.Timebase
         public static EngineeringNumber Number(double value)
         {
             return new EngineeringNumber(value, EngineeringUnit.Empty);
+        }
+
+        public static EngineeringNumber Seconds(double value)
+        {
+            return new EngineeringNumber(value, EngineeringUnit.Seconds);
         }
     }
 }

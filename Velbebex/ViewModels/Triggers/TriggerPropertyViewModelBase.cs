@@ -30,12 +30,17 @@ namespace Velbebex.ViewModels.Triggers
             Invalidate();
         }
 
-        protected static EngineeringNumber Number(double value)
+        /// <summary>
+        /// The unit the setting's value is shown in.
+        /// </summary>
+        protected virtual EngineeringUnit Unit => EngineeringUnit.Empty;
+
+        protected EngineeringNumber Number(double value)
         {
-            return new EngineeringNumber(value, EngineeringUnit.Empty);
+            return new EngineeringNumber(value, Unit);
         }
 
-        protected static Range<EngineeringNumber> Limits(double min, double max)
+        protected Range<EngineeringNumber> Limits(double min, double max)
         {
             return new Range<EngineeringNumber>(Number(min), Number(max));
         }

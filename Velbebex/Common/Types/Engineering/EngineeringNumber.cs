@@ -22,7 +22,7 @@ namespace Velbebex.Common.Types.Engineering
 
         public EngineeringUnit Unit { get; }
 
-        public string Symbol => Unit == EngineeringUnit.Bytes ? "B" : "";
+        public string Symbol => Unit == EngineeringUnit.Bytes ? "B" : Unit == EngineeringUnit.Seconds ? "s" : Unit == EngineeringUnit.Volts ? "V" : "";
 
         /// <summary>
         /// Writes the value with the given number of significant digits (0 or less keeps every

@@ -5,5 +5,7 @@ namespace Velbebex.Common.Types.Engineering
         Empty,
         Bytes,
         KFactor,
+        Seconds,
+        Volts,
     }
 }

@@ -8,7 +8,7 @@ namespace Velbebex.Helpers.Extensions.Engineering
         /// The number as shown in the views, with its unit; trailing zeros of the fraction are
         /// dropped when trimZeros is set.
         /// </summary>
-        public static string ToResourceString(this EngineeringNumber number, int significantDigits, bool trimZeros)
+        public static string ToResourceString(this EngineeringNumber number, int significantDigits = 3, bool trimZeros = false)
         {
             return number.ToString(significantDigits, true, trimZeros);
         }

@@ -12,6 +12,6 @@ namespace Velbebex.ViewModels.Timebase.Options
         {
         }
 
-        public EngineeringNumber SampleInterval => TimebaseModel.Number(Model.Engine.SampleInterval);
+        public EngineeringNumber SampleInterval => TimebaseModel.Seconds(Model.Engine.SampleInterval);
     }
 }

@@ -23,6 +23,8 @@ namespace Velbebex.ViewModels.Triggers.Properties
             set => Model.PulseTime1 = Clamp(value, Range);
         }
 
+        protected override EngineeringUnit Unit => EngineeringUnit.Seconds;
+
         public Range<EngineeringNumber> Range => Limits(Model.Engine.MinTime, Model.Engine.MaxTime);
 
         public override bool IsAvailable => Model.HasPulseTimes;

@@ -23,6 +23,8 @@ namespace Velbebex.ViewModels.Triggers.Properties
             set => Model.Threshold1 = Clamp(value, Range);
         }
 
+        protected override EngineeringUnit Unit => EngineeringUnit.Volts;
+
         public Range<EngineeringNumber> Range => Limits(-Model.Engine.ThresholdLimit, Model.Engine.ThresholdLimit);
 
         /// <summary>

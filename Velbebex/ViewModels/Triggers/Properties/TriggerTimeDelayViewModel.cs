@@ -24,6 +24,8 @@ namespace Velbebex.ViewModels.Triggers.Properties
             set => Model.TimeDelay = Clamp(value, Range);
         }
 
+        protected override EngineeringUnit Unit => EngineeringUnit.Seconds;
+
         public Range<EngineeringNumber> Range => Limits(0, Model.Engine.MaxTime);
 
         public TriggerType TriggerType => Model.IsOn ? Model.Type : TriggerType.None;
