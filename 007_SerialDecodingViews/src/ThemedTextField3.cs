@@ -3,7 +3,6 @@ using AppKit;
 using CoreGraphics;
 using Foundation;
 using Velbebex.Services.Themes;
-using Velbebex.ViewModels.Helpers.Drawing;
 
 namespace SerialDecodingViews
 {

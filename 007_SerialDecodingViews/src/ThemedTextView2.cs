@@ -5,7 +5,6 @@ using Velbebex.MVVM;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.Themes;
-using Velbebex.ViewModels.Helpers.Drawing;
 
 namespace SerialDecodingViews
 {

@@ -1,6 +1,17 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Concurrency;
+using AppKit;
+using SerialDecodingViews;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.MVVM.ViewLocation;
+using Velbebex.Services.Themes;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.MoreTools;
+using Velbebex.ViewModels.MoreTools.OptionsPanel;
 using Velbebex.ViewModels.MoreTools.Toolbar;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Toolbars;
@@ -65,6 +76,42 @@ namespace Velbebex.Tests
 
             Assert.True(main.IsDisposed);
             Assert.True(main.ToolbarTray.IsDisposed);
+        }
+
+        [Fact]
+        public void MoreToolsPanelViewListsEveryToolAndItsButtonRunsTheTool()
+        {
+            var container = VelbebexIoC.Default;
+            container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
+            container.Register<Localizer>().Factory(type => new Localizer());
+            container.Register<ThemedCGImageIconProvider>();
+            var locator = new ViewLocator();
+            container.Register<IViewLocator>().Factory(type => locator);
+            // The tool item registrations of Bootstrapper.RegisterViewModels: XToolViewModel shows as XToolItem.
+            foreach (var viewModelType in typeof(AboutToolViewModel).Assembly.GetTypes().Where(t => t.Namespace == typeof(AboutToolViewModel).Namespace))
+            {
+                var viewType = typeof(AboutToolItem).Assembly.GetType("SerialDecodingViews." + viewModelType.Name.Replace("ToolViewModel", "ToolItem"));
+                typeof(IViewLocator).GetMethod("Register").MakeGenericMethod(viewModelType, viewType).Invoke(locator, null);
+            }
+            var main = new MainWindowViewModel();
+
+            var view = new MoreToolsOptionsPanelView((MoreToolsOptionsPanelViewModel)OpenMoreTools(main));
+            var items = Descendants<MoreToolsItemView>(view).ToList();
+            Descendants<ThemedButton3>(items[23]).Single(b => b.Superview is InfoButtonView).RaiseClicked();
+
+            Assert.Equal(27, items.Count);
+            Assert.IsType<SettingsOptionPanelViewModel>(main.OptionsPanel.CurrentOption);
+        }
+
+        private static IEnumerable<T> Descendants<T>(NSView view)
+        {
+            foreach (var child in view.Subviews)
+            {
+                if (child is T match)
+                    yield return match;
+                foreach (var inner in Descendants<T>(child))
+                    yield return inner;
+            }
         }
 
         private static object OpenMoreTools(MainWindowViewModel main)

@@ -11,6 +11,12 @@ namespace AppKit
 		{
 		}
 
+		/// <summary>Marks the whole view to be drawn again.</summary>
+		public void SetNeedsDisplay ()
+		{
+			NeedsDisplay = true;
+		}
+
 		public virtual void SetContentHuggingPriorityForOrientation (float priority, NSLayoutConstraintOrientation orientation)
 		{
 			huggingPriorities[orientation] = priority;

@@ -1,0 +1,10 @@
+// Stand-in for the macOS framework type AppKit.NSTableView, headless: the spacing between cells is held, nothing is laid out.
+using CoreGraphics;
+
+namespace AppKit
+{
+	public partial class NSTableView
+	{
+		public virtual CGSize IntercellSpacing { get; set; } = new CGSize (3, 2);
+	}
+}
