@@ -13,7 +13,7 @@ using Velbebex.ViewModels.Dialogs;
 
 namespace SerialDecodingViews
 {
-	public class AboutWindow : NSWindow
+	public partial class AboutWindow : NSWindow
 	{
 		private static readonly Localizer Localizer = VelbebexIoC.Default.Resolve<Localizer>();
 

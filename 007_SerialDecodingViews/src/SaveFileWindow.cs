@@ -18,7 +18,7 @@ namespace SerialDecodingViews
     /// SaveFileProcessViewModel. Everything that needs releasing goes into one CompositeDisposable,
     /// which Dispose empties.
     /// </summary>
-    public class SaveFileWindow : NSWindow
+    public partial class SaveFileWindow : NSWindow
     {
         private ThemedTextField2 requiredForUploadLabel;
 

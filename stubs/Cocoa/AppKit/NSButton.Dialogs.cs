@@ -4,5 +4,7 @@ namespace AppKit
 	public partial class NSButton
 	{
 		public virtual bool Transparent { get; set; }
+
+		public virtual NSImageScale ImageScaling { get; set; }
 	}
 }

@@ -30,6 +30,12 @@ namespace AppKit
 			childWin.ParentWindow = this;
 		}
 
+		/// <summary>No key equivalent is handled unless a window says so.</summary>
+		public virtual bool PerformKeyEquivalent (NSEvent theEvent)
+		{
+			return false;
+		}
+
 		public virtual void RemoveChildWindow (NSWindow childWin)
 		{
 			lock (childWindows)

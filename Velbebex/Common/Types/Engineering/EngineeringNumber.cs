@@ -7,7 +7,7 @@ namespace Velbebex.Common.Types.Engineering
     /// A value with its unit, written with an SI prefix whose exponent is a multiple of three
     /// (1500 is "1.50 k").
     /// </summary>
-    public class EngineeringNumber : IEquatable<EngineeringNumber>
+    public partial class EngineeringNumber : IEquatable<EngineeringNumber>
     {
         internal static readonly string[] Prefixes = { "f", "p", "n", "µ", "m", "", "k", "M", "G", "T" };
         internal const int UnitPrefixIndex = 5;
