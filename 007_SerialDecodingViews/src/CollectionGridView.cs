@@ -29,7 +29,7 @@ namespace SerialDecodingViews
 		private readonly T viewModel;
 		private readonly PropertyInfo stringPropertyInfo;
 		private readonly PropertyInfo newPropertyInfo;
-		protected readonly ISynchronizer synchronizer;
+		protected readonly ISynchronizer synchronizer = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<ISynchronizer>();
 		private readonly CompositeDisposable subscriptions = new CompositeDisposable();
 		private readonly BindingMode layout;
 		private readonly BindingMode orientation;

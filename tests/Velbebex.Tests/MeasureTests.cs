@@ -1,4 +1,10 @@
 using System.Linq;
+using System.Reactive.Concurrency;
+using SerialDecodingViews;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.ViewModels.Spectrum.Options;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.DockedPanel;
@@ -17,6 +23,30 @@ namespace Velbebex.Tests
     [Collection("Host")]
     public class MeasureTests
     {
+        public MeasureTests()
+        {
+            var container = VelbebexIoC.Default;
+            if (!container.IsRegistered<ISynchronizer>())
+                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
+            if (!container.IsRegistered<Localizer>())
+                container.Register<Localizer>().Factory(type => new Localizer());
+            if (!container.IsRegistered<ContextHelpIconProvider>())
+                container.Register<ContextHelpIconProvider>().PreCreateInstance();
+        }
+
+        [Fact]
+        public void SpectrumDisplayModeViewSelectsTheViewModelsChoice()
+        {
+            var axis = new SpectrumAxisConfigViewModel();
+            var view = new SpectrumYAxisDisplayModeView(axis.SpectrumYAxisDisplayModeOptionVm);
+            var cells = view.Subviews.OfType<CollectionGridView<SpectrumYAxisDisplayModeOptionViewModel>>().Single().Subviews.OfType<ThemedButton2>().ToArray();
+
+            Assert.Equal(new[] { "Magnitude", "Average", "PeakHold" }, cells.Select(c => c.ResourceKey));
+            Assert.True(cells[0].IsSelected);
+            axis.SpectrumYAxisDisplayModeOptionVm.CurrentDisplayMode = "PeakHold";
+            Assert.True(cells[2].IsSelected && !cells[0].IsSelected);
+        }
+
         private static T OpenTool<T>(MainWindowViewModel main, string name) where T : ViewModelBase
         {
             main.ToolbarTray.Toolbars.OfType<MoreToolsToolbarViewModel>().Single().ShowPanel.Execute(null);
