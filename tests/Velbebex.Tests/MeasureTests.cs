@@ -5,7 +5,9 @@ using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.ViewModels.Spectrum.Options;
+using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Engineering;
+using Velbebex.Common.Types.Mouse;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.DockedPanel;
 using Velbebex.ViewModels.Graph;
@@ -115,12 +117,12 @@ namespace Velbebex.Tests
         {
             var main = new MainWindowViewModel();
             var panel = OpenTool<RulersOptionsPanelViewModel>(main, "Rulers");
-            main.Rulers.TimeRuler.First = N(0.001);
+            main.Graph.RulersMeasurementViewModel.TimeRuler.First = N(0.001);
 
-            Assert.True(main.Rulers.IsAnyActive);
+            Assert.True(main.Graph.RulersMeasurementViewModel.IsAnyActive);
             panel.RulersHideShowAllViewModel.HideAll.Execute(null);
             Assert.True(panel.RulersHideShowAllViewModel.RulersAllHidden);
-            Assert.False(main.Rulers.IsAnyActive);
+            Assert.False(main.Graph.RulersMeasurementViewModel.IsAnyActive);
             panel.RulersHideShowAllViewModel.ShowAll.Execute(null);
             Assert.True(panel.RulersHideShowAllViewModel.RulersAnyVisible);
         }
@@ -186,6 +188,45 @@ namespace Velbebex.Tests
             Assert.Equal(8, axis.SpectrumNumberOfDecadesOptionVm.DecadesNumber);
             axis.SpectrumYAxisDisplayModeOptionVm.CurrentDisplayMode = "PeakHold";
             Assert.Equal("PeakHold", axis.SpectrumYAxisDisplayModeOptionVm.CurrentDisplayMode);
+        }
+
+        [Fact]
+        public void GraphZoomStepsAndUndoesAndDoubleClicksPlaceTimeRulers()
+        {
+            var graph = new MainWindowViewModel().Graph;
+            var zoom = graph.ZoomOverviewViewModel;
+            var ruler = graph.RulersMeasurementViewModel.TimeRuler;
+            graph.Size = new Size(1000, 500);
+
+            zoom.ZoomInX.Execute(null);
+            graph.WheelScrollEvent.Execute(new MouseInput(new Point(0, 0), MouseButtons.None, 1));
+            Assert.Equal(5, zoom.ZoomX.Value);
+            zoom.UndoZoom.Execute(null);
+            Assert.Equal(2, zoom.ZoomX.Value);
+            zoom.ZoomOutFull.Execute(null);
+            graph.MouseDoubleClick.Execute(new MouseInput(new Point(0, 10), MouseButtons.Left | MouseButtons.Down, 0));
+            graph.MouseDoubleClick.Execute(new MouseInput(new Point(500, 10), MouseButtons.Left | MouseButtons.Down, 0));
+            Assert.Equal(ruler.Range.Max.Value / 2, ruler.Second.Value);
+            Assert.True(graph.RulersMeasurementViewModel.FrequencyRulerViewModel.AreBothActive);
+        }
+
+        [Fact]
+        public void MarqueeDragZoomsOnTheSpanAndPointerPressShowsTime()
+        {
+            var graph = new MainWindowViewModel().Graph;
+            graph.Size = new Size(1000, 500);
+            graph.MouseEvent.Execute(new MouseInput(new Point(250, 10), MouseButtons.Left | MouseButtons.Down, 0));
+            Assert.True(graph.ClickInfoVisibility);
+            Assert.Equal(graph.TimeAt(250).ToString(), graph.TooltipMsg);
+            graph.MouseEvent.Execute(new MouseInput(new Point(250, 10), MouseButtons.Leave, 0));
+            Assert.False(graph.ClickInfoVisibility);
+
+            graph.ZoomOverviewViewModel.ZoomMarquee.Execute(null);
+            graph.MouseEvent.Execute(new MouseInput(new Point(100, 10), MouseButtons.Left | MouseButtons.Down, 0));
+            Assert.True(graph.IsToolInProgress);
+            graph.MouseEvent.Execute(new MouseInput(new Point(350, 10), MouseButtons.Left | MouseButtons.Up, 0));
+            Assert.Equal(4, graph.ZoomOverviewViewModel.ZoomX.Value);
+            Assert.Equal(Velbebex.Interfaces.Drawing.Cursors.Zoom, graph.Cursor);
         }
     }
 }

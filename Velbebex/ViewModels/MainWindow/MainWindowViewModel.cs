@@ -61,10 +61,10 @@ namespace Velbebex.ViewModels.MainWindow
                 DockedPanelViewModel.CurrentOption = measurementGrid.Measurements.Count > 0 ? measurementDockedPanel : null;
             var timebase = new StandInTimebase();
             var signalLimit = channels.Max(c => c.Ranges.Max());
-            Rulers = new RulersMeasurementViewModel(
-                new Range<EngineeringNumber>(new EngineeringNumber(0, EngineeringUnit.Empty), new EngineeringNumber(timebase.TimesPerDivision.Max() * StandInTimebase.Divisions, EngineeringUnit.Empty)),
-                new Range<EngineeringNumber>(new EngineeringNumber(-signalLimit, EngineeringUnit.Empty), new EngineeringNumber(signalLimit, EngineeringUnit.Empty)));
-            var rulersPanel = new RulersOptionsPanelViewModel(Rulers);
+            Graph = new GraphViewModel(new RulersMeasurementViewModel(
+                new Range<EngineeringNumber>(new EngineeringNumber(0, EngineeringUnit.Seconds), new EngineeringNumber(timebase.TimesPerDivision.Max() * StandInTimebase.Divisions, EngineeringUnit.Seconds)),
+                new Range<EngineeringNumber>(new EngineeringNumber(-signalLimit, EngineeringUnit.Volts), new EngineeringNumber(signalLimit, EngineeringUnit.Volts))));
+            var rulersPanel = new RulersOptionsPanelViewModel(Graph.RulersMeasurementViewModel);
 
             // A tool whose press action is null opens what a later part brings in.
             var tools = new[]
@@ -148,9 +148,9 @@ namespace Velbebex.ViewModels.MainWindow
         public UtilityViewportGridViewModel UtilityViewportGridViewModel { get; }
 
         /// <summary>
-        /// The rulers of the graph, shown or hidden from the rulers options.
+        /// The graph canvas with its rulers, shown or hidden from the rulers options, and its zoom.
         /// </summary>
-        public RulersMeasurementViewModel Rulers { get; }
+        public GraphViewModel Graph { get; }
 
         /// <summary>
         /// Whether the window is zoomed; null until the window says.
@@ -230,7 +230,8 @@ namespace Velbebex.ViewModels.MainWindow
                 DockedPanelViewModel.Dispose();
                 UtilityViewportGridViewModel.Dispose();
                 measurementGrid.Dispose();
-                Rulers.Dispose();
+                Graph.RulersMeasurementViewModel.Dispose();
+                Graph.Dispose();
             }
             base.Dispose(disposing);
         }
