@@ -175,6 +175,76 @@ namespace Velbebex.Tests
             Assert.False(window.IsVisible);
         }
 
+        [Fact]
+        public void AboutBoxUpdateCheckWithoutNewerVersionDisablesButton()
+        {
+            var viewModel = new AboutBoxViewModel(new Velbebex.GarraRio.Dialogs.AboutBoxModel());
+            var window = new AboutWindow(viewModel);
+
+            Button(window, "CommonTerms.CheckForUpdates").RaiseClicked();
+
+            Assert.False(viewModel.CheckForUpdatesButtonEnabled);
+            Assert.False(Button(window, "CommonTerms.CheckForUpdates").Enabled);
+            Assert.Null(dialogs.Shown);
+        }
+
+        [Fact]
+        public void UpdateDialogYesAcceptsAndCloses()
+        {
+            int accepted = 0;
+            var viewModel = new UpdateDialogViewModel("1.0", "2.0", "notes", () => accepted++);
+            var window = new UpdateDialogWindow(viewModel);
+            window.MakeKeyAndOrderFront(null);
+
+            Button(window, "CommonTerms.Yes").RaiseClicked();
+
+            Assert.Equal(1, accepted);
+            Assert.True(viewModel.HasFinished);
+            Assert.False(window.IsVisible);
+        }
+
+        [Fact]
+        public void CancellingProgressRunsCancelOnceAndFinishes()
+        {
+            int cancelled = 0;
+            var viewModel = new ProgressViewModel("Title", "Message", () => cancelled++);
+            var window = new ProgressDialog(viewModel);
+            window.MakeKeyAndOrderFront(null);
+
+            Button(window, "CommonTerms.Cancel").RaiseClicked();
+            window.PerformClose(null);
+
+            Assert.Equal(1, cancelled);
+            Assert.True(viewModel.HasFinished);
+            Assert.False(window.IsVisible);
+        }
+
+        [Fact]
+        public void PrintMakesOnePageOfThePaperSizeOnceFooterIsSet()
+        {
+            var viewModel = new Velbebex.ViewModels.Dialogs.Printing.PrintCallerViewModel(VelbebexIoC.Default.Resolve<ISynchronizer>(), "S1", "V1");
+            viewModel.PageSize = new Velbebex.Common.Types.Drawing.SizeF(842, 595);
+
+            viewModel.SetHeader.Execute(null);
+            Assert.Empty(viewModel.PrintOut);
+            viewModel.SetFooter.Execute(null);
+
+            var page = Assert.Single(viewModel.PrintOut);
+            Assert.Equal(viewModel.PageSize, page.PageBounds);
+            Assert.Equal(842 * 595 * 4, page.Graph.GetPixelData().Length);
+        }
+
+        [Fact]
+        public void MeasurementSystemSelectsExactlyOne()
+        {
+            var viewModel = new Velbebex.ViewModels.Settings.SettingsMeasurementSystemViewModel();
+
+            viewModel.SelectImperialCommand.Execute(null);
+
+            Assert.True(viewModel.ImperialModeSelected);
+            Assert.False(viewModel.DefaultModeSelected || viewModel.MetricModeSelected);
+        }
+
         private static ThemedButton3 Button(NSWindow window, string title)
         {
             return Views(window.ContentView).OfType<ThemedButton3>().Single(b => b.Title == title);

@@ -1,0 +1,14 @@
+// Stand-in for the macOS framework type AppKit.NSText, headless: the members the dialogs call.
+namespace AppKit
+{
+	public partial class NSText
+	{
+		public virtual NSTextAlignment Alignment { get; set; }
+
+		public virtual bool RichText { get; set; } = true;
+
+		public virtual bool UsesFontPanel { get; set; }
+
+		public virtual NSFont Font { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the macOS framework type CoreGraphics.CGColorSpace, headless: the sRGB space the dialogs ask for.
+namespace CoreGraphics
+{
+	public partial class CGColorSpace
+	{
+		public static CGColorSpace CreateSrgb ()
+		{
+			return new CGColorSpace ();
+		}
+	}
+}
