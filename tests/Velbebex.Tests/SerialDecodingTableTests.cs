@@ -1,6 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
 using Velbebex.GarraRio.Reactive.SerialDecoding.Table;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.DialogService;
+using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.Dialogs.File;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.SerialDecoding.Table;
 using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter;
@@ -9,8 +14,43 @@ using Xunit;
 namespace Velbebex.Tests
 {
     [Collection("Host")]
-    public class SerialDecodingTableTests
+    public class SerialDecodingTableTests : IDisposable
     {
+        private readonly string path = Path.GetTempFileName();
+
+        public void Dispose()
+        {
+            VelbebexIoC.Default.UnRegister<IDialogService>();
+            File.Delete(path);
+        }
+
+        /// <summary>
+        /// The file dialogs the commands open choose the test's file.
+        /// </summary>
+        private void ChooseFileInDialogs()
+        {
+            VelbebexIoC.Default.Register<IDialogService>().Factory(type => new ChoosingDialogs(path));
+        }
+
+        private class ChoosingDialogs : IDialogService
+        {
+            private readonly string path;
+
+            public ChoosingDialogs(string path) => this.path = path;
+
+            public void Show(ViewModelBase viewModel) => ShowModal(viewModel);
+
+            public Result ShowModal(ViewModelBase viewModel)
+            {
+                if (viewModel is FileDialogViewModelBase file)
+                {
+                    file.FilePath = path;
+                    file.Execute.Execute(null);
+                }
+                return Result.OK;
+            }
+        }
+
         private static SerialDecodingTableViewModel AddDecoder()
         {
             var main = new MainWindowViewModel();
@@ -39,11 +79,11 @@ namespace Velbebex.Tests
         public void FieldsShowOrHideTheirColumnsAndExportWritesTheShownOnes()
         {
             var table = AddDecoder();
-            var path = Path.GetTempFileName();
+            ChooseFileInDialogs();
 
             foreach (var field in table.SerialDecodingFieldsViewModel.Fields.Where(f => f.Name != "Data"))
                 field.ToggleEnabled.Execute(null);
-            table.ExportDataViewModel.ExportTo(path);
+            table.ExportDataViewModel.ExportCommand.Execute(null);
 
             Assert.False(table.Columns[0].Enabled);
             Assert.Equal(new[] { "Data", "0x47", "0x61" }, File.ReadAllLines(path).Take(3));
@@ -122,13 +162,14 @@ namespace Velbebex.Tests
         {
             var table = AddDecoder();
             var lookup = table.SerialDecodingLookupViewModel;
-            var path = Path.GetTempFileName();
             var data = Column(table, "Data");
+            ChooseFileInDialogs();
 
-            lookup.CreateTemplateAt(path);
+            lookup.CreateTemplate.Execute(null);
             Assert.Equal(6, File.ReadAllLines(path).Length);
             File.WriteAllLines(path, new[] { "0x47,G", "0x61,a" });
-            Assert.True(lookup.LoadTemplateFrom(path));
+            lookup.LoadTemplate.Execute(null);
+            Assert.True(lookup.LookupItemToggle.IsTemplateLoaded);
             Assert.Equal(new[] { "G", "a", "0x72" }, table.Rows.Take(3).Select(r => r.Cells[data]));
 
             lookup.LookupItemToggle.ToggleEnabled.Execute(null);

@@ -1,12 +1,17 @@
 using System.IO;
 using System.Linq;
+using System.Windows.Input;
+using Velbebex.Common.Types.File;
 using Velbebex.MVVM.Base;
+using Velbebex.MVVM.DialogService;
+using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.Dialogs.File;
 
 namespace Velbebex.ViewModels.SerialDecoding.Table.Controls
 {
     /// <summary>
     /// Exports the table as shown: the shown columns of the shown rows, comma separated, under a
-    /// line of column names.
+    /// line of column names, to the file the export dialog is given.
     /// </summary>
     public class SerialDecodingExportDataViewModel : ViewModelBase
     {
@@ -15,7 +20,10 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls
         public SerialDecodingExportDataViewModel(SerialDecodingTableViewModel table)
         {
             this.table = table;
+            ExportCommand = new ActionCommand(() => VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new ExportFileDialogViewModel(ExportTo, SaveFilters.All, null)));
         }
+
+        public ICommand ExportCommand { get; }
 
         public bool ExportTo(string path)
         {

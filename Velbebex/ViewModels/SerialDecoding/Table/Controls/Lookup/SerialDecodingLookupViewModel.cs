@@ -3,14 +3,19 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Windows.Input;
 using Velbebex.MVVM.Base;
+using Velbebex.MVVM.DialogService;
+using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.Dialogs.File;
 
 namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Lookup
 {
     /// <summary>
     /// Data to text: a template gives a text for each data byte, and the table shows the text in
     /// place of the byte while the template is on. A template file has one line a byte: the byte
-    /// in hex, a comma, the text.
+    /// in hex, a comma, the text. Templates are loaded from and created at the files their dialogs
+    /// are given.
     /// </summary>
     public class SerialDecodingLookupViewModel : ViewModelBase
     {
@@ -21,6 +26,8 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Lookup
         public SerialDecodingLookupViewModel(SerialDecodingTableViewModel table)
         {
             this.table = table;
+            LoadTemplate = new ActionCommand(() => VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new OpenTemplateFileDialogViewModel(LoadTemplateFrom)));
+            CreateTemplate = new ActionCommand(() => VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveDialogViewModel(CreateTemplateAt)));
             toggleChanges = LookupItemToggle.WhenPropertyChanged.Subscribe(name =>
             {
                 if (name == nameof(SerialDecodingLookupItemViewModel.Enabled))
@@ -29,6 +36,10 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Lookup
         }
 
         public SerialDecodingLookupItemViewModel LookupItemToggle { get; } = new SerialDecodingLookupItemViewModel();
+
+        public ICommand LoadTemplate { get; }
+
+        public ICommand CreateTemplate { get; }
 
         /// <summary>
         /// The text for a byte, or null while no template is on or the template has none for it.
