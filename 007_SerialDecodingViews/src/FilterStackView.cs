@@ -3,7 +3,6 @@ namespace SerialDecodingViews
     using System;
     using System.Collections.Specialized;
     using AppKit;
-    using Velbebex.MVVM.Cocoa.Interfaces;
     using Velbebex.MVVM.IoC;
     using Velbebex.MVVM.ViewLocation;
     using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter;

@@ -103,8 +103,8 @@ namespace SerialDecodingViews
             // subview of this row.
             deleteButton = new DeleteButton(button, true, new CGSize(ConstantTable.GetSingle(8), ConstantTable.GetSingle(19)))
             {
-                IsHighlighted = false,
-                Spacing = ConstantTable.GetInt32(24)
+                Offset = false,
+                IsEnabled = ConstantTable.GetInt32(24)
             };
             subscriptions.Add(deleteButton);
             // The delete action comes through the LabelText event.

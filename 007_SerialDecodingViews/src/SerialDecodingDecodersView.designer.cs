@@ -29,7 +29,7 @@ namespace SerialDecodingViews
 			AddSubview(decodersTableView);
 			AddConstraints(new[]
 			{
-				AppKit.NSLayoutConstraint.Create(this, AppKit.NSLayoutAttribute.Width, AppKit.NSLayoutRelation.Equal, (System.nfloat)1, (System.nfloat)ViewSizes.DefaultSize.Width),
+				AppKit.NSLayoutConstraint.Create(this, AppKit.NSLayoutAttribute.Width, AppKit.NSLayoutRelation.Equal, (nfloat)1, (nfloat)ViewSizes.DefaultSize.Width),
 				AppKit.NSLayoutConstraint.Create(decodersTableView, AppKit.NSLayoutAttribute.Left, AppKit.NSLayoutRelation.Equal, this, AppKit.NSLayoutAttribute.Left, 1, SpacingMetrics.TrailingInset),
 				AppKit.NSLayoutConstraint.Create(decodersTableView, AppKit.NSLayoutAttribute.Right, AppKit.NSLayoutRelation.Equal, this, AppKit.NSLayoutAttribute.Right, 1, SpacingMetrics.LeadingInset),
 				AppKit.NSLayoutConstraint.Create(decodersTableView, AppKit.NSLayoutAttribute.Top, AppKit.NSLayoutRelation.Equal, this, AppKit.NSLayoutAttribute.Top, 1, 0),

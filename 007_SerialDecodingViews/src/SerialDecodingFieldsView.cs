@@ -5,7 +5,6 @@ using AppKit;
 using Foundation;
 using CoreGraphics;
 using ObjCRuntime;
-using Velbebex.Helpers.ObjC;
 using Velbebex.MVVM.Cocoa;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;

@@ -5,7 +5,6 @@ using Foundation;
 using Velbebex.Helpers;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Cocoa;
-using Velbebex.Services.Localisation;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Display;
 
