@@ -99,14 +99,25 @@ namespace Velbebex.GarraRio
         }
 
         /// <summary>
-        /// A waveform loaded from a saved file, named after it; null when there is no such file.
-        /// The stand-in engine reads no samples from it.
+        /// A waveform loaded from a file the stand-in engine saved, named after the file; null
+        /// when there is no such file.
         /// </summary>
         public static StoredWaveform FromFile(string path)
         {
             if (!System.IO.File.Exists(path))
                 return null;
-            return new StoredWaveform(System.IO.Path.GetFileNameWithoutExtension(path), new double[0]);
+            var samples = System.IO.File.ReadLines(path)
+                .Select(line => double.TryParse(line, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var sample) ? sample : double.NaN)
+                .ToArray();
+            return new StoredWaveform(System.IO.Path.GetFileNameWithoutExtension(path), samples);
+        }
+
+        /// <summary>
+        /// Saves the samples to the file, one a line, as the stand-in engine keeps waveforms.
+        /// </summary>
+        public void Save(string path)
+        {
+            System.IO.File.WriteAllLines(path, Samples.Select(sample => sample.ToString(System.Globalization.CultureInfo.InvariantCulture)));
         }
     }
 }

@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using Velbebex.ViewModels.MoreTools.Toolbar;
+using Velbebex.ViewModels.ReferenceWaveforms;
 using Velbebex.ViewModels.DigitalChannels;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
@@ -82,6 +85,52 @@ namespace Velbebex.Tests
             d5.TogglePinViewModel.ToggleIncluded.Execute(null);
             Assert.Equal(4, pins.ExcludedPinViewModels.IndexOf(d5));
             Assert.False(d5.TogglePinViewModel.Included);
+        }
+
+        [Fact]
+        public void ReferenceWaveformToolAddsFromChannelAndFile()
+        {
+            var main = new MainWindowViewModel();
+            var panel = (ReferenceWaveformOptionsPanelViewModel)PressTool(main, "ReferenceWaveforms");
+            var add = panel.ReferenceWaveformViewModel.AddSectionViewModel.AddButtons;
+            var file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { "0.5", "1.5" });
+
+            add[0].CreateReferenceWaveform.Execute(null);
+            Assert.True(((ReferenceWaveformAddFileButtonViewModel)add.Last()).AddFromFile(file));
+
+            Assert.Equal(new[] { "A", Path.GetFileNameWithoutExtension(file) }, main.PropertiesSheet.ReferenceWaveformList.Select(r => r.VirtualChannelGroupViewModel.VirtualChannelName));
+            Assert.False(((ReferenceWaveformAddFileButtonViewModel)add.Last()).AddFromFile(file + ".missing"));
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void ManagedReferenceKeepsNamesApartAndRemovesChosen()
+        {
+            var main = new MainWindowViewModel();
+            var panel = (ReferenceWaveformOptionsPanelViewModel)PressTool(main, "ReferenceWaveforms");
+            var manage = panel.ReferenceWaveformViewModel.ManageSectionViewModel;
+            var fromA = panel.ReferenceWaveformViewModel.AddSectionViewModel.AddButtons[0].CreateReferenceWaveform;
+            fromA.Execute(null);
+            fromA.Execute(null);
+            var properties = manage.ReferenceWaveformPropertiesVm;
+            Assert.Equal("A 2", properties.ChannelName);
+
+            properties.ChannelName = "A";
+            Assert.False(properties.IsChannelNameValid);
+            Assert.Equal("A 2", main.PropertiesSheet.ReferenceWaveformList[1].Name);
+
+            manage.ReferenceWaveformChoices[0].Select.Execute(null);
+            manage.RemoveCommand.Execute(null);
+            Assert.Equal("A 2", Assert.Single(main.PropertiesSheet.ReferenceWaveformList).Name);
+            Assert.True(manage.ReferenceWaveformChoices[0].IsSelected);
+        }
+
+        private static object PressTool(MainWindowViewModel main, string name)
+        {
+            main.ToolbarTray.Toolbars.OfType<MoreToolsToolbarViewModel>().Single().ShowPanel.Execute(null);
+            ((MoreToolsOptionsPanelViewModel)main.OptionsPanel.CurrentOption).Items.Single(i => i.Tool.Name == name).PressButton.Execute(null);
+            return main.OptionsPanel.CurrentOption;
         }
     }
 }

@@ -86,7 +86,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("Notes", null, t => new NotesToolbarViewModel(t), t => new NotesToolViewModel(t), t => new NotesToolsPanelViewModel(t)),
                 Tool("OpenFile", OpenFile, t => new OpenDialogToolbarViewModel(t), t => new OpenFileToolViewModel(t), t => new OpenFileToolsPanelViewModel(t)),
                 Tool("Print", null, t => new PrintToolbarViewModel(t), t => new PrintToolViewModel(t), t => new PrintToolsPanelViewModel(t)),
-                Tool("ReferenceWaveforms", null, t => new ReferenceWaveformToolbarViewModel(t), t => new ReferenceWaveformsToolViewModel(t), t => new ReferenceWaveformsToolsPanelViewModel(t)),
+                Tool("ReferenceWaveforms", () => OptionsPanel.Show(PropertiesSheet.ReferenceWaveformOptionsPanelViewModel), t => new ReferenceWaveformToolbarViewModel(t), t => new ReferenceWaveformsToolViewModel(t), t => new ReferenceWaveformsToolsPanelViewModel(t)),
                 Tool("ResetConfiguration", null, t => new ResetConfigurationToolbarViewModel(t), t => new ResetConfigurationToolViewModel(t), t => new ResetConfigurationToolsPanelViewModel(t)),
                 Tool("Rulers", () => OptionsPanel.Show(rulersPanel), t => new RulersToolbarViewModel(t), t => new RulersToolViewModel(t), t => new RulersToolsPanelViewModel(t)),
                 Tool("SaveFile", SaveFile, t => new SaveDialogToolbarViewModel(t), t => new SaveFileToolViewModel(t), t => new SaveFileToolsPanelViewModel(t)),

@@ -6,6 +6,7 @@ using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.DigitalChannels;
 using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.ReferenceWaveforms;
 using Velbebex.ViewModels.SerialDecoding;
 using Velbebex.ViewModels.SignalGenerator;
 using Velbebex.ViewModels.Toolbars;
@@ -29,6 +30,9 @@ namespace Velbebex.ViewModels.MainWindow
             var ports = DigitalPort.CreateDevicePorts();
             var createDigitalGroup = new CreateDigitalGroupViewModel(DigitalGroupsList, ports.SelectMany(port => port.Pins).ToArray(), optionsPanel.Show);
             DigitalPortsList = new SynchronizedCollection<DigitalPortGroupViewModel>(ports.Select(port => new DigitalPortGroupViewModel(port, createDigitalGroup, optionsPanel.Show)));
+            var references = new ReferenceWaveformListViewModel(() => optionsPanel.Show(ReferenceWaveformOptionsPanelViewModel));
+            ReferenceWaveformList = references.Items;
+            ReferenceWaveformOptionsPanelViewModel = new ReferenceWaveformOptionsPanelViewModel(ChannelList, references);
         }
 
         public ToolsPanelViewModel ToolsPanelViewModel { get; }
@@ -55,6 +59,16 @@ namespace Velbebex.ViewModels.MainWindow
 
         public ISynchronizedCollection<DigitalGroupViewModel> DigitalGroupsList { get; }
 
+        /// <summary>
+        /// The reference waveforms made, each shown as its group.
+        /// </summary>
+        public ISynchronizedCollection<ReferenceWaveformOptionsViewModel> ReferenceWaveformList { get; }
+
+        /// <summary>
+        /// The panel the Reference Waveforms tool and each reference waveform's row open.
+        /// </summary>
+        public ReferenceWaveformOptionsPanelViewModel ReferenceWaveformOptionsPanelViewModel { get; }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
@@ -63,6 +77,7 @@ namespace Velbebex.ViewModels.MainWindow
                 foreach (var channel in ChannelList)
                     channel.Dispose();
                 SignalGeneratorGroupViewModel.Dispose();
+                ReferenceWaveformOptionsPanelViewModel.Dispose();
                 foreach (var port in DigitalPortsList)
                     port.Dispose();
             }
