@@ -120,4 +120,45 @@ namespace Velbebex.GarraRio
             System.IO.File.WriteAllLines(path, Samples.Select(sample => sample.ToString(System.Globalization.CultureInfo.InvariantCulture)));
         }
     }
+
+    /// <summary>
+    /// The engine's maths channel formulas: the operators and functions a formula may use, and
+    /// what the engine makes of a formula.
+    /// </summary>
+    public static class MathsFormula
+    {
+        public static readonly string[] Operators = { "+", "-", "*", "/", "^", "(", ")" };
+
+        public static readonly string[] Functions = { "sqrt", "abs", "log", "exp", "sin", "cos" };
+
+        /// <summary>
+        /// A formula is taken when it is not blank and its brackets pair up.
+        /// </summary>
+        public static bool IsValid(string formula)
+        {
+            if (string.IsNullOrWhiteSpace(formula))
+                return false;
+            var depth = 0;
+            foreach (var c in formula)
+            {
+                if (c == '(')
+                    depth++;
+                else if (c == ')' && --depth < 0)
+                    return false;
+            }
+            return depth == 0;
+        }
+
+        /// <summary>
+        /// The unit the engine guesses for a formula's result: the stand-in's inputs are all in
+        /// volts.
+        /// </summary>
+        public static string BestGuessUnit(string formula) => "V";
+
+        /// <summary>
+        /// The range the engine guesses for a formula's result: the stand-in guesses the widest
+        /// input range either way.
+        /// </summary>
+        public static double BestGuessRangeMax(string formula) => 20;
+    }
 }

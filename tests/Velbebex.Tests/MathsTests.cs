@@ -3,6 +3,8 @@ using System.Linq;
 using Velbebex.ViewModels.MoreTools.Toolbar;
 using Velbebex.ViewModels.ReferenceWaveforms;
 using Velbebex.ViewModels.DigitalChannels;
+using Velbebex.ViewModels.MathsChannels;
+using Velbebex.ViewModels.MathsChannels.ValidatingTabs;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Xunit;
@@ -124,6 +126,56 @@ namespace Velbebex.Tests
             manage.RemoveCommand.Execute(null);
             Assert.Equal("A 2", Assert.Single(main.PropertiesSheet.ReferenceWaveformList).Name);
             Assert.True(manage.ReferenceWaveformChoices[0].IsSelected);
+        }
+
+        [Fact]
+        public void MathChannelsToolCreatesChannelThroughEditor()
+        {
+            var main = new MainWindowViewModel();
+            var collections = ((MathLibraryOptionsPanelViewModel)PressTool(main, "MathChannels")).MathChannelCollectionsViewModel;
+            var editor = CreateChannel(collections, "M1");
+
+            editor.NextCommand.Execute(null);
+            editor.FinishCommand.Execute(null);
+
+            var channel = Assert.Single(main.PropertiesSheet.MathsChannelList);
+            Assert.Equal("sqrt(A)", channel.Formula);
+            Assert.Equal("M1", channel.VirtualChannelGroupViewModel.VirtualChannelName);
+            Assert.True(Assert.Single(collections.LoadedMathChannels).Active);
+            Assert.Null(collections.Editor);
+
+            collections.DeleteMathChannelCommand.Execute(null);
+            Assert.Empty(main.PropertiesSheet.MathsChannelList);
+        }
+
+        [Fact]
+        public void EditorHoldsBackInvalidFormulaAndTakenName()
+        {
+            var collections = new MainWindowViewModel().PropertiesSheet.MathLibraryOptionsPanelViewModel.MathChannelCollectionsViewModel;
+            var first = CreateChannel(collections, "M1");
+            first.NextCommand.Execute(null);
+            first.FinishCommand.Execute(null);
+            var second = CreateChannel(collections, "M1");
+            var entry = ((MathsChannelFormulaViewModel)second.ViewModels[0]).MathsFormulaEntryViewModel;
+
+            entry.BackspaceCommand.Execute(null);
+            Assert.Equal("sqrt(", entry.Formula);
+            Assert.False(second.NextCommand.CanExecute(null));
+            entry.Insert(")");
+            second.NextCommand.Execute(null);
+            Assert.False(second.FinishCommand.CanExecute(null));
+        }
+
+        private static Velbebex.ViewModels.Dialogs.GuidedFlow.TabbedLightboxViewModel CreateChannel(MathChannelCollectionsViewModel collections, string name)
+        {
+            collections.CreateNewMathChannelCommand.Execute(null);
+            var editor = collections.Editor;
+            var sections = ((MathsChannelFormulaViewModel)editor.ViewModels[0]).InsertFormulaItemSectionsViewModel.Sections;
+            sections[2].Items[0].InsertableItems[0].Insert.Execute(null);
+            sections[0].Items[0].InsertableItems[0].Insert.Execute(null);
+            sections[1].Items[0].InsertableItems[6].Insert.Execute(null);
+            ((MathsChannelDetailsViewModel)editor.ViewModels[1]).ChannelName = name;
+            return editor;
         }
 
         private static object PressTool(MainWindowViewModel main, string name)

@@ -5,6 +5,7 @@ using Velbebex.GarraRio;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.DigitalChannels;
+using Velbebex.ViewModels.MathsChannels;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.ReferenceWaveforms;
 using Velbebex.ViewModels.SerialDecoding;
@@ -33,6 +34,10 @@ namespace Velbebex.ViewModels.MainWindow
             var references = new ReferenceWaveformListViewModel(() => optionsPanel.Show(ReferenceWaveformOptionsPanelViewModel));
             ReferenceWaveformList = references.Items;
             ReferenceWaveformOptionsPanelViewModel = new ReferenceWaveformOptionsPanelViewModel(ChannelList, references);
+            MathLibraryOptionsPanelViewModel = new MathLibraryOptionsPanelViewModel(new MathChannelCollectionsViewModel(
+                MathsChannelList,
+                () => ChannelList.Select(channel => channel.ChannelGroupViewModel.ChannelName).ToArray(),
+                () => optionsPanel.Show(MathLibraryOptionsPanelViewModel)));
         }
 
         public ToolsPanelViewModel ToolsPanelViewModel { get; }
@@ -68,6 +73,16 @@ namespace Velbebex.ViewModels.MainWindow
         /// The panel the Reference Waveforms tool and each reference waveform's row open.
         /// </summary>
         public ReferenceWaveformOptionsPanelViewModel ReferenceWaveformOptionsPanelViewModel { get; }
+
+        /// <summary>
+        /// The maths channels checked in the maths channels panel, each shown as its group.
+        /// </summary>
+        public ISynchronizedCollection<MathsChannelOptionsViewModel> MathsChannelList { get; } = new SynchronizedCollection<MathsChannelOptionsViewModel>();
+
+        /// <summary>
+        /// The panel the Math Channels tool and each maths channel's row open.
+        /// </summary>
+        public MathLibraryOptionsPanelViewModel MathLibraryOptionsPanelViewModel { get; }
 
         protected override void Dispose(bool disposing)
         {
