@@ -159,7 +159,7 @@ namespace Velbebex.Tests
             var entry = ((MathsChannelFormulaViewModel)second.ViewModels[0]).MathsFormulaEntryViewModel;
 
             entry.BackspaceCommand.Execute(null);
-            Assert.Equal("sqrt(", entry.Formula);
+            Assert.Equal("sqrt(A", entry.Formula);
             Assert.False(second.NextCommand.CanExecute(null));
             entry.Insert(")");
             second.NextCommand.Execute(null);
