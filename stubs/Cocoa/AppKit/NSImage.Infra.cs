@@ -11,6 +11,11 @@ namespace AppKit
 			CGImage = cgImage;
 		}
 
+		public NSImage (NSData data)
+		{
+			Data = data.Bytes;
+		}
+
 		public CGImage CGImage { get; private set; }
 
 		public void Draw (CGRect dstSpacePortionRect, CGRect srcSpacePortionRect, NSCompositingOperation op, nfloat requestedAlpha, bool respectContextIsFlipped, NSDictionary hints)

@@ -73,6 +73,14 @@ namespace AppKit
 			return new CGPoint (aPoint.X + other.X - own.X, aPoint.Y + other.Y - own.Y);
 		}
 
+		/// <summary>A point in this view's coordinates in aView's (the window's when null).</summary>
+		public CGPoint ConvertPointToView (CGPoint aPoint, NSView aView)
+		{
+			var own = OriginInWindow ();
+			var other = aView?.OriginInWindow () ?? CGPoint.Empty;
+			return new CGPoint (aPoint.X + own.X - other.X, aPoint.Y + own.Y - other.Y);
+		}
+
 		CGPoint OriginInWindow ()
 		{
 			var origin = CGPoint.Empty;

@@ -8,6 +8,11 @@ namespace CoreGraphics
 			return left.Width == right.Width && left.Height == right.Height;
 		}
 
+		public static CGSize operator + (CGSize left, CGSize right)
+		{
+			return new CGSize (left.Width + right.Width, left.Height + right.Height);
+		}
+
 		public static bool operator != (CGSize left, CGSize right)
 		{
 			return !(left == right);
