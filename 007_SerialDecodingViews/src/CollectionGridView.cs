@@ -39,7 +39,7 @@ namespace SerialDecodingViews
 		private readonly Func<String,String> validate; 
 		private readonly Func<String,String> format;
 		private bool isEditable;
-		private bool isActive;
+		private bool isActive = true;
 		private int cellSpacing;
 		private int topMargin;
 		private int rightMargin;

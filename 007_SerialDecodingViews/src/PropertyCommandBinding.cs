@@ -17,7 +17,7 @@ namespace SerialDecodingViews
     /// </summary>
     public class PropertyCommandBinding<TViewModel> : SquaredOutlineCell where TViewModel : ViewModelBase
     {
-        protected readonly ISynchronizer synchronizer;
+        protected readonly ISynchronizer synchronizer = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
 
         private readonly CompositeDisposable disposables = new CompositeDisposable();
 

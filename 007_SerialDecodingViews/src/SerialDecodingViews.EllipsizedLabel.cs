@@ -138,7 +138,7 @@ namespace SerialDecodingViews {
 				// Multi-line fields allow at most MaximumNumberOfLines splits, or 25 when that is
 				// zero.
 				if ( !UsesSingleLineMode && ( numberOfLines <= ( MaximumNumberOfLines > 0 ? MaximumNumberOfLines : 25 ) ) ) {
-					if ( s.Contains(Separator) ) {
+					if ( !string.IsNullOrEmpty(Separator) && s.Contains(Separator) ) {
 						var splitS = s.Split(new[] { Separator }, StringSplitOptions.RemoveEmptyEntries);
 
 						// Keeps only the first two non-empty pieces; e.g. "a, b, c" with ", "

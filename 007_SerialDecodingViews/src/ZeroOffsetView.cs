@@ -1,4 +1,3 @@
-using Velbebex.Interfaces.Localisation;
 using Velbebex.MVVM.Cocoa;
 using Velbebex.ViewModels.ChannelOptions;
 using System.Reactive.Disposables;

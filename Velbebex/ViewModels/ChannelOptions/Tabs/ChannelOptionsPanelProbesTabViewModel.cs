@@ -1,5 +1,5 @@
 using Velbebex.GarraRio.Reactive.Probes;
-using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Base;
 using Velbebex.ViewModels.ChannelOptions.Probes;
 
 namespace Velbebex.ViewModels.ChannelOptions.Tabs
@@ -8,7 +8,7 @@ namespace Velbebex.ViewModels.ChannelOptions.Tabs
     /// The probes tab of a channel's panel: the connected probe, the probe list and the probe
     /// library's management.
     /// </summary>
-    public class ChannelOptionsPanelProbesTabViewModel : ViewModelBase
+    public class ChannelOptionsPanelProbesTabViewModel : TabHasScrollbarViewModelBase
     {
         public ChannelOptionsPanelProbesTabViewModel(ChannelGroupViewModel channel, ProbeLibrary library)
         {

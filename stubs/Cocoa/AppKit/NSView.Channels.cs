@@ -1,0 +1,14 @@
+// Stand-in for the macOS framework type AppKit.NSView, headless: the members the channel views call.
+namespace AppKit
+{
+	public partial class NSView
+	{
+		/// <summary>
+		/// Adds the view as a subview.
+		/// </summary>
+		public void Add (NSView view)
+		{
+			AddSubview (view);
+		}
+	}
+}

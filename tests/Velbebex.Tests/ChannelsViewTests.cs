@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Concurrency;
+using AppKit;
+using SerialDecodingViews;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.Services.Themes;
+using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.OptionsPanel;
+using Xunit;
+
+namespace Velbebex.Tests
+{
+    [Collection("Host")]
+    public class ChannelsViewTests
+    {
+        public ChannelsViewTests()
+        {
+            var container = VelbebexIoC.Default;
+            if (!container.IsRegistered<ISynchronizer>())
+                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
+            if (!container.IsRegistered<Localizer>())
+                container.Register<Localizer>().Factory(type => new Localizer());
+            if (!container.IsRegistered<ThemedCGImageIconProvider>())
+                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
+            if (!container.IsRegistered<ContextHelpIconProvider>())
+                container.Register<ContextHelpIconProvider>();
+        }
+
+        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
+
+        private static void Click(NSView root, string title)
+        {
+            var button = Tree(root).OfType<NSButton>().First(b => b.Title == title || b.StringValue == title);
+            button.MouseDown(null);
+            button.MouseUp(null);
+        }
+
+        private static ChannelOptionsPanelViewModel OpenPanel(out ChannelGroupViewModel group)
+        {
+            var main = new MainWindowViewModel();
+            group = main.PropertiesSheet.ChannelList[0].ChannelGroupViewModel;
+            group.ShowPanel.Execute(null);
+            return (ChannelOptionsPanelViewModel)main.OptionsPanel.CurrentOption;
+        }
+
+        [Fact]
+        public void OptionViewsSwitchChannelInversionAndCoupling()
+        {
+            var tab = OpenPanel(out var group).VerticalTabViewModel;
+
+            Click(new ChannelInvertOptionView(tab.InvertOptionViewModel), "CommonTerms.On");
+            Click(new ChannelCouplingView(tab.CouplingOptionViewModel), "Toolbars.ChannelCouplingChoice0Text");
+            Click(new ChannelEnabledOptionView(tab.EnabledViewModel), "CommonTerms.Off");
+
+            Assert.True(group.IsDataInverted);
+            Assert.Equal(Velbebex.Interfaces.DalDefinitions.Coupling.Choice0, group.Coupling);
+            Assert.False(group.IsEnabled);
+        }
+
+        [Fact]
+        public void ZeroOffsetViewZeroesAfterConfirmationWindow()
+        {
+            var tab = OpenPanel(out var group).VerticalTabViewModel;
+            var shown = new List<ViewModelBase>();
+            VelbebexIoC.Default.Register<Velbebex.MVVM.DialogService.IDialogService, ConfirmingDialogs>();
+            ConfirmingDialogs.Shown = shown;
+            try
+            {
+                Click(new ZeroOffsetView(tab.ChannelZeroOffsetViewModel), "Channel.Zero");
+            }
+            finally
+            {
+                VelbebexIoC.Default.UnRegister<ConfirmingDialogs>();
+            }
+
+            Assert.IsType<Velbebex.ViewModels.Dialogs.ZeroOffset.ZeroOffsetConfirmationViewModel>(Assert.Single(shown));
+            Assert.True(group.IsZeroOffsetActive);
+        }
+
+        /// <summary>
+        /// Shows each dialog's window as the program would, and presses its Continue button.
+        /// </summary>
+        private class ConfirmingDialogs : Velbebex.MVVM.DialogService.IDialogService
+        {
+            public static List<ViewModelBase> Shown;
+
+            public void Show(ViewModelBase viewModel) => ShowModal(viewModel);
+
+            public Velbebex.MVVM.DialogService.Result ShowModal(ViewModelBase viewModel)
+            {
+                Shown.Add(viewModel);
+                var window = new ZeroOffsetConfirmationView((Velbebex.ViewModels.Dialogs.ZeroOffset.ZeroOffsetConfirmationViewModel)viewModel);
+                Click(window.ContentView, "CommonTerms.Continue");
+                return Velbebex.MVVM.DialogService.Result.OK;
+            }
+        }
+    }
+}
