@@ -16,7 +16,7 @@ namespace SerialDecodingViews {
 	/// Layer-backed toggle button that draws its own title and caption on text layers; the base
 	/// title is cleared so AppKit draws no text of its own, and DrawRect is left empty.
 	/// </summary>
-	public class ThemedButton : AppKit.NSButton, ButtonItem, IButtonControl {
+	public partial class ThemedButton : AppKit.NSButton, ButtonItem, IButtonControl {
 		readonly CoreAnimation.CALayerDelegate layerDelegate = new CoreAnimation.CALayerDelegate();
 		readonly System.Reactive.Disposables.CompositeDisposable disposables = new System.Reactive.Disposables.CompositeDisposable();
 		readonly Velbebex.MVVM.Interfaces.ISynchronizer synchronizer = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<Velbebex.MVVM.Interfaces.ISynchronizer> ("VelbebexIoC.DefaultInstanceName");

@@ -19,6 +19,7 @@ namespace Velbebex.ViewModels.Timebase
         {
             StreamingTransitionVM = new TimebaseStreamingTransitionViewModel(model);
             SpectrumBinsNumberOptionVM = new SpectrumBinsNumberOptionViewModel(model);
+            SpectrumWindowFunctionOptionVM = new SpectrumWindowFunctionOptionViewModel(model);
             NextSamples = new ActionCommand(() => Model.Engine.Samples = Step(Model.Engine.Samples, 1), () => Model.Engine.Samples < Model.Engine.MaxSamples);
             PreviousSamples = new ActionCommand(() => Model.Engine.Samples = Step(Model.Engine.Samples, -1), () => Model.Engine.Samples > 1);
         }
@@ -42,6 +43,8 @@ namespace Velbebex.ViewModels.Timebase
 
         public SpectrumBinsNumberOptionViewModel SpectrumBinsNumberOptionVM { get; }
 
+        public SpectrumWindowFunctionOptionViewModel SpectrumWindowFunctionOptionVM { get; }
+
         private static int Step(int samples, int direction)
         {
             return (int)Math.Max(1, OneTwoFiveSteps.Step(samples, 1, direction));
@@ -53,6 +56,7 @@ namespace Velbebex.ViewModels.Timebase
             {
                 StreamingTransitionVM.Dispose();
                 SpectrumBinsNumberOptionVM.Dispose();
+                SpectrumWindowFunctionOptionVM.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -14,6 +14,7 @@ namespace Velbebex.GarraRio.Timebase
         private int samples = 10000;
         private int streamingTransitionIndex;
         private int spectrumBinsIndex = 7;
+        private int windowFunctionIndex;
 
         public StandInTimebase()
         {
@@ -92,6 +93,17 @@ namespace Velbebex.GarraRio.Timebase
         }
 
         public uint SpectrumBins => SpectrumBinChoices[spectrumBinsIndex];
+
+        /// <summary>
+        /// The window functions the engine applies before the spectrum is taken.
+        /// </summary>
+        public IReadOnlyList<string> WindowFunctions { get; } = new[] { "Blackman", "Gaussian", "Triangular", "Hamming", "Hann", "BlackmanHarris", "FlatTop", "Rectangular" };
+
+        public int WindowFunctionIndex
+        {
+            get => windowFunctionIndex;
+            set => Update(ref windowFunctionIndex, Math.Max(0, Math.Min(WindowFunctions.Count - 1, value)));
+        }
 
         private void Update(ref int field, int value)
         {
