@@ -3,7 +3,6 @@ using Foundation;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Cocoa;
 using Velbebex.MVVM.Cocoa.Binding;
-using Velbebex.MVVM.Cocoa.ValueConverters;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.ViewModels.ReferenceWaveforms;

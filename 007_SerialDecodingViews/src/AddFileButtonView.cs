@@ -4,7 +4,6 @@ using System.Reactive.Disposables;
 using AppKit;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Cocoa.Binding;
-using Velbebex.MVVM.Cocoa.Helpers;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;

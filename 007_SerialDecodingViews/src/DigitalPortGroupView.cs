@@ -76,10 +76,10 @@ namespace SerialDecodingViews
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
-			this.scrollButtons.IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge;
-			this.scrollButtons.Offset = 0;
-			this.scrollButtons.d.BezelStyle = NSBezelStyle.RegularSquare;
-			this.scrollButtons.e.BezelStyle = NSBezelStyle.RegularSquare;
+			this.scrollButtons.IsEnabled = (int)IndicatorStyle.FontSizeLarge;
+			this.scrollButtons.Offset = false;
+			this.scrollButtons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			this.scrollButtons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
 			base.AddSubview(this.scrollButtons);
 			// The scroll buttons, labels and bindings are collected here so one Dispose call
 			// releases them all.
@@ -99,7 +99,7 @@ namespace SerialDecodingViews
 		}
 		private EllipsizedLabel CreateLabel(NSTextAlignment alignment, NSFont font)
 		{
-			EllipsizedLabel label = new EllipsizedLabel(font, true)
+			EllipsizedLabel label = new EllipsizedLabel(font, (float)font.PointSize)
 			{
 				Alignment = alignment,
 				Enabled = true,
@@ -117,8 +117,8 @@ namespace SerialDecodingViews
 		}
 		private void Bind()
 		{
-			this.disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollButtons.d, this.viewModel.DecrementThresholdCommand));
-			this.disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollButtons.e, this.viewModel.IncrementThresholdCommand));
+			this.disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollButtons.OffTitle, this.viewModel.DecrementThresholdCommand));
+			this.disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollButtons.AccessibilityIdentifier, this.viewModel.IncrementThresholdCommand));
 			this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.HasEnabledPins, new Action<bool>(this.OnHasEnabledPinsChanged)));
 			this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.PortThreshold, new Action<Velbebex.Common.Types.Engineering.EngineeringNumber>(this.OnPortThresholdChanged)));
 			this.disposables.Add(this.button.AttachObserver(this.viewModel.OpenOptionsPanelCommand));

@@ -14,7 +14,7 @@ namespace SerialDecodingViews
     /// One maths channel as a clickable row: a sigma icon in the channel colour, then the channel
     /// name.
     /// </summary>
-    public class MathsChannelView : NSView
+    public partial class MathsChannelView : NSView
     {
         private readonly MathsChannelGroupViewModel viewModel;
         private readonly CompositeDisposable disposables;
@@ -37,7 +37,7 @@ namespace SerialDecodingViews
 
         private void AddViews() {
             TranslatesAutoresizingMaskIntoConstraints = false;
-            this.label = new EllipsizedLabel(AppFonts.SystemFontLarge) {
+            this.label = new EllipsizedLabel(AppFonts.SystemFontLarge, ConstantTable.c(14)) {
                 Enabled = true, Editable = false, Bezeled = false, Bordered = false, DrawsBackground = false,
                 Alignment = NSTextAlignment.Left, UsesSingleLineMode = true, Font = AppFonts.SystemFontLarge,
                 TranslatesAutoresizingMaskIntoConstraints = false,
@@ -45,7 +45,7 @@ namespace SerialDecodingViews
                 LineBreakMode = NSLineBreakMode.TruncatingMiddle
             };
             this.icon = new CachedIconImage("IconsImages.MathChannel_Sigma_alpha_80x80", UpDownGroupMetrics.SmallImageHeightAndWidth, UpDownGroupMetrics.SmallImageHeightAndWidth) {
-                TranslatesAutoresizingMaskIntoConstraints = false, Colour = viewModel.Colour
+                TranslatesAutoresizingMaskIntoConstraints = false, InterpolationQuality = viewModel.Colour
             };
             // The transparent button hosts the icon and label, so a click anywhere on the row is a
             // button activation.
@@ -109,11 +109,11 @@ namespace SerialDecodingViews
         /// </summary>
         private Color Colour {
             get {
-                return icon.Colour.Value;
+                return icon.InterpolationQuality.Value;
             }
 
             set {
-                icon.Colour = new Nullable<Color>(value);
+                icon.InterpolationQuality = new Nullable<Color>(value);
             }
         }
 

@@ -77,8 +77,8 @@ namespace SerialDecodingViews
 
             // Off is bound first and On second, so they appear in that order; each button's
             // selection follows IsOff or IsOn on the view model.
-            _button.Bind(_viewModel.Off, vm => vm.IsOff, OffKey, null, null, null, true, true, false, -1, -1).TitleAlignment = NSTextAlignment.Center;
-            _button.Bind(_viewModel.On, vm => vm.IsOn, OnKey, null, null, null, true, false, true, -1, -1).TitleAlignment = NSTextAlignment.Center;
+            _button.Bind(_viewModel.Off, vm => vm.IsOff, OffKey, null, null, null, true, true, false, -1, -1).TextAlignment = NSTextAlignment.Center;
+            _button.Bind(_viewModel.On, vm => vm.IsOn, OnKey, null, null, null, true, false, true, -1, -1).TextAlignment = NSTextAlignment.Center;
         }
 
         protected override void Dispose(bool disposing)

@@ -82,14 +82,14 @@ namespace SerialDecodingViews
             _mainView = new ScrollButtons(_button, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = (nfloat)IndicatorStyle.DefaultSpacing,
-                Offset = 0
+                IsEnabled = (int)IndicatorStyle.DefaultSpacing,
+                Offset = false
             };
 
             _disposables.Add(_mainView);
             // Both scroll arrows get the same bezel so the group looks uniform.
-            _mainView.NextButton.BezelStyle = NSBezelStyle.RegularSquare;
-            _mainView.PreviousButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _mainView.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+            _mainView.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
             AddSubview(_mainView);
         }
 
@@ -108,7 +108,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(_mainView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
                 NSLayoutConstraint.Create(_mainView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
                 NSLayoutConstraint.Create(_mainView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, 0),
-                NSLayoutConstraint.Create(_mainView, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1,  _viewModel.SignalGeneratorAvailable ? UpDownGroupDimensions.NormalHeight : 0)
+                NSLayoutConstraint.Create(_mainView, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1,  (nfloat)(_viewModel.SignalGeneratorAvailable ? UpDownGroupDimensions.NormalHeight : 0))
             });
 
             UpdateConstraints();

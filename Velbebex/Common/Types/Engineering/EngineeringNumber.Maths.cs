@@ -1,0 +1,6 @@
+namespace Velbebex.Common.Types.Engineering
+{
+    public partial class EngineeringNumber : IEngineeringNumber
+    {
+    }
+}
