@@ -140,12 +140,12 @@ namespace SerialDecodingViews
             var view = new ScrollButtons(button, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                ButtonWidth = 16
+                IsEnabled = 16
             };
             // Both step buttons use the square bezel so they match the 16-point button width set
             // above.
-            view.IncreaseButton.BezelStyle = NSBezelStyle.RegularSquare;
-            view.DecreaseButton.BezelStyle = NSBezelStyle.RegularSquare;
+            view.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+            view.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 
             _cd.Add(view);
             return view;
@@ -182,10 +182,10 @@ namespace SerialDecodingViews
             var view = new ScrollButtons(button, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                ButtonWidth = 16
+                IsEnabled = 16
             };
-            view.IncreaseButton.BezelStyle = NSBezelStyle.RegularSquare;
-            view.DecreaseButton.BezelStyle = NSBezelStyle.RegularSquare;
+            view.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+            view.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 
             _cd.Add(view);
             return view;
@@ -232,10 +232,10 @@ namespace SerialDecodingViews
             _cd.Add(_viewModel.AttachMethodUp(() => _viewModel.IsEnabled, ApplyIsEnabled));
             // The step buttons run the view-model commands, so range limits on stepping are
             // applied there and not in this view.
-            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_customDbButtons.IncreaseButton, _viewModel.IncreaseArbitraryDb));
-            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_customDbButtons.DecreaseButton, _viewModel.DecreaseArbitraryDb));
-            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_dbmButtons.IncreaseButton, _viewModel.IncreaseDbm));
-            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_dbmButtons.DecreaseButton, _viewModel.DecreaseDbm));
+            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_customDbButtons.AccessibilityIdentifier, _viewModel.IncreaseArbitraryDb));
+            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_customDbButtons.OffTitle, _viewModel.DecreaseArbitraryDb));
+            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_dbmButtons.AccessibilityIdentifier, _viewModel.IncreaseDbm));
+            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_dbmButtons.OffTitle, _viewModel.DecreaseDbm));
             // The field text comes from the engineering-number formatter and follows the current
             // localisation instead of the raw value.
             LocalizeValue(_customDbTextField, () => _viewModel.ArbitraryDbValue);
@@ -294,10 +294,10 @@ namespace SerialDecodingViews
         /// </summary>
         void ApplyIsCustomValueEnabled(bool flag)
         {
-            _customDbButtons.IsEnabled = flag;
+            _customDbButtons.InputText = flag;
             _customDbTextField.IsEnabled = flag;
             _customDbTextField.Hidden = !flag;
-            _dbmButtons.IsEnabled = flag;
+            _dbmButtons.InputText = flag;
             _dbmTextField.IsEnabled = flag;
             _dbmTextField.Hidden = !flag;
         }

@@ -7,7 +7,6 @@ using AppKit;
 using CoreGraphics;
 using Foundation;
 using Velbebex.MVVM.Base;
-using Velbebex.MVVM.Cocoa.Helpers;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.Interfaces;

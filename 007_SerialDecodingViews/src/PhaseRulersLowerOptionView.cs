@@ -8,7 +8,6 @@ using System.Linq.Expressions;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
 using Velbebex.ViewModels.Rulers.Phase.Custom;
-using Velbebex.Common.Types.Structures;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Cocoa;
 namespace SerialDecodingViews
@@ -67,7 +66,7 @@ namespace SerialDecodingViews
 			var scrollButtons = new ScrollButtons(container, true)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				ControlSpacing = UpDownGroupDimensions.ButtonWidth,
+				IsEnabled = UpDownGroupDimensions.ButtonWidth,
 			};
 			((ThemedView)scrollButtons).IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge;
 			stepper = scrollButtons;

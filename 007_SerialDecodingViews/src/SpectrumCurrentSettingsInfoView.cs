@@ -236,7 +236,7 @@ namespace SerialDecodingViews
         private void OnCollectionTimeWarningRequiredChanged(bool isWarningRequired)
         {
             collectionTimeWarningButton.Hidden = !isWarningRequired;
-            collectionTimeValue.c = isWarningRequired ? ThemeArgs.StatusThemeColourError : ThemeArgs.StatusThemeColourDisabled;
+            collectionTimeValue.TextTheme = isWarningRequired ? ThemeArgs.StatusThemeColourError : ThemeArgs.StatusThemeColourDisabled;
         }
 
         protected override void Dispose(bool disposing)

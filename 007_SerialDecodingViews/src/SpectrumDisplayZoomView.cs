@@ -108,10 +108,10 @@ namespace SerialDecodingViews
 
             // Each button runs its command on the view model. The field shows new values through
             // the change handlers above, not through these bindings.
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_startButtons.DecreaseButton, _vm.DecreaseStartZoom));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_startButtons.IncreaseButton, _vm.IncreaseStartZoom));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stopButtons.DecreaseButton, _vm.DecreaseStopZoom));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stopButtons.IncreaseButton, _vm.IncreaseStopZoom));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_startButtons.OffTitle, _vm.DecreaseStartZoom));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_startButtons.AccessibilityIdentifier, _vm.IncreaseStartZoom));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stopButtons.OffTitle, _vm.DecreaseStopZoom));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stopButtons.AccessibilityIdentifier, _vm.IncreaseStopZoom));
 		}
 
 		private RangeInputView<SpectrumDisplayZoomOptionViewModel> CreateZoomField(
@@ -169,11 +169,11 @@ namespace SerialDecodingViews
 			var result = new ScrollButtons(button, true)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				ButtonWidth = 16
+				IsEnabled = 16
 			};
 
-			result.IncreaseButton.BezelStyle = NSBezelStyle.RegularSquare;
-			result.DecreaseButton.BezelStyle = NSBezelStyle.RegularSquare;
+			result.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+			result.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 
 			_disposables.Add(result);
 			return result;

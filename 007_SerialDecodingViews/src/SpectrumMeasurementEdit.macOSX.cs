@@ -2,7 +2,6 @@ using AppKit;
 using Velbebex.MVVM.Cocoa;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
-using Velbebex.Services.Interfaces;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings;
 using System.Reactive.Disposables;
 
