@@ -8,8 +8,5 @@ namespace AppKit
 		{
 			view.Hidden = priority == 0;
 		}
-
-		/// <summary>The arranged views, as AppKit's views of the stack's gravity areas.</summary>
-		public virtual NSView[] Views => ArrangedSubviews;
 	}
 }
