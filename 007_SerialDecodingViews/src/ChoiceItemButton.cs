@@ -555,5 +555,10 @@ namespace SerialDecodingViews {
 		{
 			UpdateTitle();
 		}
+
+		private void OnThemeChanged(Theme theme)
+		{
+			UpdateColors();
+		}
 	}
 }

@@ -13,7 +13,7 @@ namespace SerialDecodingViews
     /// Composite view that lays a hidden image view over a themed button; every disposable it
     /// creates is collected in subscriptions and released on Dispose.
     /// </summary>
-    public class InfoButtonView : NSView
+    public partial class InfoButtonView : NSView
     {
         private readonly string captionText;
         private readonly string localizationKey;
