@@ -49,9 +49,12 @@ namespace AppKit
 			return columns.ToArray ();
 		}
 
+		/// <summary>Like the display of a table, adding a column loads the rows once the data source and delegate are set.</summary>
 		public void AddColumn (NSTableColumn tableColumn)
 		{
 			columns.Add (tableColumn);
+			if (DataSource != null && Delegate != null)
+				ReloadData ();
 		}
 
 		public void RemoveColumn (NSTableColumn tableColumn)

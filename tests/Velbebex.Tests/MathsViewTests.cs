@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Concurrency;
+using AppKit;
+using SerialDecodingViews;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.MVVM.ViewLocation;
+using Velbebex.Services.Themes;
+using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.OptionsPanel;
+using Xunit;
+
+namespace Velbebex.Tests
+{
+    [Collection("Host")]
+    public class MathsViewTests
+    {
+        private readonly MainWindowViewModel main = new MainWindowViewModel();
+
+        public MathsViewTests()
+        {
+            var container = VelbebexIoC.Default;
+            if (!container.IsRegistered<ISynchronizer>())
+                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
+            if (!container.IsRegistered<Localizer>())
+                container.Register<Localizer>().Factory(type => new Localizer());
+            if (!container.IsRegistered<ThemedCGImageIconProvider>())
+                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
+            if (!container.IsRegistered<UpDownIconProvider>())
+                container.Register<UpDownIconProvider>();
+            if (!container.IsRegistered<ContextHelpIconProvider>())
+                container.Register<ContextHelpIconProvider>();
+            // The views of this area, as Bootstrapper.RegisterViewModels maps them.
+            var locator = new ViewLocator();
+            locator.Register<Velbebex.ViewModels.SignalGenerator.OptionsPanel.SignalGeneratorEnabledViewModel, SignalGeneratorEnabledView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.DigitalPin.DigitalPinsItemViewModel, DigitalPinItemView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.DigitalPin.DigitalPinEnabledViewModel, DigitalPinEnabledView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.Groups.GroupPinViewModel, GroupPinView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.Groups.GroupTogglePinViewModel, GroupTogglePinView>();
+            locator.Register<Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformAddDataSourceButtonViewModel, AddDataSourceButtonView>();
+            locator.Register<Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformAddFileButtonViewModel, AddFileButtonView>();
+            container.Register<IViewLocator>().Factory(type => locator);
+        }
+
+        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
+
+        private static void Click(NSView root, string title)
+        {
+            var button = Tree(root).OfType<NSButton>().First(b => b.Title == title || b.StringValue == title);
+            button.MouseDown(null);
+            button.MouseUp(null);
+        }
+
+        [Fact]
+        public void SignalGeneratorBasicTabSwitchesGeneratorOn()
+        {
+            main.PropertiesSheet.SignalGeneratorGroupViewModel.ShowPanel.Execute(null);
+            var basic = ((SignalGeneratorOptionsPanelViewModel)main.OptionsPanel.CurrentOption).SignalGeneratorBasicTabViewModel;
+
+            Click(new SignalGeneratorBasicTabView(basic), "CommonTerms.On");
+
+            Assert.True(basic.SignalGeneratorEnabledViewModel.IsOn);
+        }
+
+        [Fact]
+        public void DigitalPortRowStepsThresholdAndPinsViewTogglesPin()
+        {
+            var port = main.PropertiesSheet.DigitalPortsList[0];
+            var row = new DigitalPortGroupView(port);
+            var plus = Tree(row).OfType<ThemeSettingsItem>().Last();
+            plus.MouseDown(null);
+            plus.MouseUp(null);
+
+            Click(new DigitalPinsView(port.OptionsPanel.DigitalPinsViewModel), "D3");
+
+            Assert.Equal(1.6, port.PortThreshold.Value, 6);
+            Assert.True(port.HasEnabledPins);
+        }
+
+        [Fact]
+        public void CreateGroupButtonAddsGroupWhosePinsJoinIt()
+        {
+            var port = main.PropertiesSheet.DigitalPortsList[0].OptionsPanel;
+            Click(new CreateDigitalGroupView(port.CreateDigitalGroupViewModel), "DigitalPorts.CreateGroup");
+            var pins = main.PropertiesSheet.DigitalGroupsList.Single().OptionsPanel.ChannelTabViewModel.GroupPinsViewModel;
+
+            Click(new GroupPinsView(pins), "D4");
+
+            Assert.Equal("D4", pins.IncludedPinViewModels.Single().Pin.Name);
+        }
+
+        [Fact]
+        public void AddSectionButtonMakesReferenceWaveform()
+        {
+            var panel = main.PropertiesSheet.ReferenceWaveformOptionsPanelViewModel;
+
+            Click(new ReferenceWaveformAddSectionView(panel.ReferenceWaveformViewModel.AddSectionViewModel), "B");
+
+            Assert.Equal("B", main.PropertiesSheet.ReferenceWaveformList.Single().Name);
+        }
+    }
+}
