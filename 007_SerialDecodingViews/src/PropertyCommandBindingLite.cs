@@ -8,6 +8,7 @@ using System.Windows.Input;
 using AppKit;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
 
 namespace SerialDecodingViews
 {
@@ -17,7 +18,7 @@ namespace SerialDecodingViews
     /// </summary>
     public class PropertyCommandBindingLite<TViewModel> : RoundedOutlineCell where TViewModel : ViewModelBase
     {
-        protected readonly ISynchronizer synchronizer;
+        protected readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
         private readonly CompositeDisposable disposables = new CompositeDisposable();
 

@@ -1,30 +1,20 @@
 using System;
-using System.Windows.Input;
-using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Base;
 
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.DataSource
 {
     /// <summary>
     /// A channel offered to a data source; selecting it makes the data source read it.
     /// </summary>
-    public class SerialDecodingDataSourceItemViewModel : ViewModelBase
+    public class SerialDecodingDataSourceItemViewModel : DataSourceItemViewModel
     {
-        private bool isSelected;
+        private readonly Action<SerialDecodingDataSourceItemViewModel> chosen;
 
-        public SerialDecodingDataSourceItemViewModel(string name, Action<SerialDecodingDataSourceItemViewModel> chosen)
+        public SerialDecodingDataSourceItemViewModel(string name, Action<SerialDecodingDataSourceItemViewModel> chosen) : base(name)
         {
-            Name = name;
-            Select = new ActionCommand(() => chosen(this));
+            this.chosen = chosen;
         }
 
-        public string Name { get; }
-
-        public bool IsSelected
-        {
-            get => isSelected;
-            set => SetProperty(ref isSelected, value);
-        }
-
-        public ICommand Select { get; }
+        protected override void OnSelect() => chosen(this);
     }
 }

@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Concurrency;
+using AppKit;
+using SerialDecodingViews;
+using Velbebex.GarraRio.Reactive.SerialDecoding.Table;
+using Velbebex.Interfaces.Table;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.MVVM.ViewLocation;
+using Velbebex.Services.Themes;
+using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.SerialDecoding.Table;
+using Velbebex.ViewModels.SerialDecoding.Table.Controls;
+using Velbebex.ViewModels.SerialDecoding.Table.Controls.Fields;
+using Velbebex.ViewModels.SerialDecoding.Wizard;
+using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions;
+using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.DataSource;
+using Velbebex.ViewModels.SerialDecoding.Wizard.Decoders;
+using Velbebex.ViewModels.SerialDecoding.Wizard.Display;
+using Xunit;
+
+namespace Velbebex.Tests
+{
+    /// <summary>
+    /// The serial decoding views over the view models the program creates, located as
+    /// Bootstrapper.RegisterViewModels maps them.
+    /// </summary>
+    [Collection("Host")]
+    public class SerialDecodingViewsTests : IDisposable
+    {
+        private readonly MainWindowViewModel main = new MainWindowViewModel();
+        private readonly SerialDecoderEditor editor;
+
+        public SerialDecodingViewsTests()
+        {
+            var container = VelbebexIoC.Default;
+            container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
+            container.Register<Localizer>().Factory(type => new Localizer());
+            container.Register<ThemedCGImageIconProvider>();
+            var locator = new ViewLocator();
+            container.Register<IViewLocator>().Factory(type => locator);
+            locator.Register<SerialDecoderChoiceViewModel, SerialDecoderChoiceView>();
+            locator.Register<SerialDecodingDataSourceItemViewModel, ChoiceItemView>();
+            locator.Register<SerialDecodingFieldItemViewModel, FieldItemCell>();
+            editor = main.SerialDecoders.AddDecoder();
+        }
+
+        public void Dispose()
+        {
+            VelbebexIoC.Default.UnRegister<IViewLocator>();
+            main.Dispose();
+        }
+
+        private static IEnumerable<T> Descendants<T>(NSView view)
+        {
+            foreach (var child in view.Subviews)
+            {
+                if (child is T match)
+                    yield return match;
+                foreach (var inner in Descendants<T>(child))
+                    yield return inner;
+            }
+        }
+
+        private static void Click(NSControl button)
+        {
+            button.MouseDown(null);
+            button.MouseUp(null);
+        }
+
+        [Fact]
+        public void DecodersViewChoosesTheProtocol()
+        {
+            var view = new SerialDecodingDecodersView(editor.Decoders);
+            var choices = Descendants<SerialDecoderChoiceView>(view).ToList();
+
+            Click(choices[1]);
+
+            Assert.Equal(2, choices.Count);
+            Assert.Equal("SPI", editor.Decoder.Protocol.Name);
+            Assert.True(choices[1].HasBorder);
+            Assert.False(choices[0].HasBorder);
+        }
+
+        [Fact]
+        public void DataSourceViewChoosesTheChannel()
+        {
+            var view = new AnalogSerialDataSourceView(editor.Configuration.DataSources[0]);
+            var channels = Descendants<ChoiceItemView>(view).ToList();
+
+            Click(Descendants<ThemedButton3>(channels[2]).Single());
+
+            Assert.Equal(4, channels.Count);
+            Assert.Equal("C", editor.Decoder.Sources[0]);
+            Assert.True(editor.Configuration.IsValid);
+        }
+
+        [Fact]
+        public void BoolOptionViewSetsTheOption()
+        {
+            var option = editor.Configuration.AdvancedOptions.OfType<BoolAdvancedOptionViewModel>().Single();
+            var view = new BoolAdvancedOptionView(option);
+
+            Click(Descendants<ThemedButton2>(view).Last());
+
+            Assert.True(option.IsFalse);
+        }
+
+        [Fact]
+        public void ContentsViewChoosesTheTableBuffers()
+        {
+            var table = AddedTable();
+            var view = new SerialDecodingTableContentsView(table.ContentsViewModel, false);
+
+            Click(Descendants<ThemedButton2>(view).First());
+
+            Assert.True(table.ContentsViewModel.ShowAllBuffers);
+            Assert.Equal(16, table.Rows.Length);
+        }
+
+        [Fact]
+        public void FieldsAndFontSizeViewsChangeTheTable()
+        {
+            var table = AddedTable();
+            var field = new FieldItemCell(table.SerialDecodingFieldsViewModel.Fields[0]);
+            var fontSize = new FontSizeButtonsView(table.TableFontSizeViewModel);
+
+            Click(field);
+            Click(Descendants<ThemedButton3>(fontSize).Last());
+
+            Assert.False(table.Columns[0].Enabled);
+            Assert.Equal("Packet", field.Title);
+            Assert.Equal(AvailableFontOptions.Size20, table.TableFontSize);
+        }
+
+        private SerialDecodingTableViewModel AddedTable()
+        {
+            editor.Configuration.DataSources[0].Channels[0].Select.Execute(null);
+            main.SerialDecoders.Finish();
+            return main.SerialDecoders.Tables.Single();
+        }
+    }
+}
