@@ -14,7 +14,7 @@ namespace SerialDecodingViews
         /// defaults.
         /// </summary>
         public FilterColumnSelector(SerialDecodingTableFilterColumnSetupViewModel serialDecodingTableFilterColumnSetupViewModel)
-            : base(serialDecodingTableFilterColumnSetupViewModel, false, userFilterUpdatesListboxSelectedItem_: false, ignoreAccidentalKeyPresses_: false, preferredWidth_: 95)
+            : base(serialDecodingTableFilterColumnSetupViewModel, false, false, false, 95)
         {
         }
     }

@@ -12,7 +12,13 @@ namespace SerialDecodingViews
     /// </summary>
     internal sealed class FilterOperatorSelector : AutoCompleteButton
     {
-        private readonly CompositeDisposable disposable;
+        private readonly CompositeDisposable disposable = new CompositeDisposable();
+
+        public FilterOperatorSelector(SerialDecodingTableFilterOperatorSetupViewModel serialDecodingTableFilterOperatorSetupViewModel)
+            : base(serialDecodingTableFilterOperatorSetupViewModel)
+        {
+        }
+
         /// <summary>
         /// Enables or disables the whole button, so the operator can be locked until a valid choice
         /// exists.

@@ -1,5 +1,6 @@
 using AppKit;
 using Foundation;
+using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.ViewModels.Controls;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions;
@@ -11,7 +12,7 @@ namespace SerialDecodingViews
         #region Controls
 
         private readonly NSView _autoCompleteListBox;
-        private readonly IViewLocator _viewLocator;
+        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         #endregion
 
@@ -25,8 +26,6 @@ namespace SerialDecodingViews
         {
             /* Properties */
             TranslatesAutoresizingMaskIntoConstraints = false;
-            // _viewLocator is never assigned in this class, so it stays null here and this call
-            // throws.
             _autoCompleteListBox = _viewLocator.CreateView(viewModel.AutoCompleteListBoxViewModel.GetType(), viewModel.AutoCompleteListBoxViewModel) as NSView;
             _autoCompleteListBox.AutoresizingMask = NSViewResizingMask.WidthSizable;
 
@@ -66,8 +65,7 @@ namespace SerialDecodingViews
     internal sealed class
         LongEnumAutoCompleteView : AutoCompleteButton
     {
-        public LongEnumAutoCompleteView(LongEnumAutoCompleteListBoxViewModel viewModel) : base(viewModel,
-            displaySelection: false, receiveTabForSelection: false, receiveEnterForSelection: false, stringAlignment: NSTextAlignment.Left)
+        public LongEnumAutoCompleteView(LongEnumAutoCompleteListBoxViewModel viewModel) : base(viewModel, false, false, false)
         {
         }
     }

@@ -153,9 +153,9 @@ namespace SerialDecodingViews
         private void AttachProperties()
         {
             _disposable.Add(_viewModel.AttachMethodUp(() => _viewModel.InvertEnabled, OnInvertEnabledChanged));
-            _disposable.Add(CocoaLocalisationExtensions.Localize(_thresholdTextBox, () => _thresholdTextBox.bi, _viewModel,
+            _disposable.Add(CocoaLocalisationExtensions.Localize(_thresholdTextBox, () => _thresholdTextBox.Text, _viewModel,
                 new Expression<Func<object>>[] {() => _viewModel.Threshold}, ValueConverters.FormatEngineeringNumber));
-            _disposable.Add(CocoaLocalisationExtensions.Localize(_hysteresisTextBox, () => _hysteresisTextBox.bi, _viewModel,
+            _disposable.Add(CocoaLocalisationExtensions.Localize(_hysteresisTextBox, () => _hysteresisTextBox.Text, _viewModel,
                 new Expression<Func<object>>[] {() => _viewModel.Hysteresis}, ValueConverters.FormatEngineeringNumber));
             // AccessibilityIdentifier and OffTitle of each stepper view are used as the increase
             // and decrease buttons here. The same two members also get their bezel style set when

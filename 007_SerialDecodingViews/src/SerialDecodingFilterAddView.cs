@@ -26,6 +26,18 @@ namespace SerialDecodingViews
         private readonly CompositeDisposable disposable;
         private readonly IViewLocator viewLocator;
 
+        public SerialDecodingFilterAddView(SerialDecodingTableFilterAddViewModel serialDecodingTableFilterAddViewModel)
+        {
+            this.serialDecodingTableFilterAddViewModel = serialDecodingTableFilterAddViewModel;
+            disposable = new CompositeDisposable();
+            viewLocator = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<IViewLocator>(Velbebex.MVVM.IoC.VelbebexIoC.DefaultInstanceName);
+            popoverWidth = ConstantTable.a(98);
+            popoverHeight = ConstantTable.a(65);
+            buttonSizeDesired = new CGSize(20, 19);
+            SetupButton();
+            SetupButtonEvents();
+        }
+
         private NSView containerView;
         private NSPopover popover;
         private ThemedButton3 buttonLink;
