@@ -208,6 +208,20 @@ namespace SerialDecodingViews
         }
 
         /// <summary>
+        /// Selects the item: its button shows pressed and the others released, and ItemActivated
+        /// tells the listeners.
+        /// </summary>
+        private void ItemSelection(TabContainerView item)
+        {
+            SelectedItem = item;
+            foreach (var pair in buttonsByItem)
+            {
+                pair.Value.ApplyState(pair.Key == item);
+            }
+            ItemActivated?.Invoke(item);
+        }
+
+        /// <summary>
         /// The parameter says whether the item should be shown, so Hidden is its negation. Because
         /// the stack view detaches hidden views, a hidden button also drops out of the layout. It
         /// stays in visibleItems, though.

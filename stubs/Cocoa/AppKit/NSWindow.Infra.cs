@@ -1,5 +1,7 @@
 // Stand-in for the macOS framework type AppKit.NSWindow, headless: the further members the infrastructure views call.
+using System;
 using CoreGraphics;
+using Foundation;
 
 namespace AppKit
 {
@@ -9,6 +11,32 @@ namespace AppKit
 		public virtual nfloat BackingScaleFactor => 1;
 
 		public NSResponder FirstResponder { get; private set; }
+
+		/// <summary>The host has no Dock: a window is never minimised, so these are never raised.</summary>
+		public event EventHandler WillMiniaturize;
+
+		public event EventHandler DidDeminiaturize;
+
+		public virtual NSWindowLevel Level { get; set; }
+
+		public virtual NSWindowDelegate Delegate { get; set; }
+
+		public virtual bool CanBecomeKeyWindow => true;
+
+		public virtual void SetFrameOrigin (CGPoint aPoint)
+		{
+			Frame = new CGRect (aPoint, Frame.Size);
+		}
+
+		/// <summary>Windows here have no depth order beyond shown or not, so a shown window stays shown.</summary>
+		public virtual void OrderBack (NSObject sender)
+		{
+			OrderFront (sender);
+		}
+
+		public virtual void ResignKeyWindow ()
+		{
+		}
 
 		public NSScreen Screen => NSScreen.MainScreen;
 

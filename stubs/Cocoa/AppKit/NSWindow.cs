@@ -36,7 +36,18 @@ namespace AppKit
 
 		public virtual CGRect Frame { get; set; }
 
-		public bool IsVisible { get; private set; }
+		bool isVisible;
+
+		/// <summary>Setting it orders the window in or out.</summary>
+		public bool IsVisible {
+			get => isVisible;
+			set {
+				if (value)
+					OrderFront (this);
+				else
+					OrderOut (this);
+			}
+		}
 
 		public NSWindowController WindowController { get; set; }
 
@@ -72,7 +83,7 @@ namespace AppKit
 			if (IsVisible)
 				return;
 			contentViewController?.ViewWillAppear ();
-			IsVisible = true;
+			isVisible = true;
 			contentViewController?.ViewDidAppear ();
 		}
 
@@ -81,7 +92,7 @@ namespace AppKit
 			if (!IsVisible)
 				return;
 			contentViewController?.ViewWillDisappear ();
-			IsVisible = false;
+			isVisible = false;
 			contentViewController?.ViewDidDisappear ();
 		}
 

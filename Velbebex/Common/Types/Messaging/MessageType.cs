@@ -7,6 +7,7 @@ namespace Velbebex.Common.Types.Messaging
     {
         Error,
         Warning,
-        Question
+        Question,
+        Confirm
     }
 }
