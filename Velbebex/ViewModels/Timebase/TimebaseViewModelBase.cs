@@ -10,15 +10,21 @@ namespace Velbebex.ViewModels.Timebase
         protected TimebaseViewModelBase(TimebaseModel model)
         {
             Model = model;
-            Model.Changed += Invalidate;
+            Model.Changed += OnModelChanged;
         }
 
         protected TimebaseModel Model { get; }
 
+        private void OnModelChanged()
+        {
+            Invalidate();
+            this.RaiseCommandsCanExecuteChanged();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
-                Model.Changed -= Invalidate;
+                Model.Changed -= OnModelChanged;
             base.Dispose(disposing);
         }
     }

@@ -21,7 +21,7 @@ namespace Velbebex.ViewModels.Toolbars
             this.model = model;
             Next = new ActionCommand(() => model.Engine.TimePerDivisionIndex++, () => model.Engine.TimePerDivisionIndex < model.Choices.Count - 1);
             Previous = new ActionCommand(() => model.Engine.TimePerDivisionIndex--, () => model.Engine.TimePerDivisionIndex > 0);
-            model.Changed += Invalidate;
+            model.Changed += OnModelChanged;
         }
 
         public EngineeringNumber Current => model.TimePerDivision;
@@ -47,10 +47,16 @@ namespace Velbebex.ViewModels.Toolbars
 
         public ICommand Previous { get; }
 
+        private void OnModelChanged()
+        {
+            Invalidate();
+            this.RaiseCommandsCanExecuteChanged();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
-                model.Changed -= Invalidate;
+                model.Changed -= OnModelChanged;
             base.Dispose(disposing);
         }
     }

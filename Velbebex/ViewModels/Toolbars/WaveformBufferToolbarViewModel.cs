@@ -19,7 +19,7 @@ namespace Velbebex.ViewModels.Toolbars
             this.buffers = buffers;
             Next = new ActionCommand(() => buffers.SelectedIndex++, () => !buffers.Capture.IsRunning && buffers.SelectedIndex < buffers.Count - 1);
             Previous = new ActionCommand(() => buffers.SelectedIndex--, () => !buffers.Capture.IsRunning && buffers.SelectedIndex > 0);
-            buffers.Changed += Invalidate;
+            buffers.Changed += OnBuffersChanged;
         }
 
         /// <summary>
@@ -33,10 +33,16 @@ namespace Velbebex.ViewModels.Toolbars
 
         public ICommand Previous { get; }
 
+        private void OnBuffersChanged()
+        {
+            Invalidate();
+            this.RaiseCommandsCanExecuteChanged();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
-                buffers.Changed -= Invalidate;
+                buffers.Changed -= OnBuffersChanged;
             base.Dispose(disposing);
         }
     }

@@ -28,6 +28,7 @@ namespace Velbebex.ViewModels.Triggers
         protected virtual void OnModelChanged(string setting)
         {
             Invalidate();
+            this.RaiseCommandsCanExecuteChanged();
         }
 
         /// <summary>

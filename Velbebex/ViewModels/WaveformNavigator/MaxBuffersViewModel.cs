@@ -43,6 +43,7 @@ namespace Velbebex.ViewModels.WaveformNavigator
         private void OnCaptureChanged()
         {
             RaisePropertyChanged(nameof(MaxBuffers));
+            this.RaiseCommandsCanExecuteChanged();
         }
 
         protected override void Dispose(bool disposing)

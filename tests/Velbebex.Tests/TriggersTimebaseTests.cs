@@ -1,0 +1,315 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Concurrency;
+using AppKit;
+using SerialDecodingViews;
+using Velbebex.Common.Types.Engineering;
+using Velbebex.GarraRio.Capture;
+using Velbebex.GarraRio.Triggers;
+using Velbebex.Helpers.Extensions.Engineering;
+using Velbebex.Interfaces.Triggers;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.Services.Themes;
+using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.Toolbars;
+using Velbebex.ViewModels.Triggers;
+using Velbebex.ViewModels.WaveformNavigator;
+using Xunit;
+
+namespace Velbebex.Tests
+{
+    [Collection("Host")]
+    public class TriggersTimebaseTests
+    {
+        public TriggersTimebaseTests()
+        {
+            var container = VelbebexIoC.Default;
+            if (!container.IsRegistered<ISynchronizer>())
+                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
+            if (!container.IsRegistered<Localizer>())
+                container.Register<Localizer>().Factory(type => new Localizer());
+            if (!container.IsRegistered<ThemedCGImageIconProvider>())
+                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
+            if (!container.IsRegistered<ContextHelpIconProvider>())
+                container.Register<ContextHelpIconProvider>();
+            if (!container.IsRegistered<UpDownIconProvider>())
+                container.Register<UpDownIconProvider>();
+        }
+
+        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
+
+        private static void Click(NSButton button)
+        {
+            button.MouseDown(null);
+            button.MouseUp(null);
+        }
+
+        private static void Click(NSView root, string title)
+        {
+            Click(Tree(root).OfType<NSButton>().First(b => b.Title == title || b.StringValue == title));
+        }
+
+        private static T Toolbar<T>(MainWindowViewModel main) => main.ToolbarTray.Toolbars.OfType<T>().Single();
+
+        [Fact]
+        public void TriggerToolbarOpensTriggerPanel()
+        {
+            var main = new MainWindowViewModel();
+            var toolbar = Toolbar<TriggerOptionsToolbarViewModel>(main);
+            var view = new TriggerOptionsToolbar(toolbar);
+
+            Click(Tree(view).OfType<NSButton>().First(b => b.GetType() == typeof(NSButton)));
+
+            Assert.IsType<TriggerOptionsPanelViewModel>(main.OptionsPanel.CurrentOption);
+            Assert.True(toolbar.IsPanelOpen);
+        }
+
+        [Fact]
+        public void ModeDirectionAndConditionViewsChangeTheTrigger()
+        {
+            var main = new MainWindowViewModel();
+            var toolbar = Toolbar<TriggerOptionsToolbarViewModel>(main);
+            var panel = (TriggerOptionsPanelViewModel)toolbar.Panel;
+
+            Click(new TriggerModeView(panel.TriggerModeVM), "Toolbars.TriggerMode.Single");
+            Click(new TriggerDirectionView(panel.TriggerDirectionVM), "Toolbars.Triggering.Direction.Falling");
+
+            Assert.Equal(TriggerMode.Single, toolbar.Mode);
+            Assert.Equal(ReactiveTriggerThresholdDirection.Falling, toolbar.Direction);
+            Assert.False(panel.ConditionViewVisible);
+        }
+
+        [Fact]
+        public void TriggerTypeWindowPicksAType()
+        {
+            var main = new MainWindowViewModel();
+            var panel = (TriggerOptionsPanelViewModel)Toolbar<TriggerOptionsToolbarViewModel>(main).Panel;
+            VelbebexIoC.Default.Register<Velbebex.MVVM.DialogService.IDialogService, PickingDialogs>();
+            try
+            {
+                Click(new TriggerTypeView(panel.TriggerTypeVM), "Triggers.ChangeType");
+            }
+            finally
+            {
+                VelbebexIoC.Default.UnRegister<PickingDialogs>();
+            }
+
+            Assert.Equal("Window", panel.TriggerTypeVM.CurrentTrigger);
+            Assert.True(panel.Threshold2ViewVisible);
+            Assert.Equal(new[] { "Enter", "Exit", "EnterOrExit" }, panel.TriggerDirectionVM.AvailableDirectionCollection);
+        }
+
+        [Fact]
+        public void PulseConditionsShowTheSecondPulseTimeOnlyForRanges()
+        {
+            var model = new TriggerModel(new StandInTrigger());
+            var panel = new TriggerOptionsPanelViewModel(model);
+            model.Type = TriggerType.PulseWidth;
+
+            Click(new TriggerConditionView(panel.TriggerConditionVM), "Toolbars.Triggering.PwqType.InRange");
+
+            Assert.True(panel.PulseTimeVisible);
+            Assert.True(panel.PulseTime2ViewVisible);
+            Assert.True(panel.PulseSourceVisible);
+            Assert.False(panel.AnalogSourceVisible);
+        }
+
+        [Fact]
+        public void TriggerOffHidesTheSettingsAndStopsStepping()
+        {
+            var model = new TriggerModel(new StandInTrigger());
+            var panel = new TriggerOptionsPanelViewModel(model);
+            model.Mode = TriggerMode.None;
+
+            panel.TriggerThreshold1VM.NextThreshold.Execute(null);
+
+            Assert.False(panel.ThresholdViewVisible);
+            Assert.Equal(0, panel.TriggerThreshold1VM.Threshold1.Value);
+            Assert.Equal(TriggerType.None, panel.TriggerTimeDelayVM.TriggerType);
+        }
+
+        [Fact]
+        public void ThresholdsStepAndStayWithinTheInputRange()
+        {
+            var model = new TriggerModel(new StandInTrigger());
+            var threshold = new TriggerOptionsPanelViewModel(model).TriggerThreshold1VM;
+
+            threshold.NextThreshold.Execute(null);
+            var stepped = threshold.Threshold1.Value;
+            threshold.Threshold1 = new EngineeringNumber(50, EngineeringUnit.Volts);
+
+            Assert.Equal(0.2, stepped, 9);
+            Assert.Equal(20, threshold.Threshold1.Value);
+        }
+
+        [Fact]
+        public void TimesStepInOneTwoFiveStepsDownToZero()
+        {
+            Assert.Equal(2e-3, OneTwoFiveSteps.Step(1e-3, 1e-6, 1), 12);
+            Assert.Equal(10e-3, OneTwoFiveSteps.Step(5e-3, 1e-6, 1), 12);
+            Assert.Equal(2e-3, OneTwoFiveSteps.Step(5e-3, 1e-6, -1), 12);
+            Assert.Equal(0, OneTwoFiveSteps.Step(1e-6, 1e-6, -1));
+        }
+
+        [Fact]
+        public void TimebaseToolbarStepsTheTimebaseAndOpensItsPanel()
+        {
+            var main = new MainWindowViewModel();
+            var toolbar = Toolbar<TimebaseToolbarViewModel>(main);
+            var view = new TimebaseToolbar(toolbar);
+            var before = toolbar.Current.Value;
+
+            Click(view.AccessibilityIdentifier);
+            Click(Tree(view).OfType<NSButton>().First(b => b.Title == string.Empty && !(b is ThemedButton3)));
+
+            Assert.Equal(before * 2, toolbar.Current.Value, 12);
+            Assert.Equal(toolbar.Current.Value * 10 / toolbar.SampleQuantity, 1 / toolbar.SampleRate.Value, 12);
+            Assert.IsType<TimebaseOptionsPanelViewModel>(main.OptionsPanel.CurrentOption);
+        }
+
+        [Fact]
+        public void TimebaseFieldPicksItsCollectionTime()
+        {
+            var main = new MainWindowViewModel();
+            var panel = (TimebaseOptionsPanelViewModel)Toolbar<TimebaseToolbarViewModel>(main).Panel;
+            var config = panel.TimebaseCollectionConfigVM;
+            var choice = config.Choices.Last();
+
+            Click(new TimebaseConfigField(choice, config));
+
+            Assert.Equal(choice, config.Current);
+            Assert.Equal("1", choice.GetValueString(0));
+            Assert.Equal("ks", choice.JustUnitsToResourceString());
+            Assert.Equal(3, config.Choices.Return125Index());
+        }
+
+        [Fact]
+        public void SampleIntervalAndStreamingTransitionFollowTheTimebase()
+        {
+            var main = new MainWindowViewModel();
+            var panel = (TimebaseOptionsPanelViewModel)Toolbar<TimebaseToolbarViewModel>(main).Panel;
+            var samples = panel.TimebaseSampleConfigVM;
+            var info = panel.TimebaseCollectionConfigVM.TimebaseCurrentSettingsInfoVm;
+            var transition = new StreamTransitionView(samples.StreamingTransitionVM);
+            var before = samples.StreamingTransitionVM.SelectedValue.Value;
+
+            Click(Tree(transition).OfType<StepperView>().First().AccessibilityIdentifier);
+            samples.NextSamples.Execute(null);
+
+            Assert.Equal(before * 2, samples.StreamingTransitionVM.SelectedValue.Value, 12);
+            Assert.Equal(20000, samples.Samples.Value);
+            Assert.Equal(10e-3 / 20000, info.SampleInterval.Value, 15);
+        }
+
+        [Fact]
+        public void CaptureButtonStartsAndStopsCapturing()
+        {
+            var main = new MainWindowViewModel();
+            var toolbar = Toolbar<CapturePlaybackToolbarViewModel>(main);
+            var view = new CapturePlaybackToolbarView(toolbar);
+            // The host forwards a click on it to its button's action.
+            var button = Tree(view).OfType<NSButton>().First();
+
+            button.PerformClick(view);
+            var running = toolbar.IsRunning;
+            button.PerformClick(view);
+
+            Assert.True(running);
+            Assert.False(toolbar.IsRunning);
+            Assert.True(Toolbar<WaveformBufferToolbarViewModel>(main).NumberElements >= 1);
+            main.Dispose();
+        }
+
+        [Fact]
+        public void BufferToolbarStepsThroughStoppedBuffers()
+        {
+            var capture = new StandInCapture { Interval = TimeSpan.FromMilliseconds(1) };
+            var buffers = new WaveformBufferModel(capture);
+            var panel = new WaveformNavigatorOptionsPanelViewModel(new ThumbnailSizeViewModel(), new CaptureTimeVisibilityOptionViewModel(), new MaxBuffersViewModel(capture));
+            var toolbar = new WaveformBufferToolbarViewModel(buffers, new OptionsPanelViewModel(), panel);
+            var view = new WaveformBufferToolbarView(toolbar);
+            capture.Start();
+            while (capture.Buffers.Count < 3)
+                System.Threading.Thread.Sleep(5);
+            var whileRunning = toolbar.Previous.CanExecute(null);
+            capture.Stop();
+            System.Threading.Thread.Sleep(20);
+            var newest = toolbar.CurrentIndex;
+
+            Click(Tree(view).OfType<StepperView>().First().OffTitle);
+
+            Assert.False(whileRunning);
+            Assert.Equal(toolbar.NumberElements, newest);
+            Assert.Equal(newest - 1, toolbar.CurrentIndex);
+        }
+
+        [Fact]
+        public void CaptureKeepsOnlyTheMostRecentBuffers()
+        {
+            var capture = new StandInCapture { Interval = TimeSpan.FromMilliseconds(1) };
+            capture.MaxBuffers = 3;
+            capture.Start();
+            while (capture.Buffers.Count < 3 || capture.Buffers[^1].Number < 5)
+                System.Threading.Thread.Sleep(5);
+            capture.Stop();
+
+            var numbers = capture.Buffers.Select(b => b.Number).ToArray();
+            Assert.Equal(3, numbers.Length);
+            Assert.Equal(Enumerable.Range(numbers[0], 3), numbers);
+        }
+
+        [Fact]
+        public void NavigatorPanelSetsThumbnailSizeAndCaptureTimes()
+        {
+            var main = new MainWindowViewModel();
+            var panel = (WaveformNavigatorOptionsPanelViewModel)Toolbar<WaveformBufferToolbarViewModel>(main).Panel;
+
+            Click(new ThumbnailSizeView(panel.ThumbnailSizeViewModel), "Large");
+            Click(new CaptureTimeOptionView(panel.CaptureTimeVisibilityOptionViewModel), "CommonTerms.Off");
+            panel.MaxBuffersViewModel.NextMaxBuffers.Execute(null);
+
+            Assert.Equal(Velbebex.Common.Types.WaveformNavigator.ThumbnailSize.Large, main.ThumbnailViewer.ThumbnailSizeName);
+            Assert.True(panel.CaptureTimeVisibilityOptionViewModel.IsCaptureTimeOff);
+            Assert.Equal(50, panel.MaxBuffersViewModel.MaxBuffers.Value);
+        }
+
+        [Fact]
+        public void ThumbnailSelectsItsBufferAndDrawsItsWaveform()
+        {
+            var capture = new StandInCapture { Interval = TimeSpan.FromHours(1) };
+            var buffers = new WaveformBufferModel(capture);
+            var viewer = new ThumbnailViewerViewModel(buffers, new ThumbnailSizeViewModel(), new CaptureTimeVisibilityOptionViewModel());
+            capture.Start();
+            capture.Stop();
+            var thumbnail = viewer.Buffers.Single();
+            var view = new WaveformThumbnailView(thumbnail);
+
+            view.SetFrameSize(new CoreGraphics.CGSize(24, 16));
+            view.MouseUp(null);
+
+            Assert.True(thumbnail.Selected);
+            Assert.Equal(0, viewer.SelectedBufferIndex);
+            Assert.Equal(24 * 4, thumbnail.Image.GetPixelData().Count(b => b == 255));
+        }
+
+        /// <summary>
+        /// Shows the trigger type window as the program would and picks its Window type.
+        /// </summary>
+        private class PickingDialogs : Velbebex.MVVM.DialogService.IDialogService
+        {
+            public void Show(ViewModelBase viewModel) => ShowModal(viewModel);
+
+            public Velbebex.MVVM.DialogService.Result ShowModal(ViewModelBase viewModel)
+            {
+                var selection = (TriggerTypeSelectionOptionViewModel)viewModel;
+                selection.AvailableTypeCollection.Single(t => t.Name == "Window").Select.Execute(null);
+                return Velbebex.MVVM.DialogService.Result.OK;
+            }
+        }
+    }
+}
