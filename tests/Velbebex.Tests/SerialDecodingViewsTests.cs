@@ -41,6 +41,7 @@ namespace Velbebex.Tests
             container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
             container.Register<Localizer>().Factory(type => new Localizer());
             container.Register<ThemedCGImageIconProvider>();
+            container.Register<UpDownIconProvider>();
             var locator = new ViewLocator();
             container.Register<IViewLocator>().Factory(type => locator);
             locator.Register<SerialDecoderChoiceViewModel, SerialDecoderChoiceView>();
@@ -135,6 +136,31 @@ namespace Velbebex.Tests
             Assert.False(table.Columns[0].Enabled);
             Assert.Equal("Packet", field.Title);
             Assert.Equal(AvailableFontOptions.Size20, table.TableFontSize);
+        }
+
+        [Fact]
+        public void PacketFormatViewChoosesTheTableFormat()
+        {
+            var view = new TableDisplayFormat(editor.Display.TableDisplayFormatViewModel);
+
+            Click(Descendants<ThemedButton2>(view).ElementAt(1));
+
+            Assert.Equal(Velbebex.GarraRio.SerialDecoding.ByteDisplayType.Binary, editor.Decoder.TableFormat);
+        }
+
+        [Fact]
+        public void DecoderGroupViewOpensTheEditorAndDeletes()
+        {
+            AddedTable();
+            var group = main.PropertiesSheet.SerialDecoderList.Single();
+            var view = new SerialDecoderGroupView(group);
+
+            Click(Descendants<NSButton>(view).First(b => b.Transparent));
+            Assert.Same(group.Decoder, main.SerialDecoders.Editor.Decoder);
+            Click(Descendants<DeleteButton>(view).Single().AccessibilityIdentifier);
+
+            Assert.Equal("UART", Descendants<EllipsizedLabel>(view).Single().StringValue);
+            Assert.Empty(main.PropertiesSheet.SerialDecoderList);
         }
 
         private SerialDecodingTableViewModel AddedTable()
