@@ -33,6 +33,8 @@ namespace Velbebex.Tests
                 container.Register<UpDownIconProvider>();
             if (!container.IsRegistered<ContextHelpIconProvider>())
                 container.Register<ContextHelpIconProvider>();
+            if (!container.IsRegistered<OptionsPanelTabIconProvider>())
+                container.Register<OptionsPanelTabIconProvider>();
             // The views of this area, as Bootstrapper.RegisterViewModels maps them.
             var locator = new ViewLocator();
             locator.Register<Velbebex.ViewModels.SignalGenerator.OptionsPanel.SignalGeneratorEnabledViewModel, SignalGeneratorEnabledView>();
@@ -42,6 +44,12 @@ namespace Velbebex.Tests
             locator.Register<Velbebex.ViewModels.DigitalChannels.Groups.GroupTogglePinViewModel, GroupTogglePinView>();
             locator.Register<Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformAddDataSourceButtonViewModel, AddDataSourceButtonView>();
             locator.Register<Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformAddFileButtonViewModel, AddFileButtonView>();
+            locator.Register<Velbebex.ViewModels.SignalGenerator.OptionsPanel.SignalGeneratorBasicTabViewModel, SignalGeneratorBasicTabView>();
+            locator.Register<Velbebex.ViewModels.SignalGenerator.OptionsPanel.SignalGeneratorSweepTabViewModel, SignalGeneratorSweepTabView>();
+            locator.Register<Velbebex.ViewModels.SignalGenerator.OptionsPanel.SignalGeneratorTriggersTabViewModel, SignalGeneratorTriggersTabView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.Tabs.DigitalGroupChannelTabViewModel, DigitalGroupChannelTabView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.Tabs.DigitalGroupDisplayTabViewModel, GroupDisplayTabView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.Groups.GroupPinsViewModel, GroupPinsView>();
             container.Register<IViewLocator>().Factory(type => locator);
         }
 
@@ -100,6 +108,21 @@ namespace Velbebex.Tests
             Click(new ReferenceWaveformAddSectionView(panel.ReferenceWaveformViewModel.AddSectionViewModel), "B");
 
             Assert.Equal("B", main.PropertiesSheet.ReferenceWaveformList.Single().Name);
+        }
+
+        [Fact]
+        public void OptionsPanelTabsTellTheirViewModelsWhichTabIsChosen()
+        {
+            main.PropertiesSheet.SignalGeneratorGroupViewModel.ShowPanel.Execute(null);
+            var generator = (SignalGeneratorOptionsPanelViewModel)main.OptionsPanel.CurrentOption;
+            main.PropertiesSheet.DigitalPortsList[0].OptionsPanel.CreateDigitalGroupViewModel.CreateGroupCommand.Execute(null);
+            var group = (DigitalGroupOptionsPanelViewModel)main.OptionsPanel.CurrentOption;
+
+            Click(new SignalGeneratorOptionsPanel(generator), "Toolbars.SignalGenerator.Sweep.Heading");
+            Click(new DigitalGroupOptionsPanel(group), "Toolbars.ChannelDisplayTabOptionLabel");
+
+            Assert.Equal("Toolbars.SignalGenerator.Sweep.Heading", generator.SelectedTab);
+            Assert.Equal("DigitalGroupOptionsPanelDisplayTab", group.SelectedTab);
         }
     }
 }
