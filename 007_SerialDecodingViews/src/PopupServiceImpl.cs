@@ -30,6 +30,9 @@ namespace SerialDecodingViews
                 // a later popup.
                 this.DetachBody(popupWindow);
                 popupWindow.Close();
+                // PopupWindow.Close marks the popup closed; the window itself is taken off the
+                // screen here.
+                popupWindow.OrderOut(null);
                 // The controller is read before unsubscribing and is disposed last, after the
                 // window is closed.
                 NSObject windowController = popupWindow.WindowController;

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Reactive.Concurrency;
 using AppKit;
+using CoreGraphics;
 using SerialDecodingViews;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Engineering;
@@ -11,6 +12,7 @@ using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
+using Velbebex.MVVM.ViewLocation;
 using Velbebex.Services.PopupService;
 using Velbebex.Services.Themes;
 using Xunit;
@@ -110,6 +112,42 @@ namespace Velbebex.Tests
             Assert.Equal(new Point(100, 200), service.Place(settings, 500, 50));
             settings.Positions.RemoveAt(1);
             Assert.Throws<PositionNotResolvable>(() => service.Place(settings, 500, 50));
+        }
+
+        [Fact]
+        public void PopupServiceShowsAPopupUnderItsAnchorAndPopsItDown()
+        {
+            var container = VelbebexIoC.Default;
+            var viewLocator = new ViewLocator { MainView = new NSWindow() };
+            var service = new PopupServiceImpl();
+            container.Register<IViewLocator>().Factory(type => viewLocator);
+            container.Register<IPopupService>().Factory(type => service);
+            try
+            {
+                var anchorView = new NSView(new CGRect(100, 500, 200, 40));
+                ((NSWindow)viewLocator.MainView).ContentView.AddSubview(anchorView);
+                var settings = new MacPopupSettings { HasTitleBar = false, CanPopOut = false };
+                settings.Positions.Add(new PopupPosition(new PopupParentAnchor(anchorView), 0) { ParentRelation = PopupRelation.Bottom, ChildRelation = PopupRelation.Top });
+                var body = new NSView(new CGRect(0, 0, 60, 30));
+
+                var popup = (PopupWindow)service.ShowPopupWindow(body, settings);
+
+                Assert.True(popup.IsVisible);
+                Assert.Same(body, ((NSView)popup.Body).Subviews[0]);
+                // The anchor spans 112..312 across and ends 568 down the 1080-high screen (its
+                // corner is measured 12 points in); constraints are not solved here, so the popup
+                // measures nothing and its top-left sits at the middle of that edge.
+                Assert.Equal(new CGPoint(212, 1080 - 568), popup.Frame.Location);
+                service.PopDown(popup);
+                Assert.False(popup.IsVisible);
+                Assert.True(popup.IsClosed);
+                Assert.Null(body.Superview);
+            }
+            finally
+            {
+                container.UnRegister<IPopupService>();
+                container.UnRegister<IViewLocator>();
+            }
         }
 
         private sealed class Anchor : IPopupParent
