@@ -124,5 +124,19 @@ namespace Velbebex.Tests
             Assert.Equal("Toolbars.SignalGenerator.Sweep.Heading", generator.SelectedTab);
             Assert.Equal("DigitalGroupOptionsPanelDisplayTab", group.SelectedTab);
         }
+
+        [Fact]
+        public void SheetRowsOpenTheirPanels()
+        {
+            var sheet = main.PropertiesSheet;
+            sheet.DigitalPortsList[1].OptionsPanel.CreateDigitalGroupViewModel.CreateGroupCommand.Execute(null);
+            main.OptionsPanel.Close.Execute(null);
+
+            Tree(new DigitalChannelView(sheet.DigitalGroupsList[0])).OfType<NSButton>().First().PerformClick(null);
+            Assert.Same(sheet.DigitalGroupsList[0].OptionsPanel, main.OptionsPanel.CurrentOption);
+
+            Tree(new SignalGeneratorGroupView(sheet.SignalGeneratorGroupViewModel)).OfType<NSButton>().First(b => b.Transparent).PerformClick(null);
+            Assert.IsType<SignalGeneratorOptionsPanelViewModel>(main.OptionsPanel.CurrentOption);
+        }
     }
 }
