@@ -39,6 +39,8 @@ namespace Velbebex.Tests
                 container.Register<ContextHelpIconProvider>();
             if (!container.IsRegistered<UpDownIconProvider>())
                 container.Register<UpDownIconProvider>();
+            if (!container.IsRegistered<Velbebex.MVVM.ViewLocation.IViewLocator>())
+                container.Register<Velbebex.MVVM.ViewLocation.IViewLocator, Velbebex.MVVM.ViewLocation.ViewLocator>().PreCreateInstance();
         }
 
         private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
@@ -102,6 +104,21 @@ namespace Velbebex.Tests
             Assert.Equal("Window", panel.TriggerTypeVM.CurrentTrigger);
             Assert.True(panel.Threshold2ViewVisible);
             Assert.Equal(new[] { "Enter", "Exit", "EnterOrExit" }, panel.TriggerDirectionVM.AvailableDirectionCollection);
+        }
+
+        [Fact]
+        public void SourceAndPreTriggerViewsChangeTheTrigger()
+        {
+            var main = new MainWindowViewModel();
+            var toolbar = Toolbar<TriggerOptionsToolbarViewModel>(main);
+            var panel = (TriggerOptionsPanelViewModel)toolbar.Panel;
+            var preTrigger = new PreTriggerView(panel.TriggerPreTriggerVM);
+
+            panel.TriggerAnalogSourceVM.TriggerSources.Single(s => s.Name == "B").Select.Execute(null);
+            Click(Tree(preTrigger).OfType<StepperView>().First().AccessibilityIdentifier);
+
+            Assert.Equal("B", toolbar.Source);
+            Assert.Equal(55, toolbar.Offset.Value);
         }
 
         [Fact]
@@ -204,6 +221,18 @@ namespace Velbebex.Tests
             Assert.Equal(before * 2, samples.StreamingTransitionVM.SelectedValue.Value, 12);
             Assert.Equal(20000, samples.Samples.Value);
             Assert.Equal(10e-3 / 20000, info.SampleInterval.Value, 15);
+        }
+
+        [Fact]
+        public void SamplingTabStepsTheSamples()
+        {
+            var main = new MainWindowViewModel();
+            var panel = (TimebaseOptionsPanelViewModel)Toolbar<TimebaseToolbarViewModel>(main).Panel;
+            var view = new TimebaseSampleConfigView(panel.TimebaseSampleConfigVM);
+
+            Click(Tree(view).OfType<StepperView>().First().OffTitle);
+
+            Assert.Equal(5000, Toolbar<TimebaseToolbarViewModel>(main).SampleQuantity);
         }
 
         [Fact]
