@@ -8,10 +8,12 @@ using Velbebex.GarraRio.Channels;
 
 namespace Velbebex.GarraRio.SerialDecoding
 {
+    /// <summary>
+    /// How a data source is read: as it is, or by its edges through a threshold.
+    /// </summary>
     public enum SerialDataSourceKind
     {
         Analog,
-        Threshold,
         Edge,
     }
 
@@ -234,7 +236,7 @@ namespace Velbebex.GarraRio.SerialDecoding
                 new[]
                 {
                     new SerialDataSource("Clock", SerialDataSourceKind.Edge),
-                    new SerialDataSource("Data", SerialDataSourceKind.Threshold),
+                    new SerialDataSource("Data", SerialDataSourceKind.Edge),
                     new SerialDataSource("Select", SerialDataSourceKind.Analog),
                 },
                 () => new[]

@@ -67,7 +67,7 @@ namespace Velbebex.Tests
             var (_, editor) = PressSerialDecoding();
             editor.Decoders.SerialDecoders.Single(d => d.Name == "SPI").SelectCommand.Execute(null);
 
-            Assert.Equal(new[] { typeof(EdgeSerialDataSourceViewModel), typeof(ThresholdSerialDataSourceViewModel), typeof(AnalogSerialDataSourceViewModel) },
+            Assert.Equal(new[] { typeof(EdgeSerialDataSourceViewModel), typeof(EdgeSerialDataSourceViewModel), typeof(AnalogSerialDataSourceViewModel) },
                 editor.Configuration.DataSources.Select(d => d.GetType()));
             Assert.Equal("SPI", editor.Display.SerialDecodingNameOptionViewModel.Name);
             Assert.Single(editor.Decoders.SerialDecoders, d => d.IsSelected);

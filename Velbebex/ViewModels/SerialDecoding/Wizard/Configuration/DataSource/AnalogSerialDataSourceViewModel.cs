@@ -42,7 +42,6 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.DataSource
             switch (decoder.Protocol.DataSources[index].Kind)
             {
                 case SerialDataSourceKind.Edge: return new EdgeSerialDataSourceViewModel(decoder, index, engine);
-                case SerialDataSourceKind.Threshold: return new ThresholdSerialDataSourceViewModel(decoder, index, engine);
                 default: return new AnalogSerialDataSourceViewModel(decoder, index, engine);
             }
         }

@@ -8,11 +8,12 @@ using Velbebex.MVVM.Base;
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.DataSource
 {
     /// <summary>
-    /// A data source read against a threshold, which can be set once a channel is chosen.
+    /// A data source read against a threshold, which can be set once a channel is chosen; an edge
+    /// data source is one.
     /// </summary>
-    public class ThresholdSerialDataSourceViewModel : AnalogSerialDataSourceViewModel
+    public abstract class ThresholdSerialDataSourceViewModel : AnalogSerialDataSourceViewModel
     {
-        public ThresholdSerialDataSourceViewModel(SerialDecoder decoder, int index, SerialDecodingEngine engine) : base(decoder, index, engine)
+        protected ThresholdSerialDataSourceViewModel(SerialDecoder decoder, int index, SerialDecodingEngine engine) : base(decoder, index, engine)
         {
             ThresholdRange = new Range<EngineeringNumber>(Number(-engine.ThresholdLimit), Number(engine.ThresholdLimit));
             IncreaseThreshold = new ActionCommand(() => Threshold = Number(Decoder.Threshold + Engine.ThresholdStep), () => ThresholdEnabled);
