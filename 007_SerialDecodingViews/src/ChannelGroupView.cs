@@ -51,8 +51,8 @@ namespace SerialDecodingViews
 		private void CreateLayout()
 		{
 			this.TranslatesAutoresizingMaskIntoConstraints = false;
-			base.e.BezelStyle = NSBezelStyle.RegularSquare;
-			base.d.BezelStyle = NSBezelStyle.RegularSquare;
+			base.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+			base.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 			((ThemedView)this).IsEnabled = (nfloat)IndicatorStyle.CornerRadius;
 			this._infoButton = new InfoPopoverButton(ChannelUnavailableStatusConverter.GetMessageResourceId(this._viewModel.ChannelUnavailableStatus), ChannelUnavailableStatusConverter.GetIconResourceId(this._viewModel.ChannelUnavailableStatus))
 			{
@@ -148,8 +148,8 @@ namespace SerialDecodingViews
 				NSLayoutConstraint.Create(this._infoStack, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this._panelButton, NSLayoutAttribute.Right, 1, -this._inset),
 				NSLayoutConstraint.Create(this._infoStack, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this._panelButton, NSLayoutAttribute.Bottom, 1, -2)
 			});
-			base.g.AddSubview(this._infoButton);
-			base.g.AddConstraints(new NSLayoutConstraint[]
+			base.IsChecked.AddSubview(this._infoButton);
+			base.IsChecked.AddConstraints(new NSLayoutConstraint[]
 			{
 				NSLayoutConstraint.Create(this._infoButton, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this._infoStack, NSLayoutAttribute.Top, 1, 0),
 				NSLayoutConstraint.Create(this._infoButton, NSLayoutAttribute.Bottom, NSLayoutRelation.GreaterThanOrEqual, this._infoStack, NSLayoutAttribute.Top, 1, 0),
@@ -212,8 +212,8 @@ namespace SerialDecodingViews
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.ProbeName, new Action<string>(this.OnProbeNameChanged)));
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.ChannelName, new Action<string>(this.OnChannelNameChanged)));
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.Color, new Action<Color>(this.OnColorChanged)));
-			this._disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(base.e, this._viewModel.Next));
-			this._disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(base.d, this._viewModel.Previous));
+			this._disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(base.AccessibilityIdentifier, this._viewModel.Next));
+			this._disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(base.OffTitle, this._viewModel.Previous));
 			this._disposables.Add(this.AttachPropertyUp<bool>(this._viewModel, () => this.LabelText, () => this._viewModel.IsPanelOpen));
 			this._disposables.Add(this._panelButton.AttachObserver(this._viewModel.ShowPanel));
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.IsChannelAvailable, new Action<bool>(this.OnChannelAvailabilityChanged)));

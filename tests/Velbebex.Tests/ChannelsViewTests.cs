@@ -6,6 +6,7 @@ using SerialDecodingViews;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
+using Velbebex.Helpers.Extensions.Engineering;
 using Velbebex.MVVM.Resources;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.ChannelOptions;
@@ -29,6 +30,8 @@ namespace Velbebex.Tests
                 container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
             if (!container.IsRegistered<ContextHelpIconProvider>())
                 container.Register<ContextHelpIconProvider>();
+            if (!container.IsRegistered<UpDownIconProvider>())
+                container.Register<UpDownIconProvider>();
         }
 
         private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
@@ -80,6 +83,24 @@ namespace Velbebex.Tests
 
             Assert.IsType<Velbebex.ViewModels.Dialogs.ZeroOffset.ZeroOffsetConfirmationViewModel>(Assert.Single(shown));
             Assert.True(group.IsZeroOffsetActive);
+        }
+
+        [Fact]
+        public void ChannelGroupViewStepsRangeAndOpensPanel()
+        {
+            var main = new MainWindowViewModel();
+            var group = main.PropertiesSheet.ChannelList[2].ChannelGroupViewModel;
+            var view = new ChannelGroupView(group);
+            var labels = Tree(view).OfType<EllipsizedLabel>().ToArray();
+
+            view.OffTitle.MouseDown(null);
+            view.OffTitle.MouseUp(null);
+            Tree(view).OfType<NSButton>().First(b => b.GetType() == typeof(NSButton)).MouseDown(null);
+
+            Assert.Equal(group.CurrentRange.ToResourceString(1, true), labels[1].StringValue);
+            Assert.Equal(10, group.CurrentRange.Max.Value);
+            Assert.Same(main.PropertiesSheet.ChannelList[2].PanelViewModel, main.OptionsPanel.CurrentOption);
+            Assert.True(view.LabelText);
         }
 
         /// <summary>

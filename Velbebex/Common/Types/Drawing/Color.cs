@@ -5,7 +5,7 @@ namespace Velbebex.Common.Types.Drawing
     /// <summary>
     /// An ARGB colour, one byte a channel.
     /// </summary>
-    public struct Color : IEquatable<Color>
+    public partial struct Color : IEquatable<Color>
     {
         public Color(byte a, byte r, byte g, byte b)
         {

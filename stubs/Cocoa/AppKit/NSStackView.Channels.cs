@@ -1,0 +1,14 @@
+// Stand-in for the macOS framework type AppKit.NSStackView, headless: the members the channel views call.
+namespace AppKit
+{
+	public partial class NSStackView
+	{
+		/// <summary>
+		/// Sets the view's visibility priority given as a number, as the framework takes it.
+		/// </summary>
+		public virtual void SetVisibilityPriority (float priority, NSView view)
+		{
+			SetVisibilityPriority ((NSStackViewVisibilityPriority)(int)priority, view);
+		}
+	}
+}
