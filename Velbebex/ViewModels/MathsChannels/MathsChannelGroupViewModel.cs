@@ -1,46 +1,23 @@
 using System;
-using System.Windows.Input;
 using Velbebex.Common.Types.Drawing;
-using Velbebex.MVVM.Base;
 
 namespace Velbebex.ViewModels.MathsChannels
 {
     /// <summary>
-    /// A maths channel's row in the properties sheet: its name and colour, following the
-    /// channel's, and the maths channels panel it opens.
+    /// A maths channel's row in the properties sheet, which opens the maths channels panel.
     /// </summary>
-    public class MathsChannelGroupViewModel : ViewModelBase
+    public class MathsChannelGroupViewModel : VirtualChannelGroupViewModelBase
     {
         private readonly MathsChannelOptionsViewModel channel;
-        private readonly IDisposable changes;
 
         public MathsChannelGroupViewModel(MathsChannelOptionsViewModel channel, int channelIndex, Action showPanel)
+            : base(channel, channelIndex, showPanel)
         {
             this.channel = channel;
-            ChannelIndex = channelIndex;
-            ShowPanel = new ActionCommand(showPanel);
-            changes = channel.WhenPropertyChanged.Subscribe(name =>
-            {
-                if (name == nameof(MathsChannelOptionsViewModel.Name))
-                    RaisePropertyChanged(nameof(VirtualChannelName));
-                else if (name == nameof(MathsChannelOptionsViewModel.Colour))
-                    RaisePropertyChanged(nameof(Colour));
-            });
         }
 
-        public int ChannelIndex { get; }
+        public override string VirtualChannelName => channel.Name;
 
-        public string VirtualChannelName => channel.Name;
-
-        public Color Colour => channel.Colour;
-
-        public ICommand ShowPanel { get; }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-                changes.Dispose();
-            base.Dispose(disposing);
-        }
+        public override Color Colour => channel.Colour;
     }
 }

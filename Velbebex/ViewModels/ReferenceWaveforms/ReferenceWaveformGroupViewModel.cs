@@ -1,46 +1,24 @@
 using System;
-using System.Windows.Input;
 using Velbebex.Common.Types.Drawing;
-using Velbebex.MVVM.Base;
 
 namespace Velbebex.ViewModels.ReferenceWaveforms
 {
     /// <summary>
-    /// A reference waveform's row in the properties sheet: its name and colour, following the
-    /// waveform's, and the options panel it opens.
+    /// A reference waveform's row in the properties sheet, which opens the reference waveforms
+    /// panel.
     /// </summary>
-    public class ReferenceWaveformGroupViewModel : ViewModelBase
+    public class ReferenceWaveformGroupViewModel : VirtualChannelGroupViewModelBase
     {
         private readonly ReferenceWaveformOptionsViewModel options;
-        private readonly IDisposable changes;
 
         public ReferenceWaveformGroupViewModel(ReferenceWaveformOptionsViewModel options, int channelIndex, Action showPanel)
+            : base(options, channelIndex, showPanel)
         {
             this.options = options;
-            ChannelIndex = channelIndex;
-            ShowPanel = new ActionCommand(showPanel);
-            changes = options.WhenPropertyChanged.Subscribe(name =>
-            {
-                if (name == nameof(ReferenceWaveformOptionsViewModel.Name))
-                    RaisePropertyChanged(nameof(VirtualChannelName));
-                else if (name == nameof(ReferenceWaveformOptionsViewModel.Colour))
-                    RaisePropertyChanged(nameof(Colour));
-            });
         }
 
-        public int ChannelIndex { get; }
+        public override string VirtualChannelName => options.Name;
 
-        public string VirtualChannelName => options.Name;
-
-        public Color Colour => options.Colour;
-
-        public ICommand ShowPanel { get; }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-                changes.Dispose();
-            base.Dispose(disposing);
-        }
+        public override Color Colour => options.Colour;
     }
 }
