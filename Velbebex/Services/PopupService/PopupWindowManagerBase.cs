@@ -28,8 +28,6 @@ namespace Velbebex.Services.PopupService
 
         public IPopupService PopupService { get; }
 
-        public IPopupSettings Settings => settings;
-
         public PopupState State { get; private set; }
 
         public IPopupWindow Window { get; private set; }
