@@ -1,3 +1,4 @@
+using Velbebex.Interfaces.UI.UIMessages;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.Keyboard;
@@ -12,6 +13,7 @@ namespace Velbebex.Services
         public static void RegisterTypes()
         {
             VelbebexIoC.Default.Register<IKeyboardService, KeyboardService>();
+            VelbebexIoC.Default.Register<IMessageService, MessageService>();
         }
     }
 }

@@ -81,12 +81,7 @@ namespace Velbebex.Tests
         [Fact]
         public void MoreToolsPanelViewListsEveryToolAndItsButtonRunsTheTool()
         {
-            var container = VelbebexIoC.Default;
-            container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
-            container.Register<Localizer>().Factory(type => new Localizer());
-            container.Register<ThemedCGImageIconProvider>();
-            var locator = new ViewLocator();
-            container.Register<IViewLocator>().Factory(type => locator);
+            var locator = RegisterViewServices();
             // The tool item registrations of Bootstrapper.RegisterViewModels: XToolViewModel shows as XToolItem.
             foreach (var viewModelType in typeof(AboutToolViewModel).Assembly.GetTypes().Where(t => t.Namespace == typeof(AboutToolViewModel).Namespace))
             {
@@ -101,6 +96,45 @@ namespace Velbebex.Tests
 
             Assert.Equal(27, items.Count);
             Assert.IsType<SettingsOptionPanelViewModel>(main.OptionsPanel.CurrentOption);
+        }
+
+        [Fact]
+        public void ToolbarTrayShowsToolbarsAndAStarredToolJoinsTheFavourites()
+        {
+            var locator = RegisterViewServices();
+            locator.Register<CapturePlaybackToolbarViewModel, CapturePlaybackToolbarView>();
+            locator.Register<TimebaseToolbarViewModel, TimebaseToolbar>();
+            locator.Register<TriggerOptionsToolbarViewModel, TriggerOptionsToolbar>();
+            locator.Register<WaveformBufferToolbarViewModel, WaveformBufferToolbarView>();
+            locator.Register<FavouritesToolbarTrayViewModel, FavouritesToolbarTrayView>();
+            locator.Register<MoreToolsToolbarViewModel, MoreToolsToolbarView>();
+            locator.Register<NotificationLogoToolbarViewModel, NotificationLogoToolbarView>();
+            locator.Register<SettingsToolbarViewModel, SettingsToolbarView>();
+            var main = new MainWindowViewModel();
+
+            var tray = new ToolbarTrayView(main.ToolbarTray);
+            var panel = (MoreToolsOptionsPanelViewModel)OpenMoreTools(main);
+            panel.Items.Single(i => i.Tool.Name == "Settings").PressFavourite.Execute(null);
+
+            Assert.Single(Descendants<MoreToolsToolbarView>(tray));
+            Assert.Single(Descendants<NotificationLogoToolbarView>(tray));
+            Assert.Single(Descendants<SettingsToolbarView>(Descendants<FavouritesToolbarTrayView>(tray).Single()));
+        }
+
+        private static ViewLocator RegisterViewServices()
+        {
+            var container = VelbebexIoC.Default;
+            container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
+            container.Register<Localizer>().Factory(type => new Localizer());
+            // The icon providers of Bootstrapper.RegisterServices.
+            container.Register<ThemedCGImageIconProvider>();
+            container.Register<UpDownIconProvider>();
+            container.Register<ContextHelpIconProvider>();
+            container.Register<OptionsPanelTabIconProvider>();
+            container.Register<TitleBarIconProvider>();
+            var locator = new ViewLocator();
+            container.Register<IViewLocator>().Factory(type => locator);
+            return locator;
         }
 
         private static IEnumerable<T> Descendants<T>(NSView view)
