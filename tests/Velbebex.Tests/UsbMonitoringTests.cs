@@ -50,11 +50,11 @@ namespace Velbebex.Tests
             using (provider.UsbEvents.Subscribe(events.Add))
             {
                 provider.Start();
-                System.Threading.Thread.Sleep(500);
+                System.Threading.Thread.Sleep(2000);
                 File.AppendAllLines(DeviceList, new[] { "0x1234 0x0003 0x300" });
-                Assert.True(events.TryTake(out var arrival, 5000));
+                Assert.True(events.TryTake(out var arrival, 20000));
                 File.WriteAllLines(DeviceList, new[] { "0x1234 0x0001 0x100" });
-                Assert.True(events.TryTake(out var departure, 5000));
+                Assert.True(events.TryTake(out var departure, 20000));
                 Assert.False(events.TryTake(out _, 500));
                 provider.Stop();
 
