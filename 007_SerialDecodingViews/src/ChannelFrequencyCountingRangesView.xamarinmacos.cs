@@ -286,19 +286,19 @@ namespace SerialDecodingViews
 
             var wrapper = new ScrollButtons(containerView, true)
             {
-                ButtonSize = 16,
+                IsEnabled = 16,
                 TranslatesAutoresizingMaskIntoConstraints = false
             };
 
-            wrapper.IncreaseButton.BezelStyle = NSBezelStyle.RegularSquare;
-            wrapper.DecreaseButton.BezelStyle = NSBezelStyle.RegularSquare;
+            wrapper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+            wrapper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
             disposables.Add(wrapper);
 
-            wrapper.DecreaseButton.Clicked += Decrease;
-            disposables.Add(Disposable.Create(() => wrapper.DecreaseButton.Clicked -= Decrease));
+            wrapper.OffTitle.Clicked += Decrease;
+            disposables.Add(Disposable.Create(() => wrapper.OffTitle.Clicked -= Decrease));
 
-            wrapper.IncreaseButton.Clicked += Increase;
-            disposables.Add(Disposable.Create(() => wrapper.IncreaseButton.Clicked -= Increase));
+            wrapper.AccessibilityIdentifier.Clicked += Increase;
+            disposables.Add(Disposable.Create(() => wrapper.AccessibilityIdentifier.Clicked -= Increase));
 
             return wrapper;
         }

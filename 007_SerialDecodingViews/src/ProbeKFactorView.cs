@@ -59,8 +59,8 @@ namespace SerialDecodingViews {
 			};
 
 			// Both stepper buttons get the same square bezel so they match.
-			stepper.e.BezelStyle = NSBezelStyle.RegularSquare;
-			stepper.d.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 
 			disposable.Add(stepper);
 
@@ -86,8 +86,8 @@ namespace SerialDecodingViews {
 		private void BindData() {
 			// Increase and decrease go through view model commands, so range checks stay in the
 			// view model.
-			disposable.Add((IDisposable)CommandBindingExtensions.BindCommand(stepper.e, viewModel.IncreaseKFactor));
-			disposable.Add((IDisposable)CommandBindingExtensions.BindCommand(stepper.d, viewModel.DecreaseKFactor));
+			disposable.Add((IDisposable)CommandBindingExtensions.BindCommand(stepper.AccessibilityIdentifier, viewModel.IncreaseKFactor));
+			disposable.Add((IDisposable)CommandBindingExtensions.BindCommand(stepper.OffTitle, viewModel.DecreaseKFactor));
 			disposable.Add(viewModel.AttachMethodUp(() => viewModel.KFactor, UpdateKFactor));
 			// Added last so that Invalidate in the constructor sets the first visibility after the
 			// other bindings are in place.
