@@ -90,7 +90,7 @@ namespace SerialDecodingViews
 		/// </summary>
 		private void UpdateFontSize()
 		{
-			System.nfloat num = this.maximumFontSize;
+			nfloat num = this.maximumFontSize;
 			NSStringAttributes attrs = new NSStringAttributes
 			{
 				Font = NSFont.SystemFontOfSize(num, this.fontWeight)

@@ -8,7 +8,6 @@ using Foundation;
 using Velbebex.Common;
 using Velbebex.MVVM;
 using Velbebex.MVVM.Base;
-using Velbebex.MVVM.Cocoa.Base;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.Services.Themes;
