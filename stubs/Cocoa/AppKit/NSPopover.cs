@@ -23,7 +23,10 @@ namespace AppKit
 
 		public void Close ()
 		{
+			var wasShown = Shown;
 			Shown = false;
+			if (wasShown)
+				DidClose?.Invoke (this, System.EventArgs.Empty);
 		}
 	}
 }
