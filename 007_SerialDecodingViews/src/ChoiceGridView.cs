@@ -18,7 +18,7 @@ namespace SerialDecodingViews
 	{
 		#region Fields
 
-		protected readonly ISynchronizer Synchronizer;
+		protected readonly ISynchronizer Synchronizer = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<ISynchronizer>();
 		private readonly CompositeDisposable m_Disposables = new CompositeDisposable();
 		private readonly ViewModelBase m_VM;
 

@@ -326,12 +326,11 @@ namespace SerialDecodingViews
                     1,
                     0)
             });
-            // Only group-row views are arranged in the row and stretched to its full width. Any
-            // other view gets only top and bottom constraints here, and it is never added to the
-            // row's arranged subviews.
+            // Every view is arranged in its row; only group-row views are also stretched to the
+            // row's full width.
+            nsStackView.AddArrangedSubview(nsview);
             if (nsview is ItemGroupRowView)
             {
-                nsStackView.AddArrangedSubview(nsview);
                 AddConstraints(new[]
                 {
                     NSLayoutConstraint.Create(nsview,

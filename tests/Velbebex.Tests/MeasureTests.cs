@@ -1,4 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
+using AppKit;
+using Velbebex.MVVM.ViewLocation;
+using Velbebex.Services.Themes;
 using System.Reactive.Concurrency;
 using SerialDecodingViews;
 using Velbebex.MVVM.Interfaces;
@@ -34,6 +38,43 @@ namespace Velbebex.Tests
                 container.Register<Localizer>().Factory(type => new Localizer());
             if (!container.IsRegistered<ContextHelpIconProvider>())
                 container.Register<ContextHelpIconProvider>().PreCreateInstance();
+            if (!container.IsRegistered<ThemedCGImageIconProvider>())
+                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
+            if (!container.IsRegistered<IViewLocator>())
+            {
+                var shared = new ViewLocator();
+                container.Register<IViewLocator>().Factory(type => shared);
+            }
+            var locator = container.Resolve<IViewLocator>();
+            locator.Register<MeasurementAddViewModel, MeasurementAddView>();
+        }
+
+        private static IEnumerable<T> Descendants<T>(NSView view)
+        {
+            foreach (var child in view.Subviews)
+            {
+                if (child is T match)
+                    yield return match;
+                foreach (var inner in Descendants<T>(child))
+                    yield return inner;
+            }
+        }
+
+        [Fact]
+        public void MeasurementsPanelViewAddsTheClickedMeasurementOnTheChosenChannel()
+        {
+            var main = new MainWindowViewModel();
+            var view = new MeasurementsPanel(OpenTool<MeasurementsOptionsPanelViewModel>(main, "Measurements"));
+            var adds = Descendants<MeasurementAddView>(view).ToList();
+
+            Assert.Equal(System.Enum.GetValues(typeof(MeasurementKind)).Length, adds.Count);
+            Descendants<ChoiceItemButton>(view).ElementAt(2).MouseUp(null);
+            adds.Single(a => a.TitleKey == "Measurements.DutyCycle").OnClick();
+
+            var docked = Assert.IsType<MeasurementDockedPanelViewModel>(main.DockedPanelViewModel.CurrentOption);
+            var lozenge = docked.MeasurementMainGridViewModel.Measurements.Single();
+            Assert.Equal(MeasurementKind.DutyCycle, lozenge.Kind);
+            Assert.Equal("C", lozenge.ChannelAndRulerViewName);
         }
 
         [Fact]
