@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Concurrency;
+using AppKit;
+using SerialDecodingViews;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.MVVM.ViewLocation;
+using Velbebex.ViewModels.Notes;
+using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
+using Xunit;
+
+namespace Velbebex.Tests
+{
+    [Collection("Host")]
+    public class ViewportsTests
+    {
+        public ViewportsTests()
+        {
+            var container = VelbebexIoC.Default;
+            if (!container.IsRegistered<ISynchronizer>())
+                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
+            if (!container.IsRegistered<Localizer>())
+                container.Register<Localizer>().Factory(type => new Localizer());
+            // The views of this area, as Bootstrapper.RegisterViewModels maps them.
+            var locator = new ViewLocator();
+            locator.Register<NotesViewModel, NoteEditorView>();
+            locator.Register<NotesMemberBodyViewModel, NotesMemberBodyView>();
+            container.Register<IViewLocator>().Factory(type => locator);
+        }
+
+        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
+
+        [Fact]
+        public void TypingInTheNotesMemberSetsTheNotes()
+        {
+            var notes = new NotesViewModel();
+            var body = new NotesMemberBodyView(new NotesMemberBodyViewModel(notes));
+
+            var text = Tree(body).OfType<NSTextView>().Single();
+            text.HostType("probe on B");
+
+            Assert.Equal("probe on B", notes.Notes);
+        }
+
+        [Fact]
+        public void ClosingAMemberHidesItsBodyAndCannotCloseAgain()
+        {
+            var header = new NotesMemberHeaderViewModel("Notes", new NotesMemberBodyViewModel(new NotesViewModel()));
+            var body = new NotesMemberBodyView((NotesMemberBodyViewModel)header.Body);
+
+            header.CloseCommand.Execute(null);
+
+            Assert.True(body.Hidden);
+            Assert.False(header.CloseCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void AMemberIsTornOnceAndDockedOnlyWhenTorn()
+        {
+            var header = new NotesMemberHeaderViewModel("Notes", new NotesMemberBodyViewModel(new NotesViewModel()));
+            Assert.False(header.DockCommand.CanExecute(null));
+
+            header.TearCommand.Execute(null);
+
+            Assert.False(header.TearCommand.CanExecute(null));
+            Assert.True(header.DockCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void ARatioRequestThatIsNotPositiveIsRefused()
+        {
+            var notes = new NotesViewModel();
+            notes.RatioChangeRequest.Execute(0.0);
+            Assert.Equal(1.0, notes.RequestedRatio);
+            notes.RatioChangeRequest.Execute(1.5);
+            Assert.Equal(1.5, notes.RequestedRatio);
+        }
+    }
+}
