@@ -12,6 +12,7 @@ namespace Velbebex.Services.Definitions
         public const double ExtraLarge = 18;
         public const double Calculator = 16;
         public const double MeasurementsLarge = 20;
+        public const double MeasurementsLargeMinSize = Medium;
         public const double AutoCompleteListBox = 12;
     }
 }
