@@ -5,7 +5,7 @@ using Velbebex.Helpers;
 using Velbebex.ViewModels.Dialogs.ColorPicker;
 
 namespace SerialDecodingViews {
-	public class TriggerItemPanel : ThemedButton {
+	public partial class TriggerItemPanel : ThemedButton {
 		private readonly CompositeDisposable _bindings;
 
 		protected override void Dispose(bool disposing) {

@@ -335,8 +335,9 @@ namespace Velbebex.Tests
 
             public Velbebex.MVVM.DialogService.Result ShowModal(ViewModelBase viewModel)
             {
-                var selection = (TriggerTypeSelectionOptionViewModel)viewModel;
-                selection.AvailableTypeCollection.Single(t => t.Name == "Window").Select.Execute(null);
+                VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>().Register<TriggerTypeSelectionItemViewModel, TriggerItemPanel>();
+                var window = new TriggerTypeWindow((TriggerTypeSelectionOptionViewModel)viewModel);
+                Click(window.ContentView, "Triggers.Types.Window");
                 return Velbebex.MVVM.DialogService.Result.OK;
             }
         }
