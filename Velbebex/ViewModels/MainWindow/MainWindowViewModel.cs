@@ -14,10 +14,14 @@ using Velbebex.GarraRio.SerialDecoding;
 using Velbebex.GarraRio.Triggers;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.DialogService;
+using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
+using Velbebex.Common.Types.Events;
+using Velbebex.Services.EventPublishers;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.File;
+using Velbebex.ViewModels.Dialogs.Printing;
 using Velbebex.ViewModels.Graph;
 using Velbebex.ViewModels.Measurements;
 using Velbebex.ViewModels.DockedPanel;
@@ -85,7 +89,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("Measurements", () => OptionsPanel.Show(measurementsPanel), t => new MeasurementsToolbarViewModel(t), t => new MeasurementsToolViewModel(t), t => new MeasurementsToolsPanelViewModel(t)),
                 Tool("Notes", null, t => new NotesToolbarViewModel(t), t => new NotesToolViewModel(t), t => new NotesToolsPanelViewModel(t)),
                 Tool("OpenFile", OpenFile, t => new OpenDialogToolbarViewModel(t), t => new OpenFileToolViewModel(t), t => new OpenFileToolsPanelViewModel(t)),
-                Tool("Print", null, t => new PrintToolbarViewModel(t), t => new PrintToolViewModel(t), t => new PrintToolsPanelViewModel(t)),
+                Tool("Print", Print, t => new PrintToolbarViewModel(t), t => new PrintToolViewModel(t), t => new PrintToolsPanelViewModel(t)),
                 Tool("ReferenceWaveforms", () => OptionsPanel.Show(PropertiesSheet.ReferenceWaveformOptionsPanelViewModel), t => new ReferenceWaveformToolbarViewModel(t), t => new ReferenceWaveformsToolViewModel(t), t => new ReferenceWaveformsToolsPanelViewModel(t)),
                 Tool("ResetConfiguration", null, t => new ResetConfigurationToolbarViewModel(t), t => new ResetConfigurationToolViewModel(t), t => new ResetConfigurationToolsPanelViewModel(t)),
                 Tool("Rulers", () => OptionsPanel.Show(rulersPanel), t => new RulersToolbarViewModel(t), t => new RulersToolViewModel(t), t => new RulersToolsPanelViewModel(t)),
@@ -199,6 +203,16 @@ namespace Velbebex.ViewModels.MainWindow
         {
             VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveDialogViewModel(path =>
                 VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Save(path)));
+        }
+
+        /// <summary>
+        /// The print preview, over the main window: it prints the capture of the engine's device.
+        /// </summary>
+        private static void Print()
+        {
+            var device = new AboutBoxModel();
+            VelbebexIoC.Default.Resolve<IEventPublisher>().Publish(new LightboxOpeningEvent(
+                new PrintCallerViewModel(VelbebexIoC.Default.Resolve<ISynchronizer>(), device.SerialNumber, device.DeviceModel)));
         }
 
         private static void ShowAboutBox()

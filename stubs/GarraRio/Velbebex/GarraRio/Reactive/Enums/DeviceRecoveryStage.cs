@@ -1,0 +1,15 @@
+// Stand-in for the engine's stages of recovering a lost device; the stand-in device is never lost.
+namespace Velbebex.GarraRio.Reactive.Enums
+{
+    public enum DeviceRecoveryStage
+    {
+        Lost,
+        Disconnected,
+        Waiting,
+        Searching,
+        Reconnecting,
+        Reopening,
+        Reopened,
+        Failed
+    }
+}
