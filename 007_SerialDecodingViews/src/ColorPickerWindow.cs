@@ -12,8 +12,6 @@ using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM;
 using Velbebex.MVVM.Base;
-using Velbebex.MVVM.Extensions;
-using Velbebex.Common.Extensions;
 using System.Collections.Immutable;
 using Velbebex.Common;
 using Velbebex.Common.Types.Collections;

@@ -7,18 +7,11 @@ using CoreGraphics;
 using CoreAnimation;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Drawing.Interfaces;
-using Velbebex.Common.Types.Extensions;
-using Velbebex.Common.Types.Math;
-using Velbebex.Interop.MacOSX.Helpers.Drawing;
-using Velbebex.Interop.MacOSX.Interfaces;
-using Velbebex.Interop.MacOSX.Mixers;
-using Velbebex.Interop.MacOSX.ObjCRuntime;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.ViewModels.Dialogs.File.RecentFiles;
 using Velbebex.Services.Themes;
-using Velbebex.Services.Themes.Extensions;
 
 namespace SerialDecodingViews
 {

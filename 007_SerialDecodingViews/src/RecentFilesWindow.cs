@@ -14,7 +14,7 @@ namespace SerialDecodingViews
     /// Dialog window that lists recent files in a scrolling table above a bar holding Browse and
     /// Cancel buttons.
     /// </summary>
-    public class RecentFilesWindow : NSWindow
+    public partial class RecentFilesWindow : NSWindow
     {
         const NSWindowStyle WindowStyle = NSWindowStyle.Titled | NSWindowStyle.Closable | NSWindowStyle.DocModal;
         readonly IViewLocator viewLocator;
