@@ -52,7 +52,7 @@ namespace SerialDecodingViews {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
                 IsCompact = true,
-                TextPadding = ConstantTable.GetDouble(14),
+                TextPadding = (float)ConstantTable.GetDouble(14),
                 TruncatesTail = true,
                 LineBreakMode = NSLineBreakMode.TruncatingMiddle
             };

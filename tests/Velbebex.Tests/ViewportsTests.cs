@@ -10,6 +10,7 @@ using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.ViewModels.Notes;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
+using Velbebex.ViewModels.Viewports.UtilityViewports.ViewChannel;
 using Xunit;
 
 namespace Velbebex.Tests
@@ -28,6 +29,7 @@ namespace Velbebex.Tests
             var locator = new ViewLocator();
             locator.Register<NotesViewModel, NoteEditorView>();
             locator.Register<NotesMemberBodyViewModel, NotesMemberBodyView>();
+            locator.Register<DataSourceToggleItemViewModel, DataSourceToggleItemView>();
             container.Register<IViewLocator>().Factory(type => locator);
         }
 
@@ -43,6 +45,20 @@ namespace Velbebex.Tests
             text.HostType("probe on B");
 
             Assert.Equal("probe on B", notes.Notes);
+        }
+
+        [Fact]
+        public void ClickingASerialDecoderInTheToggleHidesItFromTheViewport()
+        {
+            var toggle = new SerialDecodingToggleViewModel(new[] { "UART", "CAN" });
+            var view = new SerialDecodingToggleView(toggle);
+
+            var can = Tree(view).OfType<DataSourceToggleItemView>().Select(v => Tree(v).OfType<NSButton>().First()).Single(b => b.Title == "CAN");
+            can.MouseDown(null);
+            can.MouseUp(null);
+
+            Assert.False(toggle.ChannelToggleItems[1].Enabled);
+            Assert.True(toggle.ChannelToggleItems[0].Enabled);
         }
 
         [Fact]
