@@ -1,0 +1,14 @@
+using Velbebex.ViewModels.Graph;
+
+namespace Velbebex.ViewModels.Viewports.GraphMember
+{
+    /// <summary>
+    /// Body of a viewport member that shows a graph.
+    /// </summary>
+    public class GraphMemberBodyViewModel : MemberBodyViewModel
+    {
+        public GraphMemberBodyViewModel(GraphViewModel graph) : base(graph)
+        {
+        }
+    }
+}
