@@ -13,7 +13,7 @@ namespace SerialDecodingViews
 	public class ThemedTextField3 : NSTextField
 	{
 		private NSString text;
-		private NSStringAttributes attributes;
+		private NSStringAttributes attributes = new NSStringAttributes();
 		private CGPoint textOrigin;
 		private NSColor foregroundColor;
 		private ThemeArgs theme;
