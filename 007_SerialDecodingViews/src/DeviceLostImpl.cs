@@ -18,7 +18,7 @@ using Velbebex.Services.Themes;
 
 namespace SerialDecodingViews
 {
-	public class DeviceLostImpl : NSWindow
+	public partial class DeviceLostImpl : NSWindow
 	{
 		#region Fields and Constructors
 

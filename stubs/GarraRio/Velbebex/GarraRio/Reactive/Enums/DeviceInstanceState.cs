@@ -18,5 +18,7 @@ namespace Velbebex.GarraRio.Reactive.Enums
         PingFailed,
         PowerSupplyUndetected,
         Unsupported,
+        Open,
+        Recovering,
     }
 }
