@@ -245,6 +245,19 @@ namespace Velbebex.Tests
             Assert.False(viewModel.DefaultModeSelected || viewModel.MetricModeSelected);
         }
 
+        [Fact]
+        public void FailedRecoveryCancelsOnceThroughDeviceLostWindow()
+        {
+            int cancelled = 0;
+            var viewModel = new DeviceLostViewModel("Variant", "Serial", "IconsImages.Device", () => cancelled++);
+            var window = new DeviceLostImpl(viewModel);
+
+            viewModel.RecoveryStage = Velbebex.GarraRio.Reactive.Enums.DeviceRecoveryStage.Failed;
+            Button(window, "DeviceOpening.CancelRecovery").RaiseClicked();
+
+            Assert.Equal(1, cancelled);
+        }
+
         private static ThemedButton3 Button(NSWindow window, string title)
         {
             return Views(window.ContentView).OfType<ThemedButton3>().Single(b => b.Title == title);
