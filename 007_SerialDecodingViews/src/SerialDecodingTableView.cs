@@ -333,7 +333,7 @@ namespace SerialDecodingViews
 
         private void SetupBinding()
         {
-            _disposable.Add(Theme.ThemeChanged.Subscribe(OnThemeChanged));
+            _disposable.Add(Velbebex.Services.Themes.Theme.ThemeChanged.Subscribe(OnThemeChanged));
 
             ((System.Collections.Specialized.INotifyCollectionChanged)_serialDecodingTableViewModel.Columns).CollectionChanged += TableViewModelColumnsCollectionChanged;
 

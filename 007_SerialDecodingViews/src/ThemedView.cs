@@ -49,7 +49,7 @@ namespace SerialDecodingViews
 		public ThemedView()
 		{
 			this.WantsLayer = ConstantTable.a(3) != 0;
-			this._disposable = Theme.ThemeChanged.Subscribe(new Action<Theme>(this.OnThemeChanged));
+			this._disposable = Velbebex.Services.Themes.Theme.ThemeChanged.Subscribe(new Action<Theme>(this.OnThemeChanged));
 		}
 
 		public override void SetFrameSize(CGSize newSize)
@@ -173,6 +173,21 @@ namespace SerialDecodingViews
 			set
 			{
 				this.Layer.CornerRadius = value;
+			}
+		}
+
+		/// <summary>
+		/// The appearance the view draws in, whatever its window's.
+		/// </summary>
+		public NSAppearance Theme
+		{
+			get
+			{
+				return this.Appearance;
+			}
+			set
+			{
+				this.Appearance = value;
 			}
 		}
 

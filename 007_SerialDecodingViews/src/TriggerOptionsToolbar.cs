@@ -220,7 +220,7 @@ namespace SerialDecodingViews
 
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.Color, this.OnColorChanged));
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.HasThreshold2, this.OnHasThreshold2Changed));
-            this.disposables.Add(Theme.ThemeChanged.Subscribe(this.OnThemeChanged));
+            this.disposables.Add(Velbebex.Services.Themes.Theme.ThemeChanged.Subscribe(this.OnThemeChanged));
         }
 
         private void OnTriggerOnChanged(bool isTriggerOn)

@@ -308,6 +308,21 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void NavigatorMemberShowsTheViewerAskingRoomForTheThumbnailSize()
+        {
+            VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>().Register<ThumbnailViewerViewModel, ThumbnailViewerView>();
+            var main = new MainWindowViewModel();
+            var panel = (WaveformNavigatorOptionsPanelViewModel)Toolbar<WaveformBufferToolbarViewModel>(main).Panel;
+            var body = new ThumbnailMemberBody(new Velbebex.ViewModels.Viewports.UtilityViewports.WaveformNavigator.ThumbnailViewerMemberBodyViewModel(main.ThumbnailViewer));
+            Tree(body).OfType<ThumbnailViewerView>().Single().SetFrameSize(new CoreGraphics.CGSize(480, 640));
+
+            Click(new ThumbnailSizeView(panel.ThumbnailSizeViewModel), "Large");
+
+            Assert.Equal(new Velbebex.Common.Types.Drawing.Size(240, 160), main.ThumbnailViewer.ThumbnailSize);
+            Assert.Equal(0.25, main.ThumbnailViewer.Ratio);
+        }
+
+        [Fact]
         public void ThumbnailSelectsItsBufferAndDrawsItsWaveform()
         {
             var capture = new StandInCapture { Interval = TimeSpan.FromHours(1) };
