@@ -6,7 +6,7 @@ namespace Velbebex.Services.Themes
     /// <summary>
     /// The current theme. Setting another one tells every subscriber of ThemeChanged.
     /// </summary>
-    public class Theme
+    public partial class Theme
     {
         private static readonly object gate = new object();
         private static readonly Subject<Theme> themeChanged = new Subject<Theme>();

@@ -39,7 +39,7 @@ namespace Velbebex.ViewModels.SaveFileProcess
                     IsClosed = true;
             }, () => IsSaveEnabled);
             Cancel = new ActionCommand(() => IsClosed = true);
-            FolderFinder = new ActionCommand(() => VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new FolderDialogViewModelBase(folder =>
+            FolderFinder = new ActionCommand(() => VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new FolderBrowserDialogViewModel(folder =>
             {
                 FolderName = folder;
                 return IsFolderValid;

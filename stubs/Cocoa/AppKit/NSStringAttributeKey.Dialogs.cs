@@ -1,0 +1,10 @@
+// Stand-in for the macOS framework type AppKit.NSStringAttributeKey, headless: the attribute names the dialogs use.
+using Foundation;
+
+namespace AppKit
+{
+	public static partial class NSStringAttributeKey
+	{
+		public static NSString ParagraphStyle { get; } = new NSString ("NSParagraphStyle");
+	}
+}
