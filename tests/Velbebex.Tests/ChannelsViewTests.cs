@@ -66,6 +66,20 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void ChannelNameViewRenamesTheChannelAndRefusesAnEmptyName()
+        {
+            var panel = OpenPanel(out var group);
+            var view = new ChannelNameView(panel.DisplayTabViewModel.ChannelNameViewModel);
+            var field = Tree(view).OfType<NSTextField>().Last();
+
+            field.HostType("Injector");
+            field.HostType(" ");
+
+            Assert.Equal("Injector", group.ChannelName);
+            Assert.Equal("Injector", field.StringValue);
+        }
+
+        [Fact]
         public void ZeroOffsetViewZeroesAfterConfirmationWindow()
         {
             var tab = OpenPanel(out var group).VerticalTabViewModel;

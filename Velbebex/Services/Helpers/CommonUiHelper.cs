@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 
 namespace Velbebex.Services.Helpers
@@ -13,6 +14,19 @@ namespace Velbebex.Services.Helpers
             var width = totalWidth / columnCount;
             var remainder = totalWidth % columnCount;
             return Enumerable.Range(0, columnCount).Select(i => width + (i < remainder ? 1 : 0)).ToArray();
+        }
+
+        /// <summary>
+        /// The scroll offset that shows the span between two widgets' positions in a view of the
+        /// given height over content of the given height: the far end comes into view, unless
+        /// the span is taller than the view, when its near end stays at the top. The offset stays
+        /// within the content.
+        /// </summary>
+        public static double GetYOffsetScrollValueBetweenWidgets(double firstY, double secondY, double viewHeight, double contentHeight)
+        {
+            var top = Math.Min(firstY, secondY);
+            var offset = Math.Min(Math.Max(firstY, secondY) - viewHeight, top);
+            return Math.Max(0, Math.Min(offset, contentHeight - viewHeight));
         }
     }
 }

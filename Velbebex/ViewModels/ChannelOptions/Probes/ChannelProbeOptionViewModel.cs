@@ -45,6 +45,15 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes
         }
 
         /// <summary>
+        /// Tells the channel and the probe buttons that the chosen probe was edited.
+        /// </summary>
+        internal void ProbeEdited()
+        {
+            channel.ProbeName = selectedProbe?.Name ?? string.Empty;
+            RaisePropertyChanged(nameof(SelectedProbe));
+        }
+
+        /// <summary>
         /// Shows the probes of the parent's kind below the row, one button each.
         /// </summary>
         internal void OpenChildren(ProbeParentButtonViewModelBase parent)

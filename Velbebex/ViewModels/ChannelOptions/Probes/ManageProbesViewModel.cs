@@ -4,30 +4,37 @@ using System.Linq;
 using System.Windows.Input;
 using Velbebex.GarraRio.Reactive.Probes;
 using Velbebex.MVVM.Base;
+using Velbebex.MVVM.DialogService;
+using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs;
 
 namespace Velbebex.ViewModels.ChannelOptions.Probes
 {
     /// <summary>
     /// Adds custom probes to the probe library and deletes them. A new probe is named by the next
     /// free number and becomes the channel's probe; deleting the channel's custom probe leaves the
-    /// channel on the x1 probe.
+    /// channel on the x1 probe. Editing opens the probe editor on the channel's custom probe.
     /// </summary>
     public class ManageProbesViewModel : ViewModelBase
     {
         private readonly ChannelProbeOptionViewModel probes;
         private readonly IDisposable subscription;
+        private IDisposable editorClosing;
 
         public ManageProbesViewModel(ChannelProbeOptionViewModel probes)
         {
             this.probes = probes;
             AddProbe = new ActionCommand(Add);
             DeleteProbe = new ActionCommand(Delete, () => EditVisible);
-            EditProbeInLibrary = new ActionCommand(null);
+            EditProbeInLibrary = new ActionCommand(Edit, () => EditVisible);
             SaveLoadedProbeToLibrary = new ActionCommand(null);
             subscription = probes.WhenPropertyChanged.Subscribe(name =>
             {
-                if (name == nameof(ChannelProbeOptionViewModel.SelectedProbe))
-                    RaisePropertyChanged(nameof(EditVisible));
+                if (name != nameof(ChannelProbeOptionViewModel.SelectedProbe))
+                    return;
+                RaisePropertyChanged(nameof(EditVisible));
+                ((ActionCommand)DeleteProbe).RaiseCanExecuteChanged();
+                ((ActionCommand)EditProbeInLibrary).RaiseCanExecuteChanged();
             });
         }
 
@@ -35,10 +42,12 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes
 
         public ICommand DeleteProbe { get; }
 
-        /// <summary>
-        /// Opens the probe editor, which the first commit does not hold: it never runs.
-        /// </summary>
         public ICommand EditProbeInLibrary { get; }
+
+        /// <summary>
+        /// The open probe editor, or null.
+        /// </summary>
+        public ProbeEditor Editor { get; private set; }
 
         /// <summary>
         /// Saves a probe that came with a loaded file; the stand-in engine loads none.
@@ -60,6 +69,29 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes
             probes.SelectedProbe = probe;
         }
 
+        private void Edit()
+        {
+            var probe = probes.SelectedProbe;
+            CloseEditor();
+            Editor = new ProbeEditor(probe, name => probes.Library.Probes.All(p => p == probe || p.Name != name), () => probes.ProbeEdited());
+            editorClosing = Editor.Lightbox.WhenPropertyChanged.Subscribe(name =>
+            {
+                if (name == nameof(Editor.Lightbox.IsClosed))
+                    CloseEditor();
+            });
+            if (VelbebexIoC.Default.IsRegistered<IDialogService>())
+                VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(Editor.Lightbox);
+        }
+
+        private void CloseEditor()
+        {
+            if (Editor == null)
+                return;
+            editorClosing.Dispose();
+            Editor.Dispose();
+            Editor = null;
+        }
+
         private void Delete()
         {
             if (probes.Library.Remove(probes.SelectedProbe))
@@ -69,7 +101,10 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes
         protected override void Dispose(bool disposing)
         {
             if (disposing)
+            {
                 subscription.Dispose();
+                CloseEditor();
+            }
             base.Dispose(disposing);
         }
     }

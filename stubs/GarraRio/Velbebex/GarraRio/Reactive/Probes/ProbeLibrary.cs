@@ -16,11 +16,37 @@ namespace Velbebex.GarraRio.Reactive.Probes
         public string Name { get; set; }
 
         /// <summary>
-        /// The input units one volt at the probe's tip stands for.
+        /// The input units one volt at the probe's tip stands for: the gradient of its scaling.
         /// </summary>
-        public double Scale { get; }
+        public double Scale { get; set; }
+
+        /// <summary>
+        /// What the scaling adds after the gradient.
+        /// </summary>
+        public double Offset { get; set; }
+
+        /// <summary>
+        /// The scaling as pairs of tip voltage and output, in place of the gradient and offset;
+        /// null when the probe scales by its equation.
+        /// </summary>
+        public IReadOnlyList<KeyValuePair<double, double>> ScalingTable { get; set; }
+
+        public string Unit { get; set; } = "V";
+
+        public ProbeSoftwareFilter SoftwareFilter { get; set; }
+
+        /// <summary>
+        /// The cut-off of the high-pass software filter.
+        /// </summary>
+        public double LowCutoff { get; set; } = 1;
 
         public bool IsCustom { get; }
+    }
+
+    public enum ProbeSoftwareFilter
+    {
+        None,
+        HighPass,
     }
 
     public class ProbeLibrary
