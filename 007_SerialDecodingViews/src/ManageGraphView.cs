@@ -1,5 +1,6 @@
 using AppKit;
 using Foundation;
+using Velbebex.MVVM.Cocoa;
 
 namespace SerialDecodingViews
 {

@@ -109,7 +109,7 @@ namespace SerialDecodingViews
 
 			var buttonSize = new CGSize(19f,19f);
 
-			selectedCloseButton = new ThemedButton3(new PlainIconImage(string.Empty,0f,0f))
+			selectedCloseButton = new ThemedButton3(new PlainIconImage(string.Empty,0,0))
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
 				Title = string.Empty,

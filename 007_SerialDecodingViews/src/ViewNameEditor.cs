@@ -6,12 +6,9 @@ namespace SerialDecodingViews
     using System.Reactive.Disposables;
     using AppKit;
     using CoreGraphics;
-    using Velbebex.Common.Types.Viewports;
-    using Velbebex.Common.Types.Viewports.Viewport;
     using Velbebex.MVVM.Cocoa;
     using Velbebex.MVVM.Cocoa.Binding;
     using Velbebex.Services.Themes;
-    using Velbebex.ViewModels.Collections;
     using Velbebex.ViewModels.Viewports.ViewsOptionsPanel;
     using static Velbebex.Services.Themes.ThemeArgs;
 

@@ -1,11 +1,7 @@
 using AppKit;
 using Foundation;
 using System.CodeDom.Compiler;
-using Velbebex.Helpers.DependingPropertyBind.Attribute;
-using Velbebex.Helpers.DependingPropertyBind.Interface;
-using Velbebex.Helpers.DependingPropertyBind.Model;
 using Velbebex.ViewModels;
-using Velbebex.ViewModels.Dependency;
 using Velbebex.ViewModels.Measurements;
 using Velbebex.ViewModels.Viewports.ViewsOptionsPanel;
 using Velbebex.Helpers.Reactive;

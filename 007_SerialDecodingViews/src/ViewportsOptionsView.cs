@@ -137,7 +137,7 @@ namespace SerialDecodingViews
                 AppKit.NSLayoutConstraint.Create(scrollView, AppKit.NSLayoutAttribute.Left, AppKit.NSLayoutRelation.Equal, base.ContentView, AppKit.NSLayoutAttribute.Left, 1, 0),
                 AppKit.NSLayoutConstraint.Create(scrollView, AppKit.NSLayoutAttribute.Right, AppKit.NSLayoutRelation.Equal, base.ContentView, AppKit.NSLayoutAttribute.Right, 1, 0),
                 AppKit.NSLayoutConstraint.Create(scrollView, AppKit.NSLayoutAttribute.Bottom, AppKit.NSLayoutRelation.Equal, base.ContentView, AppKit.NSLayoutAttribute.Bottom, 1, 0),
-                AppKit.NSLayoutConstraint.Create(documentView, AppKit.NSLayoutAttribute.Width, AppKit.NSLayoutRelation.Equal, scrollView, AppKit.NSLayoutAttribute.Width, 1, (System.nfloat)ConstantTable.a(121))
+                AppKit.NSLayoutConstraint.Create(documentView, AppKit.NSLayoutAttribute.Width, AppKit.NSLayoutRelation.Equal, scrollView, AppKit.NSLayoutAttribute.Width, 1, (nfloat)ConstantTable.a(121))
             });
         }
         /// <summary>

@@ -21,6 +21,14 @@ namespace Velbebex.Services.FeatureFlagging
             provider = name => ConfigurationManager.AppSettings[name];
         }
 
+        /// <summary>
+        /// The flag's value as its provider gives it, or null.
+        /// </summary>
+        public static string GetValue(string name)
+        {
+            return provider?.Invoke(name);
+        }
+
         public static bool IsEnabled(string name, bool defaultValue)
         {
             var value = provider?.Invoke(name);

@@ -259,6 +259,7 @@ namespace Velbebex.Services.Themes
         TransparentButtonContentBackground,
         TransparentViewportPanelOptionsBorder,
         TransparentViewportPanelOptionsBorderActive,
+        TransparentViewportPanelOptionsEditor,
         VelbebexLeftToolbar_NotificationButton,
         VelbebexLeftToolbar_NotificationButtonHighlighted,
         VelbebexLeftToolbar_NotificationTextAndBorder,

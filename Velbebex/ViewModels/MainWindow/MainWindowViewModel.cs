@@ -34,7 +34,12 @@ using Velbebex.ViewModels.SerialDecoding;
 using Velbebex.ViewModels.Timebase;
 using Velbebex.ViewModels.Toolbars;
 using Velbebex.ViewModels.Triggers;
+using Velbebex.ViewModels.ConnectDetect;
+using Velbebex.ViewModels.Notes;
+using Velbebex.ViewModels.Viewports.MainViewportGrid;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
+using Velbebex.ViewModels.Viewports.UtilityViewports.ConnectDetect;
+using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
 using Velbebex.ViewModels.WaveformNavigator;
 
 namespace Velbebex.ViewModels.MainWindow
@@ -69,6 +74,12 @@ namespace Velbebex.ViewModels.MainWindow
                 new Range<EngineeringNumber>(new EngineeringNumber(0, EngineeringUnit.Seconds), new EngineeringNumber(timebase.TimesPerDivision.Max() * StandInTimebase.Divisions, EngineeringUnit.Seconds)),
                 new Range<EngineeringNumber>(new EngineeringNumber(-signalLimit, EngineeringUnit.Volts), new EngineeringNumber(signalLimit, EngineeringUnit.Volts))));
             var rulersPanel = new RulersOptionsPanelViewModel(Graph.RulersMeasurementViewModel);
+            var mainViewportGrid = new MainViewportGridViewModel(Graph, () => new GraphViewModel(Graph.RulersMeasurementViewModel));
+            UtilityViewportGridViewModel = new UtilityViewportGridViewModel(mainViewportGrid);
+            var viewportsPanel = new ViewportsOptionsPanelViewModel(mainViewportGrid, channels.Select(c => c.Name).ToArray(),
+                new string[0], new string[0]);
+            var notes = new NotesMemberHeaderViewModel("Viewports.Notes", new NotesMemberBodyViewModel(new NotesViewModel()));
+            var connectDetect = new ConnectDetectMemberHeaderViewModel("Viewports.ConnectDetect", new ConnectDetectMemberBodyViewModel(new ConnectDetectViewModel()));
 
             // A tool whose press action is null opens what a later part brings in.
             var tools = new[]
@@ -76,7 +87,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("About", ShowAboutBox, t => new AboutToolbarViewModel(t), t => new AboutToolViewModel(t), t => new AboutToolsPanelViewModel(t)),
                 Tool("AutoSetup", null, t => new AutoSetupToolbarViewModel(t), t => new AutoSetupToolViewModel(t), t => new AutoSetupToolsPanelViewModel(t)),
                 Tool("ChannelLabels", null, t => new ChannelLabelsToolbarViewModel(t), t => new ChannelLabelsToolViewModel(t), t => new ChannelLabelsToolsPanelViewModel(t)),
-                Tool("ConnectDetect", null, t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
+                Tool("ConnectDetect", () => UtilityViewportGridViewModel.Show(connectDetect), t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
                 Tool("ConnectDevice", null, t => new ConnectDeviceToolbarViewModel(t), t => new ConnectDeviceToolViewModel(t), t => new ConnectDeviceToolsPanelViewModel(t)),
                 Tool("CopyAsImage", null, t => new CopyAsImageToolbarViewModel(t), t => new CopyAsImageToolViewModel(t), t => new CopyAsImageToolsPanelViewModel(t)),
                 Tool("CopyAsText", null, t => new CopyAsTextToolbarViewModel(t), t => new CopyAsTextToolViewModel(t), t => new CopyAsTextToolsPanelViewModel(t)),
@@ -87,7 +98,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("Masks", null, t => new MasksToolbarViewModel(t), t => new MasksToolViewModel(t), t => new MasksToolsPanelViewModel(t)),
                 Tool("MathChannels", () => OptionsPanel.Show(PropertiesSheet.MathLibraryOptionsPanelViewModel), t => new MathChannelsToolbarViewModel(t), t => new MathChannelsToolViewModel(t), t => new MathChannelsToolsPanelViewModel(t)),
                 Tool("Measurements", () => OptionsPanel.Show(measurementsPanel), t => new MeasurementsToolbarViewModel(t), t => new MeasurementsToolViewModel(t), t => new MeasurementsToolsPanelViewModel(t)),
-                Tool("Notes", null, t => new NotesToolbarViewModel(t), t => new NotesToolViewModel(t), t => new NotesToolsPanelViewModel(t)),
+                Tool("Notes", () => UtilityViewportGridViewModel.Show(notes), t => new NotesToolbarViewModel(t), t => new NotesToolViewModel(t), t => new NotesToolsPanelViewModel(t)),
                 Tool("OpenFile", OpenFile, t => new OpenDialogToolbarViewModel(t), t => new OpenFileToolViewModel(t), t => new OpenFileToolsPanelViewModel(t)),
                 Tool("Print", Print, t => new PrintToolbarViewModel(t), t => new PrintToolViewModel(t), t => new PrintToolsPanelViewModel(t)),
                 Tool("ReferenceWaveforms", () => OptionsPanel.Show(PropertiesSheet.ReferenceWaveformOptionsPanelViewModel), t => new ReferenceWaveformToolbarViewModel(t), t => new ReferenceWaveformsToolViewModel(t), t => new ReferenceWaveformsToolsPanelViewModel(t)),
@@ -98,7 +109,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("SerialDecoding", () => SerialDecoders.AddDecoder(), t => new SerialDecodingToolbarViewModel(t), t => new SerialDecodingToolViewModel(t), t => new SerialDecodingToolsPanelViewModel(t)),
                 Tool("Settings", () => OptionsPanel.Show(settingsPanel), t => new SettingsToolbarViewModel(t), t => new SettingsToolViewModel(t), t => new SettingsToolsPanelViewModel(t)),
                 Tool("VehicleDetails", null, t => new VehicleDetailsToolbarViewModel(t), t => new VehicleDetailsToolViewModel(t), t => new VehicleDetailsToolsPanelViewModel(t)),
-                Tool("Viewports", null, t => new ViewportsToolbarViewModel(t), t => new ViewportsToolViewModel(t), t => new ViewportsToolsPanelViewModel(t)),
+                Tool("Viewports", () => OptionsPanel.Show(viewportsPanel), t => new ViewportsToolbarViewModel(t), t => new ViewportsToolViewModel(t), t => new ViewportsToolsPanelViewModel(t)),
                 Tool("WaveformLibrary", null, t => new WaveformLibraryToolbarViewModel(t), t => new WaveformLibraryToolViewModel(t), t => new WaveformLibraryToolsPanelViewModel(t)),
             };
 
@@ -129,7 +140,6 @@ namespace Velbebex.ViewModels.MainWindow
             foreach (var channel in channels)
                 PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, probes, OptionsPanel));
             SerialDecoders = new SerialDecodersViewModel(new SerialDecodingEngine(), PropertiesSheet.SerialDecoderList);
-            UtilityViewportGridViewModel = new UtilityViewportGridViewModel();
 
             Bootstrap.Track(this);
         }

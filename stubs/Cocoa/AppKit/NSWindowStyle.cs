@@ -12,6 +12,7 @@ namespace AppKit
 		Miniaturizable = 4,
 		Resizable = 8,
 		DocModal = 64,
+		TexturedBackground = 256,
 		FullSizeContentView = 32768
 	}
 }

@@ -1,11 +1,71 @@
+using System.Collections.Generic;
 using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Viewports.MainViewportGrid;
 
 namespace Velbebex.ViewModels.Viewports.UtilityViewports
 {
     /// <summary>
-    /// The grid of utility viewports of the main window.
+    /// The grid of utility viewports of the main window: the main viewport grid on top, and below
+    /// it a viewport of the utility members shown (notes, connect detect, channel labels...), one
+    /// tab each. A member closed leaves the grid; the utility viewport goes with its last member.
     /// </summary>
     public class UtilityViewportGridViewModel : ViewModelBase
     {
+        private readonly HashSet<MemberHeaderViewModel> _members = new HashSet<MemberHeaderViewModel>();
+
+        public UtilityViewportGridViewModel(MainViewportGridViewModel mainViewportGrid)
+        {
+            MainViewportGrid = mainViewportGrid;
+            ViewportGrid = new ViewportGridViewModel(true);
+            ViewportGrid.AddViewport(new MainViewportGridHeaderViewModel(string.Empty, new MainViewportGridMemberBodyViewModel(mainViewportGrid)));
+        }
+
+        public MainViewportGridViewModel MainViewportGrid { get; }
+
+        public ViewportGridViewModel ViewportGrid { get; }
+
+        /// <summary>
+        /// Shows the member as a tab of the utility viewport, making that viewport if there is
+        /// none, and selects it.
+        /// </summary>
+        public void Show(MemberHeaderViewModel member)
+        {
+            member.IsVisible = true;
+            member.CloseCommand.RaiseCanExecuteChanged();
+            var viewport = ViewportGrid.ViewportOf(member.MemberId);
+            if (viewport != null)
+            {
+                member.SelectCommand.Execute(null);
+                return;
+            }
+            if (_members.Add(member))
+                ShouldDispose(member.AttachMethodUp(() => member.IsVisible, visible => { if (!visible) Remove(member); }));
+            if (ViewportGrid.Viewports.Count > 1)
+                ViewportGrid.Viewports[ViewportGrid.Viewports.Count - 1].AddMember(member);
+            else
+                ViewportGrid.AddViewport(member);
+        }
+
+        private void Remove(MemberHeaderViewModel member)
+        {
+            var viewport = ViewportGrid.ViewportOf(member.MemberId);
+            if (viewport == null || viewport == ViewportGrid.Viewports[0])
+                return;
+            viewport.MemberHeaders.Remove(member);
+            if (viewport.MemberHeaders.Count == 0)
+                ViewportGrid.RemoveViewport(viewport);
+            else
+                viewport.MemberHeaders[0].SelectCommand.Execute(null);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                ViewportGrid.Dispose();
+                MainViewportGrid.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }

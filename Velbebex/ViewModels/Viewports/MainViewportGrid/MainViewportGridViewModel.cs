@@ -1,0 +1,67 @@
+using System;
+using System.Linq;
+using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Graph;
+using Velbebex.ViewModels.Viewports.GraphMember;
+
+namespace Velbebex.ViewModels.Viewports.MainViewportGrid
+{
+    /// <summary>
+    /// The grid of scope views in the main window: it starts with one scope view of the main
+    /// graph; more are added, laid out one per channel, or rearranged from the Viewports options.
+    /// </summary>
+    public class MainViewportGridViewModel : ViewportGridViewModel
+    {
+        private readonly Func<GraphViewModel> _newGraph;
+        private int _added;
+
+        public MainViewportGridViewModel(GraphViewModel graph, Func<GraphViewModel> newGraph) : base(false)
+        {
+            _newGraph = newGraph;
+            AddViewport(GraphMember(graph));
+        }
+
+        /// <summary>
+        /// The member whose tab was selected last.
+        /// </summary>
+        public MemberHeaderViewModel SelectedMember =>
+            Viewports.SelectMany(v => v.MemberHeaders).FirstOrDefault(h => h.IsVisuallySelected)
+            ?? Viewports.SelectMany(v => v.MemberHeaders).FirstOrDefault();
+
+        /// <summary>
+        /// Adds a scope view of a graph of its own, in a viewport of its own.
+        /// </summary>
+        public void AddGraph()
+        {
+            AddViewport(GraphMember(_newGraph()));
+        }
+
+        /// <summary>
+        /// One viewport each: every member shown as a tab of another viewport gets its own.
+        /// </summary>
+        public void OnePerViewport(int count)
+        {
+            while (Viewports.Sum(v => v.MemberHeaders.Count) < count)
+                Viewports.Last().AddMember(GraphMember(_newGraph()));
+            foreach (var viewport in Viewports.ToList())
+            {
+                foreach (var header in viewport.MemberHeaders.Skip(1).ToList())
+                {
+                    viewport.MemberHeaders.Remove(header);
+                    var own = new ViewportViewModel(this);
+                    own.AddMember(header);
+                    Viewports.Add(own);
+                }
+            }
+            Arrange();
+        }
+
+        private GraphMemberHeaderViewModel GraphMember(GraphViewModel graph)
+        {
+            _added++;
+            var header = new GraphMemberHeaderViewModel(_added.ToString(), new GraphMemberBodyViewModel(graph));
+            ShouldDispose(header.AttachMethodUp(() => header.IsVisuallySelected, _ => RaisePropertyChanged(nameof(SelectedMember))));
+            return header;
+        }
+    }
+}
