@@ -107,6 +107,18 @@ namespace SerialDecodingViews
         private static readonly double IntegerTolerance = ConstantTable.d(28);
 
         /// <summary>
+        /// Shows the value with the given number of decimal places.
+        /// </summary>
+        public RangeInputView(T viewModel, Expression<Func<T, EngineeringNumber>> getPropertyExpression,
+            Expression<Func<T, Range<EngineeringNumber>>> getLimitPropertyExpression,
+            int decimalPlaces,
+            ISynchronizedCollection<ViewModelBase> collection = null)
+            : this(viewModel, getPropertyExpression, getLimitPropertyExpression,
+                NumberFormatSiDecimalPlaces.CreateSiDecimalPlaces(() => decimalPlaces, string.Empty), collection)
+        {
+        }
+
+        /// <summary>
         /// Both selectors must be simple property accesses on the view model. The collection, when
         /// given, supplies preset choices shown in place of the slider.
         /// </summary>

@@ -150,6 +150,77 @@ namespace Velbebex.Tests
             }
         }
 
+        [Fact]
+        public void RangeInputCommitsATypedValueWithinItsRangeAndRejectsOneBeyond()
+        {
+            var container = VelbebexIoC.Default;
+            var viewLocator = new ViewLocator { MainView = new NSWindow() };
+            var service = new ShownPopups();
+            container.Register<IViewLocator>().Factory(type => viewLocator);
+            container.Register<IPopupService>().Factory(type => service);
+            try
+            {
+                var vm = new LevelViewModel();
+                var input = new RangeInputView<LevelViewModel>(vm, v => v.Level, v => v.Range, 3);
+                ((NSWindow)viewLocator.MainView).ContentView.AddSubview(input);
+                input.Refresh();
+                var popup = service.Last;
+
+                Press(popup, "4", "2");
+                Assert.Equal(42, vm.Level.Value);
+                Assert.Empty(vm.GetErrors(nameof(vm.Level)));
+
+                Press(popup, "0");
+                Assert.Equal(42, vm.Level.Value);
+                Assert.Single(vm.GetErrors(nameof(vm.Level)));
+            }
+            finally
+            {
+                container.UnRegister<IPopupService>();
+                container.UnRegister<IViewLocator>();
+            }
+        }
+
+        private static void Press(NSWindow window, params string[] titles)
+        {
+            foreach (var title in titles)
+            {
+                var button = Find(window.ContentView, title);
+                button.MouseDown(null);
+                button.MouseUp(null);
+            }
+        }
+
+        private static ThemedButton3 Find(NSView view, string title)
+        {
+            if (view is ThemedButton3 button && button.Title == title && !button.Hidden)
+                return button;
+            foreach (var subview in view.Subviews)
+                if (Find(subview, title) is ThemedButton3 found)
+                    return found;
+            return null;
+        }
+
+        private sealed class ShownPopups : PopupServiceImpl
+        {
+            public NSWindow Last { get; private set; }
+
+            public override IPopupWindow ShowPopupWindow(object body, IPopupSettings settings) => (IPopupWindow)(Last = (NSWindow)base.ShowPopupWindow(body, settings));
+        }
+
+        private sealed class LevelViewModel : ViewModelBase
+        {
+            private EngineeringNumber _level = new EngineeringNumber(1, EngineeringUnit.Volts);
+
+            public EngineeringNumber Level
+            {
+                get => _level;
+                set => SetProperty(ref _level, value);
+            }
+
+            public Range<EngineeringNumber> Range { get; } = new Range<EngineeringNumber>(new EngineeringNumber(0, EngineeringUnit.Volts), new EngineeringNumber(100, EngineeringUnit.Volts));
+        }
+
         private sealed class Anchor : IPopupParent
         {
             public int Left { get; set; }

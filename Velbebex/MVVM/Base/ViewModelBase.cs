@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reactive.Disposables;
@@ -22,6 +23,33 @@ namespace Velbebex.MVVM.Base
         public event PropertyChangedEventHandler PropertyChanged;
 
         public IObservable<string> WhenPropertyChanged => _propertyChanged.AsObservable();
+
+        private readonly ISubject<string> _errorsChanged = Subject.Synchronize(new Subject<string>());
+        private readonly Dictionary<string, IList<string>> _errors = new Dictionary<string, IList<string>>();
+
+        /// <summary>
+        /// Gives the name of a property whose errors changed.
+        /// </summary>
+        public IObservable<string> WhenErrorsChanged => _errorsChanged.AsObservable();
+
+        /// <summary>
+        /// The errors of the property; null when none were ever set for it.
+        /// </summary>
+        public IEnumerable GetErrors(string propertyName)
+        {
+            lock (_errors)
+                return _errors.TryGetValue(propertyName, out var errors) ? errors : null;
+        }
+
+        /// <summary>
+        /// Replaces the errors of the property (an empty list clears them) and raises the change.
+        /// </summary>
+        public void SetErrors(string propertyName, IList<string> errors)
+        {
+            lock (_errors)
+                _errors[propertyName] = errors;
+            _errorsChanged.OnNext(propertyName);
+        }
 
         public bool IsDisposed { get; private set; }
 

@@ -11,5 +11,11 @@ namespace AppKit
 		}
 
 		public virtual double DoubleValue { get; set; }
+
+		/// <summary>Held as the double value, so values the code gives in double are kept whole.</summary>
+		public virtual double FloatValue {
+			get => DoubleValue;
+			set => DoubleValue = value;
+		}
 	}
 }

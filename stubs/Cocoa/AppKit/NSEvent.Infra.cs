@@ -5,6 +5,8 @@ namespace AppKit
 	{
 		public nfloat ScrollingDeltaY { get; }
 
+		public string Characters { get; }
+
 		/// <summary>The host presses no mouse button between its clicks.</summary>
 		public static nuint CurrentPressedMouseButtons => 0;
 	}

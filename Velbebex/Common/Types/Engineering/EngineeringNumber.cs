@@ -35,8 +35,7 @@ namespace Velbebex.Common.Types.Engineering
             var mantissa = Value;
             if (mantissa != 0 && !double.IsNaN(mantissa) && !double.IsInfinity(mantissa))
             {
-                var exponent = (int)Math.Floor(Math.Log10(Math.Abs(mantissa)) / 3);
-                exponent = Math.Max(-UnitPrefixIndex, Math.Min(Prefixes.Length - 1 - UnitPrefixIndex, exponent));
+                var exponent = PrefixExponent(mantissa);
                 mantissa /= Math.Pow(1000, exponent);
                 prefixIndex += exponent;
                 if (significantDigits > 0)
@@ -73,6 +72,17 @@ namespace Velbebex.Common.Types.Engineering
         }
 
         public override string ToString() => ToString(3, true, false);
+
+        /// <summary>
+        /// The power of 1000 of the SI prefix the value is written with (1 for 1500, -1 for 0.02).
+        /// </summary>
+        internal static int PrefixExponent(double value)
+        {
+            if (value == 0 || double.IsNaN(value) || double.IsInfinity(value))
+                return 0;
+            var exponent = (int)Math.Floor(Math.Log10(Math.Abs(value)) / 3);
+            return Math.Max(-UnitPrefixIndex, Math.Min(Prefixes.Length - 1 - UnitPrefixIndex, exponent));
+        }
 
         private static double RoundSignificant(double value, int digits)
         {
