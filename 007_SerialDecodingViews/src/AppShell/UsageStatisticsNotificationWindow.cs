@@ -1,20 +1,16 @@
 using AppKit;
 using Foundation;
-using Velbebex.Measurements.MVVM;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Cocoa;
 using Velbebex.GarraRio;
 using Velbebex.Services.Helpers;
-using Velbebex.Services.Localisation.Essentials;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.MainWindow;
-using Velbebex.ViewModels.Visuals;
 using System.Reactive.Disposables;
 using System.Linq.Expressions;
-using Velbebex.Interop.MacOSX.API;
 
-namespace AppShell
+namespace SerialDecodingViews
 {
     public class UsageStatisticsNotificationWindow : NSWindow
     {
