@@ -8,8 +8,9 @@ namespace Velbebex.MVVM.Base
 {
     /// <summary>
     /// Runs work on the main scheduler or the background scheduler. The main thread is the one
-    /// the main scheduler runs its work on: it is learnt from the first work item that runs
-    /// there. Exceptions thrown by work that has no caller to return to go to the handler.
+    /// the main scheduler runs its work on: a synchronizer made on a thread with a
+    /// synchronization context (the main loop's) knows it at once, any other learns it from the
+    /// first work item that runs there. Exceptions thrown by work that has no caller to return to go to the handler.
     /// </summary>
     public class Synchronizer : ISynchronizer
     {
@@ -22,6 +23,8 @@ namespace Velbebex.MVVM.Base
             MainScheduler = mainScheduler;
             _backgroundScheduler = backgroundScheduler;
             _exceptionHandler = exceptionHandler;
+            if (SynchronizationContext.Current != null)
+                NoteMainThread();
             MainScheduler.Schedule(NoteMainThread);
         }
 
