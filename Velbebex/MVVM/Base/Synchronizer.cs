@@ -8,8 +8,8 @@ namespace Velbebex.MVVM.Base
 {
     /// <summary>
     /// Runs work on the main scheduler or the background scheduler. The main thread is the one
-    /// the main scheduler runs its work on: a synchronizer made on a thread with a
-    /// synchronization context (the main loop's) knows it at once, any other learns it from the
+    /// the main scheduler runs its work on: a synchronizer over a synchronization context,
+    /// made on a thread that has one (the main loop's), knows it at once, any other learns it from the
     /// first work item that runs there. Exceptions thrown by work that has no caller to return to go to the handler.
     /// </summary>
     public class Synchronizer : ISynchronizer
@@ -23,7 +23,7 @@ namespace Velbebex.MVVM.Base
             MainScheduler = mainScheduler;
             _backgroundScheduler = backgroundScheduler;
             _exceptionHandler = exceptionHandler;
-            if (SynchronizationContext.Current != null)
+            if (mainScheduler is SynchronizationContextScheduler && SynchronizationContext.Current != null)
                 NoteMainThread();
             MainScheduler.Schedule(NoteMainThread);
         }
