@@ -11,6 +11,7 @@ using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
+using Velbebex.Services.PopupService;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.SerialDecoding.Table;
@@ -44,6 +45,7 @@ namespace Velbebex.Tests
             container.Register<UpDownIconProvider>();
             var locator = new ViewLocator();
             container.Register<IViewLocator>().Factory(type => locator);
+            container.Register<IPopupService>().Factory(type => new PopupServiceImpl());
             locator.Register<SerialDecoderChoiceViewModel, SerialDecoderChoiceView>();
             locator.Register<SerialDecodingDataSourceItemViewModel, ChoiceItemView>();
             locator.Register<SerialDecodingFieldItemViewModel, FieldItemCell>();
@@ -53,6 +55,7 @@ namespace Velbebex.Tests
         public void Dispose()
         {
             VelbebexIoC.Default.UnRegister<IViewLocator>();
+            VelbebexIoC.Default.UnRegister<IPopupService>();
             main.Dispose();
         }
 
@@ -161,6 +164,39 @@ namespace Velbebex.Tests
 
             Assert.Equal("UART", Descendants<EllipsizedLabel>(view).Single().StringValue);
             Assert.Empty(main.PropertiesSheet.SerialDecoderList);
+        }
+
+        [Fact]
+        public void BaudRateViewStepsToTheNextPreset()
+        {
+            var option = editor.Configuration.AdvancedOptions.OfType<BaudRateAdvancedOptionViewModel>().Single();
+            var view = new BaudRateAdvancedOptionView(option);
+
+            Click(Descendants<ScrollButtons>(view).Single().AccessibilityIdentifier);
+
+            Assert.Equal(19200, option.CurrentValue.Value);
+        }
+
+        [Fact]
+        public void IntegerViewStepsByOne()
+        {
+            var option = editor.Configuration.AdvancedOptions.OfType<IntegerAdvancedOptionViewModel>().Single();
+            var view = new IntegerOptionView(option);
+
+            Click(Descendants<ScrollButtons>(view).Single().OffTitle);
+
+            Assert.Equal(7, option.CurrentValue.Value);
+        }
+
+        [Fact]
+        public void FloatViewStepsByTheOptionsStep()
+        {
+            var option = editor.Configuration.AdvancedOptions.OfType<FloatAdvancedOptionViewModel>().Single();
+            var view = new FloatAdvancedOptionView(option);
+
+            Click(Descendants<ScrollButtons>(view).Single().AccessibilityIdentifier);
+
+            Assert.Equal(1.5, option.CurrentValue.Value);
         }
 
         private SerialDecodingTableViewModel AddedTable()
