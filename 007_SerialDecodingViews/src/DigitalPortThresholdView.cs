@@ -123,12 +123,12 @@ namespace SerialDecodingViews
             _thresholdStepper = new ScrollButtons(_containerContainer, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                i = ConstantTable.a(20)
+                IsEnabled = ConstantTable.a(20)
             };
             _disposable.Add(_thresholdStepper);
 
-            _thresholdStepper.e.BezelStyle = NSBezelStyle.RegularSquare;
-            _thresholdStepper.d.BezelStyle = NSBezelStyle.RegularSquare;
+            _thresholdStepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+            _thresholdStepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 
             AddConstraints(new[]
             {
@@ -186,10 +186,10 @@ namespace SerialDecodingViews
         {
             _disposable.Add(CocoaLocalisationExtensions.Localize(_label, "DigitalPorts.Threshold"));
 
-            // The d button lowers the threshold and the e button raises it; each binding is added
+            // The left button lowers the threshold and the right button raises it; each binding is added
             // to the composite disposable so it is released with the view.
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdStepper.d, _viewModel.DecreaseThresholdValue));
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdStepper.e, _viewModel.IncreaseThresholdValue));
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdStepper.OffTitle, _viewModel.DecreaseThresholdValue));
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdStepper.AccessibilityIdentifier, _viewModel.IncreaseThresholdValue));
 
             // Reformats the field's text as an engineering number each time ThresholdValue
             // changes, instead of showing the raw number.

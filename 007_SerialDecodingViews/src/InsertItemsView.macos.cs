@@ -49,8 +49,7 @@ namespace SerialDecodingViews
 				Theme = ThemeArgs.FormulaEditor_ScrollView,
 				HasVerticalScroller = true,
                 HasHorizontalScroller = false,
-				AutohidesScrollers = true,
-				DocumentView = _stackView
+				AutohidesScrollers = true
 			};
 			_compositeDisposable.Add(scrollView);
 			AddSubview(scrollView);
@@ -63,6 +62,7 @@ namespace SerialDecodingViews
 				Alignment = NSLayoutAttribute.Left,
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
+			scrollView.DocumentView = _stackView;
 			
 			// ToList forces every section view to be created before any constraints are added.
 			foreach (var insertableItemsSectionView in _viewModel.Sections

@@ -175,8 +175,8 @@ namespace SerialDecodingViews
 
             // The No and Yes options are driven by two separate model flags, IsNotSIUnit and
             // IsSIUnit, and each option sets its own value through its own command.
-            this.siPrefixChoiceView.Bind(this.vm.SetNoCommand, vm => vm.IsNotSIUnit, "CommonTerms.No", null, null, null, true, true, false, -1, -1).ca = NSTextAlignment.Center;
-            this.siPrefixChoiceView.Bind(this.vm.SetYesCommand, vm => vm.IsSIUnit, "CommonTerms.Yes", null, null, null, true, false, true, -1, -1).ca = NSTextAlignment.Center;
+            this.siPrefixChoiceView.Bind(this.vm.SetNoCommand, vm => vm.IsNotSIUnit, "CommonTerms.No", null, null, null, true, true, false, -1, -1).TextAlignment = NSTextAlignment.Center;
+            this.siPrefixChoiceView.Bind(this.vm.SetYesCommand, vm => vm.IsSIUnit, "CommonTerms.Yes", null, null, null, true, false, true, -1, -1).TextAlignment = NSTextAlignment.Center;
 
             // The reset button runs the model's best-guess units command. The binding is kept so
             // it is released on dispose.

@@ -8,6 +8,7 @@ using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
+using Velbebex.Services.PopupService;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
@@ -35,6 +36,8 @@ namespace Velbebex.Tests
                 container.Register<ContextHelpIconProvider>();
             if (!container.IsRegistered<OptionsPanelTabIconProvider>())
                 container.Register<OptionsPanelTabIconProvider>();
+            if (!container.IsRegistered<IPopupService>())
+                container.Register<IPopupService>().Factory(type => new PopupServiceImpl());
             // The views of this area, as Bootstrapper.RegisterViewModels maps them.
             var locator = new ViewLocator();
             locator.Register<Velbebex.ViewModels.SignalGenerator.OptionsPanel.SignalGeneratorEnabledViewModel, SignalGeneratorEnabledView>();
@@ -50,6 +53,9 @@ namespace Velbebex.Tests
             locator.Register<Velbebex.ViewModels.DigitalChannels.Tabs.DigitalGroupChannelTabViewModel, DigitalGroupChannelTabView>();
             locator.Register<Velbebex.ViewModels.DigitalChannels.Tabs.DigitalGroupDisplayTabViewModel, GroupDisplayTabView>();
             locator.Register<Velbebex.ViewModels.DigitalChannels.Groups.GroupPinsViewModel, GroupPinsView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.DigitalPin.DigitalPinsViewModel, DigitalPinsView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.DigitalPortThresholdViewModel, DigitalPortThresholdView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.CreateDigitalGroupViewModel, CreateDigitalGroupView>();
             container.Register<IViewLocator>().Factory(type => locator);
         }
 
@@ -137,6 +143,19 @@ namespace Velbebex.Tests
 
             Tree(new SignalGeneratorGroupView(sheet.SignalGeneratorGroupViewModel)).OfType<NSButton>().First(b => b.Transparent).PerformClick(null);
             Assert.IsType<SignalGeneratorOptionsPanelViewModel>(main.OptionsPanel.CurrentOption);
+        }
+
+        [Fact]
+        public void DigitalChannelsPanelStepsThreshold()
+        {
+            var port = main.PropertiesSheet.DigitalPortsList[0];
+            var before = port.PortThreshold.Value;
+            var stepper = Tree(new DigitalChannelsPanelView(port.OptionsPanel)).OfType<ScrollButtons>().Single();
+
+            stepper.AccessibilityIdentifier.MouseDown(null);
+            stepper.AccessibilityIdentifier.MouseUp(null);
+
+            Assert.True(port.PortThreshold.Value > before);
         }
     }
 }
