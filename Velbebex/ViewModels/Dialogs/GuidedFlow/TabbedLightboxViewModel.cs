@@ -9,7 +9,8 @@ namespace Velbebex.ViewModels.Dialogs.GuidedFlow
     /// <summary>
     /// A guided flow: its steps, the one selected, and Back, Next, Finish and Cancel. Next and
     /// Finish need the selected step to be valid; Finish runs the given action. Finishing or
-    /// cancelling ends the flow (IsClosed).
+    /// cancelling ends the flow (IsClosed). The commands are asked again whenever the step or
+    /// its validity changes.
     /// </summary>
     public class TabbedLightboxViewModel : ViewModelBase
     {
@@ -27,6 +28,8 @@ namespace Velbebex.ViewModels.Dialogs.GuidedFlow
                 IsClosed = true;
             }, () => IsLastTab && Selected.IsValid);
             CancelCommand = new ActionCommand(() => IsClosed = true);
+            foreach (var tab in ViewModels)
+                ShouldDispose(tab.AttachMethodUp(() => tab.IsValid, _ => RequeryCommands()));
         }
 
         public IReadOnlyList<ValidatingTabViewModelBase> ViewModels { get; }
@@ -36,8 +39,10 @@ namespace Velbebex.ViewModels.Dialogs.GuidedFlow
             get => selectedTabIndex;
             private set
             {
-                if (SetProperty(ref selectedTabIndex, value))
-                    RaisePropertyChanged(nameof(IsLastTab));
+                if (!SetProperty(ref selectedTabIndex, value))
+                    return;
+                RaisePropertyChanged(nameof(IsLastTab));
+                RequeryCommands();
             }
         }
 
@@ -58,5 +63,14 @@ namespace Velbebex.ViewModels.Dialogs.GuidedFlow
         public ICommand CancelCommand { get; }
 
         private ValidatingTabViewModelBase Selected => ViewModels[selectedTabIndex];
+
+        /// <summary>
+        /// Back, Next and Finish depend on the step selected and on its validity.
+        /// </summary>
+        private void RequeryCommands()
+        {
+            foreach (var command in new[] { BackCommand, NextCommand, FinishCommand })
+                ((ActionCommand)command).RaiseCanExecuteChanged();
+        }
     }
 }
