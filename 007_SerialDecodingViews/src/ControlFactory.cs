@@ -213,7 +213,7 @@ namespace SerialDecodingViews
 			);
 			disposables.Add(retVal);
 
-			disposables.Add (CocoaLocalisationExtensions.Localize (value, () => value.bi, viewModel, new Expression<Func<object>>[] { label }, captionFormatter));
+			disposables.Add (CocoaLocalisationExtensions.Localize (value, () => value.Text, viewModel, new Expression<Func<object>>[] { label }, captionFormatter));
 
 			if (superView != null) {
 				superView.AddSubview (retVal);
@@ -265,7 +265,7 @@ namespace SerialDecodingViews
 			}
 			);
 
-			disposables.Add (CocoaLocalisationExtensions.Localize (value, () => value.bi, viewModel, new Expression<Func<object>>[] { label }, captionFormatter));
+			disposables.Add (CocoaLocalisationExtensions.Localize (value, () => value.Text, viewModel, new Expression<Func<object>>[] { label }, captionFormatter));
 			ret = value;
 
 			ScrollButtons buttons = new ScrollButtons (container, true) {

@@ -20,6 +20,11 @@ namespace Velbebex.Common.Types.Drawing
         public byte G { get; }
         public byte B { get; }
 
+        /// <summary>
+        /// No colour: every channel zero.
+        /// </summary>
+        public static Color Empty => default;
+
         public static Color FromArgb(int a, int r, int g, int b) => new Color((byte)a, (byte)r, (byte)g, (byte)b);
 
         public bool Equals(Color other) => A == other.A && R == other.R && G == other.G && B == other.B;
