@@ -38,6 +38,7 @@ using Velbebex.ViewModels.ConnectDetect;
 using Velbebex.ViewModels.Notes;
 using Velbebex.ViewModels.Viewports.MainViewportGrid;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
+using Velbebex.ViewModels.Viewports.UtilityViewports.ChannelLabels;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ConnectDetect;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
 using Velbebex.ViewModels.WaveformNavigator;
@@ -56,6 +57,7 @@ namespace Velbebex.ViewModels.MainWindow
         private readonly MeasurementMainGridViewModel measurementGrid;
         private readonly StandInCapture capture;
         private readonly WaveformBufferModel waveformBuffers;
+        private ChannelLabelsMemberHeaderViewModel channelLabels;
 
         public MainWindowViewModel()
         {
@@ -86,7 +88,7 @@ namespace Velbebex.ViewModels.MainWindow
             {
                 Tool("About", ShowAboutBox, t => new AboutToolbarViewModel(t), t => new AboutToolViewModel(t), t => new AboutToolsPanelViewModel(t)),
                 Tool("AutoSetup", null, t => new AutoSetupToolbarViewModel(t), t => new AutoSetupToolViewModel(t), t => new AutoSetupToolsPanelViewModel(t)),
-                Tool("ChannelLabels", null, t => new ChannelLabelsToolbarViewModel(t), t => new ChannelLabelsToolViewModel(t), t => new ChannelLabelsToolsPanelViewModel(t)),
+                Tool("ChannelLabels", ShowChannelLabels, t => new ChannelLabelsToolbarViewModel(t), t => new ChannelLabelsToolViewModel(t), t => new ChannelLabelsToolsPanelViewModel(t)),
                 Tool("ConnectDetect", () => UtilityViewportGridViewModel.Show(connectDetect), t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
                 Tool("ConnectDevice", null, t => new ConnectDeviceToolbarViewModel(t), t => new ConnectDeviceToolViewModel(t), t => new ConnectDeviceToolsPanelViewModel(t)),
                 Tool("CopyAsImage", null, t => new CopyAsImageToolbarViewModel(t), t => new CopyAsImageToolViewModel(t), t => new CopyAsImageToolsPanelViewModel(t)),
@@ -223,6 +225,16 @@ namespace Velbebex.ViewModels.MainWindow
             var device = new AboutBoxModel();
             VelbebexIoC.Default.Resolve<IEventPublisher>().Publish(new LightboxOpeningEvent(
                 new PrintCallerViewModel(VelbebexIoC.Default.Resolve<ISynchronizer>(), device.SerialNumber, device.DeviceModel)));
+        }
+
+        /// <summary>
+        /// The channel labels member, one label a channel, made when first shown.
+        /// </summary>
+        private void ShowChannelLabels()
+        {
+            channelLabels = channelLabels ?? new ChannelLabelsMemberHeaderViewModel("Viewports.ChannelLabels", new ChannelLabelsMemberBodyViewModel(
+                new ChannelLabelsViewportMemberViewModel(PropertiesSheet.ChannelList.Select(channel => channel.ChannelGroupViewModel))));
+            UtilityViewportGridViewModel.Show(channelLabels);
         }
 
         private static void ShowAboutBox()

@@ -69,6 +69,7 @@ namespace Velbebex.ViewModels.Viewports
         {
             MemberHeaders.Add(header);
             header.SelectCommand.Execute(null);
+            OnMemberSelected(header);
         }
 
         /// <summary>

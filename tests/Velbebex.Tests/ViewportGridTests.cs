@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Concurrency;
+using AppKit;
+using SerialDecodingViews;
+using Velbebex.Common.Types.Events;
+using Velbebex.Common.Types.Views;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.MVVM.ViewLocation;
+using Velbebex.Services.EventPublishers;
+using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.MoreTools.OptionsPanel;
+using Velbebex.ViewModels.MoreTools.Toolbar;
+using Velbebex.ViewModels.Notes;
+using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.Viewports;
+using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
+using Xunit;
+
+namespace Velbebex.Tests
+{
+    [Collection("Host")]
+    public class ViewportGridTests
+    {
+        public ViewportGridTests()
+        {
+            var container = VelbebexIoC.Default;
+            if (!container.IsRegistered<ISynchronizer>())
+                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
+            if (!container.IsRegistered<Localizer>())
+                container.Register<Localizer>().Factory(type => new Localizer());
+            if (!container.IsRegistered<IEventPublisher>())
+                container.Register<IEventPublisher>().Factory(type => new EventPublisher());
+            if (!container.IsRegistered<ThemedCGImageIconProvider>())
+                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
+            if (!container.IsRegistered<UpDownIconProvider>())
+                container.Register<UpDownIconProvider>();
+            container.Register<ViewportRequestRegister>();
+            container.Register<AxisLayoutRequestRegister>();
+            var locator = new ViewLocator();
+            locator.Register<NotesViewModel, NoteEditorView>();
+            locator.Register<NotesMemberBodyViewModel, NotesMemberBodyView>();
+            container.Register<IViewLocator>().Factory(type => locator);
+        }
+
+        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
+
+        private static void Click(NSButton button)
+        {
+            button.MouseDown(null);
+            button.MouseUp(null);
+        }
+
+        private static void PressTool(MainWindowViewModel main, string name)
+        {
+            main.ToolbarTray.Toolbars.OfType<MoreToolsToolbarViewModel>().Single().ShowPanel.Execute(null);
+            ((MoreToolsOptionsPanelViewModel)main.OptionsPanel.CurrentOption).Items.Single(i => i.Tool.Name == name).PressButton.Execute(null);
+        }
+
+        [Fact]
+        public void TheScopeButtonOfTheViewportsOptionsAddsAScopeViewBesideTheFirst()
+        {
+            var main = new MainWindowViewModel();
+            PressTool(main, "Viewports");
+            var panel = Assert.IsType<ViewportsOptionsPanelViewModel>(main.OptionsPanel.CurrentOption);
+
+            Click(Tree(new AddViewsPanel(panel.AddViewportViewModel)).OfType<NSButton>().First(b => b.Title == "Viewports.AddScope"));
+
+            var grid = main.UtilityViewportGridViewModel.MainViewportGrid;
+            Assert.Equal(new[] { 0, 1 }, grid.Viewports.Select(v => v.Location.X));
+            Assert.Single(grid.HorizontalSplitters);
+            Assert.Equal(0.5, grid.HorizontalSplitters[0].AxisRatioValue);
+        }
+
+        [Fact]
+        public void TheNotesToolShowsNotesBelowTheScopesAndItsCloseButtonRemovesThem()
+        {
+            var main = new MainWindowViewModel();
+            PressTool(main, "Notes");
+            var grid = main.UtilityViewportGridViewModel.ViewportGrid;
+            var notes = Assert.IsType<NotesMemberHeaderViewModel>(grid.Viewports[1].MemberHeaders.Single());
+            Assert.Equal(1, grid.Viewports[1].Location.Y);
+
+            var header = new NotesMemberHeaderView(notes);
+            Click(Tree(header).OfType<NSButton>().First(b => !b.Hidden));
+
+            Assert.Single(grid.Viewports);
+            Assert.Empty(grid.VerticalSplitters);
+        }
+
+        [Fact]
+        public void OneScopePerChannelGivesEachChannelAViewportInASquareGrid()
+        {
+            var main = new MainWindowViewModel();
+            PressTool(main, "Viewports");
+            var panel = (ViewportsOptionsPanelViewModel)main.OptionsPanel.CurrentOption;
+
+            Click(Tree(new LayoutViewsView(panel.LayoutViewsViewModel)).OfType<NSButton>().Single());
+
+            var grid = main.UtilityViewportGridViewModel.MainViewportGrid;
+            Assert.Equal(4, grid.Viewports.Count);
+            Assert.Equal(new[] { (0, 0), (1, 0), (0, 1), (1, 1) }, grid.Viewports.Select(v => (v.Location.X, v.Location.Y)));
+        }
+
+        [Fact]
+        public void AMemberDockedBesideAViewportGetsItsOwnAndItsEmptyViewportGoes()
+        {
+            var grid = new ViewportGridViewModel(false);
+            var first = grid.AddViewport(new NotesMemberHeaderViewModel("a", new NotesMemberBodyViewModel(new NotesViewModel())));
+            var moved = new NotesMemberHeaderViewModel("b", new NotesMemberBodyViewModel(new NotesViewModel()));
+            var second = grid.AddViewport(moved);
+
+            first.DockCommand.Execute(new DockingRequest(moved.MemberId, DockPosition.Tabbed));
+            Assert.Equal(new[] { first }, grid.Viewports);
+            Assert.False(first.MemberHeaders[0].IsByTypeSelected);
+            Assert.True(moved.IsByTypeSelected);
+
+            first.DockCommand.Execute(new DockingRequest(moved.MemberId, DockPosition.Left));
+            Assert.Equal(moved, grid.Viewports[0].MemberHeaders.Single());
+            Assert.Equal(1, first.Location.X);
+        }
+
+        [Fact]
+        public void ASplitterIsKeptBetweenItsNeighboursAndADraggedOneStaysOnRearranging()
+        {
+            var grid = new ViewportGridViewModel(false);
+            for (var i = 0; i < 9; i++)
+                grid.AddViewport(new NotesMemberHeaderViewModel(i.ToString(), new NotesMemberBodyViewModel(new NotesViewModel())));
+            var splitters = grid.HorizontalSplitters;
+
+            splitters[0].AxisRatioValue = 0.2;
+            splitters[0].UserSetRatioManually.Execute(null);
+            grid.Arrange();
+
+            Assert.Equal(0.2, splitters[0].AxisRatioValue);
+            Assert.Equal(0.2, splitters[1].LowerValue);
+            Assert.Equal(splitters[1].AxisRatioValue, splitters[0].UpperValue);
+        }
+
+        [Fact]
+        public void AViewNameIsRefusedWhenBlankOrTakenByAnotherView()
+        {
+            var main = new MainWindowViewModel();
+            var grid = main.UtilityViewportGridViewModel.MainViewportGrid;
+            grid.AddGraph();
+            var name = new Velbebex.ViewModels.Viewports.ViewsOptionsPanel.ViewNameViewModel(grid);
+            var first = grid.Viewports[0].MemberHeaders[0];
+
+            name.Name = "2";
+            Assert.False(name.IsValidViewportName);
+            name.Name = " ";
+            Assert.False(name.IsValidViewportName);
+            name.Name = "Engine";
+            Assert.True(name.IsValidViewportName);
+            Assert.Equal("Engine", first.Name);
+        }
+    }
+}
