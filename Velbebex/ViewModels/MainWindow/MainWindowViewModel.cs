@@ -34,6 +34,7 @@ using Velbebex.ViewModels.SerialDecoding;
 using Velbebex.ViewModels.Timebase;
 using Velbebex.ViewModels.Toolbars;
 using Velbebex.ViewModels.Triggers;
+using Velbebex.ViewModels.VehicleDetails;
 using Velbebex.ViewModels.ConnectDetect;
 using Velbebex.ViewModels.Notes;
 using Velbebex.ViewModels.Viewports.MainViewportGrid;
@@ -58,6 +59,8 @@ namespace Velbebex.ViewModels.MainWindow
         private readonly StandInCapture capture;
         private readonly WaveformBufferModel waveformBuffers;
         private ChannelLabelsMemberHeaderViewModel channelLabels;
+        private ChannelLabelsViewportMemberViewModel channelLabelsContent;
+        private VehicleDetailsPropertiesViewModel vehicleDetails;
 
         public MainWindowViewModel()
         {
@@ -110,7 +113,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("SendFeedback", null, t => new SendFeedbackToolbarViewModel(t), t => new SendFeedbackToolViewModel(t), t => new SendFeedbackToolsPanelViewModel(t)),
                 Tool("SerialDecoding", () => SerialDecoders.AddDecoder(), t => new SerialDecodingToolbarViewModel(t), t => new SerialDecodingToolViewModel(t), t => new SerialDecodingToolsPanelViewModel(t)),
                 Tool("Settings", () => OptionsPanel.Show(settingsPanel), t => new SettingsToolbarViewModel(t), t => new SettingsToolViewModel(t), t => new SettingsToolsPanelViewModel(t)),
-                Tool("VehicleDetails", null, t => new VehicleDetailsToolbarViewModel(t), t => new VehicleDetailsToolViewModel(t), t => new VehicleDetailsToolsPanelViewModel(t)),
+                Tool("VehicleDetails", ShowVehicleDetails, t => new VehicleDetailsToolbarViewModel(t), t => new VehicleDetailsToolViewModel(t), t => new VehicleDetailsToolsPanelViewModel(t)),
                 Tool("Viewports", () => OptionsPanel.Show(viewportsPanel), t => new ViewportsToolbarViewModel(t), t => new ViewportsToolViewModel(t), t => new ViewportsToolsPanelViewModel(t)),
                 Tool("WaveformLibrary", null, t => new WaveformLibraryToolbarViewModel(t), t => new WaveformLibraryToolViewModel(t), t => new WaveformLibraryToolsPanelViewModel(t)),
             };
@@ -232,9 +235,23 @@ namespace Velbebex.ViewModels.MainWindow
         /// </summary>
         private void ShowChannelLabels()
         {
-            channelLabels = channelLabels ?? new ChannelLabelsMemberHeaderViewModel("Viewports.ChannelLabels", new ChannelLabelsMemberBodyViewModel(
-                new ChannelLabelsViewportMemberViewModel(PropertiesSheet.ChannelList.Select(channel => channel.ChannelGroupViewModel))));
+            channelLabels = channelLabels ?? new ChannelLabelsMemberHeaderViewModel("Viewports.ChannelLabels", new ChannelLabelsMemberBodyViewModel(ChannelLabels()));
             UtilityViewportGridViewModel.Show(channelLabels);
+        }
+
+        /// <summary>
+        /// The vehicle details over the main window, with the channels' labels; the details are
+        /// kept from one showing to the next.
+        /// </summary>
+        private void ShowVehicleDetails()
+        {
+            vehicleDetails = vehicleDetails ?? new VehicleDetailsPropertiesViewModel(ChannelLabels().ChannelsCollection, true, null);
+            VelbebexIoC.Default.Resolve<IEventPublisher>().Publish(new LightboxOpeningEvent(new VehicleDetailsViewModel(vehicleDetails)));
+        }
+
+        private ChannelLabelsViewportMemberViewModel ChannelLabels()
+        {
+            return channelLabelsContent = channelLabelsContent ?? new ChannelLabelsViewportMemberViewModel(PropertiesSheet.ChannelList.Select(channel => channel.ChannelGroupViewModel));
         }
 
         private static void ShowAboutBox()
