@@ -199,6 +199,17 @@ namespace Velbebex.Tests
             Assert.Equal(1.5, option.CurrentValue.Value);
         }
 
+        [Fact]
+        public void TimeRulersViewSwitchesDecodingBetweenTheRulers()
+        {
+            var view = new SerialDecodingTimeRulersView(editor.Display.TimeRulers);
+
+            Click(Descendants<ThemedButton2>(view).First());
+
+            Assert.True(editor.Decoder.BetweenTimeRulers);
+            Assert.True(editor.Display.TimeRulers.IsOn);
+        }
+
         private SerialDecodingTableViewModel AddedTable()
         {
             editor.Configuration.DataSources[0].Channels[0].Select.Execute(null);
