@@ -12,6 +12,7 @@ using Velbebex.Services.PopupService;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.MathsChannels.ValidatingTabs;
 using Xunit;
 
 namespace Velbebex.Tests
@@ -56,6 +57,20 @@ namespace Velbebex.Tests
             locator.Register<Velbebex.ViewModels.DigitalChannels.DigitalPin.DigitalPinsViewModel, DigitalPinsView>();
             locator.Register<Velbebex.ViewModels.DigitalChannels.DigitalPortThresholdViewModel, DigitalPortThresholdView>();
             locator.Register<Velbebex.ViewModels.DigitalChannels.CreateDigitalGroupViewModel, CreateDigitalGroupView>();
+            locator.Register<Velbebex.ViewModels.MathsChannels.MathLibraryChannelViewModel, MathLibraryChannelView>();
+            locator.Register<Velbebex.ViewModels.MathsChannels.MathsChannelGroupViewModel, MathsChannelView>();
+            locator.Register<Velbebex.ViewModels.MathsChannels.FormulaEditor.MathsFormulaEntryViewModel, FormulaEntryView>();
+            locator.Register<Velbebex.ViewModels.MathsChannels.FormulaEditor.InsertItemsSections.SectionsContainerViewModel, InsertItemsView>();
+            locator.Register<Velbebex.ViewModels.MathsChannels.FormulaEditor.InsertItemsSections.InsertableItems.InsertableItemViewModel, InsertableItemView>();
+            locator.Register<Velbebex.ViewModels.MathsChannels.FormulaEditor.InsertItemsSections.Sections.InsertSectionViewModel, InsertSectionView>();
+            locator.Register<Velbebex.ViewModels.MathsChannels.FormulaEditor.InsertItemsSections.Sections.InsertableItemRowViewModel, InsertableItemRowView>();
+            locator.Register<Velbebex.ViewModels.MathsChannels.ValidatingTabs.MathsChannelRangeViewModel, MathsChannelRangeView>();
+            locator.Register<Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformGroupViewModel, ReferenceWaveformGroupView>();
+            locator.Register<Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformPropertiesViewModel, ReferenceWaveformView2>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.DigitalPortGroupViewModel, DigitalPortGroupView>();
+            locator.Register<Velbebex.ViewModels.DigitalChannels.DigitalGroupViewModel, DigitalChannelView>();
+            locator.Register<Velbebex.ViewModels.SignalGenerator.SignalGeneratorGroupViewModel, SignalGeneratorGroupView>();
+            locator.Register<Velbebex.ViewModels.Toolbars.ToolsPanelViewModel, ToolsPanelView>();
             container.Register<IViewLocator>().Factory(type => locator);
         }
 
@@ -156,6 +171,55 @@ namespace Velbebex.Tests
             stepper.AccessibilityIdentifier.MouseUp(null);
 
             Assert.True(port.PortThreshold.Value > before);
+        }
+
+        [Fact]
+        public void MathLibraryPanelAddsChannelBuiltInFormulaAndDetailsViews()
+        {
+            var panel = main.PropertiesSheet.MathLibraryOptionsPanelViewModel;
+            var library = new MathLibraryOptionsPanelView(panel);
+            Assert.True(Tree(library).OfType<DataTableView<Velbebex.ViewModels.MathsChannels.MathLibraryChannelViewModel>>().Last().Hidden);
+            Click(library, "CommonTerms.Add");
+            var editor = panel.MathChannelCollectionsViewModel.Editor;
+            var formula = new FormulaEntryView2((MathsChannelFormulaViewModel)editor.ViewModels[0]);
+            Click(formula, "sqrt");
+            Click(formula, "A");
+            Click(formula, ")");
+            var details = new MathsChannelDetailsView((MathsChannelDetailsViewModel)editor.ViewModels[1]);
+            Tree(details).OfType<NSTextField>().First(f => f.Editable).HostType("M1");
+
+            editor.NextCommand.Execute(null);
+            editor.FinishCommand.Execute(null);
+
+            Assert.Equal("sqrt(A)", main.PropertiesSheet.MathsChannelList.Single().Formula);
+            Assert.False(Tree(library).OfType<DataTableView<Velbebex.ViewModels.MathsChannels.MathLibraryChannelViewModel>>().Last().Hidden);
+            Assert.Contains(Tree(library).OfType<MathLibraryChannelView>(), row => Tree(row).OfType<NSTextField>().Any(f => f.StringValue == "M1"));
+            Assert.Equal("M1", Tree(Tree(new PropertiesSheetView(main.PropertiesSheet)).OfType<MathsChannelView>().Single()).OfType<EllipsizedLabel>().Single().StringValue);
+        }
+
+        [Fact]
+        public void PropertiesSheetReferenceRowOpensItsPanel()
+        {
+            var sheet = main.PropertiesSheet;
+            sheet.ReferenceWaveformOptionsPanelViewModel.ReferenceWaveformViewModel.AddSectionViewModel.AddButtons[0].CreateReferenceWaveform.Execute(null);
+            var view = new PropertiesSheetView(sheet);
+            main.OptionsPanel.Close.Execute(null);
+
+            Tree(Tree(view).OfType<ReferenceWaveformGroupView>().Single()).OfType<NSButton>().First(b => b.Transparent).PerformClick(null);
+
+            Assert.Same(sheet.ReferenceWaveformOptionsPanelViewModel, main.OptionsPanel.CurrentOption);
+        }
+
+        [Fact]
+        public void ReferenceWaveformPropertiesViewRenamesChosenWaveform()
+        {
+            var panel = main.PropertiesSheet.ReferenceWaveformOptionsPanelViewModel.ReferenceWaveformViewModel;
+            panel.AddSectionViewModel.AddButtons[0].CreateReferenceWaveform.Execute(null);
+            var view = new ReferenceWaveformView2(panel.ManageSectionViewModel.ReferenceWaveformPropertiesVm);
+
+            Tree(view).OfType<NSTextField>().First(f => f.StringValue == "A").HostType("Saved");
+
+            Assert.Equal("Saved", main.PropertiesSheet.ReferenceWaveformList.Single().Name);
         }
     }
 }
