@@ -18,6 +18,7 @@ using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.Common.Types.Events;
 using Velbebex.Services.EventPublishers;
+using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.File;
@@ -65,6 +66,7 @@ namespace Velbebex.ViewModels.MainWindow
         public MainWindowViewModel()
         {
             OptionsPanel = new OptionsPanelViewModel();
+            VelbebexIoC.Default.Register<IOptionsPanelService>().Factory(type => new OptionsPanelService(OptionsPanel));
             var settingsPanel = new SettingsOptionPanelViewModel();
             var channels = StandInChannels.Create();
             DockedPanelViewModel = new DockedPanelViewModel();
