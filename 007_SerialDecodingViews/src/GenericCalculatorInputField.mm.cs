@@ -322,6 +322,12 @@ namespace SerialDecodingViews
             set => _displayValue.StringValue = value;
         }
 
+        public string DisplayText
+        {
+            get => Text;
+            set => Text = value;
+        }
+
         public bool IsBezeled
         {
             get => _displayValue.Bezeled;

@@ -187,7 +187,7 @@ namespace SerialDecodingViews
             var scrollButtons = new ScrollButtons(button, true)
                                     {
                                         TranslatesAutoresizingMaskIntoConstraints = false,
-                                        i = ConstantTable.a(20)
+                                        IsEnabled = ConstantTable.a(20)
                                     };
 
             // Both step buttons get the same square bezel so they match each other.

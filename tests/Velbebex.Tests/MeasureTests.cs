@@ -8,10 +8,12 @@ using SerialDecodingViews;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
+using Velbebex.Services.PopupService;
 using Velbebex.ViewModels.Spectrum.Options;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Mouse;
+using Velbebex.Helpers.Extensions.Engineering;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.DockedPanel;
 using Velbebex.ViewModels.Graph;
@@ -22,6 +24,8 @@ using Velbebex.ViewModels.MoreTools.Toolbar;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Rulers.Phase;
 using Velbebex.ViewModels.Spectrum;
+using Velbebex.ViewModels.Timebase;
+using Velbebex.ViewModels.Toolbars;
 using Xunit;
 
 namespace Velbebex.Tests
@@ -40,6 +44,10 @@ namespace Velbebex.Tests
                 container.Register<ContextHelpIconProvider>().PreCreateInstance();
             if (!container.IsRegistered<ThemedCGImageIconProvider>())
                 container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
+            if (!container.IsRegistered<UpDownIconProvider>())
+                container.Register<UpDownIconProvider>();
+            if (!container.IsRegistered<IPopupService>())
+                container.Register<IPopupService>().Factory(type => new PopupServiceImpl());
             if (!container.IsRegistered<IViewLocator>())
             {
                 var shared = new ViewLocator();
@@ -96,6 +104,99 @@ namespace Velbebex.Tests
             var moreTools = Assert.IsType<MoreToolsOptionsPanelViewModel>(main.OptionsPanel.CurrentOption);
             moreTools.Items.Single(i => i.Tool.Name == name).PressButton.Execute(null);
             return Assert.IsType<T>(main.OptionsPanel.CurrentOption);
+        }
+
+        private static NSView View(string name, object viewModel) =>
+            (NSView)System.Activator.CreateInstance(typeof(MeasurementsPanel).Assembly.GetType("SerialDecodingViews." + name), viewModel);
+
+        private static void Click(NSView root, string title)
+        {
+            Press(Descendants<NSButton>(root).First(b => b.Title == title || b.StringValue == title));
+        }
+
+        private static void Press(NSView button)
+        {
+            button.MouseDown(null);
+            button.MouseUp(null);
+        }
+
+        private static TimebaseOptionsPanelViewModel TimebasePanel(MainWindowViewModel main) =>
+            (TimebaseOptionsPanelViewModel)main.ToolbarTray.Toolbars.OfType<TimebaseToolbarViewModel>().Single().Panel;
+
+        private static MeasurementLozengeViewModel AddedMeasurement(MainWindowViewModel main) =>
+            ((MeasurementDockedPanelViewModel)main.DockedPanelViewModel.CurrentOption).MeasurementMainGridViewModel.Measurements.Single();
+
+        [Fact]
+        public void EditSettingsViewChoosesRulerThresholdsAndStepsHysteresis()
+        {
+            var main = new MainWindowViewModel();
+            OpenTool<MeasurementsOptionsPanelViewModel>(main, "Measurements").TimeMeasurements.Single(m => m.Kind == MeasurementKind.RiseTime).AddMeasurementCommand.Execute(null);
+            var settings = (MeasurementEditSettingsViewModel)AddedMeasurement(main).EditSettingsViewModel;
+            var view = new MeasurementEditSettingsView(settings);
+            var before = settings.HysteresisPercent.Value;
+
+            Click(view, "Measurements._useChannelRulersRadioButton.Text");
+            Click(view, "90/10%");
+            Press(Descendants<ScrollButtons>(view).Single().AccessibilityIdentifier);
+
+            Assert.True(settings.UseRulerThreshold && settings.IsThresholdTen);
+            Assert.Equal(before + 0.5, settings.HysteresisPercent.Value);
+        }
+
+        [Fact]
+        public void SpectrumZoomViewStepsTheStartAndShowsIt()
+        {
+            var zoom = TimebasePanel(new MainWindowViewModel()).TimebaseCollectionConfigVM.SpectrumDisplayZoomOptionVm;
+            var view = View("SpectrumDisplayZoomView", zoom);
+
+            Press(Descendants<ScrollButtons>(view).First().AccessibilityIdentifier);
+
+            Assert.Equal(1, zoom.StartZoom.Value);
+            Assert.Equal(zoom.StartZoom.ToResourceString(2, false), Descendants<RangeInputView<SpectrumDisplayZoomOptionViewModel>>(view).First().DisplayText);
+        }
+
+        [Fact]
+        public void LogarithmicUnitViewShowsTheReferenceOfTheChosenUnit()
+        {
+            var unit = TimebasePanel(new MainWindowViewModel()).SpectrumAxisConfigVM.SpectrumLogarithmicUnitOptionVm;
+            var view = View("LogarithmicUnitView", unit);
+            var rows = Descendants<ScrollButtons>(view).ToArray();
+
+            Assert.True(rows[0].Hidden && rows[1].Hidden);
+            Press(Descendants<ThemedButton2>(view).Single(c => c.ResourceKey == "Dbm"));
+            Press(rows[1].AccessibilityIdentifier);
+
+            Assert.True(rows[0].Hidden && !rows[1].Hidden);
+            Assert.Equal(51, unit.DbmValue.Value);
+        }
+
+        [Fact]
+        public void PeakSpanViewStepsTheSpan()
+        {
+            var main = new MainWindowViewModel();
+            OpenTool<MeasurementsOptionsPanelViewModel>(main, "Measurements").SpectrumMeasurements.Single(m => m.Kind == MeasurementKind.TotalHarmonicDistortion).AddMeasurementCommand.Execute(null);
+            var peakSpan = ((SpectrumMeasurementWithHarmonicsEditViewModel)AddedMeasurement(main).EditSettingsViewModel).PeakSpanVm;
+            var view = View("SpectrumPeakSpanView", peakSpan);
+
+            Press(Descendants<ScrollButtons>(view).Single().OffTitle);
+
+            Assert.Equal(4, peakSpan.PeakSpan.Value);
+        }
+
+        [Fact]
+        public void SingleRulerViewShowsTheDifferenceAndLocks()
+        {
+            var ruler = new MainWindowViewModel().Graph.RulersMeasurementViewModel.TimeRuler;
+            var view = new RulerMeasurementView(ruler);
+            var lockButton = Descendants<ThemedButton3>(view).Single();
+
+            Assert.False(lockButton.Enabled);
+            ruler.First = new EngineeringNumber(0.001, EngineeringUnit.Seconds);
+            ruler.Second = new EngineeringNumber(0.003, EngineeringUnit.Seconds);
+            Press(lockButton);
+
+            Assert.True(ruler.IsLocked);
+            Assert.Contains(ruler.Diff.ToResourceString(), Descendants<NSTextField>(view).Select(f => f.StringValue));
         }
 
         private static EngineeringNumber N(double value) => new EngineeringNumber(value, EngineeringUnit.Empty);
