@@ -8,6 +8,7 @@ using AppKit;
 using CoreAnimation;
 using CoreGraphics;
 using Foundation;
+using PopupService = Velbebex.Services.PopupService;
 
 namespace SerialDecodingViews
 {

@@ -9,7 +9,7 @@ namespace SerialDecodingViews
 	/// The title bar of a popup window: its title and the lock, minimise and close buttons, which
 	/// ask the window to do what they name.
 	/// </summary>
-	public class PopupContent : ThemedView
+	public partial class PopupContent : ThemedView
 	{
 		private readonly ThemedTextField2 titleField;
 		private readonly ThemedButton3 lockButton;
@@ -21,6 +21,7 @@ namespace SerialDecodingViews
 		private bool canMinimize;
 		private bool isMinimized;
 		private CGPoint grabPoint;
+		private CGPoint dragPoint;
 
 		public event Action CloseRequested;
 		public event Action LockOnRequested;
@@ -112,6 +113,7 @@ namespace SerialDecodingViews
 		public override void MouseDragged(NSEvent theEvent)
 		{
 			var at = theEvent.LocationInWindow;
+			dragPoint = at;
 			Resized?.Invoke(at.X - grabPoint.X, grabPoint.Y - at.Y);
 		}
 

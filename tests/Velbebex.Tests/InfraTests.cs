@@ -181,22 +181,44 @@ namespace Velbebex.Tests
             }
         }
 
+        [Fact]
+        public void PopupContainerStaysWithinItsSuperviewAndItsCloseButtonConcealsIt()
+        {
+            var canvas = new LayerBackedView { Frame = new CGRect(0, 0, 400, 300) };
+            var popup = new PopupContainer { IsActive = true, ContentWidth = 200, ContentHeight = 100 };
+            var concealed = 0;
+            popup.Concealed += () => concealed++;
+            canvas.AddSubview(popup);
+
+            popup.SetFrameOrigin(new CGPoint(-50, 250));
+            popup.RefreshFrame();
+            // 200 by 100 inside 5-point handles under a 16-point title bar: 210 by 126, which
+            // may overhang each edge by a handle.
+            Assert.Equal(new CGRect(-5, 179, 210, 126), popup.Frame);
+
+            var close = Find(popup, button => button.Caption == "IconsImages.close_alpha_16x16");
+            close.MouseDown(null);
+            close.MouseUp(null);
+            Assert.True(popup.Hidden);
+            Assert.Equal(1, concealed);
+        }
+
         private static void Press(NSWindow window, params string[] titles)
         {
             foreach (var title in titles)
             {
-                var button = Find(window.ContentView, title);
+                var button = Find(window.ContentView, b => b.Title == title && !b.Hidden);
                 button.MouseDown(null);
                 button.MouseUp(null);
             }
         }
 
-        private static ThemedButton3 Find(NSView view, string title)
+        private static ThemedButton3 Find(NSView view, Func<ThemedButton3, bool> match)
         {
-            if (view is ThemedButton3 button && button.Title == title && !button.Hidden)
+            if (view is ThemedButton3 button && match(button))
                 return button;
             foreach (var subview in view.Subviews)
-                if (Find(subview, title) is ThemedButton3 found)
+                if (Find(subview, match) is ThemedButton3 found)
                     return found;
             return null;
         }

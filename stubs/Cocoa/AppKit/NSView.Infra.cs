@@ -16,6 +16,16 @@ namespace AppKit
 
 		public virtual bool WantsLayer { get; set; }
 
+		public virtual void ViewDidMoveToSuperview ()
+		{
+		}
+
+		public virtual void ViewDidUnhide ()
+		{
+		}
+
+		public virtual bool AcceptsFirstMouse (NSEvent theEvent) => false;
+
 		public virtual bool NeedsDisplay { get; set; }
 
 		public virtual bool NeedsLayout { get; set; }

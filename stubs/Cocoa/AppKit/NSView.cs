@@ -46,7 +46,17 @@ namespace AppKit
 			set => frame.Size = value.Size;
 		}
 
-		public virtual bool Hidden { get; set; }
+		bool hidden;
+
+		public virtual bool Hidden {
+			get => hidden;
+			set {
+				var unhidden = hidden && !value;
+				hidden = value;
+				if (unhidden)
+					ViewDidUnhide ();
+			}
+		}
 
 		public virtual bool TranslatesAutoresizingMaskIntoConstraints { get; set; } = true;
 
@@ -59,12 +69,16 @@ namespace AppKit
 			aView.RemoveFromSuperview ();
 			subviews.Add (aView);
 			aView.Superview = this;
+			aView.ViewDidMoveToSuperview ();
 		}
 
 		public virtual void RemoveFromSuperview ()
 		{
-			Superview?.subviews.Remove (this);
+			if (Superview == null)
+				return;
+			Superview.subviews.Remove (this);
 			Superview = null;
+			ViewDidMoveToSuperview ();
 		}
 
 		public virtual void AddConstraint (NSLayoutConstraint constraint)
