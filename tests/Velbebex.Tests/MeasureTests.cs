@@ -23,6 +23,7 @@ using Velbebex.ViewModels.Measurements.MeasurementEditSettings;
 using Velbebex.ViewModels.MoreTools.Toolbar;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Rulers.Phase;
+using Velbebex.ViewModels.Rulers.Phase.Custom;
 using Velbebex.ViewModels.Spectrum;
 using Velbebex.ViewModels.Timebase;
 using Velbebex.ViewModels.Toolbars;
@@ -55,6 +56,15 @@ namespace Velbebex.Tests
             }
             var locator = container.Resolve<IViewLocator>();
             locator.Register<MeasurementAddViewModel, MeasurementAddView>();
+            // The phase ruler views, as Bootstrapper.RegisterViewModels maps them.
+            locator.Register<PhaseRulersEnabledOptionViewModel, PhaseRulersEnabledOptionView>();
+            locator.Register<PhaseRulersBoundaryModeOptionViewModel, PhaseRulersBoundaryModeOptionView>();
+            locator.Register<PhaseRulersCustomOptionsViewModel, PhaseRulersCustomOptionsView>();
+            locator.Register<PhaseRulersLowerOptionViewModel, PhaseRulersLowerOptionView>();
+            locator.Register<PhaseRulersUpperOptionViewModel, UpperRulerOptionView>();
+            locator.Register<PhaseRulersUnitOptionViewModel, PhaseRulersUnitOptionView>();
+            locator.Register<PhaseRulersPartitionsOptionViewModel, PartitionsOptionView>();
+            locator.Register<PhaseRulersWrapOptionViewModel, PhaseRulersWrapOptionView>();
         }
 
         private static IEnumerable<T> Descendants<T>(NSView view)
@@ -261,11 +271,13 @@ namespace Velbebex.Tests
             var panel = OpenTool<RulersOptionsPanelViewModel>(main, "Rulers");
             main.Graph.RulersMeasurementViewModel.TimeRuler.First = N(0.001);
 
+            var view = new RulersHideShowAllView(panel.RulersHideShowAllViewModel);
+
             Assert.True(main.Graph.RulersMeasurementViewModel.IsAnyActive);
-            panel.RulersHideShowAllViewModel.HideAll.Execute(null);
+            Click(view, "CommonTerms.Off");
             Assert.True(panel.RulersHideShowAllViewModel.RulersAllHidden);
             Assert.False(main.Graph.RulersMeasurementViewModel.IsAnyActive);
-            panel.RulersHideShowAllViewModel.ShowAll.Execute(null);
+            Click(view, "CommonTerms.On");
             Assert.True(panel.RulersHideShowAllViewModel.RulersAnyVisible);
         }
 
@@ -290,25 +302,27 @@ namespace Velbebex.Tests
         }
 
         [Fact]
-        public void PhaseRulerOptionsFollowEnabledAndCustomMode()
+        public void PhaseRulersViewEnablesCustomBoundsUnitsPartitionsAndWrap()
         {
             var main = new MainWindowViewModel();
             var phase = OpenTool<RulersOptionsPanelViewModel>(main, "Rulers").PhaseRulersViewModel;
             var custom = phase.CustomOptionsViewModel;
+            var view = new PhaseRulersView(phase);
+            var partitions = Descendants<PartitionsOptionView>(view).Single();
 
-            phase.PartitionsOptionViewModel.Next.Execute(null);
+            Press(Descendants<ScrollButtons>(partitions).Single().AccessibilityIdentifier);
             Assert.Equal(4, phase.PartitionsOptionViewModel.PartitionsValue.Value);
-            phase.EnabledOptionViewModel.Enable.Execute(null);
-            phase.PartitionsOptionViewModel.Next.Execute(null);
+            Click(Descendants<PhaseRulersEnabledOptionView>(view).Single(), "CommonTerms.On");
+            Press(Descendants<ScrollButtons>(partitions).Single().AccessibilityIdentifier);
             Assert.Equal(5, phase.PartitionsOptionViewModel.PartitionsValue.Value);
             Assert.False(custom.LowerOptionViewModel.IsEnabled);
-            phase.BoundaryModeOptionViewModel.CurrentBoundaryMode = "Custom";
-            Assert.True(custom.LowerOptionViewModel.IsEnabled && custom.UnitOptionViewModel.IsEnabled);
-            custom.UpperOptionViewModel.Previous.Execute(null);
+            Press(Descendants<ThemedButton2>(view).Single(c => c.ResourceKey == "Custom"));
+            Press(Descendants<ScrollButtons>(Descendants<UpperRulerOptionView>(view).Single()).Single().OffTitle);
+            Descendants<NSTextField>(Descendants<PhaseRulersUnitOptionView>(view).Single()).First(f => f.Editable).HostType("turns");
+            Click(Descendants<PhaseRulersWrapOptionView>(view).Single(), "CommonTerms.On");
+
             Assert.Equal(359, custom.UpperOptionViewModel.BoundaryValue.Value);
-            custom.UnitOptionViewModel.CurrentUnit = "turns";
             Assert.Equal("turn", custom.UnitOptionViewModel.CurrentUnit);
-            phase.WrapOptionViewModel.EnableWrap.Execute(null);
             Assert.True(phase.WrapOptionViewModel.IsWrapEnabled);
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the macOS framework type AppKit.NSTextField, headless: holds its text; the host types into it.
 using System;
 using CoreGraphics;
+using Foundation;
 
 namespace AppKit
 {
@@ -51,7 +52,9 @@ namespace AppKit
 			if (!Editable || !Enabled)
 				return false;
 			StringValue = text;
-			Changed?.Invoke (this, EventArgs.Empty);
+			// As the delegate event of Cocoa, Changed is sent by the text-did-change notification,
+			// whose object is this field.
+			Changed?.Invoke (NSNotification.FromName ("NSControlTextDidChangeNotification", this), EventArgs.Empty);
 			SendAction ();
 			EditingEnded?.Invoke (this, EventArgs.Empty);
 			return true;
