@@ -7,7 +7,7 @@ using Velbebex.MVVM.Interfaces;
 
 namespace SerialDecodingViews
 {
-	public class BorderView: ResizableView
+	public partial class BorderView: ResizableView
 	{
 		// Fields.
 		private readonly IDisposable themeSubscription;

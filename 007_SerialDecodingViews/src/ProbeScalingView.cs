@@ -104,8 +104,8 @@ namespace SerialDecodingViews
 
             // The two calls differ only in the two flags after the first true, which give this
             // button one end of the group and the table button the other.
-            buttons.Bind(_viewModel.ShowEquationCommand, vm => vm.EquationVisible, "Probes.ScalingEquation", null, null, null, true, true, false, -1, -1).TitleAlignment = NSTextAlignment.Center;
-            buttons.Bind(_viewModel.ShowTableCommand, vm => vm.TableVisible, "Probes.ScalingTable", null, null, null, true, false, true, -1, -1).TitleAlignment = NSTextAlignment.Center;
+            buttons.Bind(_viewModel.ShowEquationCommand, vm => vm.EquationVisible, "Probes.ScalingEquation", null, null, null, true, true, false, -1, -1).TextAlignment = NSTextAlignment.Center;
+            buttons.Bind(_viewModel.ShowTableCommand, vm => vm.TableVisible, "Probes.ScalingTable", null, null, null, true, false, true, -1, -1).TextAlignment = NSTextAlignment.Center;
 
             container.AddConstraints(new[] {
                 NSLayoutConstraint.Create(label, NSLayoutAttribute.Top, NSLayoutRelation.Equal, container, NSLayoutAttribute.Top, 1, 0),

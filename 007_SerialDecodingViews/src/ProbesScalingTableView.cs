@@ -72,13 +72,13 @@ namespace SerialDecodingViews
             {
                 outputField.StringValue = _;
             }));
-            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(inputStepper.e, _vm.IncreaseInputExponent));
-            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(inputStepper.d, _vm.DecreaseInputExponent));
-            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(exponentCell.e, _vm.IncreaseOutputExponent));
-            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(exponentCell.d, _vm.DecreaseOutputExponent));
+            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(inputStepper.AccessibilityIdentifier, _vm.IncreaseInputExponent));
+            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(inputStepper.OffTitle, _vm.DecreaseInputExponent));
+            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(exponentCell.AccessibilityIdentifier, _vm.IncreaseOutputExponent));
+            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(exponentCell.OffTitle, _vm.DecreaseOutputExponent));
             _d_cell.Add(_vm.AttachMethodUp(() => _vm.OutputExponentEnabled, _ =>
             {
-                exponentCell.b = _;
+                exponentCell.InputText = _;
             }));
 
             headerV.AddSubview(inputLabel);
@@ -115,12 +115,12 @@ namespace SerialDecodingViews
 
             var stepper = new ScrollButtons(container, true)
             {
-                i = 12,
+                IsEnabled = 12,
                 TranslatesAutoresizingMaskIntoConstraints = false
             };
             _d_cell.Add(stepper);
-            stepper.e.BezelStyle = NSBezelStyle.RegularSquare;
-            stepper.d.BezelStyle = NSBezelStyle.RegularSquare;
+            stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+            stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
             return stepper;
         }
         private ThemedTextField2 ReadOnlyField()
