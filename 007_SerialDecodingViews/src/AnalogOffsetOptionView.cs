@@ -78,7 +78,7 @@ namespace SerialDecodingViews
                 });
 
             var scrollButtons = new ScrollButtons(numericContainer, true)
-            { TranslatesAutoresizingMaskIntoConstraints = false, i = ConstantTable.a(24) };
+            { TranslatesAutoresizingMaskIntoConstraints = false, IsEnabled = ConstantTable.a(24) };
             ((ThemedView)scrollButtons).IsEnabled = 4;
             incr_decr = scrollButtons;
 
@@ -130,7 +130,7 @@ namespace SerialDecodingViews
             disposables.Add(label.Localize("Toolbars.ChannelAnalogOffsetOptionLabel"));
             // The input text is re-localized whenever Offset changes, formatted as an engineering
             // number.
-            disposables.Add(numeric.Localize(() => numeric.bi, this.vm, new Expression<Func<object>>[] { () => this.vm.Offset }, ValueConverters.FormatEngineeringNumber));
+            disposables.Add(numeric.Localize(() => numeric.Text, this.vm, new Expression<Func<object>>[] { () => this.vm.Offset }, ValueConverters.FormatEngineeringNumber));
 
             // Availability switches the collapse constraint instead of hiding the view, so the
             // layout around the panel closes the gap.

@@ -191,7 +191,7 @@ namespace SerialDecodingViews
 
             // Redisplays the scale value through the engineering-notation converter whenever Scale
             // changes.
-            _disposables.Add(scaleEntry.Localize(() => scaleEntry.bi, _viewModel,
+            _disposables.Add(scaleEntry.Localize(() => scaleEntry.Text, _viewModel,
                                                  new Expression<Func<object>>[] { () => _viewModel.Scale },
                                                  ValueConverters.FormatEngineeringNumberText));
 
@@ -211,7 +211,7 @@ namespace SerialDecodingViews
             _disposables.Add(offsetLabel.Localize("Channel.AxisOffset"));
 
             // Uses the same binding pattern as the scale entry, but with a different converter.
-            _disposables.Add(offsetEntry.Localize(() => offsetEntry.bi, _viewModel,
+            _disposables.Add(offsetEntry.Localize(() => offsetEntry.Text, _viewModel,
                                                   new Expression<Func<object>>[] { () => _viewModel.Offset },
                                                   ValueConverters.FormatEngineeringNumber));
 

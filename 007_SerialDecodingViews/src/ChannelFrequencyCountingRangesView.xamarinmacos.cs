@@ -228,7 +228,7 @@ namespace SerialDecodingViews
 
             // assign localized text handler
             disposables.Add(rangeInput.Localize(
-                () => rangeInput.DisplayText,
+                () => rangeInput.Text,
                 viewModel,
                 new[] { outerPropertySelector },
                 ValueConverters.FormatEngineeringNumber));

@@ -83,7 +83,7 @@ namespace SerialDecodingViews
 			// step buttons.
 			stepper = new ScrollButtons(rangeButton, true)
 			{
-				ButtonSize = ConstantTable.GetInt32(20),
+				IsEnabled = ConstantTable.GetInt32(20),
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
 			// AccessibilityIdentifier is the increase button and OffTitle the decrease button, as
@@ -119,7 +119,7 @@ namespace SerialDecodingViews
 			disposables.Add(titleField.Localize("Toolbars.ChannelLowPassOptionLabel"));
 			// Reformats the displayed text in engineering notation whenever Threshold changes or
 			// the language changes.
-			disposables.Add(rangeInput.Localize(() => rangeInput.DisplayText, viewModel, new Expression<Func<object>>[] { () => viewModel.Threshold }, ValueConverters.FormatEngineeringNumber));
+			disposables.Add(rangeInput.Localize(() => rangeInput.Text, viewModel, new Expression<Func<object>>[] { () => viewModel.Threshold }, ValueConverters.FormatEngineeringNumber));
 			// Unsubscribed in Dispose; the handler is not part of the disposables collection.
 			rangeButton.Activated += OnRangeButtonActivated;
 		}

@@ -55,7 +55,7 @@ namespace SerialDecodingViews {
 
 			stepper = new ScrollButtons(kFactorInput, true) {
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				i = ConstantTable.a(20)
+				IsEnabled = ConstantTable.a(20)
 			};
 
 			// Both stepper buttons get the same square bezel so they match.

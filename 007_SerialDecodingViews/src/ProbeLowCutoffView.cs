@@ -87,7 +87,7 @@ namespace SerialDecodingViews
 			// releases the handler.
 			_subs.Add(Disposable.Create(UnSubscribe));
 			// The field's text is re-formatted in engineering notation whenever Threshold changes.
-			IDisposable localization = _lw.Localize(() => _lw.DisplayText, _vm, new Expression<Func<object>>[] { () => _vm.Threshold }, ValueConverters.FormatEngineeringNumber);
+			IDisposable localization = _lw.Localize(() => _lw.Text, _vm, new Expression<Func<object>>[] { () => _vm.Threshold }, ValueConverters.FormatEngineeringNumber);
 			_subs.Add(localization);
 			// Field and buttons each follow Enabled through their own subscription, so one can be
 			// rebound without touching the other.

@@ -3,6 +3,11 @@ namespace AppKit
 {
 	public partial class NSLayoutAnchor<AnchorType>
 	{
+		public NSLayoutConstraint ConstraintGreaterThanOrEqualToAnchor (NSLayoutAnchor<AnchorType> anchor, nfloat constant)
+		{
+			return Make (NSLayoutRelation.GreaterThanOrEqual, anchor, constant);
+		}
+
 		public NSLayoutConstraint ConstraintLessThanOrEqualToAnchor (NSLayoutAnchor<AnchorType> anchor, nfloat constant)
 		{
 			return Make (NSLayoutRelation.LessThanOrEqual, anchor, constant);
