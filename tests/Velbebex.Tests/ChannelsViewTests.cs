@@ -32,6 +32,10 @@ namespace Velbebex.Tests
                 container.Register<ContextHelpIconProvider>();
             if (!container.IsRegistered<UpDownIconProvider>())
                 container.Register<UpDownIconProvider>();
+            if (!container.IsRegistered<Velbebex.MVVM.ViewLocation.IViewLocator>())
+                container.Register<Velbebex.MVVM.ViewLocation.IViewLocator, Velbebex.MVVM.ViewLocation.ViewLocator>().PreCreateInstance();
+            if (!container.IsRegistered<Velbebex.Services.PopupService.IPopupService>())
+                container.Register<Velbebex.Services.PopupService.IPopupService>().Factory(type => new PopupServiceImpl());
         }
 
         private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
@@ -77,6 +81,30 @@ namespace Velbebex.Tests
 
             Assert.Equal("Injector", group.ChannelName);
             Assert.Equal("Injector", field.StringValue);
+        }
+
+        [Fact]
+        public void AnalogOffsetAndLowPassViewsStepTheirValues()
+        {
+            var panel = OpenPanel(out var group);
+            var offsetView = new AnalogOffsetOptionView(panel.VerticalTabViewModel.AnalogOffsetOptionViewModel);
+            var lowPass = panel.DspTabViewModel.LowPassFilterOptionViewModel;
+            var lowPassView = new ChannelLowPassFilterView(lowPass);
+
+            Press(Tree(offsetView).OfType<StepperView>().Single().AccessibilityIdentifier);
+            Click(lowPassView, "Toolbars.ChannelLowPassOptionEnabled");
+            Press(Tree(lowPassView).OfType<StepperView>().Single().OffTitle);
+
+            Assert.Equal(group.CurrentRange.Max.Value / 10, group.AnalogOffset.Value, 9);
+            Assert.Equal(ValueConverters.FormatEngineeringNumber(new object[] { group.AnalogOffset }), Tree(offsetView).OfType<RangeInputView<ChannelAnalogOffsetOptionViewModel>>().Single().Text);
+            Assert.True(group.IsFilterEnabled);
+            Assert.Equal(lowPass.Range.Max.Value / 2, lowPass.Threshold.Value);
+        }
+
+        private static void Press(NSButton button)
+        {
+            button.MouseDown(null);
+            button.MouseUp(null);
         }
 
         [Fact]
