@@ -1,6 +1,4 @@
-using Velbebex.Common.Types.Views;
-
 namespace SerialDecodingViews
 {
-	internal delegate void GlyphChangedHandler(GlyphShape glyph);
+	internal delegate void GlyphChangedHandler(ViewportMemberEventArgs args);
 }

@@ -14,7 +14,7 @@ namespace SerialDecodingViews
     /// shade where the panel would land and a cross of glyphs marks the drop targets. Both overlays
     /// are hidden unless IsDocked is true.
     /// </summary>
-    public class DockPanelView : NSView
+    public partial class DockPanelView : NSView
     {
         private const string TabbedIcon = "IconsImages.Dock_Tabbed_136x136";
         private const string CantIcon = "IconsImages.Dock_Cant_136x136";
