@@ -11,6 +11,20 @@ namespace AppKit
 	public partial class NSApplication
 	{
 		BlockingCollection<string> commands;
+		readonly List<NSPopover> popovers = new List<NSPopover> ();
+
+		internal void AddPopover (NSPopover popover)
+		{
+			lock (popovers)
+				if (!popovers.Contains (popover))
+					popovers.Add (popover);
+		}
+
+		internal void RemovePopover (NSPopover popover)
+		{
+			lock (popovers)
+				popovers.Remove (popover);
+		}
 
 		/// <summary>One line of the <c>show</c> listing: what it stands for and how deep it is.</summary>
 		class HostEntry
@@ -99,6 +113,9 @@ namespace AppKit
 			case NSWindow window:
 				window.PerformClose (null);
 				break;
+			case NSPopover popover:
+				popover.Close ();
+				break;
 			case NSMenuItem item:
 				item.PerformActivate ();
 				break;
@@ -113,7 +130,7 @@ namespace AppKit
 			}
 		}
 
-		/// <summary>Every visible window with its visible views, then the main menu, numbered in that order.</summary>
+		/// <summary>Every visible window with its visible views, then every shown popover's view, then the main menu, numbered in that order.</summary>
 		List<HostEntry> HostEntries ()
 		{
 			var entries = new List<HostEntry> ();
@@ -124,6 +141,12 @@ namespace AppKit
 				if (window.ContentView != null)
 					AddView (entries, 1, window.ContentView);
 			}
+			lock (popovers)
+				foreach (var popover in popovers) {
+					Add (entries, 0, popover, popover.GetType ().Name, null, null);
+					if (popover.ContentViewController?.View != null)
+						AddView (entries, 1, popover.ContentViewController.View);
+				}
 			if (MainMenu != null)
 				AddMenu (entries, 0, MainMenu);
 			return entries;
