@@ -13,7 +13,7 @@ namespace SerialDecodingViews
     /// Stepped dialog window showing one page per tab view model with a footer of Cancel, Back,
     /// Next and Finish. It takes the disposable set given by the caller and disposes it on Dispose.
     /// </summary>
-    public class GuidedFlowWindow : NSWindow
+    public partial class GuidedFlowWindow : NSWindow
     {
         private readonly TabbedLightboxViewModel _viewModel;
         private readonly CompositeDisposable _disposables;

@@ -9,7 +9,11 @@ using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.ViewModels.Dialogs;
+using Velbebex.ViewModels.Dialogs.ColorPicker;
 using Velbebex.ViewModels.Dialogs.File.RecentFiles;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
+using Velbebex.ViewModels.SaveFileProcess;
+using Velbebex.Common.Types.Drawing;
 using VelbebexTechMacDriver;
 using Xunit;
 
@@ -27,9 +31,23 @@ namespace Velbebex.Tests
             container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, e => throw e));
             container.Register<IViewLocator>().Factory(type => locator);
             Velbebex.Interop.Common.Bootstrap.RegisterDrawing();
+            if (!container.IsRegistered<ThemedCGImageIconProvider>())
+                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
+            if (!container.IsRegistered<UpDownIconProvider>())
+                container.Register<UpDownIconProvider>();
+            if (!container.IsRegistered<ContextHelpIconProvider>())
+                container.Register<ContextHelpIconProvider>();
+            if (!container.IsRegistered<OptionsPanelTabIconProvider>())
+                container.Register<OptionsPanelTabIconProvider>();
             // The views of this area, as Bootstrapper.RegisterViewModels maps them.
             locator.Register<DeviceItemViewModel, DeviceItemView>();
             locator.Register<RecentFileItemViewModel, RecentFileItemButton>();
+            locator.Register<RecentFilesDialogViewModel, RecentFilesWindow>();
+            locator.Register<TabbedLightboxViewModel, GuidedFlowWindow>();
+            locator.Register<ColorViewModel, ColorPickerWindow>();
+            locator.Register<ColorButtonViewModel, ColorButtonView>();
+            locator.Register<SaveFileProcessViewModel, SaveFileWindow>();
+            locator.Register<TestAndMeasurementDialogComponentViewModel, TestAndMeasurementDialogView>();
         }
 
         private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
@@ -63,6 +81,62 @@ namespace Velbebex.Tests
 
             Assert.True(viewModel.IsClosed);
             Assert.False(window.IsVisible);
+        }
+    
+        private static ThemedButton3 Button(NSWindow window, string title) => Tree(window.ContentView).OfType<ThemedButton3>().Single(b => b.Title == title);
+
+        private sealed class Step : ValidatingTabViewModelBase
+        {
+            public Step() : base("Label", "Icon")
+            {
+            }
+        }
+
+        [Fact]
+        public void RecentFilesListEachFileAndBrowseEndsTheWindow()
+        {
+            int browsed = 0;
+            var viewModel = new RecentFilesDialogViewModel(new[] { "/tmp/a.data", "/tmp/b.data" }, path => { }, () => browsed++);
+            var window = (RecentFilesWindow)locator.CreateView(viewModel);
+            window.MakeKeyAndOrderFront(null);
+
+            Assert.Equal(2, Tree(window.ContentView).OfType<RecentFileItemButton>().Count());
+            Button(window, "LoadAndSave.Browse").RaiseClicked();
+
+            Assert.Equal(1, browsed);
+            Assert.False(window.IsVisible);
+        }
+
+        [Fact]
+        public void GuidedFlowShowsFinishOnLastStepAndFinishingCloses()
+        {
+            int finished = 0;
+            var viewModel = new TabbedLightboxViewModel(new[] { new Step(), new Step() }, () => finished++);
+            var window = (GuidedFlowWindow)locator.CreateView(viewModel);
+            window.MakeKeyAndOrderFront(null);
+
+            Assert.True(Button(window, "CommonTerms.Finish").Hidden);
+            Button(window, "CommonTerms.Next").RaiseClicked();
+            Assert.True(Button(window, "CommonTerms.Next").Hidden);
+            Button(window, "CommonTerms.Finish").RaiseClicked();
+
+            Assert.Equal(1, finished);
+            Assert.False(window.IsVisible);
+        }
+
+        [Fact]
+        public void ColourPickerGivesTheSwatchChosen()
+        {
+            var chosen = new List<Color>();
+            var red = Color.FromArgb(255, 255, 0, 0);
+            var viewModel = new ColorViewModel(Color.FromArgb(255, 1, 2, 3), new[] { red }, new Color[0], chosen.Add);
+            var window = (ColorPickerWindow)locator.CreateView(viewModel);
+
+            Tree(window.ContentView).OfType<ColorButtonView>().Single().Subviews.OfType<ThemedButton3>().Single().RaiseClicked();
+            Button(window, "CommonTerms.OK").RaiseClicked();
+
+            Assert.Equal(new[] { red }, chosen);
+            Assert.False(viewModel.CustomIsSelected);
         }
     }
 }
