@@ -8,13 +8,18 @@ using SerialDecodingViews;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
+using Velbebex.Common.Types.Views;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
+using Velbebex.Common.Types.Events;
+using Velbebex.Services.EventPublishers;
 using Velbebex.Services.PopupService;
 using Velbebex.Services.Themes;
+using Velbebex.ViewModels.Notes;
+using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
 using Xunit;
 
 namespace Velbebex.Tests
@@ -210,6 +215,43 @@ namespace Velbebex.Tests
                 var button = Find(window.ContentView, b => b.Title == title && !b.Hidden);
                 button.MouseDown(null);
                 button.MouseUp(null);
+            }
+        }
+
+        [Fact]
+        public void DockPanelDocksAHeaderDroppedOnAGlyphAndNotOneDroppedBetweenGlyphs()
+        {
+            var container = VelbebexIoC.Default;
+            var locator = new ViewLocator();
+            locator.Register<NotesViewModel, NoteEditorView>();
+            locator.Register<NotesMemberBodyViewModel, NotesMemberBodyView>();
+            container.Register<IViewLocator>().Factory(type => locator);
+            if (!container.IsRegistered<IEventPublisher>())
+                container.Register<IEventPublisher>().Factory(type => new EventPublisher());
+            if (!container.IsRegistered<UpDownIconProvider>())
+                container.Register<UpDownIconProvider>();
+            container.Register<ViewportRequestRegister>();
+            container.Register<AxisLayoutRequestRegister>();
+            try
+            {
+                var header = new NotesMemberHeaderView(new NotesMemberHeaderViewModel("a", new NotesMemberBodyViewModel(new NotesViewModel())));
+                var window = new NSWindow { Frame = new CGRect(100, 100, 400, 400) };
+                var panel = new DockPanelView { Frame = new CGRect(50, 50, 300, 300) };
+                window.ContentView.AddSubview(panel);
+                var docked = new List<DockPosition>();
+                panel.DockChanged += args => docked.Add(args.Position);
+
+                // The panel's centre is at 300, 300 on the screen; the left glyph 34 points left.
+                panel.b(new Point(266, 300), header, window);
+                panel.RaiseDockChanged(header);
+                panel.b(new Point(266, 266), header, window);
+                panel.RaiseDockChanged(header);
+
+                Assert.Equal(new[] { DockPosition.Left }, docked);
+            }
+            finally
+            {
+                container.UnRegister<IViewLocator>();
             }
         }
 
