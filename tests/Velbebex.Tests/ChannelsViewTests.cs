@@ -10,6 +10,8 @@ using Velbebex.Helpers.Extensions.Engineering;
 using Velbebex.MVVM.Resources;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Details;
+using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Options;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Xunit;
@@ -99,6 +101,42 @@ namespace Velbebex.Tests
             Assert.Equal(ValueConverters.FormatEngineeringNumber(new object[] { group.AnalogOffset }), Tree(offsetView).OfType<RangeInputView<ChannelAnalogOffsetOptionViewModel>>().Single().Text);
             Assert.True(group.IsFilterEnabled);
             Assert.Equal(lowPass.Range.Max.Value / 2, lowPass.Threshold.Value);
+        }
+
+        [Fact]
+        public void ProbeEditorViewsNameTheProbeChooseItsUnitScalingAndFilter()
+        {
+            var panel = OpenPanel(out var group);
+            var manage = panel.ProbesTabViewModel.ManageProbesViewModel;
+            var locator = VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>();
+            locator.Register<ProbeDetailsUnitsViewModel, ProbeUnitsView>();
+            locator.Register<UnitSourceItemViewModel, UnitSourceItemView>();
+            locator.Register<SoftwareFilterSelectionOptionViewModel, SoftwareFilterSelectionView>();
+            locator.Register<SoftwareFilterSelectionItemViewModel, SoftwareFilterSelectionItemView>();
+            locator.Register<ProbeOptionsLowCutoffFrequencyViewModel, ProbeLowCutoffView>();
+            manage.AddProbe.Execute(null);
+            manage.EditProbeInLibrary.Execute(null);
+            var editor = manage.Editor;
+
+            var details = new ProbeDetailsView(editor.Details);
+            Tree(details).OfType<NSTextField>().First(f => f.Editable).HostType("Clamp");
+            Click(details, "Amps");
+            var equation = new ProbesScalingView(editor.Scaling.ProbesScalingEquationViewModel);
+            Tree(equation).OfType<NSTextField>().First(f => f.Editable).HostType("10");
+            var options = new ProbeOptionsView(editor.Options);
+            Click(options, "HighPass");
+            Press(Tree(options).OfType<StepperView>().Single().AccessibilityIdentifier);
+            editor.Lightbox.NextCommand.Execute(null);
+            editor.Lightbox.NextCommand.Execute(null);
+            editor.Lightbox.NextCommand.Execute(null);
+            editor.Lightbox.FinishCommand.Execute(null);
+
+            var probe = panel.ProbesTabViewModel.ProbeOptionViewModel.SelectedProbe;
+            Assert.Equal("Clamp", group.ProbeName);
+            Assert.Equal("A", probe.Unit);
+            Assert.Equal(10, probe.Scale);
+            Assert.Equal(Velbebex.GarraRio.Reactive.Probes.ProbeSoftwareFilter.HighPass, probe.SoftwareFilter);
+            Assert.Equal(2, probe.LowCutoff);
         }
 
         private static void Press(NSButton button)
