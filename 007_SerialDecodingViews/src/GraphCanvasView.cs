@@ -482,8 +482,8 @@ namespace SerialDecodingViews
             // top, so Y is flipped before scaling. Example: with a 300-high frame and ScaleFactorX
             // = ScaleFactorY = 2, a point at (50, 100) in the view becomes (100, 400).
             loc.Y = Frame.Height - loc.Y;
-            loc.Y *= _viewModel.ScaleFactorY;
-            loc.X *= _viewModel.ScaleFactorX;
+            loc.Y *= (nfloat)_viewModel.ScaleFactorY;
+            loc.X *= (nfloat)_viewModel.ScaleFactorX;
             return loc;
         }
 

@@ -103,7 +103,7 @@ namespace SerialDecodingViews
 
         void SetupBindings()
         {
-            _disposables.Add(this.Localize(()=>i,"Rulers.Title"));
+            _disposables.Add(this.Localize(()=>DisplayText,"Rulers.Title"));
             Concealed += _closeTool_Click;
             _disposables.Add(_vm.AttachMethodUp(()=>_vm.IsAnyActive,_isAnyActiveChanged));
             AddRulers();

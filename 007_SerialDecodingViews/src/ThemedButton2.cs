@@ -15,7 +15,7 @@ namespace SerialDecodingViews
     /// <summary>
     /// A themed button with a label, an image, or both.
     /// </summary>
-    public abstract class ThemedButton2 : NSButton
+    public abstract partial class ThemedButton2 : NSButton
     {
         #region Private Fields
 

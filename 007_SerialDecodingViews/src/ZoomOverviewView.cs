@@ -70,6 +70,11 @@ namespace SerialDecodingViews
         BoundView<ZoomOverviewViewModel> _compactToolButtons;
 
         bool _mouseHover;
+
+        /// <summary>
+        /// Raised when the pointer comes over the overview (true) or leaves it (false).
+        /// </summary>
+        public event Action<bool> IsHoverChanged;
         /// <summary>
         /// Ratio of backing pixels to points. It stays 1 when the main view is not a window, so
         /// point and pixel sizes then agree.
@@ -909,6 +914,7 @@ namespace SerialDecodingViews
             if(!_mouseHover)
             {
                 _mouseHover = true;
+                IsHoverChanged?.Invoke(true);
                 if(!IsTracking)
                 {
                     CursorManager.ApplyCursor(Cursors.Arrow);
@@ -922,6 +928,7 @@ namespace SerialDecodingViews
         public override void MouseExited(NSEvent theEvent)
         {
             _mouseHover = false;
+            IsHoverChanged?.Invoke(false);
 
             CursorManager.ApplyCursor(_viewModel.Cursor);
         }

@@ -65,6 +65,10 @@ namespace Velbebex.Tests
             locator.Register<PhaseRulersUnitOptionViewModel, PhaseRulersUnitOptionView>();
             locator.Register<PhaseRulersPartitionsOptionViewModel, PartitionsOptionView>();
             locator.Register<PhaseRulersWrapOptionViewModel, PhaseRulersWrapOptionView>();
+            locator.Register<RulersMeasurementViewModel, RulersView>();
+            locator.Register<SingleRulerMeasurementViewModel, RulerMeasurementView>();
+            locator.Register<FrequencyRulerMeasurementViewModel, FrequencyRulerView>();
+            locator.Register<ZoomOverviewViewModel, ZoomOverviewView>();
         }
 
         private static IEnumerable<T> Descendants<T>(NSView view)
@@ -344,6 +348,28 @@ namespace Velbebex.Tests
             Assert.Equal(8, axis.SpectrumNumberOfDecadesOptionVm.DecadesNumber);
             axis.SpectrumYAxisDisplayModeOptionVm.CurrentDisplayMode = "PeakHold";
             Assert.Equal("PeakHold", axis.SpectrumYAxisDisplayModeOptionVm.CurrentDisplayMode);
+        }
+
+        [Fact]
+        public void GraphCanvasHoldsRulersAndZoomOverviewAndClosesTheOptionsPanel()
+        {
+            var main = new MainWindowViewModel();
+            var graph = main.Graph;
+            var view = new GraphCanvasView(graph);
+            var rulers = Descendants<RulersView>(view).Single();
+            OpenTool<RulersOptionsPanelViewModel>(main, "Rulers");
+
+            view.SetFrameSize(new CoreGraphics.CGSize(500, 250));
+            graph.RulersMeasurementViewModel.TimeRuler.First = N(0.001);
+            Assert.Equal(graph.RulersMeasurementViewModel.RulerList.Count, Descendants<RulerMeasurementView>(rulers).Count());
+            view.MouseUp(new NSEvent(NSEventType.LeftMouseUp, new CoreGraphics.CGPoint(10, 10), null, 1));
+            rulers.Conceal();
+            Descendants<ZoomOverviewView>(view).Single().Conceal();
+
+            Assert.Equal(500, graph.Size.Width);
+            Assert.Null(main.OptionsPanel.CurrentOption);
+            Assert.False(graph.RulersMeasurementViewModel.IsAnyActive);
+            Assert.False(graph.ZoomOverviewViewModel.IsEnabled);
         }
 
         [Fact]

@@ -27,6 +27,7 @@ namespace Velbebex.ViewModels.Graph
         private IImage image;
         private double centreX = 0.5;
         private double centreY = 0.5;
+        private bool isEnabled = true;
 
         public ZoomOverviewViewModel()
         {
@@ -49,13 +50,21 @@ namespace Velbebex.ViewModels.Graph
             ZoomMarquee = new ActionCommand(() => IsZoomMarquee = true);
             Pointer = new ActionCommand(() => IsZoomMarquee = false);
             MouseEvent = new ActionCommand<MouseInput>(OnMouse);
+            CloseOverview = new ActionCommand(() => IsEnabled = false);
         }
 
         public double MaxZoomX => 1e6;
 
         public double MaxZoomY => 100;
 
-        public bool IsEnabled => true;
+        /// <summary>
+        /// Whether the overview shows; closing it hides it.
+        /// </summary>
+        public bool IsEnabled
+        {
+            get => isEnabled;
+            private set => SetProperty(ref isEnabled, value);
+        }
 
         public EngineeringNumber ZoomX
         {
@@ -111,6 +120,8 @@ namespace Velbebex.ViewModels.Graph
         public ICommand Pointer { get; }
 
         public ICommand MouseEvent { get; }
+
+        public ICommand CloseOverview { get; }
 
         public bool IsZoomMarquee
         {
