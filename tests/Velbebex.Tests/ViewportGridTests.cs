@@ -36,6 +36,8 @@ namespace Velbebex.Tests
                 container.Register<IEventPublisher>().Factory(type => new EventPublisher());
             if (!container.IsRegistered<ThemedCGImageIconProvider>())
                 container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
+            if (!container.IsRegistered<ContextHelpIconProvider>())
+                container.Register<ContextHelpIconProvider>();
             if (!container.IsRegistered<UpDownIconProvider>())
                 container.Register<UpDownIconProvider>();
             container.Register<ViewportRequestRegister>();
@@ -156,6 +158,53 @@ namespace Velbebex.Tests
             name.Name = "Engine";
             Assert.True(name.IsValidViewportName);
             Assert.Equal("Engine", first.Name);
+        }
+    
+        [Fact]
+        public void SigningInToTheWaveformLibraryShowsTheSignedInPageAndSigningOutTheSignedOut()
+        {
+            var main = new MainWindowViewModel();
+            PressTool(main, "WaveformLibrary");
+            var library = Assert.IsType<Velbebex.ViewModels.WaveformLibrary.AuthenticationControlViewModel>(main.OptionsPanel.CurrentOption);
+            var signedOut = new LoggedOutAuthView(library.LoggedOut);
+            var fields = Tree(signedOut).OfType<NSTextField>().Where(f => f.Editable).ToList();
+
+            fields.OfType<NSSecureTextField>().Single().HostType("pw");
+            fields.First(f => !(f is NSSecureTextField)).HostType("ann");
+            Tree(signedOut).OfType<ThemedLinkField>().Single().MouseDown(null);
+
+            Assert.Equal(1, library.SelectedIndex);
+            Assert.Equal("ann", library.LoggedIn.Username);
+            Click(Tree(new LoggedInAuthView(library.LoggedIn)).OfType<NSButton>().Single());
+            Assert.Equal(0, library.SelectedIndex);
+        }
+
+        [Fact]
+        public void AWrongPasswordDoesNotSignIn()
+        {
+            var library = new Velbebex.ViewModels.WaveformLibrary.AuthenticationControlViewModel(new Velbebex.GarraRio.WaveformLibrary.StandInWaveformLibrary());
+            library.LoggedOut.Username = "ann";
+            library.LoggedOut.Password = "pw";
+            library.LoggedOut.RegisterCommand.Execute(null);
+            library.LoggedIn.LogoutCommand.Execute(null);
+
+            library.LoggedOut.Password = "other";
+            library.LoggedOut.LoginCommand.Execute(null);
+
+            Assert.Equal(0, library.SelectedIndex);
+            Assert.False(library.WaitingOnResult);
+        }
+
+        [Fact]
+        public void PressingAnInstrumentButtonMakesItTheOneSelected()
+        {
+            var main = new MainWindowViewModel();
+            PressTool(main, "Instruments");
+            var panel = Assert.IsType<InstrumentsOptionsPanelViewModel>(main.OptionsPanel.CurrentOption);
+
+            Click(new InstrumentButton(panel.Instruments[1]));
+
+            Assert.Equal(new[] { false, true }, panel.Instruments.Select(i => i.IsSelected));
         }
     }
 }

@@ -139,6 +139,7 @@ namespace Velbebex.Services.Themes
         GroupButtonUnselected,
         HeadingText,
         Highlight,
+        Highlight4,
         HorizontalRanger_BackgroundColor,
         HorizontalRanger_BorderColor,
         HorizontalRanger_DisabledColor,

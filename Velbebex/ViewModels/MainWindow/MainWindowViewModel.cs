@@ -36,6 +36,8 @@ using Velbebex.ViewModels.Timebase;
 using Velbebex.ViewModels.Toolbars;
 using Velbebex.ViewModels.Triggers;
 using Velbebex.ViewModels.VehicleDetails;
+using Velbebex.ViewModels.WaveformLibrary;
+using Velbebex.GarraRio.WaveformLibrary;
 using Velbebex.ViewModels.ConnectDetect;
 using Velbebex.ViewModels.Notes;
 using Velbebex.ViewModels.Viewports.MainViewportGrid;
@@ -86,6 +88,8 @@ namespace Velbebex.ViewModels.MainWindow
             var viewportsPanel = new ViewportsOptionsPanelViewModel(mainViewportGrid, channels.Select(c => c.Name).ToArray(),
                 new string[0], new string[0]);
             var notes = new NotesMemberHeaderViewModel("Viewports.Notes", new NotesMemberBodyViewModel(new NotesViewModel()));
+            var instruments = new InstrumentsOptionsPanelViewModel(new Velbebex.GarraRio.StandInInstruments());
+            var waveformLibrary = new AuthenticationControlViewModel(new StandInWaveformLibrary());
             var connectDetect = new ConnectDetectMemberHeaderViewModel("Viewports.ConnectDetect", new ConnectDetectMemberBodyViewModel(new ConnectDetectViewModel()));
 
             // A tool whose press action is null opens what a later part brings in.
@@ -101,7 +105,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("FullscreenMode", null, t => new FullscreenModeToolbarViewModel(t), t => new FullscreenModeToolViewModel(t), t => new FullscreenModeToolsPanelViewModel(t)),
                 Tool("GuidedTests", null, t => new GuidedTestsToolbarViewModel(t), t => new GuidedTestsToolViewModel(t), t => new GuidedTestsToolsPanelViewModel(t)),
                 Tool("Help", null, t => new HelpToolbarViewModel(t), t => new HelpToolViewModel(t), t => new HelpToolsPanelViewModel(t)),
-                Tool("Instruments", null, t => new InstrumentsToolbarViewModel(t), t => new InstrumentsToolViewModel(t), t => new InstrumentsToolsPanelViewModel(t)),
+                Tool("Instruments", () => OptionsPanel.Show(instruments), t => new InstrumentsToolbarViewModel(t), t => new InstrumentsToolViewModel(t), t => new InstrumentsToolsPanelViewModel(t)),
                 Tool("Masks", null, t => new MasksToolbarViewModel(t), t => new MasksToolViewModel(t), t => new MasksToolsPanelViewModel(t)),
                 Tool("MathChannels", () => OptionsPanel.Show(PropertiesSheet.MathLibraryOptionsPanelViewModel), t => new MathChannelsToolbarViewModel(t), t => new MathChannelsToolViewModel(t), t => new MathChannelsToolsPanelViewModel(t)),
                 Tool("Measurements", () => OptionsPanel.Show(measurementsPanel), t => new MeasurementsToolbarViewModel(t), t => new MeasurementsToolViewModel(t), t => new MeasurementsToolsPanelViewModel(t)),
@@ -117,7 +121,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("Settings", () => OptionsPanel.Show(settingsPanel), t => new SettingsToolbarViewModel(t), t => new SettingsToolViewModel(t), t => new SettingsToolsPanelViewModel(t)),
                 Tool("VehicleDetails", ShowVehicleDetails, t => new VehicleDetailsToolbarViewModel(t), t => new VehicleDetailsToolViewModel(t), t => new VehicleDetailsToolsPanelViewModel(t)),
                 Tool("Viewports", () => OptionsPanel.Show(viewportsPanel), t => new ViewportsToolbarViewModel(t), t => new ViewportsToolViewModel(t), t => new ViewportsToolsPanelViewModel(t)),
-                Tool("WaveformLibrary", null, t => new WaveformLibraryToolbarViewModel(t), t => new WaveformLibraryToolViewModel(t), t => new WaveformLibraryToolsPanelViewModel(t)),
+                Tool("WaveformLibrary", () => OptionsPanel.Show(waveformLibrary), t => new WaveformLibraryToolbarViewModel(t), t => new WaveformLibraryToolViewModel(t), t => new WaveformLibraryToolsPanelViewModel(t)),
             };
 
             moreToolsOptionsPanel = new MoreToolsOptionsPanelViewModel(tools.Select(t => t.Item).ToArray());

@@ -48,13 +48,17 @@ namespace AppKit
 
 		bool hidden;
 
+		/// <summary>Hiding a shown view tells it, through ViewDidHide; showing a hidden one, through ViewDidUnhide.</summary>
 		public virtual bool Hidden {
 			get => hidden;
 			set {
 				var unhidden = hidden && !value;
+				var hiding = value && !hidden;
 				hidden = value;
 				if (unhidden)
 					ViewDidUnhide ();
+				if (hiding)
+					ViewDidHide ();
 			}
 		}
 
