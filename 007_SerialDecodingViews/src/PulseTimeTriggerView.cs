@@ -96,7 +96,7 @@ namespace SerialDecodingViews
 
             disposables.Add(
                 entry.Localize(
-                    () => entry.DisplayText,
+                    () => entry.Text,
                     m_vm,
                     new Expression<Func<object>>[] { () => m_vm.PulseTime },
                     ValueConverters.FormatEngineeringNumber

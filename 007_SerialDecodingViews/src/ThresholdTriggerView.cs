@@ -244,7 +244,7 @@ namespace SerialDecodingViews
         private void AttachBindings()
         {
             // Shows Threshold1 in engineering notation and updates whenever it changes.
-            _bindings.Add(_numberBoxView.Localize(() => _numberBoxView.bi, _vm,
+            _bindings.Add(_numberBoxView.Localize(() => _numberBoxView.Text, _vm,
                 new Expression<Func<object>>[] { () => _vm.Threshold1 },
                 ValueConverters.FormatEngineeringNumber));
 

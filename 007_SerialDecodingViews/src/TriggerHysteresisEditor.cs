@@ -150,7 +150,7 @@ namespace SerialDecodingViews
             // Each localization and binding result is kept so that one Dispose call releases them
             // all.
             _propertyDisposables.Add(_hysteresisLabel.Localize("Triggers.Hysteresis"));
-            _propertyDisposables.Add(_hysteresisInput.Localize(() => _hysteresisInput.ValueText,
+            _propertyDisposables.Add(_hysteresisInput.Localize(() => _hysteresisInput.Text,
                                                                _viewModel,
                                                                new Expression<Func<object>>[] { () => _viewModel.Hysteresis },
                                                                ValueConverters.FormatEngineeringNumber));

@@ -113,7 +113,7 @@ namespace SerialDecodingViews
 
 		private void BindViews()
 		{
-			disposables.Add(CocoaLocalisationExtensions.Localize(valueInput, () => valueInput.bi, viewModel, new Expression<Func<object>>[1] { () => viewModel.PulseTime }, ValueConverters.FormatEngineeringNumber));
+			disposables.Add(CocoaLocalisationExtensions.Localize(valueInput, () => valueInput.Text, viewModel, new Expression<Func<object>>[1] { () => viewModel.PulseTime }, ValueConverters.FormatEngineeringNumber));
 			// The caption follows IsTwoAvailable; with anything other than exactly one value it
 			// falls back to the empty term.
 			CocoaLocalisationExtensions.Localize(label, () => label.StringValue, viewModel, new Expression<Func<object>>[1] { () => viewModel.IsTwoAvailable }, values => values.Length != 1 ? "CommonTerms.Empty" : TriggerLocalisations.PulseTimeLabelConverter(values[0]));

@@ -123,7 +123,7 @@ namespace SerialDecodingViews
             // is rebuilt when the localisation changes.
             disposables.Add(CocoaLocalisationExtensions.Localize(
                 rangeInput,
-                () => rangeInput.DisplayText,
+                () => rangeInput.Text,
                 viewModel,
                 new Expression<Func<object>>[] { () => viewModel.Threshold2 },
                 ValueConverters.FormatEngineeringNumber));

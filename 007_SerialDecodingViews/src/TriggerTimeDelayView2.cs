@@ -111,7 +111,7 @@ namespace SerialDecodingViews
 			disposables.Add(label.Localize("Triggers.TriggerDelay"));
 			// The display text is refreshed whenever TimeDelay changes and is formatted in
 			// engineering notation.
-			disposables.Add(valueControl.Localize(() => valueControl.DisplayText, viewModel, new Expression<Func<object>>[] { () => viewModel.TimeDelay }, ValueConverters.FormatEngineeringNumber));
+			disposables.Add(valueControl.Localize(() => valueControl.Text, viewModel, new Expression<Func<object>>[] { () => viewModel.TimeDelay }, ValueConverters.FormatEngineeringNumber));
 			// One stepper button runs NextTimeDelay and the other PreviousTimeDelay.
 			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.AccessibilityIdentifier, viewModel.NextTimeDelay));
 			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.OffTitle, viewModel.PreviousTimeDelay));

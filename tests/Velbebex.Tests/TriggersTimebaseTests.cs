@@ -18,6 +18,7 @@ using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Toolbars;
 using Velbebex.ViewModels.Triggers;
+using Velbebex.ViewModels.Triggers.Properties;
 using Velbebex.ViewModels.WaveformNavigator;
 using Xunit;
 
@@ -41,6 +42,8 @@ namespace Velbebex.Tests
                 container.Register<UpDownIconProvider>();
             if (!container.IsRegistered<Velbebex.MVVM.ViewLocation.IViewLocator>())
                 container.Register<Velbebex.MVVM.ViewLocation.IViewLocator, Velbebex.MVVM.ViewLocation.ViewLocator>().PreCreateInstance();
+            if (!container.IsRegistered<Velbebex.Services.PopupService.IPopupService>())
+                container.Register<Velbebex.Services.PopupService.IPopupService, PopupServiceImpl>();
         }
 
         private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
@@ -148,6 +151,43 @@ namespace Velbebex.Tests
             Assert.False(panel.ThresholdViewVisible);
             Assert.Equal(0, panel.TriggerThreshold1VM.Threshold1.Value);
             Assert.Equal(TriggerType.None, panel.TriggerTimeDelayVM.TriggerType);
+        }
+
+        private static void StepUp(NSView view) => Click(Tree(view).OfType<StepperView>().First().AccessibilityIdentifier);
+
+        [Fact]
+        public void WindowThresholdsAndHysteresisStepThroughTheirEditors()
+        {
+            var model = new TriggerModel(new StandInTrigger());
+            var panel = new TriggerOptionsPanelViewModel(model);
+            model.Type = TriggerType.Window;
+
+            StepUp(new ThresholdTriggerView(panel.TriggerThreshold1VM));
+            StepUp(new TriggerThreshold2View(panel.TriggerThreshold2VM));
+            var hysteresis = new TriggerHysteresisEditor(panel.TriggerHysteresisVM);
+            StepUp(hysteresis);
+
+            Assert.Equal(0.2, panel.TriggerThreshold1VM.Threshold1.Value, 9);
+            Assert.Equal(1.2, panel.TriggerThreshold2VM.Threshold2.Value, 9);
+            Assert.Equal(2, panel.TriggerHysteresisVM.Hysteresis.Value, 9);
+            Assert.Equal("2.0", Tree(hysteresis).OfType<RangeInputView<TriggerHysteresisViewModel>>().Single().Text);
+        }
+
+        [Fact]
+        public void TimeDelayAndPulseTimesStepThroughTheirEditors()
+        {
+            var model = new TriggerModel(new StandInTrigger());
+            var panel = new TriggerOptionsPanelViewModel(model);
+            model.Type = TriggerType.PulseWidth;
+            model.Condition = PulseWidthType.InRange;
+
+            StepUp(new TriggerTimeDelayView2(panel.TriggerTimeDelayVM));
+            StepUp(new TriggerPulseTimeView(panel.TriggerPulseTime1VM));
+            StepUp(new PulseTimeTriggerView(panel.TriggerPulseTime2VM));
+
+            Assert.Equal(1e-6, panel.TriggerTimeDelayVM.TimeDelay.Value, 12);
+            Assert.Equal(2e-3, panel.TriggerPulseTime1VM.PulseTime.Value, 12);
+            Assert.Equal(5e-3, panel.TriggerPulseTime2VM.PulseTime.Value, 12);
         }
 
         [Fact]
@@ -300,7 +340,7 @@ namespace Velbebex.Tests
 
             Click(new ThumbnailSizeView(panel.ThumbnailSizeViewModel), "Large");
             Click(new CaptureTimeOptionView(panel.CaptureTimeVisibilityOptionViewModel), "CommonTerms.Off");
-            panel.MaxBuffersViewModel.NextMaxBuffers.Execute(null);
+            StepUp(new MaxBuffersView(panel.MaxBuffersViewModel));
 
             Assert.Equal(Velbebex.Common.Types.WaveformNavigator.ThumbnailSize.Large, main.ThumbnailViewer.ThumbnailSizeName);
             Assert.True(panel.CaptureTimeVisibilityOptionViewModel.IsCaptureTimeOff);
