@@ -255,6 +255,48 @@ namespace Velbebex.Tests
             }
         }
 
+        [Fact]
+        public void ColourPickerSetsTheSwatchChosenInItsPopupAndClosesIt()
+        {
+            var container = VelbebexIoC.Default;
+            var viewLocator = new ViewLocator { MainView = new NSWindow() };
+            var service = new ShownPopups();
+            container.Register<IViewLocator>().Factory(type => viewLocator);
+            container.Register<IPopupService>().Factory(type => service);
+            try
+            {
+                var vm = new ColourViewModel();
+                var picker = new ColorPickerView<ColourViewModel>(vm, v => v.Colour);
+                ((NSWindow)viewLocator.MainView).ContentView.AddSubview(picker);
+
+                var open = Find(picker, button => true);
+                open.MouseDown(null);
+                open.MouseUp(null);
+                var popup = (PopupWindow)service.Last;
+                var swatches = new List<ThemedLabelView>();
+                Collect(popup.ContentView, swatches);
+                var red = Find(swatches[5], button => true);
+                red.MouseDown(null);
+                red.MouseUp(null);
+
+                Assert.Equal(picker.Colors[5], vm.Colour);
+                Assert.False(popup.IsVisible);
+            }
+            finally
+            {
+                container.UnRegister<IPopupService>();
+                container.UnRegister<IViewLocator>();
+            }
+        }
+
+        private static void Collect<TView>(NSView view, List<TView> found) where TView : NSView
+        {
+            if (view is TView match)
+                found.Add(match);
+            foreach (var subview in view.Subviews)
+                Collect(subview, found);
+        }
+
         private static ThemedButton3 Find(NSView view, Func<ThemedButton3, bool> match)
         {
             if (view is ThemedButton3 button && match(button))
@@ -263,6 +305,17 @@ namespace Velbebex.Tests
                 if (Find(subview, match) is ThemedButton3 found)
                     return found;
             return null;
+        }
+
+        private sealed class ColourViewModel : ViewModelBase
+        {
+            private Color _colour = Color.Gray;
+
+            public Color Colour
+            {
+                get => _colour;
+                set => SetProperty(ref _colour, value);
+            }
         }
 
         private sealed class ShownPopups : PopupServiceImpl
