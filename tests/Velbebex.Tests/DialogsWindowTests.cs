@@ -47,6 +47,7 @@ namespace Velbebex.Tests
             locator.Register<ColorViewModel, ColorPickerWindow>();
             locator.Register<ColorButtonViewModel, ColorButtonView>();
             locator.Register<SaveFileProcessViewModel, SaveFileWindow>();
+            locator.Register<FileTypeAutoCompleteListBoxViewModel, FileTypeAutoCompleteListBox>();
             locator.Register<TestAndMeasurementDialogComponentViewModel, TestAndMeasurementDialogView>();
         }
 
@@ -137,6 +138,25 @@ namespace Velbebex.Tests
 
             Assert.Equal(new[] { red }, chosen);
             Assert.False(viewModel.CustomIsSelected);
+        }
+    
+        [Fact]
+        public void SaveWindowSavesTypedNameInFolderAndCloses()
+        {
+            var folder = System.IO.Path.GetTempPath();
+            var saved = new List<string>();
+            var viewModel = new SaveFileProcessViewModel(folder, 1, path => { saved.Add(path); return true; });
+            var window = (SaveFileWindow)locator.CreateView(viewModel);
+            window.MakeKeyAndOrderFront(null);
+            var fields = Tree(window.ContentView).OfType<ThemedTextField2>().Where(f => f.Editable).ToList();
+
+            Assert.False(Button(window, "CommonTerms.Save").Enabled);
+            fields.Single(f => f.StringValue == folder);
+            fields[1].HostType("capture");
+            Button(window, "CommonTerms.Save").RaiseClicked();
+
+            Assert.Equal(new[] { System.IO.Path.Combine(folder, "capture." + viewModel.FileTypeVm.SelectedItem.Name.ToLowerInvariant()) }, saved);
+            Assert.False(window.IsVisible);
         }
     }
 }
