@@ -264,6 +264,20 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void WindowFunctionViewShowsTheFunctionPickedAndRefusesOneNotOffered()
+        {
+            var main = new MainWindowViewModel();
+            var option = ((TimebaseOptionsPanelViewModel)Toolbar<TimebaseToolbarViewModel>(main).Panel).TimebaseSampleConfigVM.SpectrumWindowFunctionOptionVM;
+            var button = Tree(new SpectrumWindowFunctionView(option)).OfType<AutoCompleteButton>().Single();
+
+            option.SelectedItem = option.ItemSource[3];
+
+            Assert.Equal("Hamming", button.Title);
+            option.SelectedItem = new Velbebex.Services.AutoCompleteListBox.AutoCompleteListBoxListItem("Other");
+            Assert.Equal("Hamming", button.Title);
+        }
+
+        [Fact]
         public void SamplingTabStepsTheSamples()
         {
             var main = new MainWindowViewModel();
