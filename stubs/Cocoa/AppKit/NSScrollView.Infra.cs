@@ -8,5 +8,7 @@ namespace AppKit
 		public virtual NSScroller HorizontalScroller { get; set; } = new NSScroller ();
 
 		public virtual NSColor BackgroundColor { get; set; }
+
+		public virtual bool DrawsBackground { get; set; } = true;
 	}
 }
