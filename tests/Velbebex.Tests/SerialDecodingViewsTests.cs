@@ -210,6 +210,22 @@ namespace Velbebex.Tests
             Assert.True(editor.Display.TimeRulers.IsOn);
         }
 
+        [Fact]
+        public void SearchViewStepsThroughTheRowsHoldingTheTypedText()
+        {
+            var search = AddedTable().TableSearchViewModel;
+            var view = new SerialDecodingSearchView(search);
+            var down = Descendants<ThemedButton3>(view).Last();
+
+            search.TableSearchColumnVm.Choose(4);
+            Descendants<ThemedTextField2>(view).Single(f => f.Editable).HostType("0x61");
+            Click(down);
+            Click(down);
+
+            Assert.Equal("Data", Descendants<AutoCompleteButton>(view).Single().Title);
+            Assert.Equal(4, search.Position);
+        }
+
         private SerialDecodingTableViewModel AddedTable()
         {
             editor.Configuration.DataSources[0].Channels[0].Select.Execute(null);
