@@ -158,5 +158,43 @@ namespace Velbebex.Tests
             Assert.Equal(new[] { System.IO.Path.Combine(folder, "capture." + viewModel.FileTypeVm.SelectedItem.Name.ToLowerInvariant()) }, saved);
             Assert.False(window.IsVisible);
         }
+    
+        /// <summary>
+        /// Makes each dialog's view as the Mac dialog service does, from the view model alone.
+        /// </summary>
+        private sealed class LocatedDialogs : Velbebex.MVVM.DialogService.IDialogService
+        {
+            public NSWindow Window;
+
+            public void Show(ViewModelBase viewModel) => ShowModal(viewModel);
+
+            public Velbebex.MVVM.DialogService.Result ShowModal(ViewModelBase viewModel)
+            {
+                Window = (NSWindow)VelbebexIoC.Default.Resolve<IViewLocator>().CreateView(viewModel.GetType(), viewModel);
+                Window.MakeKeyAndOrderFront(null);
+                return Velbebex.MVVM.DialogService.Result.OK;
+            }
+        }
+
+        [Fact]
+        public void CancellingMathsChannelEditorClosesItsGuidedFlow()
+        {
+            var dialogs = new LocatedDialogs();
+            VelbebexIoC.Default.Register<Velbebex.MVVM.DialogService.IDialogService>().Factory(type => dialogs);
+            try
+            {
+                var collections = new Velbebex.ViewModels.MainWindow.MainWindowViewModel().PropertiesSheet.MathLibraryOptionsPanelViewModel.MathChannelCollectionsViewModel;
+                collections.CreateNewMathChannelCommand.Execute(null);
+
+                Button(dialogs.Window, "CommonTerms.Cancel").RaiseClicked();
+
+                Assert.Null(collections.Editor);
+                Assert.False(dialogs.Window.IsVisible);
+            }
+            finally
+            {
+                VelbebexIoC.Default.UnRegister<Velbebex.MVVM.DialogService.IDialogService>();
+            }
+        }
     }
 }
