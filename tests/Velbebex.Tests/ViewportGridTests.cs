@@ -17,6 +17,10 @@ using Velbebex.ViewModels.MoreTools.Toolbar;
 using Velbebex.ViewModels.Notes;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Viewports;
+using Velbebex.ViewModels.Graph;
+using Velbebex.ViewModels.Viewports.GraphMember;
+using Velbebex.ViewModels.Viewports.MainViewportGrid;
+using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
 using Xunit;
 
@@ -45,7 +49,26 @@ namespace Velbebex.Tests
             var locator = new ViewLocator();
             locator.Register<NotesViewModel, NoteEditorView>();
             locator.Register<NotesMemberBodyViewModel, NotesMemberBodyView>();
+            locator.Register<NotesMemberHeaderViewModel, NotesMemberHeaderView>();
+            locator.Register<UtilityViewportGridViewModel, UtilityViewportGridView>();
+            locator.Register<ViewportGridViewModel, ViewportGridView2>();
+            locator.Register<ViewportViewModel, DockingView>();
+            locator.Register<MainViewportGridViewModel, ViewportGridView>();
+            locator.Register<MainViewportGridHeaderViewModel, MainViewportGridHeaderView>();
+            locator.Register<MainViewportGridMemberBodyViewModel, MainViewportGridMemberBodyView>();
+            locator.Register<GraphMemberHeaderViewModel, GraphMemberHeaderView>();
+            locator.Register<GraphMemberBodyViewModel, GraphMemberBodyView>();
+            // The graph canvas keeps the first options panel it finds for the whole process, so
+            // a plain view stands in for it here.
+            locator.Register<GraphViewModel, GraphStandInView>();
             container.Register<IViewLocator>().Factory(type => locator);
+        }
+
+        private class GraphStandInView : NSView
+        {
+            public GraphStandInView(GraphViewModel graph)
+            {
+            }
         }
 
         private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
@@ -91,6 +114,24 @@ namespace Velbebex.Tests
 
             Assert.Single(grid.Viewports);
             Assert.Empty(grid.VerticalSplitters);
+        }
+
+        [Fact]
+        public void TheUtilityGridShowsTheScopesAndTheNotesBelowThemWithASplitterBetween()
+        {
+            var main = new MainWindowViewModel();
+            var view = new UtilityViewportGridView(main.UtilityViewportGridViewModel);
+            view.Subviews[0].SetFrameSize(new CoreGraphics.CGSize(800, 600));
+
+            PressTool(main, "Notes");
+
+            var grid = (ViewportGridView2)view.Subviews[0];
+            var docks = grid.Subviews.OfType<DockingView>().ToList();
+            Assert.Equal(2, docks.Count);
+            Assert.Single(Tree(docks[0]).OfType<ViewportGridView>());
+            Assert.Single(Tree(docks[1]).OfType<NotesMemberHeaderView>());
+            Assert.Single(Tree(grid).OfType<GridSplitterHandleView>());
+            Assert.True(docks[1].Frame.Y < docks[0].Frame.Y);
         }
 
         [Fact]
