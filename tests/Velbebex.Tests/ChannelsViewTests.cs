@@ -139,6 +139,20 @@ namespace Velbebex.Tests
             Assert.Equal(2, probe.LowCutoff);
         }
 
+        [Fact]
+        public void ChannelLabelsViewTakesNotesForEachChannel()
+        {
+            var main = new MainWindowViewModel();
+            var labels = new ChannelLabelsViewportMemberViewModel(main.PropertiesSheet.ChannelList.Select(c => c.ChannelGroupViewModel));
+            var view = new ChannelLabelsViewportMemberView(labels);
+            var rows = Tree(view).OfType<ChannelLabelInformationView>().ToArray();
+
+            Tree(rows[2]).OfType<NSTextField>().First(f => f.Editable).HostType("misfire");
+
+            Assert.Equal(4, rows.Length);
+            Assert.Equal("misfire", labels.ChannelsCollection[2].Notes);
+        }
+
         private static void Press(NSButton button)
         {
             button.MouseDown(null);
