@@ -285,8 +285,10 @@ namespace SerialDecodingViews
 			// SelectedRow can be -1 or past the end after the list is rebuilt. Only a real row
 			// updates the view model.
 			if (0 <= row && row < itemSource_.Count) {
-				ViewModel.SelectedItem = itemSource_[row];
-				ViewModel.FilterString = itemSource_[row].Name;
+				// The choice narrows itemSource_ to its name, so the row is read before it.
+				var item = itemSource_[row];
+				ViewModel.SelectedItem = item;
+				ViewModel.FilterString = item.Name;
 			}
 			table_.ScrollRowToVisible (table_.SelectedRow);
 			// Choosing a row both commits the choice and dismisses the popover.

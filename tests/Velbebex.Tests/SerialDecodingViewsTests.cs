@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Reactive.Concurrency;
 using AppKit;
 using SerialDecodingViews;
@@ -12,10 +13,12 @@ using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.Services.PopupService;
+using Velbebex.Services.AutoCompleteListBox;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.SerialDecoding.Table;
 using Velbebex.ViewModels.SerialDecoding.Table.Controls;
+using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter;
 using Velbebex.ViewModels.SerialDecoding.Table.Controls.Fields;
 using Velbebex.ViewModels.SerialDecoding.Wizard;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions;
@@ -35,6 +38,7 @@ namespace Velbebex.Tests
     {
         private readonly MainWindowViewModel main = new MainWindowViewModel();
         private readonly SerialDecoderEditor editor;
+        private readonly ViewLocator locator = new ViewLocator();
 
         public SerialDecodingViewsTests()
         {
@@ -43,7 +47,6 @@ namespace Velbebex.Tests
             container.Register<Localizer>().Factory(type => new Localizer());
             container.Register<ThemedCGImageIconProvider>();
             container.Register<UpDownIconProvider>();
-            var locator = new ViewLocator();
             container.Register<IViewLocator>().Factory(type => locator);
             container.Register<IPopupService>().Factory(type => new PopupServiceImpl());
             locator.Register<SerialDecoderChoiceViewModel, SerialDecoderChoiceView>();
@@ -74,6 +77,17 @@ namespace Velbebex.Tests
         {
             button.MouseDown(null);
             button.MouseUp(null);
+        }
+
+        /// <summary>
+        /// Opens the button's list and picks a row, as a click on the row would.
+        /// </summary>
+        private static void Choose(AutoCompleteButton button, int row)
+        {
+            Click(button);
+            var popover = (NSPopover)typeof(AutoCompleteButton).GetField("_autocomplite", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(button);
+            Descendants<DataTableView<AutoCompleteListBoxListItem>>(popover.ContentViewController.View).Single().SelectRow(row, false);
+            Assert.False(popover.Shown);
         }
 
         [Fact]
@@ -224,6 +238,33 @@ namespace Velbebex.Tests
 
             Assert.Equal("Data", Descendants<AutoCompleteButton>(view).Single().Title);
             Assert.Equal(4, search.Position);
+        }
+
+        [Fact]
+        public void LongEnumViewChoosesFromItsList()
+        {
+            var option = editor.Configuration.AdvancedOptions.OfType<LongEnumAdvancedOptionViewModel>().Single();
+            locator.Register<LongEnumAutoCompleteListBoxViewModel, LongEnumAutoCompleteView>();
+            var button = Descendants<LongEnumAutoCompleteView>(new LongEnumOptionView(option)).Single();
+
+            Choose(button, 1);
+
+            Assert.Equal("MSB first", button.Title);
+            Assert.Equal(1, editor.Decoder.Options.Single(o => o.Name == "Bit order").Value);
+        }
+
+        [Fact]
+        public void FilterSelectorsChooseTheColumnAndOperator()
+        {
+            var table = AddedTable();
+            var add = table.FilterAddViewModel;
+
+            Choose(new FilterColumnSelector(add.ColumnSetupViewModel), 0);
+            Choose(new FilterOperatorSelector(add.OperatorSetupViewModel), (int)SerialDecodingTableFilterOperator.Greater);
+            add.QuerySetupViewModel.Query = "6";
+            add.Add.Execute(null);
+
+            Assert.Equal(new[] { "7", "8" }, table.Rows.Select(r => r.Cells[0]));
         }
 
         private SerialDecodingTableViewModel AddedTable()
