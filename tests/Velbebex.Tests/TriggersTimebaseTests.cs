@@ -362,12 +362,15 @@ namespace Velbebex.Tests
         }
 
         [Fact]
-        public void NavigatorMemberShowsTheViewerAskingRoomForTheThumbnailSize()
+        public void NavigatorPanelShowsTheViewerAskingRoomForTheThumbnailSize()
         {
             VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>().Register<ThumbnailViewerViewModel, ThumbnailViewerView>();
             var main = new MainWindowViewModel();
-            var panel = (WaveformNavigatorOptionsPanelViewModel)Toolbar<WaveformBufferToolbarViewModel>(main).Panel;
-            var body = new ThumbnailMemberBody(new Velbebex.ViewModels.Viewports.UtilityViewports.WaveformNavigator.ThumbnailViewerMemberBodyViewModel(main.ThumbnailViewer));
+            var toolbar = Toolbar<WaveformBufferToolbarViewModel>(main);
+            var panel = (WaveformNavigatorOptionsPanelViewModel)toolbar.Panel;
+            toolbar.ShowPanel.Execute(null);
+            var member = main.UtilityViewportGridViewModel.ViewportGrid.Viewports.SelectMany(v => v.MemberHeaders).OfType<Velbebex.ViewModels.Viewports.UtilityViewports.WaveformNavigator.ThumbnailViewerMemberHeaderViewModel>().Single();
+            var body = new ThumbnailMemberBody((Velbebex.ViewModels.Viewports.UtilityViewports.WaveformNavigator.ThumbnailViewerMemberBodyViewModel)member.Body);
             Tree(body).OfType<ThumbnailViewerView>().Single().SetFrameSize(new CoreGraphics.CGSize(480, 640));
 
             Click(new ThumbnailSizeView(panel.ThumbnailSizeViewModel), "Large");

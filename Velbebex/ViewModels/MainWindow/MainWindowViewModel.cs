@@ -45,6 +45,7 @@ using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ChannelLabels;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ConnectDetect;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
+using Velbebex.ViewModels.Viewports.UtilityViewports.WaveformNavigator;
 using Velbebex.ViewModels.WaveformNavigator;
 
 namespace Velbebex.ViewModels.MainWindow
@@ -133,13 +134,17 @@ namespace Velbebex.ViewModels.MainWindow
             var thumbnailSize = new ThumbnailSizeViewModel();
             var captureTime = new CaptureTimeVisibilityOptionViewModel();
             ThumbnailViewer = new ThumbnailViewerViewModel(waveformBuffers, thumbnailSize, captureTime);
+            var waveformBufferToolbar = new WaveformBufferToolbarViewModel(waveformBuffers, OptionsPanel,
+                new WaveformNavigatorOptionsPanelViewModel(thumbnailSize, captureTime, new MaxBuffersViewModel(capture)));
+            // Opening the waveform navigator's panel shows its thumbnails as a utility viewport member.
+            var navigator = new ThumbnailViewerMemberHeaderViewModel("Toolbars.WaveformNavigator.Label", new ThumbnailViewerMemberBodyViewModel(ThumbnailViewer));
+            ShouldDispose(waveformBufferToolbar.AttachMethodUp(() => waveformBufferToolbar.IsPanelOpen, open => { if (open) UtilityViewportGridViewModel.Show(navigator); }));
 
             ToolbarTray = new ToolbarTrayViewModel(
                 new CapturePlaybackToolbarViewModel(capture),
                 new TimebaseToolbarViewModel(timebaseModel, OptionsPanel, new TimebaseOptionsPanelViewModel(timebaseModel)),
                 new TriggerOptionsToolbarViewModel(new TriggerModel(new StandInTrigger()), OptionsPanel),
-                new WaveformBufferToolbarViewModel(waveformBuffers, OptionsPanel,
-                    new WaveformNavigatorOptionsPanelViewModel(thumbnailSize, captureTime, new MaxBuffersViewModel(capture))),
+                waveformBufferToolbar,
                 new FavouritesToolbarTrayViewModel(tools.Select(t => t.ToolbarButton).ToArray()),
                 new MoreToolsToolbarViewModel(showMoreTools),
                 new NotificationLogoToolbarViewModel());
