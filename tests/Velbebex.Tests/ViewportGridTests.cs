@@ -17,7 +17,10 @@ using Velbebex.ViewModels.MoreTools.Toolbar;
 using Velbebex.ViewModels.Notes;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Viewports;
+using Velbebex.Common.Types.Collections;
+using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Graph;
+using Velbebex.ViewModels.VehicleDetails;
 using Velbebex.ViewModels.Viewports.GraphMember;
 using Velbebex.ViewModels.Viewports.MainViewportGrid;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
@@ -44,6 +47,8 @@ namespace Velbebex.Tests
                 container.Register<ContextHelpIconProvider>();
             if (!container.IsRegistered<UpDownIconProvider>())
                 container.Register<UpDownIconProvider>();
+            if (!container.IsRegistered<Velbebex.Services.PopupService.IPopupService>())
+                container.Register<Velbebex.Services.PopupService.IPopupService>().Factory(type => new PopupServiceImpl());
             container.Register<ViewportRequestRegister>();
             container.Register<AxisLayoutRequestRegister>();
             var locator = new ViewLocator();
@@ -247,5 +252,35 @@ namespace Velbebex.Tests
 
             Assert.Equal(new[] { false, true }, panel.Instruments.Select(i => i.IsSelected));
         }
-    }
+    
+        [Fact]
+        public void SteppingTheLitresUpShowsTheSameCapacityInCubicInches()
+        {
+            var details = new VehicleDetailsPropertiesViewModel(new SynchronizedCollection<ChannelLabelInformationViewModel>(), true, null);
+            var up = Tree(new CapacityLitresBinding(details.LitresViewModel)).OfType<StepperView>().Single().AccessibilityIdentifier;
+
+            up.MouseDown(null);
+            up.MouseUp(null);
+
+            Assert.Equal(0.1, details.LitresViewModel.Litres.Value, 6);
+            Assert.Equal(6, details.CubicInchesViewModel.CubicInches.Value);
+        }
+
+        [Fact]
+        public void ARecentVehicleChosenFillsItsDetailsInAgain()
+        {
+            var details = new VehicleDetailsPropertiesViewModel(new SynchronizedCollection<ChannelLabelInformationViewModel>(), true, null);
+            details.VehicleId = "AB12";
+            details.MakesListVm.FilterString = "Make1";
+            details.MakesListVm.AddListItemCommand.Execute(null);
+            new VehicleDetailsViewModel(details).OK.Execute(null);
+
+            details.ClearSelection.Execute(null);
+            Assert.Null(details.VehicleId);
+            details.RecentVehicleListBoxVm.SelectedItem = details.RecentVehicleListBoxVm.ItemSource.Single();
+
+            Assert.Equal("AB12", details.VehicleId);
+            Assert.Equal("Make1", details.MakesListVm.Selected);
+        }
+}
 }
