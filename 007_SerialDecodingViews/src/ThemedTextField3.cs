@@ -12,7 +12,7 @@ namespace SerialDecodingViews
 	/// </summary>
 	public class ThemedTextField3 : NSTextField
 	{
-		private NSString text;
+		private NSString text = new NSString(string.Empty);
 		private NSStringAttributes attributes = new NSStringAttributes();
 		private CGPoint textOrigin;
 		private NSColor foregroundColor;

@@ -69,6 +69,7 @@ namespace Velbebex.Tests
             locator.Register<SingleRulerMeasurementViewModel, RulerMeasurementView>();
             locator.Register<FrequencyRulerMeasurementViewModel, FrequencyRulerView>();
             locator.Register<ZoomOverviewViewModel, ZoomOverviewView>();
+            locator.Register<MeasurementEditSettingsViewModel, MeasurementEditSettingsView>();
         }
 
         private static IEnumerable<T> Descendants<T>(NSView view)
@@ -139,6 +140,18 @@ namespace Velbebex.Tests
 
         private static MeasurementLozengeViewModel AddedMeasurement(MainWindowViewModel main) =>
             ((MeasurementDockedPanelViewModel)main.DockedPanelViewModel.CurrentOption).MeasurementMainGridViewModel.Measurements.Single();
+
+        [Fact]
+        public void LozengeViewShowsTheMeasurementsValue()
+        {
+            var main = new MainWindowViewModel();
+            OpenTool<MeasurementsOptionsPanelViewModel>(main, "Measurements").TimeMeasurements.Single(m => m.Kind == MeasurementKind.DutyCycle).AddMeasurementCommand.Execute(null);
+            var lozenge = AddedMeasurement(main);
+
+            var view = new MeasurementLozengeView(lozenge);
+
+            Assert.Contains(Descendants<ThemedTextField3>(view), f => f.StringValue == lozenge.Value);
+        }
 
         [Fact]
         public void EditSettingsViewChoosesRulerThresholdsAndStepsHysteresis()
