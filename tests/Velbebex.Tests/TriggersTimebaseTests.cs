@@ -140,6 +140,21 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void SecondPulseTimeShowsItsCaptionOnlyForRanges()
+        {
+            var model = new TriggerModel(new StandInTrigger());
+            var panel = new TriggerOptionsPanelViewModel(model);
+            model.Type = TriggerType.PulseWidth;
+            var caption = new PulseTimeTriggerView(panel.TriggerPulseTime2VM).Subviews.OfType<ThemedTextField2>().Single();
+            var hiddenForGreaterThan = caption.Hidden;
+
+            model.Condition = PulseWidthType.InRange;
+
+            Assert.True(hiddenForGreaterThan);
+            Assert.False(caption.Hidden);
+        }
+
+        [Fact]
         public void TriggerOffHidesTheSettingsAndStopsStepping()
         {
             var model = new TriggerModel(new StandInTrigger());
