@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Concurrency;
@@ -66,6 +67,17 @@ namespace Velbebex.Tests
             // The graph canvas keeps the first options panel it finds for the whole process, so
             // a plain view stands in for it here.
             locator.Register<GraphViewModel, GraphStandInView>();
+            locator.Register<Velbebex.ViewModels.VehicleDetails.Properties.VehicleDetailsYearViewModel, VehicleDetailsYearView>();
+            locator.Register<Velbebex.ViewModels.VehicleDetails.Properties.VehicleDetailsCapacityLitresViewModel, CapacityLitresBinding>();
+            locator.Register<Velbebex.ViewModels.VehicleDetails.Properties.VehicleDetailsCapacityCubicInchesViewModel, CapacityCubicInchesBinding>();
+            locator.Register<RecentVehicleAutoCompleteListBoxViewModel, RecentVehicleAutoCompleteListBox>();
+            locator.Register<ConfigurationAutoCompleteListBoxViewModel, ConfigurationAutoCompleteListBox>();
+            locator.Register<CylindersAutoCompleteListBoxViewModel, CylindersAutoCompleteListBox>();
+            locator.Register<EcuMakeAutoCompleteListBoxViewModel, EcuMakeAutoCompleteListBox>();
+            locator.Register<MakesAutoCompleteListBoxViewModel, MakesAutoCompleteListBox>();
+            locator.Register<ModelsAutoCompleteListBoxViewModel, ModelsAutoCompleteListBox>();
+            locator.Register<TestConditionsAutoCompleteListBoxViewModel, TestConditionsAutoCompleteListBox>();
+            locator.Register<ChannelLabelInformationViewModel, ChannelLabelInformationView>();
             container.Register<IViewLocator>().Factory(type => locator);
         }
 
@@ -281,6 +293,22 @@ namespace Velbebex.Tests
 
             Assert.Equal("AB12", details.VehicleId);
             Assert.Equal("Make1", details.MakesListVm.Selected);
+        }
+
+        [Fact]
+        public void TheVehicleDetailsToolOpensTheWindowWhoseOkKeepsTheVehicle()
+        {
+            var main = new MainWindowViewModel();
+            VehicleDetailsViewModel shown = null;
+            using (VelbebexIoC.Default.Resolve<IEventPublisher>().GetEvent<LightboxOpeningEvent>().Subscribe(e => shown = e.DialogViewModel as VehicleDetailsViewModel))
+                PressTool(main, "VehicleDetails");
+            var window = new VehicleDetailsWindow(shown);
+            shown.VehicleDetailsPropertiesVm.VehicleId = "AB12";
+
+            Click(Tree(window.ContentView).OfType<NSButton>().First(b => b.Title == "CommonTerms.OK"));
+
+            Assert.Single(shown.VehicleDetailsPropertiesVm.RecentVehicleListBoxVm.ItemSource);
+            Assert.Equal(4, shown.VehicleDetailsPropertiesVm.ChannelsCollection.Count);
         }
 }
 }
