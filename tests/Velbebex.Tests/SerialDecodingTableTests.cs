@@ -32,7 +32,7 @@ namespace Velbebex.Tests
             VelbebexIoC.Default.Register<IDialogService>().Factory(type => new ChoosingDialogs(path));
         }
 
-        private class ChoosingDialogs : IDialogService
+        internal class ChoosingDialogs : IDialogService
         {
             private readonly string path;
 

@@ -8,6 +8,7 @@ using SerialDecodingViews;
 using Velbebex.GarraRio.Reactive.SerialDecoding.Table;
 using Velbebex.Interfaces.Table;
 using Velbebex.MVVM.Base;
+using Velbebex.MVVM.DialogService;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
@@ -19,6 +20,7 @@ using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.SerialDecoding.Table;
 using Velbebex.ViewModels.SerialDecoding.Table.Controls;
 using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter;
+using Velbebex.ViewModels.SerialDecoding.Table.Controls.Lookup;
 using Velbebex.ViewModels.SerialDecoding.Table.Controls.Fields;
 using Velbebex.ViewModels.SerialDecoding.Wizard;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions;
@@ -47,6 +49,7 @@ namespace Velbebex.Tests
             container.Register<Localizer>().Factory(type => new Localizer());
             container.Register<ThemedCGImageIconProvider>();
             container.Register<UpDownIconProvider>();
+            container.Register<ContextHelpIconProvider>();
             container.Register<IViewLocator>().Factory(type => locator);
             container.Register<IPopupService>().Factory(type => new PopupServiceImpl());
             locator.Register<SerialDecoderChoiceViewModel, SerialDecoderChoiceView>();
@@ -265,6 +268,24 @@ namespace Velbebex.Tests
             add.Add.Execute(null);
 
             Assert.Equal(new[] { "7", "8" }, table.Rows.Select(r => r.Cells[0]));
+        }
+
+        [Fact]
+        public void LookupViewCreatesATemplateFromItsPopover()
+        {
+            var path = System.IO.Path.GetTempFileName();
+            VelbebexIoC.Default.Register<IDialogService>().Factory(type => new SerialDecodingTableTests.ChoosingDialogs(path));
+            locator.Register<SerialDecodingLookupItemViewModel, LookupItemView>();
+            var view = new PopoverLookupView(AddedTable().SerialDecodingLookupViewModel);
+            var popover = (NSPopover)typeof(PopoverLookupView).GetField("_popover", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+
+            Click(view);
+            Click(Descendants<ThemedButton3>(popover.ContentViewController.View).Last());
+
+            Assert.True(popover.Shown);
+            Assert.Equal(6, System.IO.File.ReadAllLines(path).Length);
+            VelbebexIoC.Default.UnRegister<IDialogService>();
+            System.IO.File.Delete(path);
         }
 
         private SerialDecodingTableViewModel AddedTable()
