@@ -195,6 +195,8 @@ namespace Velbebex.Tests
             Assert.False(Tree(library).OfType<DataTableView<Velbebex.ViewModels.MathsChannels.MathLibraryChannelViewModel>>().Last().Hidden);
             Assert.Contains(Tree(library).OfType<MathLibraryChannelView>(), row => Tree(row).OfType<NSTextField>().Any(f => f.StringValue == "M1"));
             Assert.Equal("M1", Tree(Tree(new PropertiesSheetView(main.PropertiesSheet)).OfType<MathsChannelView>().Single()).OfType<EllipsizedLabel>().Single().StringValue);
+            Click(library, "CommonTerms.Delete");
+            Assert.Empty(main.PropertiesSheet.MathsChannelList);
         }
 
         [Fact]

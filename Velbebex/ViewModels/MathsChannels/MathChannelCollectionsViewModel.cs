@@ -111,6 +111,7 @@ namespace Velbebex.ViewModels.MathsChannels
             RaisePropertyChanged(nameof(ScaleAndOffsetEnabled));
             RaisePropertyChanged(nameof(Scale));
             RaisePropertyChanged(nameof(Offset));
+            this.RaiseCommandsCanExecuteChanged();
         }
 
         internal void Edit(MathLibraryChannelViewModel row)
