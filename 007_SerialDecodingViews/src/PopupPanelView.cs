@@ -113,10 +113,10 @@ namespace SerialDecodingViews
             this.ImageWidth = 16;
             this.ImageHeight = 16;
             this.BorderWidth = 1;
-            this.BackgroundTheme = new ThemeArgs(ThemeArgsKeys.Colour.Normal.Window.Background);
+            this.BackgroundTheme = ThemeArgs.ColourWindowBackground;
             this.Font = AppFonts.SystemFont;
             this.AlternateFont = AppFonts.SystemFontExtraLarge;
-            this.BorderTheme = new ThemeArgs(ThemeArgsKeys.Colour.Normal.Window.Border);
+            this.BorderTheme = ThemeArgs.ColourWindowBorder;
             // The button has a fixed size of 96 by 24 points.
             AddConstraints(new NSLayoutConstraint[2]
             {
@@ -156,7 +156,7 @@ namespace SerialDecodingViews
                 HasHorizontalScroller = false,
                 AutohidesScrollers = true,
                 DocumentView = panelView,
-                Theme = new ThemeArgs(ThemeArgsKeys.Colour.Normal.Window.Background)
+                Theme = ThemeArgs.ColourWindowBackground
             };
             // The height is recalculated whenever the scroll view's frame size changes. The size
             // passed in is not used; only the stack content counts.

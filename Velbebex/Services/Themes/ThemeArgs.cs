@@ -75,6 +75,7 @@ namespace Velbebex.Services.Themes
         ColourInvalidControlBackground,
         ColourPrimaryText,
         ColourWindowBackground,
+        ColourWindowBorder,
         ColumnBaseBackground,
         ColumnBaseDisabledBackground,
         ColumnBaseMuteText,
