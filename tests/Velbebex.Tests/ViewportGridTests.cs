@@ -134,6 +134,19 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void ANotesMemberAskingForHalfItsHeightMovesTheSplitterDown()
+        {
+            var main = new MainWindowViewModel();
+            PressTool(main, "Notes");
+            var grid = main.UtilityViewportGridViewModel.ViewportGrid;
+            var notes = (NotesViewModel)grid.Viewports[1].MemberHeaders[0].Body.MemberContent;
+
+            notes.RatioChangeRequest.Execute(0.5);
+
+            Assert.Equal(0.75, grid.VerticalSplitters[0].AxisRatioValue, 6);
+        }
+
+        [Fact]
         public void TheUtilityGridShowsTheScopesAndTheNotesBelowThemWithASplitterBetween()
         {
             var main = new MainWindowViewModel();

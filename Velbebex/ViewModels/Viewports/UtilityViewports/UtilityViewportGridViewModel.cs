@@ -39,11 +39,31 @@ namespace Velbebex.ViewModels.Viewports.UtilityViewports
                 return;
             }
             if (_members.Add(member))
+            {
                 ShouldDispose(member.AttachMethodUp(() => member.IsVisible, visible => { if (!visible) Remove(member); }));
+                if (member.Body.MemberContent is UtilityViewportViewModelBase content)
+                    ShouldDispose(content.AttachMethodUp(() => content.RequestedRatio, Resize));
+            }
             if (ViewportGrid.Viewports.Count > 1)
                 ViewportGrid.Viewports[ViewportGrid.Viewports.Count - 1].AddMember(member);
             else
                 ViewportGrid.AddViewport(member);
+        }
+
+        /// <summary>
+        /// A utility member asks for its viewport's height to change by a ratio: the splitter
+        /// above the utility viewport moves to give it that height, within its limits, unless the
+        /// user has placed it.
+        /// </summary>
+        private void Resize(double ratio)
+        {
+            if (ViewportGrid.VerticalSplitters.Count == 0)
+                return;
+            var splitter = ViewportGrid.VerticalSplitters[ViewportGrid.VerticalSplitters.Count - 1];
+            if (splitter.IsSetManually)
+                return;
+            var height = (splitter.UpperValue - splitter.AxisRatioValue) * ratio;
+            splitter.AxisRatioValue = System.Math.Max(splitter.LowerValue, System.Math.Min(splitter.UpperValue, splitter.UpperValue - height));
         }
 
         private void Remove(MemberHeaderViewModel member)
