@@ -208,12 +208,15 @@ namespace SerialDecodingViews
         }
 
         /// <summary>
-        /// Selects the item: its button shows pressed and the others released, and ItemActivated
-        /// tells the listeners.
+        /// Selects the item: its view replaces the last one in the scroll view, its button shows
+        /// pressed and the others released, and ItemActivated tells the listeners.
         /// </summary>
         private void ItemSelection(TabContainerView item)
         {
             SelectedItem = item;
+            prevContainer?.RemoveFromSuperview();
+            prevContainer = item.View;
+            documentView.AddSubview(item.View);
             foreach (var pair in buttonsByItem)
             {
                 pair.Value.ApplyState(pair.Key == item);
