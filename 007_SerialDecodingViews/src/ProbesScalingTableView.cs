@@ -17,7 +17,7 @@ namespace SerialDecodingViews
     /// scrolling column of input/output rows. Rows are rebuilt from scratch whenever the view
     /// model's TableItems collection changes.
     /// </summary>
-    public class ProbesScalingTableView : ResizableView
+    public partial class ProbesScalingTableView : ResizableView
     {
         #region instance fields
         /// <summary>

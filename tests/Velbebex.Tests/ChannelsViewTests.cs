@@ -10,7 +10,9 @@ using Velbebex.Helpers.Extensions.Engineering;
 using Velbebex.MVVM.Resources;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Details;
+using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Options;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
@@ -34,6 +36,8 @@ namespace Velbebex.Tests
                 container.Register<ContextHelpIconProvider>();
             if (!container.IsRegistered<UpDownIconProvider>())
                 container.Register<UpDownIconProvider>();
+            if (!container.IsRegistered<OptionsPanelTabIconProvider>())
+                container.Register<OptionsPanelTabIconProvider>();
             if (!container.IsRegistered<Velbebex.MVVM.ViewLocation.IViewLocator>())
                 container.Register<Velbebex.MVVM.ViewLocation.IViewLocator, Velbebex.MVVM.ViewLocation.ViewLocator>().PreCreateInstance();
             if (!container.IsRegistered<Velbebex.Services.PopupService.IPopupService>())
@@ -104,16 +108,22 @@ namespace Velbebex.Tests
         }
 
         [Fact]
-        public void ProbeEditorViewsNameTheProbeChooseItsUnitScalingAndFilter()
+        public void ProbeEditorViewsNameTheProbeAndSetItsUnitScalingAndFilter()
         {
             var panel = OpenPanel(out var group);
             var manage = panel.ProbesTabViewModel.ManageProbesViewModel;
             var locator = VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>();
+            locator.Register<ProbeDetailsViewModel, ProbeDetailsView>();
             locator.Register<ProbeDetailsUnitsViewModel, ProbeUnitsView>();
             locator.Register<UnitSourceItemViewModel, UnitSourceItemView>();
+            locator.Register<ProbeScalingViewModel, ProbeScalingView>();
+            locator.Register<ProbesScalingEquationViewModel, ProbesScalingView>();
+            locator.Register<ProbesScalingTableViewModel, ProbesScalingTableView>();
+            locator.Register<ProbeOptionsViewModel, ProbeOptionsView>();
             locator.Register<SoftwareFilterSelectionOptionViewModel, SoftwareFilterSelectionView>();
             locator.Register<SoftwareFilterSelectionItemViewModel, SoftwareFilterSelectionItemView>();
             locator.Register<ProbeOptionsLowCutoffFrequencyViewModel, ProbeLowCutoffView>();
+            locator.Register<ProbeRangesViewModel, ProbeRangesView>();
             manage.AddProbe.Execute(null);
             manage.EditProbeInLibrary.Execute(null);
             var editor = manage.Editor;
@@ -121,8 +131,11 @@ namespace Velbebex.Tests
             var details = new ProbeDetailsView(editor.Details);
             Tree(details).OfType<NSTextField>().First(f => f.Editable).HostType("Clamp");
             Click(details, "Amps");
-            var equation = new ProbesScalingView(editor.Scaling.ProbesScalingEquationViewModel);
-            Tree(equation).OfType<NSTextField>().First(f => f.Editable).HostType("10");
+            var scaling = new ProbeScalingView(editor.Scaling);
+            Click(scaling, "Probes.ScalingTable");
+            Assert.True(editor.Scaling.TableVisible);
+            Click(scaling, "Probes.ScalingEquation");
+            Tree(scaling).OfType<ProbesScalingView>().Single().Subviews.SelectMany(Tree).OfType<NSTextField>().First(f => f.Editable).HostType("10");
             var options = new ProbeOptionsView(editor.Options);
             Click(options, "HighPass");
             Press(Tree(options).OfType<StepperView>().Single().AccessibilityIdentifier);
