@@ -41,6 +41,7 @@ namespace Velbebex.Tests
                 container.Register<OptionsPanelTabIconProvider>();
             // The views of this area, as Bootstrapper.RegisterViewModels maps them.
             locator.Register<DeviceItemViewModel, DeviceItemView>();
+            locator.Register<DeviceSelectionViewModel, DeviceSelectionWindow>();
             locator.Register<RecentFileItemViewModel, RecentFileItemButton>();
             locator.Register<RecentFilesDialogViewModel, RecentFilesWindow>();
             locator.Register<TabbedLightboxViewModel, GuidedFlowWindow>();
@@ -190,6 +191,28 @@ namespace Velbebex.Tests
 
                 Assert.Null(collections.Editor);
                 Assert.False(dialogs.Window.IsVisible);
+            }
+            finally
+            {
+                VelbebexIoC.Default.UnRegister<Velbebex.MVVM.DialogService.IDialogService>();
+            }
+        }
+    
+        [Fact]
+        public void ConnectDeviceToolOffersTheDevicesFound()
+        {
+            var dialogs = new LocatedDialogs();
+            VelbebexIoC.Default.Register<Velbebex.MVVM.DialogService.IDialogService>().Factory(type => dialogs);
+            try
+            {
+                var main = new Velbebex.ViewModels.MainWindow.MainWindowViewModel();
+                main.ToolbarTray.Toolbars.OfType<Velbebex.ViewModels.MoreTools.Toolbar.MoreToolsToolbarViewModel>().Single().ShowPanel.Execute(null);
+                ((Velbebex.ViewModels.OptionsPanel.MoreToolsOptionsPanelViewModel)main.OptionsPanel.CurrentOption).Items.Single(i => i.Tool.Name == "ConnectDevice").PressButton.Execute(null);
+
+                var window = Assert.IsType<DeviceSelectionWindow>(dialogs.Window);
+                Assert.Empty(Tree(window.ContentView).OfType<DeviceItemView>());
+                Button(window, "CommonTerms.Cancel").RaiseClicked();
+                Assert.False(window.IsVisible);
             }
             finally
             {

@@ -100,7 +100,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("AutoSetup", null, t => new AutoSetupToolbarViewModel(t), t => new AutoSetupToolViewModel(t), t => new AutoSetupToolsPanelViewModel(t)),
                 Tool("ChannelLabels", ShowChannelLabels, t => new ChannelLabelsToolbarViewModel(t), t => new ChannelLabelsToolViewModel(t), t => new ChannelLabelsToolsPanelViewModel(t)),
                 Tool("ConnectDetect", () => UtilityViewportGridViewModel.Show(connectDetect), t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
-                Tool("ConnectDevice", null, t => new ConnectDeviceToolbarViewModel(t), t => new ConnectDeviceToolViewModel(t), t => new ConnectDeviceToolsPanelViewModel(t)),
+                Tool("ConnectDevice", ConnectDevice, t => new ConnectDeviceToolbarViewModel(t), t => new ConnectDeviceToolViewModel(t), t => new ConnectDeviceToolsPanelViewModel(t)),
                 Tool("CopyAsImage", null, t => new CopyAsImageToolbarViewModel(t), t => new CopyAsImageToolViewModel(t), t => new CopyAsImageToolsPanelViewModel(t)),
                 Tool("CopyAsText", null, t => new CopyAsTextToolbarViewModel(t), t => new CopyAsTextToolViewModel(t), t => new CopyAsTextToolsPanelViewModel(t)),
                 Tool("FullscreenMode", null, t => new FullscreenModeToolbarViewModel(t), t => new FullscreenModeToolViewModel(t), t => new FullscreenModeToolsPanelViewModel(t)),
@@ -263,6 +263,15 @@ namespace Velbebex.ViewModels.MainWindow
         private ChannelLabelsViewportMemberViewModel ChannelLabels()
         {
             return channelLabelsContent = channelLabelsContent ?? new ChannelLabelsViewportMemberViewModel(PropertiesSheet.ChannelList.Select(channel => channel.ChannelGroupViewModel));
+        }
+
+        /// <summary>
+        /// The choice of a device to open among those found: no hardware is present, so the
+        /// engine's stand-in finds none.
+        /// </summary>
+        private static void ConnectDevice()
+        {
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new DeviceSelectionViewModel(Enumerable.Empty<DeviceItemViewModel>()));
         }
 
         private static void ShowAboutBox()
