@@ -11,7 +11,7 @@ using Velbebex.Services.Themes;
 
 namespace SerialDecodingViews
 {
-    public static class ThemeColorExtensions
+    public static partial class ThemeColorExtensions
     {
         private const int COLOR_ALPHA_INDEX = 0;
         private const int COLOR_RED_INDEX = 1;

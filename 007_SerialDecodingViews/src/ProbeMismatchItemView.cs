@@ -307,8 +307,8 @@ namespace SerialDecodingViews
             subscriptions.Add(expectedNameLabel.Localize(() => expectedNameLabel.StringValue, viewModel, new Expression<Func<object>>[] { () => viewModel.ExpectedLongNameResourceId }, (args) => {
                 return args.FirstOrDefault() as string;
             }));
-            subscriptions.Add(actualSelector.AttachPropertyUp(() => actualSelector.ImageResourceId, viewModel, () => viewModel.ActualImageResourceId));
-            subscriptions.Add(actualSelector.AttachPropertyUp(() => actualSelector.TitleResourceId, viewModel, () => viewModel.ActualLongNameResourceId));
+            subscriptions.Add(actualSelector.AttachPropertyUp(() => actualSelector.ImageKey, viewModel, () => viewModel.ActualImageResourceId));
+            subscriptions.Add(actualSelector.AttachPropertyUp(() => actualSelector.TitleKey, viewModel, () => viewModel.ActualLongNameResourceId));
             // This uses the same first-argument rule as the name label, but here the resource id
             // is bound to the image data.
             subscriptions.Add(expectedProbeImage.Localize(() => expectedProbeImage.ImageData, viewModel, new Expression<Func<object>>[] { () => viewModel.ExpectedImageResourceId }, (args) => {
