@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Reactive.Concurrency;
 using AppKit;
@@ -119,6 +121,43 @@ namespace Velbebex.Tests
             Assert.Single(Descendants<MoreToolsToolbarView>(tray));
             Assert.Single(Descendants<NotificationLogoToolbarView>(tray));
             Assert.Single(Descendants<SettingsToolbarView>(Descendants<FavouritesToolbarTrayView>(tray).Single()));
+        }
+
+        [Fact]
+        public void ProgramStartShowsTheMainWindowWithItsChildViewsAndMoreToolsListsTheTools()
+        {
+            var start = new ProcessStartInfo("dotnet", "SerialDecodingViews.dll")
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            using (var program = Process.Start(start))
+            {
+                var shown = Show(program);
+                Assert.Equal(new[] { "ToolbarTrayView", "PropertiesSheetView", "OptionsPanelView", "DockedPanelView", "UtilityViewportGridView" },
+                    shown.Where(l => l.StartsWith("    ") && char.IsDigit(l[4])).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]));
+
+                var moreTools = shown.First(l => l.Contains("ThemedButton3 \"Toolbars.MoreTools.Label\""));
+                program.StandardInput.WriteLine("click " + moreTools.Trim().Split('.')[0]);
+                Assert.Equal(27, Show(program).Count(l => l.EndsWith("ToolItem")));
+
+                program.StandardInput.WriteLine("quit");
+                Assert.True(program.WaitForExit(30000));
+            }
+        }
+
+        /// <summary>
+        /// The text host's listing, down to the main menu's Quit item.
+        /// </summary>
+        private static List<string> Show(Process program)
+        {
+            program.StandardInput.WriteLine("show");
+            var lines = new List<string>();
+            string line;
+            while ((line = program.StandardOutput.ReadLine()) != null && !line.Contains("\"Toolbars.QuitLabel\""))
+                lines.Add(line);
+            return lines;
         }
 
         private static ViewLocator RegisterViewServices()
