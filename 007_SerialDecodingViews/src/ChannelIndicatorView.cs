@@ -14,7 +14,7 @@ namespace SerialDecodingViews
 	/// Square-ish tile showing one channel letter, coloured by connect-detect status; the letter's
 	/// font is refitted to the tile on every resize.
 	/// </summary>
-	public class ChannelIndicatorView : NSView
+	public partial class ChannelIndicatorView : NSView
 	{
 		private readonly ConnectDetectChannelIndicatorViewModel viewModel;
 		private readonly CompositeDisposable subscriptions;

@@ -9,7 +9,7 @@ using System.Reactive.Disposables;
 
 namespace SerialDecodingViews
 {
-	public class ProbeModeView : NSView
+	public partial class ProbeModeView : NSView
 	{
 		readonly ISynchronizer syncCtxt;
 		private ChannelHtPickupProbeModeViewModel viewModel;
