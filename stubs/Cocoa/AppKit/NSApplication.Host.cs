@@ -120,6 +120,10 @@ namespace AppKit
 				item.PerformActivate ();
 				break;
 			case NSView view:
+				// Nothing lays views out: one never given a size gets a unit one, so that a view
+				// checking the click against its own bounds sees it inside.
+				if (view.Frame.Width <= 0 || view.Frame.Height <= 0)
+					view.Frame = new CGRect (view.Frame.X, view.Frame.Y, 1, 1);
 				var frame = view.Frame;
 				var centre = new CGPoint (frame.GetMidX (), frame.GetMidY ());
 				for (var parent = view.Superview; parent != null; parent = parent.Superview)
