@@ -1,5 +1,5 @@
 // Stand-in for the macOS framework type AppKit.NSApplication, headless: the text host's commands, read from standard input
-// one a line: show [N], click N, type N TEXT, quit. The end of input quits too.
+// one a line: show [N], click N, dclick N, type N TEXT, quit. The end of input quits too.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -99,15 +99,19 @@ namespace AppKit
 			case "click" when numbered:
 				Click (entries [number - 1].Target);
 				return;
+			case "dclick" when numbered:
+				Click (entries [number - 1].Target);
+				Click (entries [number - 1].Target, 2);
+				return;
 			case "type" when numbered && parts.Length == 3:
 				if (!(entries [number - 1].Target is NSView view && view.HostType (parts [2])))
 					Console.WriteLine ($"{number} does not take text");
 				return;
 			}
-			Console.WriteLine ($"unknown command or number: {line} (commands: show [N], click N, type N TEXT, quit)");
+			Console.WriteLine ($"unknown command or number: {line} (commands: show [N], click N, dclick N, type N TEXT, quit)");
 		}
 
-		static void Click (object target)
+		static void Click (object target, int clickCount = 1)
 		{
 			switch (target) {
 			case NSWindow window:
@@ -128,8 +132,8 @@ namespace AppKit
 				var centre = new CGPoint (frame.GetMidX (), frame.GetMidY ());
 				for (var parent = view.Superview; parent != null; parent = parent.Superview)
 					centre = new CGPoint (centre.X + parent.Frame.X, centre.Y + parent.Frame.Y);
-				view.MouseDown (new NSEvent (NSEventType.LeftMouseDown, centre, view.Window, 1));
-				view.MouseUp (new NSEvent (NSEventType.LeftMouseUp, centre, view.Window, 1));
+				view.MouseDown (new NSEvent (NSEventType.LeftMouseDown, centre, view.Window, clickCount));
+				view.MouseUp (new NSEvent (NSEventType.LeftMouseUp, centre, view.Window, clickCount));
 				break;
 			}
 		}
