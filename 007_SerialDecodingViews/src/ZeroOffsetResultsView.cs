@@ -31,7 +31,7 @@ namespace SerialDecodingViews
 		NSView _buttonBar;
 		ThemedButton3 _cancelButton;
 		ThemedButton3 _retryButton;
-		Localizer _localizer;
+		Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
 
 		public ZeroOffsetResultsView(ZeroOffsetResultsViewModel viewModel)
 			: base(viewModel, new CGRect(12, 12, 77, 30))

@@ -14,6 +14,7 @@ using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Details;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Options;
+using Velbebex.ViewModels.Dialogs.ZeroOffset;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Xunit;
@@ -73,6 +74,15 @@ namespace Velbebex.Tests
             Assert.True(group.IsDataInverted);
             Assert.Equal(Velbebex.Interfaces.DalDefinitions.Coupling.Choice0, group.Coupling);
             Assert.False(group.IsEnabled);
+        }
+
+        [Fact]
+        public void ZeroOffsetResultsViewTellsOfTheOverrange()
+        {
+            OpenPanel(out var group);
+            var view = new ZeroOffsetResultsView(new ZeroOffsetResultsViewModel(group.CurrentRange));
+
+            Assert.Contains(Tree(view.ContentView).OfType<NSTextField>(), f => f.StringValue == "Channel.ZeroOffsetOverrange");
         }
 
         [Fact]
