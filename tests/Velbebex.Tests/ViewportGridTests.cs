@@ -176,6 +176,7 @@ namespace Velbebex.Tests
             var grid = main.UtilityViewportGridViewModel.MainViewportGrid;
             Assert.Equal(4, grid.Viewports.Count);
             Assert.Equal(new[] { (0, 0), (1, 0), (0, 1), (1, 1) }, grid.Viewports.Select(v => (v.Location.X, v.Location.Y)));
+            Assert.All(grid.Viewports, v => Assert.True(v.MemberHeaders.Single().Body.IsVisible));
         }
 
         [Fact]

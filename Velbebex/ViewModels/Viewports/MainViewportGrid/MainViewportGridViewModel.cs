@@ -52,6 +52,8 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
                     own.AddMember(header);
                     Viewports.Add(own);
                 }
+                // Adding the members hid the first one's body; it is the viewport's only member now.
+                viewport.MemberHeaders.First().SelectCommand.Execute(null);
             }
             Arrange();
         }
