@@ -22,6 +22,8 @@ namespace SerialDecodingViews
 			SetupView();
 			SetupConstraints();
 			SetupBindings();
+			// The bindings pass on later changes only, so the current letter and status are raised once.
+			viewModel.Invalidate();
 		}
 	}
 }

@@ -78,6 +78,7 @@ namespace Velbebex.Tests
             locator.Register<ModelsAutoCompleteListBoxViewModel, ModelsAutoCompleteListBox>();
             locator.Register<TestConditionsAutoCompleteListBoxViewModel, TestConditionsAutoCompleteListBox>();
             locator.Register<ChannelLabelInformationViewModel, ChannelLabelInformationView>();
+            locator.Register<Velbebex.ViewModels.ConnectDetect.ConnectDetectChannelIndicatorViewModel, ChannelIndicatorView>();
             container.Register<IViewLocator>().Factory(type => locator);
         }
 
@@ -131,6 +132,18 @@ namespace Velbebex.Tests
 
             Assert.Single(grid.Viewports);
             Assert.Empty(grid.VerticalSplitters);
+        }
+
+        [Fact]
+        public void TheConnectDetectToolShowsATileLetteredForEachChannel()
+        {
+            var main = new MainWindowViewModel();
+            PressTool(main, "ConnectDetect");
+            var body = main.UtilityViewportGridViewModel.ViewportGrid.Viewports[1].MemberHeaders.Single().Body;
+
+            var view = new ConnectDetectView((Velbebex.ViewModels.ConnectDetect.ConnectDetectViewModel)body.MemberContent);
+
+            Assert.Equal(new[] { "A", "B", "C", "D" }, Tree(view).OfType<ChannelIndicatorView>().Select(i => Tree(i).OfType<NSTextField>().Single().StringValue));
         }
 
         [Fact]
