@@ -56,7 +56,8 @@ namespace AppKit
 			// whose object is this field.
 			Changed?.Invoke (NSNotification.FromName ("NSControlTextDidChangeNotification", this), EventArgs.Empty);
 			SendAction ();
-			EditingEnded?.Invoke (this, EventArgs.Empty);
+			// EditingEnded, likewise, is sent by the did-end-editing notification.
+			EditingEnded?.Invoke (NSNotification.FromName ("NSControlTextDidEndEditingNotification", this), EventArgs.Empty);
 			return true;
 		}
 
