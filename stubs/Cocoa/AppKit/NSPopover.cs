@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSPopover, headless: shown or not, with the controller it shows.
+// Stand-in for the macOS framework type AppKit.NSPopover, headless: shown or not, with the controller it shows; the text host lists a shown one's view.
 using CoreGraphics;
 using Foundation;
 
@@ -19,12 +19,14 @@ namespace AppKit
 		public void Show (CGRect relativePositioningRect, NSView positioningView, NSRectEdge preferredEdge)
 		{
 			Shown = true;
+			NSApplication.SharedApplication.AddPopover (this);
 		}
 
 		public void Close ()
 		{
 			var wasShown = Shown;
 			Shown = false;
+			NSApplication.SharedApplication.RemovePopover (this);
 			if (wasShown)
 				DidClose?.Invoke (this, System.EventArgs.Empty);
 		}
