@@ -219,7 +219,10 @@ namespace Velbebex.Tests
 
             Assert.False(tab.ManageProbesViewModel.DeleteProbe.CanExecute(null));
             Assert.False(kFactor.IncreaseKFactor.CanExecute(null));
+            var stepsToldOfChange = 0;
+            kFactor.IncreaseKFactor.CanExecuteChanged += (s, e) => stepsToldOfChange++;
             tab.ManageProbesViewModel.AddProbe.Execute(null);
+            Assert.True(stepsToldOfChange > 0);
             tab.ManageProbesViewModel.AddProbe.Execute(null);
             kFactor.IncreaseKFactor.Execute(null);
             kFactor.KFactor = new Common.Types.Engineering.EngineeringNumber(50, Common.Types.Engineering.EngineeringUnit.KFactor);

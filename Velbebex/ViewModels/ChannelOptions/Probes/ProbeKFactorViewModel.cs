@@ -26,7 +26,11 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes
             subscription = owner.WhenPropertyChanged.Subscribe(name =>
             {
                 if (name == nameof(ChannelProbeOptionViewModel.SelectedProbe))
+                {
                     RaisePropertyChanged(nameof(IsAvailable));
+                    ((ActionCommand)IncreaseKFactor).RaiseCanExecuteChanged();
+                    ((ActionCommand)DecreaseKFactor).RaiseCanExecuteChanged();
+                }
             });
         }
 
