@@ -29,13 +29,7 @@ namespace Velbebex.Tests
     {
         public InfraTests()
         {
-            var container = VelbebexIoC.Default;
-            if (!container.IsRegistered<ISynchronizer>())
-                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
-            if (!container.IsRegistered<Localizer>())
-                container.Register<Localizer>().Factory(type => new Localizer());
-            if (!container.IsRegistered<ThemedCGImageIconProvider>())
-                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
+            ViewServices.RegisterMissing();
         }
 
         [Fact]

@@ -24,21 +24,8 @@ namespace Velbebex.Tests
 
         public MathsViewTests()
         {
+            ViewServices.RegisterMissing();
             var container = VelbebexIoC.Default;
-            if (!container.IsRegistered<ISynchronizer>())
-                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
-            if (!container.IsRegistered<Localizer>())
-                container.Register<Localizer>().Factory(type => new Localizer());
-            if (!container.IsRegistered<ThemedCGImageIconProvider>())
-                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
-            if (!container.IsRegistered<UpDownIconProvider>())
-                container.Register<UpDownIconProvider>();
-            if (!container.IsRegistered<ContextHelpIconProvider>())
-                container.Register<ContextHelpIconProvider>();
-            if (!container.IsRegistered<OptionsPanelTabIconProvider>())
-                container.Register<OptionsPanelTabIconProvider>();
-            if (!container.IsRegistered<IPopupService>())
-                container.Register<IPopupService>().Factory(type => new PopupServiceImpl());
             // The views of this area, as Bootstrapper.RegisterViewModels maps them.
             var locator = new ViewLocator();
             locator.Register<Velbebex.ViewModels.SignalGenerator.OptionsPanel.SignalGeneratorEnabledViewModel, SignalGeneratorEnabledView>();

@@ -36,19 +36,8 @@ namespace Velbebex.Tests
     {
         public MeasureTests()
         {
+            ViewServices.RegisterMissing();
             var container = VelbebexIoC.Default;
-            if (!container.IsRegistered<ISynchronizer>())
-                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
-            if (!container.IsRegistered<Localizer>())
-                container.Register<Localizer>().Factory(type => new Localizer());
-            if (!container.IsRegistered<ContextHelpIconProvider>())
-                container.Register<ContextHelpIconProvider>().PreCreateInstance();
-            if (!container.IsRegistered<ThemedCGImageIconProvider>())
-                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
-            if (!container.IsRegistered<UpDownIconProvider>())
-                container.Register<UpDownIconProvider>();
-            if (!container.IsRegistered<IPopupService>())
-                container.Register<IPopupService>().Factory(type => new PopupServiceImpl());
             if (!container.IsRegistered<IViewLocator>())
             {
                 var shared = new ViewLocator();

@@ -29,21 +29,10 @@ namespace Velbebex.Tests
     {
         public TriggersTimebaseTests()
         {
+            ViewServices.RegisterMissing();
             var container = VelbebexIoC.Default;
-            if (!container.IsRegistered<ISynchronizer>())
-                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
-            if (!container.IsRegistered<Localizer>())
-                container.Register<Localizer>().Factory(type => new Localizer());
-            if (!container.IsRegistered<ThemedCGImageIconProvider>())
-                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
-            if (!container.IsRegistered<ContextHelpIconProvider>())
-                container.Register<ContextHelpIconProvider>();
-            if (!container.IsRegistered<UpDownIconProvider>())
-                container.Register<UpDownIconProvider>();
             if (!container.IsRegistered<Velbebex.MVVM.ViewLocation.IViewLocator>())
                 container.Register<Velbebex.MVVM.ViewLocation.IViewLocator, Velbebex.MVVM.ViewLocation.ViewLocator>().PreCreateInstance();
-            if (!container.IsRegistered<Velbebex.Services.PopupService.IPopupService>())
-                container.Register<Velbebex.Services.PopupService.IPopupService, PopupServiceImpl>();
         }
 
         private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));

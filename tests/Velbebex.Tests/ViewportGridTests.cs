@@ -35,21 +35,10 @@ namespace Velbebex.Tests
     {
         public ViewportGridTests()
         {
+            ViewServices.RegisterMissing();
             var container = VelbebexIoC.Default;
-            if (!container.IsRegistered<ISynchronizer>())
-                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
-            if (!container.IsRegistered<Localizer>())
-                container.Register<Localizer>().Factory(type => new Localizer());
             if (!container.IsRegistered<IEventPublisher>())
                 container.Register<IEventPublisher>().Factory(type => new EventPublisher());
-            if (!container.IsRegistered<ThemedCGImageIconProvider>())
-                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
-            if (!container.IsRegistered<ContextHelpIconProvider>())
-                container.Register<ContextHelpIconProvider>();
-            if (!container.IsRegistered<UpDownIconProvider>())
-                container.Register<UpDownIconProvider>();
-            if (!container.IsRegistered<Velbebex.Services.PopupService.IPopupService>())
-                container.Register<Velbebex.Services.PopupService.IPopupService>().Factory(type => new PopupServiceImpl());
             container.Register<ViewportRequestRegister>();
             container.Register<AxisLayoutRequestRegister>();
             var locator = new ViewLocator();

@@ -20,11 +20,8 @@ namespace Velbebex.Tests
     {
         public ViewportsTests()
         {
+            ViewServices.RegisterMissing();
             var container = VelbebexIoC.Default;
-            if (!container.IsRegistered<ISynchronizer>())
-                container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, null));
-            if (!container.IsRegistered<Localizer>())
-                container.Register<Localizer>().Factory(type => new Localizer());
             // The views of this area, as Bootstrapper.RegisterViewModels maps them.
             var locator = new ViewLocator();
             locator.Register<NotesViewModel, NoteEditorView>();
