@@ -172,6 +172,20 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void ASpectrumViewAddedFromTheViewportsOptionsPutsTheTimebasePanelInSpectrumModeWhileItIsSelected()
+        {
+            var main = new MainWindowViewModel();
+            var viewports = OpenTool<ViewportsOptionsPanelViewModel>(main, "Viewports");
+            Click(new AddViewsPanel(viewports.AddViewportViewModel), "Spectrum.SpectrumLabel");
+            var panel = TimebasePanel(main);
+
+            Assert.False(panel.IsInScopeMode);
+            Assert.Equal("Spectrum.SpectrumLabel", panel.OptionPanelResourceId);
+            main.UtilityViewportGridViewModel.MainViewportGrid.Viewports[0].MemberHeaders[0].SelectCommand.Execute(null);
+            Assert.True(panel.IsInScopeMode);
+        }
+
+        [Fact]
         public void LogarithmicUnitViewShowsTheReferenceOfTheChosenUnit()
         {
             var unit = TimebasePanel(new MainWindowViewModel()).SpectrumAxisConfigVM.SpectrumLogarithmicUnitOptionVm;

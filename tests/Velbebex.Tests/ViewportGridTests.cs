@@ -224,6 +224,7 @@ namespace Velbebex.Tests
             grid.AddGraph();
             var name = new Velbebex.ViewModels.Viewports.ViewsOptionsPanel.ViewNameViewModel(grid);
             var first = grid.Viewports[0].MemberHeaders[0];
+            first.SelectCommand.Execute(null);
 
             name.Name = "2";
             Assert.False(name.IsValidViewportName);

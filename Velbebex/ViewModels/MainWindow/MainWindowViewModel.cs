@@ -131,6 +131,7 @@ namespace Velbebex.ViewModels.MainWindow
             capture = new StandInCapture();
             waveformBuffers = new WaveformBufferModel(capture);
             var timebaseModel = new TimebaseModel(timebase);
+            ShouldDispose(mainViewportGrid.AttachMethodUp(() => mainViewportGrid.ScopeIsSelected, scope => timebaseModel.ScopeIsSelected = scope));
             var thumbnailSize = new ThumbnailSizeViewModel();
             var captureTime = new CaptureTimeVisibilityOptionViewModel();
             ThumbnailViewer = new ThumbnailViewerViewModel(waveformBuffers, thumbnailSize, captureTime);

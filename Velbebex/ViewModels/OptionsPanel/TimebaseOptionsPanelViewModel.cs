@@ -10,8 +10,12 @@ namespace Velbebex.ViewModels.OptionsPanel
     /// </summary>
     public class TimebaseOptionsPanelViewModel : TabbedOptionsPanelViewModelBase
     {
+        private readonly TimebaseModel model;
+
         public TimebaseOptionsPanelViewModel(TimebaseModel model)
         {
+            this.model = model;
+            model.Changed += OnModelChanged;
             TimebaseCollectionConfigVM = new TimebaseCollectionConfigOptionPanelViewModel(model, new SpectrumDisplayZoomOptionViewModel(), new SpectrumCurrentSettingsInfoViewModel());
             TimebaseSampleConfigVM = new TimebaseSampleConfigViewModel(model);
             SpectrumAxisConfigVM = new SpectrumAxisConfigViewModel();
@@ -23,10 +27,7 @@ namespace Velbebex.ViewModels.OptionsPanel
 
         public SpectrumAxisConfigViewModel SpectrumAxisConfigVM { get; }
 
-        /// <summary>
-        /// Whether the scope view, not the spectrum view, is the one shown: the only view here.
-        /// </summary>
-        public bool IsInScopeMode => true;
+        public bool IsInScopeMode => model.ScopeIsSelected;
 
         public string OptionPanelResourceId => IsInScopeMode ? "Toolbars.TimebaseLabel" : "Spectrum.SpectrumLabel";
 
@@ -38,10 +39,17 @@ namespace Velbebex.ViewModels.OptionsPanel
 
         public string SamplingTabIconResourceId => "IconsImages.TabIcons_TimebaseSamples_alpha_152x72";
 
+        private void OnModelChanged()
+        {
+            RaisePropertyChanged(nameof(IsInScopeMode));
+            RaisePropertyChanged(nameof(OptionPanelResourceId));
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
+                model.Changed -= OnModelChanged;
                 TimebaseCollectionConfigVM.Dispose();
                 TimebaseSampleConfigVM.Dispose();
                 SpectrumAxisConfigVM.Dispose();

@@ -31,10 +31,7 @@ namespace Velbebex.ViewModels.Timebase
 
         public bool IsAvailable => true;
 
-        /// <summary>
-        /// Whether the scope view, not the spectrum view, is the one shown: the only view here.
-        /// </summary>
-        public bool ScopeIsSelected => true;
+        public bool ScopeIsSelected => Model.ScopeIsSelected;
 
         public TimebaseCurrentSettingsInfoViewModel TimebaseCurrentSettingsInfoVm { get; }
 

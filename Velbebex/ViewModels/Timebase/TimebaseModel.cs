@@ -19,15 +19,33 @@ namespace Velbebex.ViewModels.Timebase
             Choices = engine.TimesPerDivision.Select(Seconds).ToList();
         }
 
+        private bool scopeIsSelected = true;
+        private event Action viewChanged;
+
         public StandInTimebase Engine { get; }
 
         /// <summary>
-        /// Raised after any timebase setting changes.
+        /// Raised after any timebase setting changes, or the selected view does.
         /// </summary>
         public event Action Changed
         {
-            add => Engine.Changed += value;
-            remove => Engine.Changed -= value;
+            add { Engine.Changed += value; viewChanged += value; }
+            remove { Engine.Changed -= value; viewChanged -= value; }
+        }
+
+        /// <summary>
+        /// Whether the selected view is a scope view, not a spectrum view.
+        /// </summary>
+        public bool ScopeIsSelected
+        {
+            get => scopeIsSelected;
+            set
+            {
+                if (scopeIsSelected == value)
+                    return;
+                scopeIsSelected = value;
+                viewChanged?.Invoke();
+            }
         }
 
         /// <summary>

@@ -38,10 +38,7 @@ namespace Velbebex.ViewModels.Toolbars
 
         public uint BinsNumber => model.Engine.SpectrumBins;
 
-        /// <summary>
-        /// Whether the scope view, not the spectrum view, is the one shown: the only view here.
-        /// </summary>
-        public bool ScopeIsSelected => true;
+        public bool ScopeIsSelected => model.ScopeIsSelected;
 
         public ICommand Next { get; }
 

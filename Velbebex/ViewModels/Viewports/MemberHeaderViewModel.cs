@@ -65,6 +65,8 @@ namespace Velbebex.ViewModels.Viewports
         {
             IsByTypeSelected = true;
             IsVisuallySelected = true;
+            // Selecting a selected member again still tells the grid it was chosen last.
+            RaisePropertyChanged(nameof(IsVisuallySelected));
             Body.IsVisible = true;
         }
 

@@ -10,5 +10,10 @@ namespace Velbebex.ViewModels.Viewports.GraphMember
         public GraphMemberBodyViewModel(GraphViewModel graph) : base(graph)
         {
         }
+
+        /// <summary>
+        /// Whether the graph is shown as a spectrum, not as a scope view.
+        /// </summary>
+        public bool IsSpectrum { get; set; }
     }
 }

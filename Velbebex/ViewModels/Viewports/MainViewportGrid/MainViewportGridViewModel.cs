@@ -14,6 +14,7 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
     {
         private readonly Func<GraphViewModel> _newGraph;
         private int _added;
+        private MemberHeaderViewModel _selected;
 
         public MainViewportGridViewModel(GraphViewModel graph, Func<GraphViewModel> newGraph) : base(false)
         {
@@ -24,8 +25,8 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
         /// <summary>
         /// The member whose tab was selected last.
         /// </summary>
-        public MemberHeaderViewModel SelectedMember =>
-            Viewports.SelectMany(v => v.MemberHeaders).FirstOrDefault(h => h.IsVisuallySelected)
+        public MemberHeaderViewModel SelectedMember => _selected
+            ?? Viewports.SelectMany(v => v.MemberHeaders).FirstOrDefault(h => h.IsVisuallySelected)
             ?? Viewports.SelectMany(v => v.MemberHeaders).FirstOrDefault();
 
         /// <summary>
@@ -35,6 +36,19 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
         {
             AddViewport(GraphMember(_newGraph()));
         }
+
+        /// <summary>
+        /// Adds a spectrum view of a graph of its own, in a viewport of its own.
+        /// </summary>
+        public void AddSpectrum()
+        {
+            AddViewport(GraphMember(_newGraph(), true));
+        }
+
+        /// <summary>
+        /// Whether the selected member is a scope view, not a spectrum view.
+        /// </summary>
+        public bool ScopeIsSelected => !((SelectedMember?.Body as GraphMemberBodyViewModel)?.IsSpectrum ?? false);
 
         /// <summary>
         /// One viewport each: every member shown as a tab of another viewport gets its own.
@@ -58,11 +72,16 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
             Arrange();
         }
 
-        private GraphMemberHeaderViewModel GraphMember(GraphViewModel graph)
+        private GraphMemberHeaderViewModel GraphMember(GraphViewModel graph, bool isSpectrum = false)
         {
             _added++;
-            var header = new GraphMemberHeaderViewModel(_added.ToString(), new GraphMemberBodyViewModel(graph));
-            ShouldDispose(header.AttachMethodUp(() => header.IsVisuallySelected, _ => RaisePropertyChanged(nameof(SelectedMember))));
+            var header = new GraphMemberHeaderViewModel(_added.ToString(), new GraphMemberBodyViewModel(graph) { IsSpectrum = isSpectrum });
+            ShouldDispose(header.AttachMethodUp(() => header.IsVisuallySelected, selected =>
+            {
+                _selected = selected ? header : _selected == header ? null : _selected;
+                RaisePropertyChanged(nameof(SelectedMember));
+                RaisePropertyChanged(nameof(ScopeIsSelected));
+            }));
             return header;
         }
     }

@@ -12,13 +12,13 @@ namespace Velbebex.ViewModels.Viewports.ViewsOptionsPanel
         public AddViewsViewModel(MainViewportGridViewModel grid)
         {
             AddGraph = new ActionCommand(grid.AddGraph);
-            AddSpectrum = new ActionCommand(grid.AddGraph, () => SpectrumEnabled);
+            AddSpectrum = new ActionCommand(grid.AddSpectrum, () => SpectrumEnabled);
         }
 
         /// <summary>
-        /// The engine stand-in captures no spectrum, so no spectrum view can be added.
+        /// The engine stand-in gives spectra in the bins and window function it is set to.
         /// </summary>
-        public bool SpectrumEnabled => false;
+        public bool SpectrumEnabled => true;
 
         public ActionCommand AddGraph { get; }
 
