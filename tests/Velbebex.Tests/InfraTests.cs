@@ -39,7 +39,7 @@ namespace Velbebex.Tests
             var range = ValueConverters.FormatEngineeringRange(new object[] { new Range<EngineeringNumber>(new EngineeringNumber(2, EngineeringUnit.Bytes), new EngineeringNumber(2048, EngineeringUnit.Bytes)) });
 
             Assert.Equal(1.5.ToString("F1") + " m", text);
-            Assert.Equal("2 B - 2.048 kB".Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), range);
+            Assert.Equal("2 B - 2048 B", range);
             Assert.Equal("CommonTerms.Empty", ValueConverters.FormatEngineeringNumber(new object[] { "not a number" }));
         }
 

@@ -296,6 +296,14 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void TheYearIsWrittenAsAPlainNumber()
+        {
+            var view = new VehicleDetailsYearView(new Velbebex.ViewModels.VehicleDetails.Properties.VehicleDetailsYearViewModel());
+
+            Assert.Contains(Tree(view).OfType<NSTextField>(), f => f.StringValue == (DateTime.Now.Year + 1).ToString());
+        }
+
+        [Fact]
         public void ARecentVehicleChosenFillsItsDetailsInAgain()
         {
             var details = new VehicleDetailsPropertiesViewModel(new SynchronizedCollection<ChannelLabelInformationViewModel>(), true, null);

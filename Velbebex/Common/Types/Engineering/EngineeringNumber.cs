@@ -25,28 +25,25 @@ namespace Velbebex.Common.Types.Engineering
         public string Symbol => Unit == EngineeringUnit.Bytes ? "B" : Unit == EngineeringUnit.Seconds ? "s" : Unit == EngineeringUnit.Volts ? "V" : "";
 
         /// <summary>
-        /// Writes the value with the given number of significant digits (0 or less keeps every
-        /// digit), the SI prefix and, if asked, the unit symbol; trailing zeros of the fraction can
-        /// be dropped.
+        /// Writes the value with the given number of significant digits and the SI prefix (0 or
+        /// less writes it plain: every digit, no prefix, as a year is), and, if asked, the unit
+        /// symbol; trailing zeros of the fraction can be dropped.
         /// </summary>
         public string ToString(int significantDigits, bool includeUnit, bool trimTrailingZeros)
         {
             var prefixIndex = UnitPrefixIndex;
             var mantissa = Value;
-            if (mantissa != 0 && !double.IsNaN(mantissa) && !double.IsInfinity(mantissa))
+            if (significantDigits > 0 && mantissa != 0 && !double.IsNaN(mantissa) && !double.IsInfinity(mantissa))
             {
                 var exponent = PrefixExponent(mantissa);
                 mantissa /= Math.Pow(1000, exponent);
                 prefixIndex += exponent;
-                if (significantDigits > 0)
+                // Rounding may carry into the next prefix: 999.6 at three digits is 1.00 k.
+                var rounded = RoundSignificant(mantissa, significantDigits);
+                if (Math.Abs(rounded) >= 1000 && prefixIndex < Prefixes.Length - 1)
                 {
-                    // Rounding may carry into the next prefix: 999.6 at three digits is 1.00 k.
-                    var rounded = RoundSignificant(mantissa, significantDigits);
-                    if (Math.Abs(rounded) >= 1000 && prefixIndex < Prefixes.Length - 1)
-                    {
-                        mantissa = rounded / 1000;
-                        prefixIndex++;
-                    }
+                    mantissa = rounded / 1000;
+                    prefixIndex++;
                 }
             }
             string text;
