@@ -56,6 +56,9 @@ namespace Velbebex.Tests
             public Result ShowModal(ViewModelBase viewModel)
             {
                 Shown = viewModel;
+                // The Open tool lists the recent files first; Browse leads to the open dialog.
+                if (viewModel is Velbebex.ViewModels.Dialogs.File.RecentFiles.RecentFilesDialogViewModel recent)
+                    recent.BrowseCommand.Execute(null);
                 if (viewModel is FileDialogViewModelBase file)
                 {
                     file.FilePath = Path;
@@ -108,13 +111,13 @@ namespace Velbebex.Tests
         [Fact]
         public void SaveFileToolSavesThroughEngine()
         {
-            dialogs.Path = Path.Combine(folder, "saved.data");
-
             PressTool("SaveFile");
 
-            Assert.IsType<SaveDialogViewModel>(dialogs.Shown);
-            Assert.True(dialogs.Done);
-            Assert.True(File.Exists(dialogs.Path));
+            var save = Assert.IsType<Velbebex.ViewModels.SaveFileProcess.SaveFileProcessViewModel>(dialogs.Shown);
+            save.FolderName = folder;
+            save.FileName = "saved";
+            save.Save.Execute(null);
+            Assert.True(File.Exists(save.FilePath));
         }
 
         [Fact]

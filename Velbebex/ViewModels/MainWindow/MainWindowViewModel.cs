@@ -22,6 +22,7 @@ using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.File;
+using Velbebex.ViewModels.Dialogs.File.RecentFiles;
 using Velbebex.ViewModels.Dialogs.Printing;
 using Velbebex.ViewModels.Graph;
 using Velbebex.ViewModels.Measurements;
@@ -31,6 +32,7 @@ using Velbebex.ViewModels.MoreTools.OptionsPanel;
 using Velbebex.ViewModels.MoreTools.Toolbar;
 using Velbebex.ViewModels.MoreTools.ToolsPanel;
 using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.SaveFileProcess;
 using Velbebex.ViewModels.SerialDecoding;
 using Velbebex.ViewModels.Timebase;
 using Velbebex.ViewModels.Toolbars;
@@ -65,6 +67,7 @@ namespace Velbebex.ViewModels.MainWindow
         private ChannelLabelsMemberHeaderViewModel channelLabels;
         private ChannelLabelsViewportMemberViewModel channelLabelsContent;
         private VehicleDetailsPropertiesViewModel vehicleDetails;
+        private readonly List<string> recentFiles = new List<string>();
 
         public MainWindowViewModel()
         {
@@ -202,33 +205,45 @@ namespace Velbebex.ViewModels.MainWindow
         }
 
         /// <summary>
-        /// Told the path of each file opened at launch: the window title names it.
+        /// Told the path of each file opened: the window title names it, it heads the recent
+        /// files and the save window starts in its folder.
         /// </summary>
         public void SetupDialogs(string path)
         {
             FileNameTitle = Path.GetFileName(path);
+            recentFiles.Remove(path);
+            recentFiles.Insert(0, path);
         }
 
         /// <summary>
-        /// The open dialog: the file chosen is loaded by the engine and named in the title.
+        /// The recent files: the one pressed is loaded; Browse looks for another in the open dialog.
         /// </summary>
         private void OpenFile()
         {
-            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new OpenDialogViewModel(path =>
-            {
-                if (!VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.es(LoadFileSettings.CreateDefault(path), out _))
-                    return false;
-                SetupDialogs(path);
-                return true;
-            }));
+            var dialogs = VelbebexIoC.Default.Resolve<IDialogService>();
+            dialogs.ShowModal(new RecentFilesDialogViewModel(recentFiles.ToArray(), path => LoadFile(path),
+                () => dialogs.ShowModal(new OpenDialogViewModel(LoadFile))));
         }
 
         /// <summary>
-        /// The save dialog: the engine saves to the path chosen.
+        /// The engine loads the file; once loaded, it is named in the title.
         /// </summary>
-        private static void SaveFile()
+        private bool LoadFile(string path)
         {
-            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveDialogViewModel(path =>
+            if (!VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.es(LoadFileSettings.CreateDefault(path), out _))
+                return false;
+            SetupDialogs(path);
+            return true;
+        }
+
+        /// <summary>
+        /// The save window, in the folder of the file last opened (else the home folder), over
+        /// the capture's waveforms: the engine saves to the path chosen.
+        /// </summary>
+        private void SaveFile()
+        {
+            var folder = recentFiles.Count > 0 ? Path.GetDirectoryName(recentFiles[0]) : Environment.GetEnvironmentVariable("HOME");
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveFileProcessViewModel(folder, waveformBuffers.Count, path =>
                 VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Save(path)));
         }
 

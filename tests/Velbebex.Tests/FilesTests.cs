@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reactive.Concurrency;
+using System.Threading.Tasks;
+using AppKit;
+using SerialDecodingViews;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.DialogService;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.ViewLocation;
+using Velbebex.ViewModels.Dialogs.File;
+using Velbebex.ViewModels.Dialogs.File.RecentFiles;
+using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.SaveFileProcess;
+using Xunit;
+
+namespace Velbebex.Tests
+{
+    /// <summary>
+    /// The Open and Save tools: the recent files with Browse to the open dialog, and the save
+    /// window with its folder dialog and test and measurement panel.
+    /// </summary>
+    [Collection("Host")]
+    public class FilesTests : IDisposable
+    {
+        private readonly string folder = Directory.CreateTempSubdirectory("files").FullName;
+        private readonly ViewLocator locator = new ViewLocator();
+        private readonly Dialogs dialogs = new Dialogs();
+
+        public FilesTests()
+        {
+            ViewServices.RegisterMissing();
+            var container = VelbebexIoC.Default;
+            container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, e => throw e));
+            container.Register<IViewLocator>().Factory(type => locator);
+            container.Register<IDialogService>().Factory(type => dialogs);
+            Velbebex.Interop.Common.Bootstrap.RegisterDrawing();
+            Velbebex.GarraRio.Bootstrap.CreateDeviceController();
+            Velbebex.ViewModels.Bootstrap.RegisterModelTypes();
+            // The views of these jobs, as Bootstrapper.RegisterViewModels maps them.
+            locator.Register<RecentFilesDialogViewModel, RecentFilesWindow>();
+            locator.Register<RecentFileItemViewModel, RecentFileItemButton>();
+            locator.Register<SaveFileProcessViewModel, SaveFileWindow>();
+            locator.Register<FileTypeAutoCompleteListBoxViewModel, FileTypeAutoCompleteListBox>();
+            locator.Register<TestAndMeasurementDialogComponentViewModel, TestAndMeasurementDialogView>();
+        }
+
+        public void Dispose()
+        {
+            VelbebexIoC.Default.UnRegister<IDialogService>();
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// Shows windows from their view models, as the Mac dialog service does; a file or folder
+        /// dialog takes the path given, as its panel would.
+        /// </summary>
+        private sealed class Dialogs : IDialogService
+        {
+            public string Path;
+            public List<NSWindow> Windows = new List<NSWindow>();
+
+            public void Show(ViewModelBase viewModel) => ShowModal(viewModel);
+
+            public Result ShowModal(ViewModelBase viewModel)
+            {
+                var done = new TaskCompletionSource<bool>();
+                if (viewModel is FileDialogViewModelBase file)
+                {
+                    file.FilePath = Path;
+                    file.Execute.Execute(done);
+                }
+                else if (viewModel is FolderDialogViewModelBase chosenFolder)
+                {
+                    chosenFolder.FolderName = Path;
+                    chosenFolder.Execute.Execute(done);
+                }
+                else
+                {
+                    Windows.Add((NSWindow)VelbebexIoC.Default.Resolve<IViewLocator>().CreateView(viewModel.GetType(), viewModel));
+                    Windows.Last().MakeKeyAndOrderFront(null);
+                }
+                return Result.OK;
+            }
+        }
+
+        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
+
+        private static ThemedButton3 Button(NSWindow window, string title) => Tree(window.ContentView).OfType<ThemedButton3>().Single(b => b.Title == title);
+
+        private static void Press(MainWindowViewModel main, string tool)
+        {
+            main.ToolbarTray.Toolbars.OfType<Velbebex.ViewModels.MoreTools.Toolbar.MoreToolsToolbarViewModel>().Single().ShowPanel.Execute(null);
+            ((MoreToolsOptionsPanelViewModel)main.OptionsPanel.CurrentOption).Items.Single(i => i.Tool.Name == tool).PressButton.Execute(null);
+        }
+
+        private string Data(string name)
+        {
+            var path = Path.Combine(folder, name);
+            File.WriteAllText(path, "data");
+            return path;
+        }
+
+        [Fact]
+        public void OpenToolListsFilesOpenedMostRecentFirstAndLoadsThePressedOne()
+        {
+            var main = new MainWindowViewModel();
+            dialogs.Path = Data("a.data");
+            Press(main, "OpenFile");
+            Button(dialogs.Windows[0], "LoadAndSave.Browse").RaiseClicked();
+            main.SetupDialogs(Data("b.data"));
+            main.SetupDialogs(dialogs.Path);
+
+            Press(main, "OpenFile");
+            var items = Tree(dialogs.Windows[1].ContentView).OfType<RecentFileItemButton>().ToList();
+            Assert.Equal(new[] { "a.data", "b.data" }, items.Select(i => Tree(i).OfType<NSTextView>().Single().Value));
+            items[1].MouseDown(null);
+            items[1].MouseUp(null);
+
+            Assert.False(dialogs.Windows[1].IsVisible);
+            Assert.Equal("b.data", main.FileNameTitle);
+        }
+
+        [Fact]
+        public void SaveToolSavesInTheFolderChosenWithTheTestAndMeasurementPanel()
+        {
+            var main = new MainWindowViewModel();
+            main.SetupDialogs(Data("opened.data"));
+            Press(main, "SaveFile");
+            var window = Assert.IsType<SaveFileWindow>(dialogs.Windows.Single());
+            var fields = Tree(window.ContentView).OfType<ThemedTextField2>().Where(f => f.Editable).ToList();
+            Assert.Equal(folder, fields[0].StringValue);
+            Assert.Single(Tree(window.ContentView).OfType<TestAndMeasurementDialogView>());
+
+            dialogs.Path = Directory.CreateDirectory(Path.Combine(folder, "out")).FullName;
+            Button(window, "CommonTerms.FolderFinder").RaiseClicked();
+            fields[1].HostType("capture");
+            Button(window, "CommonTerms.Save").RaiseClicked();
+
+            Assert.Single(Directory.GetFiles(dialogs.Path, "capture.*"));
+            Assert.False(window.IsVisible);
+        }
+    }
+}
