@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using Velbebex.Common.Dal.Connection;
 using Velbebex.Common.Types.Events;
 using Velbebex.Interfaces.Analytics;
 using Velbebex.MVVM.Base;
@@ -17,6 +21,8 @@ namespace Velbebex.ViewModels
     public static class Bootstrap
     {
         private static readonly List<ViewModelBase> liveViewModels = new List<ViewModelBase>();
+
+        private static IDisposable deviceConnection;
 
         /// <summary>
         /// True from Initialise until ShutDown.
@@ -52,6 +58,37 @@ namespace Velbebex.ViewModels
         public static void Initialise()
         {
             IsRunning = true;
+            deviceConnection = WatchDeviceConnection();
+        }
+
+        /// <summary>
+        /// The engine's device is the first USB device found, when USB events are watched: its
+        /// departure and arrival tell the device its connection went and came back, until ShutDown.
+        /// </summary>
+        private static IDisposable WatchDeviceConnection()
+        {
+            var container = VelbebexIoC.Default;
+            if (!container.IsRegistered<Velbebex.GarraRio.B>() || !container.IsRegistered<IUsbEventsProvider>() || !container.IsRegistered<IUsbCollectionProvider>())
+                return null;
+            var found = container.Resolve<IUsbCollectionProvider>().DeviceCollection.FirstOrDefault();
+            if (found == null)
+                return null;
+            var device = container.Resolve<Velbebex.GarraRio.B>().Device;
+            var usb = container.Resolve<IUsbEventsProvider>();
+            var subscription = usb.UsbEvents.Where(e => e.DeviceInfo.VID == found.VID && e.DeviceInfo.PID == found.PID)
+                .Subscribe(e =>
+                {
+                    if (e.IsDeparture)
+                        device.ConnectionLost();
+                    else
+                        device.ConnectionFound();
+                });
+            usb.Start();
+            return Disposable.Create(() =>
+            {
+                subscription.Dispose();
+                usb.Stop();
+            });
         }
 
         /// <summary>
@@ -75,6 +112,8 @@ namespace Velbebex.ViewModels
                 if (!IsRunning)
                     return;
                 IsRunning = false;
+                deviceConnection?.Dispose();
+                deviceConnection = null;
                 viewModels = liveViewModels.ToArray();
                 liveViewModels.Clear();
             }

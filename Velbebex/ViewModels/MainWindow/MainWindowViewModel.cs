@@ -5,6 +5,7 @@ using System.Linq;
 using Velbebex.GarraRio.Channels;
 using Velbebex.GarraRio.Capture;
 using Velbebex.GarraRio.Dialogs;
+using Velbebex.GarraRio.Reactive.Enums;
 using Velbebex.GarraRio.Reactive.Probes;
 using Velbebex.GarraRio.Reactive.SaveLoad;
 using Velbebex.GarraRio.Timebase;
@@ -160,6 +161,8 @@ namespace Velbebex.ViewModels.MainWindow
             foreach (var channel in channels)
                 PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, probes, OptionsPanel));
             SerialDecoders = new SerialDecodersViewModel(new SerialDecodingEngine(), PropertiesSheet.SerialDecoderList);
+            if (VelbebexIoC.Default.IsRegistered<Velbebex.GarraRio.B>())
+                ShowDeviceLost(VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().Device);
 
             Bootstrap.Track(this);
         }
@@ -288,6 +291,33 @@ namespace Velbebex.ViewModels.MainWindow
         private static void ConnectDevice()
         {
             VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new DeviceSelectionViewModel(Enumerable.Empty<DeviceItemViewModel>()));
+        }
+
+        /// <summary>
+        /// While the engine recovers its lost device, the device lost dialog shows over the main
+        /// window with the stage reached; cancelling it gives the recovery up and closes it.
+        /// </summary>
+        private void ShowDeviceLost(Velbebex.GarraRio.StandInDevice device)
+        {
+            DeviceLostViewModel dialog = null;
+            Action<DeviceRecoveryStage> onStage = stage =>
+            {
+                if (dialog == null && stage == DeviceRecoveryStage.Lost)
+                {
+                    var details = new AboutBoxModel();
+                    dialog = new DeviceLostViewModel(details.DeviceModel, details.SerialNumber, string.Empty, () =>
+                    {
+                        device.CancelRecovery();
+                        dialog = null;
+                        VelbebexIoC.Default.Resolve<IEventPublisher>().Publish(LightboxClosingEvent.CreateClosingEvent(Result.Cancel));
+                    });
+                    VelbebexIoC.Default.Resolve<IEventPublisher>().Publish(new LightboxOpeningEvent(dialog));
+                }
+                if (dialog != null)
+                    dialog.RecoveryStage = stage;
+            };
+            device.RecoveryStageChanged += onStage;
+            ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => device.RecoveryStageChanged -= onStage));
         }
 
         private static void ShowAboutBox()
