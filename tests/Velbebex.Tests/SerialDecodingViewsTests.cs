@@ -27,6 +27,7 @@ using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.DataSource;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Decoders;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Display;
+using Velbebex.ViewModels.Viewports.UtilityViewports.SerialDecoding;
 using Xunit;
 
 namespace Velbebex.Tests
@@ -91,6 +92,19 @@ namespace Velbebex.Tests
             var popover = (NSPopover)typeof(AutoCompleteButton).GetField("_autocomplite", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(button);
             Descendants<DataTableView<AutoCompleteListBoxListItem>>(popover.ContentViewController.View).Single().SelectRow(row, false);
             Assert.False(popover.Shown);
+        }
+
+        [Fact]
+        public void ADecoderAddedShowsItsTableBelowTheScopesUntilItIsDeleted()
+        {
+            editor.Configuration.DataSources[0].Channels[0].Select.Execute(null);
+            main.SerialDecoders.Finish();
+            var grid = main.UtilityViewportGridViewModel.ViewportGrid;
+            var member = Assert.IsType<SerialDecodingTableMemberHeaderViewModel>(grid.Viewports[1].MemberHeaders.Single());
+            Assert.Same(main.SerialDecoders.Tables.Single(), member.Body.MemberContent);
+
+            main.SerialDecoders.Delete(main.PropertiesSheet.SerialDecoderList.Single());
+            Assert.Single(grid.Viewports);
         }
 
         [Fact]

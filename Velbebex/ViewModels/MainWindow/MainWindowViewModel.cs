@@ -35,6 +35,7 @@ using Velbebex.ViewModels.MoreTools.ToolsPanel;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.SaveFileProcess;
 using Velbebex.ViewModels.SerialDecoding;
+using Velbebex.ViewModels.SerialDecoding.Table;
 using Velbebex.ViewModels.Timebase;
 using Velbebex.ViewModels.Toolbars;
 using Velbebex.ViewModels.Triggers;
@@ -48,6 +49,7 @@ using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ChannelLabels;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ConnectDetect;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
+using Velbebex.ViewModels.Viewports.UtilityViewports.SerialDecoding;
 using Velbebex.ViewModels.Viewports.UtilityViewports.WaveformNavigator;
 using Velbebex.ViewModels.WaveformNavigator;
 
@@ -163,6 +165,15 @@ namespace Velbebex.ViewModels.MainWindow
             SerialDecoders = new SerialDecodersViewModel(new SerialDecodingEngine(), PropertiesSheet.SerialDecoderList);
             if (VelbebexIoC.Default.IsRegistered<Velbebex.GarraRio.B>())
                 ShowDeviceLost(VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().Device);
+            // Each decoder added shows its table below the scopes; deleting the decoder closes it.
+            var tableMembers = new Dictionary<SerialDecodingTableViewModel, SerialDecodingTableMemberHeaderViewModel>();
+            SerialDecoders.Tables.CollectionChanged += (s, e) =>
+            {
+                foreach (SerialDecodingTableViewModel table in e.NewItems ?? new object[0])
+                    UtilityViewportGridViewModel.Show(tableMembers[table] = new SerialDecodingTableMemberHeaderViewModel(table.Name, new SerialDecodingTableMemberBodyViewModel(table)));
+                foreach (SerialDecodingTableViewModel table in e.OldItems ?? new object[0])
+                    tableMembers[table].CloseCommand.Execute(null);
+            };
 
             Bootstrap.Track(this);
         }
