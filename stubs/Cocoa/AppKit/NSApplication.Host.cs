@@ -155,12 +155,6 @@ namespace AppKit
 					if (popover.ContentViewController?.View != null)
 						AddView (entries, 1, popover.ContentViewController.View);
 				}
-			lock (popovers)
-				foreach (var popover in popovers) {
-					Add (entries, 0, popover, popover.GetType ().Name, null, null);
-					if (popover.ContentViewController?.View != null)
-						AddView (entries, 1, popover.ContentViewController.View);
-				}
 			if (MainMenu != null)
 				AddMenu (entries, 0, MainMenu);
 			return entries;
