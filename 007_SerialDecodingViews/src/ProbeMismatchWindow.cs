@@ -15,7 +15,7 @@ namespace SerialDecodingViews
     /// and Cancel buttons and a checkbox for showing the warning only for BNC probes. Everything it
     /// creates is collected in _disposables and released together in Dispose.
     /// </summary>
-    public class ProbeMismatchWindow : NSWindow
+    public partial class ProbeMismatchWindow : NSWindow
     {
         private readonly ProbeMismatchDialogViewModel _viewModel;
         

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using AppKit;
+using SerialDecodingViews;
 using Velbebex.GarraRio.Reactive.Probes;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.DialogService;
@@ -134,8 +136,14 @@ namespace Velbebex.Tests
             probes.Library.Add(amps);
             probes.SelectedProbe = amps;
             Assert.Equal(ProbeMatchItemState.Incompatible, item.State);
-            dialog.Run.Execute(null);
-            dialog.Run.Execute(null);
+            ViewServices.RegisterMissing();
+            var window = new ProbeMismatchWindow(dialog);
+            var force = window.ContentView.Subviews.SelectMany(v => v.Subviews).OfType<NSButton>().Single(b => b.Title == "LoadAndSave.ForceButtonText");
+            for (var i = 0; i < 2; i++)
+            {
+                force.MouseDown(null);
+                force.MouseUp(null);
+            }
 
             Assert.Equal(1, ran);
             Assert.True(dialog.HasFinished);
