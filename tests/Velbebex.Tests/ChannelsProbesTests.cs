@@ -14,6 +14,7 @@ using Velbebex.ViewModels.Dialogs.ProbeMismatch;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -138,7 +139,7 @@ namespace Velbebex.Tests
             Assert.Equal(ProbeMatchItemState.Incompatible, item.State);
             ViewServices.RegisterMissing();
             var window = new ProbeMismatchWindow(dialog);
-            var force = window.ContentView.Subviews.SelectMany(v => v.Subviews).OfType<NSButton>().Single(b => b.Title == "LoadAndSave.ForceButtonText");
+            var force = Descendants<NSButton>(window.ContentView).Single(b => b.Title == "LoadAndSave.ForceButtonText");
             for (var i = 0; i < 2; i++)
             {
                 force.MouseDown(null);

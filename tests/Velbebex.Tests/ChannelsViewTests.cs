@@ -18,6 +18,7 @@ using Velbebex.ViewModels.Dialogs.ZeroOffset;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -31,8 +32,6 @@ namespace Velbebex.Tests
             if (!container.IsRegistered<Velbebex.MVVM.ViewLocation.IViewLocator>())
                 container.Register<Velbebex.MVVM.ViewLocation.IViewLocator, Velbebex.MVVM.ViewLocation.ViewLocator>().PreCreateInstance();
         }
-
-        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
 
         private static void Click(NSView root, string title)
         {

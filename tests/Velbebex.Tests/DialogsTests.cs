@@ -16,6 +16,7 @@ using Velbebex.ViewModels.Dialogs.File;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -263,12 +264,7 @@ namespace Velbebex.Tests
 
         private static ThemedButton3 Button(NSWindow window, string title)
         {
-            return Views(window.ContentView).OfType<ThemedButton3>().Single(b => b.Title == title);
-        }
-
-        private static System.Collections.Generic.IEnumerable<NSView> Views(NSView view)
-        {
-            return new[] { view }.Concat(view.Subviews.SelectMany(Views));
+            return Tree(window.ContentView).OfType<ThemedButton3>().Single(b => b.Title == title);
         }
     }
 }

@@ -16,6 +16,7 @@ using Velbebex.ViewModels.SaveFileProcess;
 using Velbebex.Common.Types.Drawing;
 using VelbebexTechMacDriver;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -51,8 +52,6 @@ namespace Velbebex.Tests
             locator.Register<FileTypeAutoCompleteListBoxViewModel, FileTypeAutoCompleteListBox>();
             locator.Register<TestAndMeasurementDialogComponentViewModel, TestAndMeasurementDialogView>();
         }
-
-        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
 
         [Fact]
         public void PressingRecentFileLoadsItOnceAndEndsTheDialog()

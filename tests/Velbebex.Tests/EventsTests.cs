@@ -9,6 +9,7 @@ using Velbebex.Services.EventPublishers;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.MainWindow;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -43,7 +44,7 @@ namespace Velbebex.Tests
                 var window = new DeviceLostImpl(shown);
                 Assert.Equal(DeviceRecoveryStage.Searching, shown.RecoveryStage);
 
-                Views(window.ContentView).OfType<ThemedButton3>().Single(b => b.Title == "DeviceOpening.CancelRecovery").RaiseClicked();
+                Tree(window.ContentView).OfType<ThemedButton3>().Single(b => b.Title == "DeviceOpening.CancelRecovery").RaiseClicked();
 
                 Assert.False(device.IsRecovering);
                 Assert.Equal(1, closed);
@@ -56,11 +57,6 @@ namespace Velbebex.Tests
             return new System.Reactive.Disposables.CompositeDisposable(
                 events.GetEvent<LightboxOpeningEvent>().Subscribe(e => shown = e.DialogViewModel as DeviceLostViewModel),
                 events.GetEvent<LightboxClosingEvent>().Subscribe(e => closed++));
-        }
-
-        private static System.Collections.Generic.IEnumerable<NSView> Views(NSView view)
-        {
-            return new[] { view }.Concat(view.Subviews.SelectMany(Views));
         }
     }
 }

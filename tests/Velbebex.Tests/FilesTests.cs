@@ -17,6 +17,7 @@ using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.SaveFileProcess;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -87,8 +88,6 @@ namespace Velbebex.Tests
                 return Result.OK;
             }
         }
-
-        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
 
         private static ThemedButton3 Button(NSWindow window, string title) => Tree(window.ContentView).OfType<ThemedButton3>().Single(b => b.Title == title);
 

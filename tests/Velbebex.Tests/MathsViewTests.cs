@@ -14,6 +14,7 @@ using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.MathsChannels.ValidatingTabs;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -60,8 +61,6 @@ namespace Velbebex.Tests
             locator.Register<Velbebex.ViewModels.Toolbars.ToolsPanelViewModel, ToolsPanelView>();
             container.Register<IViewLocator>().Factory(type => locator);
         }
-
-        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
 
         private static void Click(NSView root, string title)
         {

@@ -28,6 +28,7 @@ using Velbebex.ViewModels.Spectrum;
 using Velbebex.ViewModels.Timebase;
 using Velbebex.ViewModels.Toolbars;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -59,17 +60,6 @@ namespace Velbebex.Tests
             locator.Register<FrequencyRulerMeasurementViewModel, FrequencyRulerView>();
             locator.Register<ZoomOverviewViewModel, ZoomOverviewView>();
             locator.Register<MeasurementEditSettingsViewModel, MeasurementEditSettingsView>();
-        }
-
-        private static IEnumerable<T> Descendants<T>(NSView view)
-        {
-            foreach (var child in view.Subviews)
-            {
-                if (child is T match)
-                    yield return match;
-                foreach (var inner in Descendants<T>(child))
-                    yield return inner;
-            }
         }
 
         [Fact]

@@ -29,6 +29,7 @@ using Velbebex.ViewModels.SerialDecoding.Wizard.Decoders;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Display;
 using Velbebex.ViewModels.Viewports.UtilityViewports.SerialDecoding;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -64,17 +65,6 @@ namespace Velbebex.Tests
             VelbebexIoC.Default.UnRegister<IViewLocator>();
             VelbebexIoC.Default.UnRegister<IPopupService>();
             main.Dispose();
-        }
-
-        private static IEnumerable<T> Descendants<T>(NSView view)
-        {
-            foreach (var child in view.Subviews)
-            {
-                if (child is T match)
-                    yield return match;
-                foreach (var inner in Descendants<T>(child))
-                    yield return inner;
-            }
         }
 
         private static void Click(NSControl button)

@@ -18,6 +18,7 @@ using Velbebex.ViewModels.MoreTools.Toolbar;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Toolbars;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -174,17 +175,6 @@ namespace Velbebex.Tests
             var locator = new ViewLocator();
             container.Register<IViewLocator>().Factory(type => locator);
             return locator;
-        }
-
-        private static IEnumerable<T> Descendants<T>(NSView view)
-        {
-            foreach (var child in view.Subviews)
-            {
-                if (child is T match)
-                    yield return match;
-                foreach (var inner in Descendants<T>(child))
-                    yield return inner;
-            }
         }
 
         private static object OpenMoreTools(MainWindowViewModel main)

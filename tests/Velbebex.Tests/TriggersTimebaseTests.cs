@@ -21,6 +21,7 @@ using Velbebex.ViewModels.Triggers;
 using Velbebex.ViewModels.Triggers.Properties;
 using Velbebex.ViewModels.WaveformNavigator;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -34,8 +35,6 @@ namespace Velbebex.Tests
             if (!container.IsRegistered<Velbebex.MVVM.ViewLocation.IViewLocator>())
                 container.Register<Velbebex.MVVM.ViewLocation.IViewLocator, Velbebex.MVVM.ViewLocation.ViewLocator>().PreCreateInstance();
         }
-
-        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
 
         private static void Click(NSButton button)
         {

@@ -27,6 +27,7 @@ using Velbebex.ViewModels.Viewports.MainViewportGrid;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -77,8 +78,6 @@ namespace Velbebex.Tests
             {
             }
         }
-
-        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
 
         private static void Click(NSButton button)
         {

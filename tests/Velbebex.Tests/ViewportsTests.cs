@@ -12,6 +12,7 @@ using Velbebex.ViewModels.Notes;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ViewChannel;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -29,8 +30,6 @@ namespace Velbebex.Tests
             locator.Register<DataSourceToggleItemViewModel, DataSourceToggleItemView>();
             container.Register<IViewLocator>().Factory(type => locator);
         }
-
-        private static IEnumerable<NSView> Tree(NSView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
 
         [Fact]
         public void TypingInTheNotesMemberSetsTheNotes()
