@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reactive.Concurrency;
 using AppKit;
 using CoreGraphics;
@@ -21,6 +22,7 @@ using Velbebex.Services.Themes;
 using Velbebex.ViewModels.Notes;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
 using Xunit;
+using static Velbebex.Tests.ViewTree;
 
 namespace Velbebex.Tests
 {
@@ -113,15 +115,29 @@ namespace Velbebex.Tests
             Assert.Throws<PositionNotResolvable>(() => service.Place(settings, 500, 50));
         }
 
+        /// <summary>
+        /// Registers a view locator over a window of its own, and the popup service, until disposed.
+        /// </summary>
+        private static IDisposable RegisterPopups(IPopupService service, out ViewLocator viewLocator)
+        {
+            var container = VelbebexIoC.Default;
+            var locator = viewLocator = new ViewLocator { MainView = new NSWindow() };
+            container.Register<IViewLocator>().Factory(type => locator);
+            container.Register<IPopupService>().Factory(type => service);
+            return System.Reactive.Disposables.Disposable.Create(() =>
+            {
+                container.UnRegister<IPopupService>();
+                container.UnRegister<IViewLocator>();
+            });
+        }
+
+        private static ThemedButton3 FirstButton(NSView view, Func<ThemedButton3, bool> match) => Tree(view).OfType<ThemedButton3>().First(match);
+
         [Fact]
         public void PopupServiceShowsAPopupUnderItsAnchorAndPopsItDown()
         {
-            var container = VelbebexIoC.Default;
-            var viewLocator = new ViewLocator { MainView = new NSWindow() };
             var service = new PopupServiceImpl();
-            container.Register<IViewLocator>().Factory(type => viewLocator);
-            container.Register<IPopupService>().Factory(type => service);
-            try
+            using (RegisterPopups(service, out var viewLocator))
             {
                 var anchorView = new NSView(new CGRect(100, 500, 200, 40));
                 ((NSWindow)viewLocator.MainView).ContentView.AddSubview(anchorView);
@@ -142,22 +158,13 @@ namespace Velbebex.Tests
                 Assert.True(popup.IsClosed);
                 Assert.Null(body.Superview);
             }
-            finally
-            {
-                container.UnRegister<IPopupService>();
-                container.UnRegister<IViewLocator>();
-            }
         }
 
         [Fact]
         public void RangeInputCommitsATypedValueWithinItsRangeAndRejectsOneBeyond()
         {
-            var container = VelbebexIoC.Default;
-            var viewLocator = new ViewLocator { MainView = new NSWindow() };
             var service = new ShownPopups();
-            container.Register<IViewLocator>().Factory(type => viewLocator);
-            container.Register<IPopupService>().Factory(type => service);
-            try
+            using (RegisterPopups(service, out var viewLocator))
             {
                 var vm = new LevelViewModel();
                 var input = new RangeInputView<LevelViewModel>(vm, v => v.Level, v => v.Range, 3);
@@ -172,11 +179,6 @@ namespace Velbebex.Tests
                 Press(popup, "0");
                 Assert.Equal(42, vm.Level.Value);
                 Assert.Single(vm.GetErrors(nameof(vm.Level)));
-            }
-            finally
-            {
-                container.UnRegister<IPopupService>();
-                container.UnRegister<IViewLocator>();
             }
         }
 
@@ -195,7 +197,7 @@ namespace Velbebex.Tests
             // may overhang each edge by a handle.
             Assert.Equal(new CGRect(-5, 179, 210, 126), popup.Frame);
 
-            var close = Find(popup, button => button.Caption == "IconsImages.close_alpha_16x16");
+            var close = FirstButton(popup, button => button.Caption == "IconsImages.close_alpha_16x16");
             close.MouseDown(null);
             close.MouseUp(null);
             Assert.True(popup.Hidden);
@@ -206,7 +208,7 @@ namespace Velbebex.Tests
         {
             foreach (var title in titles)
             {
-                var button = Find(window.ContentView, b => b.Title == title && !b.Hidden);
+                var button = FirstButton(window.ContentView, b => b.Title == title && !b.Hidden);
                 button.MouseDown(null);
                 button.MouseUp(null);
             }
@@ -252,53 +254,25 @@ namespace Velbebex.Tests
         [Fact]
         public void ColourPickerSetsTheSwatchChosenInItsPopupAndClosesIt()
         {
-            var container = VelbebexIoC.Default;
-            var viewLocator = new ViewLocator { MainView = new NSWindow() };
             var service = new ShownPopups();
-            container.Register<IViewLocator>().Factory(type => viewLocator);
-            container.Register<IPopupService>().Factory(type => service);
-            try
+            using (RegisterPopups(service, out var viewLocator))
             {
                 var vm = new ColourViewModel();
                 var picker = new ColorPickerView<ColourViewModel>(vm, v => v.Colour);
                 ((NSWindow)viewLocator.MainView).ContentView.AddSubview(picker);
 
-                var open = Find(picker, button => true);
+                var open = FirstButton(picker, button => true);
                 open.MouseDown(null);
                 open.MouseUp(null);
                 var popup = (PopupWindow)service.Last;
-                var swatches = new List<ThemedLabelView>();
-                Collect(popup.ContentView, swatches);
-                var red = Find(swatches[5], button => true);
+                var swatches = Tree(popup.ContentView).OfType<ThemedLabelView>().ToList();
+                var red = FirstButton(swatches[5], button => true);
                 red.MouseDown(null);
                 red.MouseUp(null);
 
                 Assert.Equal(picker.Colors[5], vm.Colour);
                 Assert.False(popup.IsVisible);
             }
-            finally
-            {
-                container.UnRegister<IPopupService>();
-                container.UnRegister<IViewLocator>();
-            }
-        }
-
-        private static void Collect<TView>(NSView view, List<TView> found) where TView : NSView
-        {
-            if (view is TView match)
-                found.Add(match);
-            foreach (var subview in view.Subviews)
-                Collect(subview, found);
-        }
-
-        private static ThemedButton3 Find(NSView view, Func<ThemedButton3, bool> match)
-        {
-            if (view is ThemedButton3 button && match(button))
-                return button;
-            foreach (var subview in view.Subviews)
-                if (Find(subview, match) is ThemedButton3 found)
-                    return found;
-            return null;
         }
 
         private sealed class ColourViewModel : ViewModelBase
