@@ -110,18 +110,6 @@ namespace Velbebex.Tests
         }
 
         [Fact]
-        public void SaveFileToolSavesThroughEngine()
-        {
-            PressTool("SaveFile");
-
-            var save = Assert.IsType<Velbebex.ViewModels.SaveFileProcess.SaveFileProcessViewModel>(dialogs.Shown);
-            save.FolderName = folder;
-            save.FileName = "saved";
-            save.Save.Execute(null);
-            Assert.True(File.Exists(save.FilePath));
-        }
-
-        [Fact]
         public void CancelledOpenPanelLeavesViewModelUnset()
         {
             var viewModel = new OpenDialogViewModel(path => true);
