@@ -17,7 +17,6 @@ namespace Velbebex.ViewModels.ChannelOptions
     {
         private readonly StandInChannel channel;
         private readonly Action showPanel;
-        private bool isEnabled = true;
         private bool isAutoRange;
         private Coupling coupling = Coupling.Choice1;
         private bool isDataInverted;
@@ -65,11 +64,14 @@ namespace Velbebex.ViewModels.ChannelOptions
 
         public bool IsEnabled
         {
-            get => isEnabled;
+            get => channel.IsEnabled;
             internal set
             {
-                if (SetProperty(ref isEnabled, value))
-                    RaisePropertyChanged(nameof(CurrentRange));
+                if (channel.IsEnabled == value)
+                    return;
+                channel.IsEnabled = value;
+                RaisePropertyChanged();
+                RaisePropertyChanged(nameof(CurrentRange));
             }
         }
 

@@ -134,7 +134,7 @@ namespace Velbebex.ViewModels.MainWindow
             moreToolsOptionsPanel = new MoreToolsOptionsPanelViewModel(tools.Select(t => t.Item).ToArray());
             Action showMoreTools = () => OptionsPanel.Show(moreToolsOptionsPanel);
 
-            capture = new StandInCapture();
+            capture = new StandInCapture(channels, timebase);
             waveformBuffers = new WaveformBufferModel(capture);
             var timebaseModel = new TimebaseModel(timebase);
             ShouldDispose(mainViewportGrid.AttachMethodUp(() => mainViewportGrid.ScopeIsSelected, scope => timebaseModel.ScopeIsSelected = scope));

@@ -1,8 +1,12 @@
-// Stand-in for the engine's capture: while running it takes a waveform from the stand-in device
-// at a steady pace into a circular set of buffers, which stay for playback once stopped.
+// Stand-in for the engine's capture: while running it takes a waveform of each enabled channel
+// from the stand-in device, at the timebase in force, at a steady pace into a circular set of
+// buffers, which stay for playback once stopped.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
+using Velbebex.GarraRio.Channels;
+using Velbebex.GarraRio.Timebase;
 
 namespace Velbebex.GarraRio.Capture
 {
@@ -14,6 +18,24 @@ namespace Velbebex.GarraRio.Capture
         private SynchronizationContext context;
         private int maxBuffers = 32;
         private int captured;
+
+        /// <summary>
+        /// A capture over a stand-in device's own channels and timebase.
+        /// </summary>
+        public StandInCapture()
+            : this(StandInChannels.Create(), new StandInTimebase())
+        {
+        }
+
+        public StandInCapture(IReadOnlyList<StandInChannel> channels, StandInTimebase timebase)
+        {
+            Channels = channels;
+            Timebase = timebase;
+        }
+
+        public IReadOnlyList<StandInChannel> Channels { get; }
+
+        public StandInTimebase Timebase { get; }
 
         /// <summary>
         /// Raised after a start, a stop, a capture or a change of the buffer count, on the
@@ -95,7 +117,7 @@ namespace Velbebex.GarraRio.Capture
             lock (gate)
             {
                 captured++;
-                buffers.Add(new StandInBuffer(captured, DateTime.Now));
+                buffers.Add(StandInBuffer.Capture(captured, DateTime.Now, Timebase.TimePerDivision, Channels));
                 if (buffers.Count > maxBuffers)
                     buffers.RemoveAt(0);
             }
@@ -122,31 +144,61 @@ namespace Velbebex.GarraRio.Capture
     }
 
     /// <summary>
-    /// One captured waveform: its number in the run, when it was taken, and its samples, which
-    /// the stand-in device makes a sine wave of two cycles starting at a phase that moves on with
-    /// each capture.
+    /// One capture: its number in the run, when it was taken, the time per division it was taken
+    /// at, and the samples of each channel captured, in volts, taken at even intervals over the
+    /// ten divisions.
     /// </summary>
     public class StandInBuffer
     {
         public const int Length = 256;
 
-        public StandInBuffer(int number, DateTime timestamp)
+        public StandInBuffer(int number, DateTime timestamp, double timePerDivision, IReadOnlyDictionary<int, double[]> waveforms)
         {
             Number = number;
             Timestamp = timestamp;
-            var samples = new double[Length];
-            for (var i = 0; i < Length; i++)
-                samples[i] = Math.Sin(4 * Math.PI * i / Length + number * 0.5);
-            Samples = samples;
+            TimePerDivision = timePerDivision;
+            Waveforms = waveforms;
+        }
+
+        /// <summary>
+        /// What the stand-in device gives: on each enabled channel its input's sine wave of two
+        /// cycles over the ten divisions, starting at a phase that moves on with each capture.
+        /// </summary>
+        public static StandInBuffer Capture(int number, DateTime timestamp, double timePerDivision, IEnumerable<StandInChannel> channels)
+        {
+            var waveforms = channels.Where(c => c.IsEnabled).ToDictionary(c => c.Index, c =>
+                Enumerable.Range(0, Length).Select(i => c.InputPeak * Math.Sin(4 * Math.PI * i / Length + number * 0.5)).ToArray());
+            return new StandInBuffer(number, timestamp, timePerDivision, waveforms);
         }
 
         public int Number { get; }
 
         public DateTime Timestamp { get; }
 
+        public double TimePerDivision { get; }
+
         /// <summary>
-        /// The samples, between -1 and 1.
+        /// The time between two samples, in seconds.
         /// </summary>
-        public IReadOnlyList<double> Samples { get; }
+        public double SampleInterval => TimePerDivision * StandInTimebase.Divisions / Length;
+
+        /// <summary>
+        /// Each captured channel's samples in volts, by the channel's index.
+        /// </summary>
+        public IReadOnlyDictionary<int, double[]> Waveforms { get; }
+
+        /// <summary>
+        /// The first captured channel's samples, scaled to between -1 and 1 for a thumbnail; none
+        /// when no channel was captured.
+        /// </summary>
+        public IReadOnlyList<double> Samples
+        {
+            get
+            {
+                var first = Waveforms.OrderBy(w => w.Key).Select(w => w.Value).FirstOrDefault() ?? new double[0];
+                var peak = first.Select(Math.Abs).DefaultIfEmpty(0).Max();
+                return peak == 0 ? first : first.Select(v => v / peak).ToArray();
+            }
+        }
     }
 }

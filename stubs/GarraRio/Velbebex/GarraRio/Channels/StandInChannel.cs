@@ -9,6 +9,8 @@ namespace Velbebex.GarraRio.Channels
     {
         private static readonly double[] FullScaleVolts = { 0.01, 0.02, 0.05, 0.1, 0.2, 0.5, 1, 2, 5, 10, 20 };
         private static readonly uint[] Colours = { 0xFF0000FF, 0xFFFF0000, 0xFF008000, 0xFFFFD700 };
+        // The peak of the sine the stand-in device has on each input, in volts: C and D have nothing connected.
+        private static readonly double[] InputPeaks = { 1, 0.5, 0, 0 };
 
         public StandInChannel(int index)
         {
@@ -25,6 +27,16 @@ namespace Velbebex.GarraRio.Channels
         public uint Argb => Colours[Index % Colours.Length];
 
         public string Name { get; set; }
+
+        /// <summary>
+        /// Whether the channel is captured.
+        /// </summary>
+        public bool IsEnabled { get; set; } = true;
+
+        /// <summary>
+        /// The peak of the sine wave on the stand-in device's input, in volts; 0 with nothing connected.
+        /// </summary>
+        public double InputPeak => InputPeaks[Index % InputPeaks.Length];
 
         /// <summary>
         /// The full-scale voltages the device offers, smallest first.
