@@ -69,6 +69,27 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void ResetConfigurationToolPutsChannelsTimebaseAndTriggerBackAsTheProgramStarts()
+        {
+            var main = new MainWindowViewModel();
+            var group = main.PropertiesSheet.ChannelList[0].ChannelGroupViewModel;
+            var timebase = main.ToolbarTray.Toolbars.OfType<TimebaseToolbarViewModel>().Single();
+            var trigger = main.ToolbarTray.Toolbars.OfType<TriggerOptionsToolbarViewModel>().Single();
+            var start = (group.CurrentRange.Max.Value, timebase.Current.Value, trigger.Threshold1.Value);
+            group.Previous.Execute(null);
+            timebase.Next.Execute(null);
+            trigger.NextThreshold.Execute(null);
+            var told = new List<string>();
+            group.WhenPropertyChanged.Subscribe(told.Add);
+
+            PressTool(main, "ResetConfiguration");
+
+            Assert.Equal(start, (group.CurrentRange.Max.Value, timebase.Current.Value, trigger.Threshold1.Value));
+            Assert.Contains(nameof(group.CurrentRange), told);
+            Assert.False(group.Next.CanExecute(null));
+        }
+
+        [Fact]
         public void ShutDownDisposesMainWindowViewModelOnce()
         {
             Velbebex.ViewModels.Bootstrap.Initialise();
@@ -175,6 +196,11 @@ namespace Velbebex.Tests
             var locator = new ViewLocator();
             container.Register<IViewLocator>().Factory(type => locator);
             return locator;
+        }
+
+        private static void PressTool(MainWindowViewModel main, string name)
+        {
+            ((MoreToolsOptionsPanelViewModel)OpenMoreTools(main)).Items.Single(i => i.Tool.Name == name).PressButton.Execute(null);
         }
 
         private static object OpenMoreTools(MainWindowViewModel main)

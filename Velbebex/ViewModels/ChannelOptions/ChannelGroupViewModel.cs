@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Disposables;
 using System.Windows.Input;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Engineering;
@@ -37,6 +38,10 @@ namespace Velbebex.ViewModels.ChannelOptions
             Next = new ActionCommand(() => SelectRange(channel.RangeIndex + 1), () => IsEnabled && channel.RangeIndex < channel.Ranges.Count - 1);
             Previous = new ActionCommand(() => SelectRange(channel.RangeIndex - 1), () => IsEnabled && channel.RangeIndex > 0);
             ShowPanel = new ActionCommand(() => this.showPanel?.Invoke(), () => IsChannelAvailable);
+            // The engine's own changes, such as a reset or an auto setup, show here too.
+            Action changed = () => { Invalidate(); this.RaiseCommandsCanExecuteChanged(); };
+            channel.Changed += changed;
+            ShouldDispose(Disposable.Create(() => channel.Changed -= changed));
         }
 
         public StandInChannel Channel => channel;

@@ -99,6 +99,7 @@ namespace Velbebex.ViewModels.MainWindow
             var waveformLibrary = new AuthenticationControlViewModel(new StandInWaveformLibrary());
             var connectDetect = new ConnectDetectMemberHeaderViewModel("Viewports.ConnectDetect", new ConnectDetectMemberBodyViewModel(new ConnectDetectViewModel()));
 
+            var trigger = new TriggerModel(new StandInTrigger());
             // A tool whose press action is null opens what a later part brings in.
             var tools = new[]
             {
@@ -120,7 +121,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("OpenFile", OpenFile, t => new OpenDialogToolbarViewModel(t), t => new OpenFileToolViewModel(t), t => new OpenFileToolsPanelViewModel(t)),
                 Tool("Print", Print, t => new PrintToolbarViewModel(t), t => new PrintToolViewModel(t), t => new PrintToolsPanelViewModel(t)),
                 Tool("ReferenceWaveforms", () => OptionsPanel.Show(PropertiesSheet.ReferenceWaveformOptionsPanelViewModel), t => new ReferenceWaveformToolbarViewModel(t), t => new ReferenceWaveformsToolViewModel(t), t => new ReferenceWaveformsToolsPanelViewModel(t)),
-                Tool("ResetConfiguration", null, t => new ResetConfigurationToolbarViewModel(t), t => new ResetConfigurationToolViewModel(t), t => new ResetConfigurationToolsPanelViewModel(t)),
+                Tool("ResetConfiguration", () => ResetConfiguration(channels, timebase, trigger), t => new ResetConfigurationToolbarViewModel(t), t => new ResetConfigurationToolViewModel(t), t => new ResetConfigurationToolsPanelViewModel(t)),
                 Tool("Rulers", () => OptionsPanel.Show(rulersPanel), t => new RulersToolbarViewModel(t), t => new RulersToolViewModel(t), t => new RulersToolsPanelViewModel(t)),
                 Tool("SaveFile", SaveFile, t => new SaveDialogToolbarViewModel(t), t => new SaveFileToolViewModel(t), t => new SaveFileToolsPanelViewModel(t)),
                 Tool("SendFeedback", null, t => new SendFeedbackToolbarViewModel(t), t => new SendFeedbackToolViewModel(t), t => new SendFeedbackToolsPanelViewModel(t)),
@@ -150,7 +151,7 @@ namespace Velbebex.ViewModels.MainWindow
             ToolbarTray = new ToolbarTrayViewModel(
                 new CapturePlaybackToolbarViewModel(capture),
                 new TimebaseToolbarViewModel(timebaseModel, OptionsPanel, new TimebaseOptionsPanelViewModel(timebaseModel)),
-                new TriggerOptionsToolbarViewModel(new TriggerModel(new StandInTrigger()), OptionsPanel),
+                new TriggerOptionsToolbarViewModel(trigger, OptionsPanel),
                 waveformBufferToolbar,
                 new FavouritesToolbarTrayViewModel(tools.Select(t => t.ToolbarButton).ToArray()),
                 new MoreToolsToolbarViewModel(showMoreTools),
@@ -329,6 +330,17 @@ namespace Velbebex.ViewModels.MainWindow
             };
             device.RecoveryStageChanged += onStage;
             ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => device.RecoveryStageChanged -= onStage));
+        }
+
+        /// <summary>
+        /// The channels, the timebase and the trigger as the program starts with them.
+        /// </summary>
+        private static void ResetConfiguration(IEnumerable<StandInChannel> channels, StandInTimebase timebase, TriggerModel trigger)
+        {
+            foreach (var channel in channels)
+                channel.Reset();
+            timebase.Reset();
+            trigger.Engine.Reset();
         }
 
         private static void ShowAboutBox()

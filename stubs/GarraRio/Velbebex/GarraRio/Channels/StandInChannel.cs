@@ -1,5 +1,5 @@
 // Stand-in for one input channel of the engine and its device: it holds the settings it is given
-// and reports them back; its ranges and choices are those of the stand-in device.
+// and reports them back, telling each change; its ranges and choices are those of the stand-in device.
 using System;
 using System.Collections.Generic;
 
@@ -11,11 +11,27 @@ namespace Velbebex.GarraRio.Channels
         private static readonly uint[] Colours = { 0xFF0000FF, 0xFFFF0000, 0xFF008000, 0xFFFFD700 };
         // The peak of the sine the stand-in device has on each input, in volts: C and D have nothing connected.
         private static readonly double[] InputPeaks = { 1, 0.5, 0, 0 };
+        private bool isEnabled;
+        private int rangeIndex;
 
         public StandInChannel(int index)
         {
             Index = index;
             Name = ((char)('A' + index)).ToString();
+            Reset();
+        }
+
+        /// <summary>
+        /// Raised after the channel is enabled or disabled, or its range changes.
+        /// </summary>
+        public event Action Changed;
+
+        /// <summary>
+        /// Puts the settings back to those the device starts with: enabled, on its largest range.
+        /// </summary>
+        public void Reset()
+        {
+            IsEnabled = true;
             RangeIndex = FullScaleVolts.Length - 1;
         }
 
@@ -31,7 +47,11 @@ namespace Velbebex.GarraRio.Channels
         /// <summary>
         /// Whether the channel is captured.
         /// </summary>
-        public bool IsEnabled { get; set; } = true;
+        public bool IsEnabled
+        {
+            get => isEnabled;
+            set => Update(ref isEnabled, value);
+        }
 
         /// <summary>
         /// The peak of the sine wave on the stand-in device's input, in volts; 0 with nothing connected.
@@ -43,7 +63,11 @@ namespace Velbebex.GarraRio.Channels
         /// </summary>
         public IReadOnlyList<double> Ranges => FullScaleVolts;
 
-        public int RangeIndex { get; set; }
+        public int RangeIndex
+        {
+            get => rangeIndex;
+            set => Update(ref rangeIndex, value);
+        }
 
         public double FullScale => FullScaleVolts[RangeIndex];
 
@@ -67,6 +91,14 @@ namespace Velbebex.GarraRio.Channels
         {
             offset = appliedOffset;
             return Math.Abs(appliedOffset) < FullScale;
+        }
+
+        private void Update<T>(ref T field, T value)
+        {
+            if (Equals(field, value))
+                return;
+            field = value;
+            Changed?.Invoke();
         }
     }
 

@@ -11,9 +11,9 @@ namespace Velbebex.GarraRio.Timebase
         public const int Divisions = 10;
 
         private int timePerDivisionIndex;
-        private int samples = 10000;
+        private int samples;
         private int streamingTransitionIndex;
-        private int spectrumBinsIndex = 7;
+        private int spectrumBinsIndex;
         private int windowFunctionIndex;
 
         public StandInTimebase()
@@ -25,8 +25,30 @@ namespace Velbebex.GarraRio.Timebase
                     choices.Add(step * Math.Pow(10, decade));
             choices.Add(1000);
             TimesPerDivision = choices;
-            timePerDivisionIndex = choices.IndexOf(choices.First(c => c >= 1e-3 - 1e-12));
-            streamingTransitionIndex = choices.IndexOf(choices.First(c => c >= 0.1 - 1e-12));
+            Reset();
+        }
+
+        /// <summary>
+        /// Puts every setting back to the one the device starts with: 1 ms per division, 10 kS,
+        /// streaming from 100 ms per division, 16 k spectrum bins and the first window function.
+        /// </summary>
+        public void Reset()
+        {
+            timePerDivisionIndex = IndexOfNearest(1e-3);
+            samples = 10000;
+            streamingTransitionIndex = IndexOfNearest(0.1);
+            spectrumBinsIndex = 7;
+            windowFunctionIndex = 0;
+            Changed?.Invoke();
+        }
+
+        /// <summary>
+        /// The index of the time per division offered nearest the given one, by ratio.
+        /// </summary>
+        public int IndexOfNearest(double timePerDivision)
+        {
+            var distances = TimesPerDivision.Select(c => Math.Abs(Math.Log(c / timePerDivision))).ToList();
+            return distances.IndexOf(distances.Min());
         }
 
         /// <summary>

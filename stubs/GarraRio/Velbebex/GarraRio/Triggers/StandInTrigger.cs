@@ -2,6 +2,7 @@
 // back; its sources and limits are those of the stand-in device.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Velbebex.GarraRio.Triggers
 {
@@ -53,6 +54,17 @@ namespace Velbebex.GarraRio.Triggers
                 return;
             settings[name] = value;
             Changed?.Invoke(name);
+        }
+
+        /// <summary>
+        /// Forgets every setting given, so each reads as its fallback again, as the device starts.
+        /// </summary>
+        public void Reset()
+        {
+            var names = settings.Keys.ToList();
+            settings.Clear();
+            foreach (var name in names)
+                Changed?.Invoke(name);
         }
     }
 }
