@@ -10,6 +10,7 @@ using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
+using Velbebex.Interfaces.Triggers;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.MoreTools;
@@ -87,6 +88,28 @@ namespace Velbebex.Tests
             Assert.Equal(start, (group.CurrentRange.Max.Value, timebase.Current.Value, trigger.Threshold1.Value));
             Assert.Contains(nameof(group.CurrentRange), told);
             Assert.False(group.Next.CanExecute(null));
+        }
+
+        [Fact]
+        public void AutoSetupToolFitsRangesTimebaseAndTriggerToTheCapturedSignals()
+        {
+            var main = new MainWindowViewModel();
+            var capture = main.ToolbarTray.Toolbars.OfType<CapturePlaybackToolbarViewModel>().Single();
+            var timebase = main.ToolbarTray.Toolbars.OfType<TimebaseToolbarViewModel>().Single();
+            var trigger = main.ToolbarTray.Toolbars.OfType<TriggerOptionsToolbarViewModel>().Single();
+            var groups = main.PropertiesSheet.ChannelList.Select(c => c.ChannelGroupViewModel).ToList();
+            capture.Toggle.Execute(null);
+            capture.Toggle.Execute(null);
+            var captured = timebase.Current.Value;
+            timebase.Next.Execute(null);
+            groups[0].Channel.IsEnabled = false;
+
+            PressTool(main, "AutoSetup");
+
+            Assert.Equal(new[] { 20, 0.5, 0.01, 0.01 }, groups.Select(g => g.CurrentRange.Max.Value));
+            Assert.Equal(captured, timebase.Current.Value);
+            Assert.Equal((TriggerMode.Auto, "B"), (trigger.Mode, trigger.Source));
+            Assert.InRange(trigger.Threshold1.Value, -0.01, 0.01);
         }
 
         [Fact]

@@ -20,6 +20,7 @@ using Velbebex.MVVM.IoC;
 using Velbebex.Common.Types.Events;
 using Velbebex.Services.EventPublishers;
 using Velbebex.Services.OptionsPanel;
+using Velbebex.Interfaces.Triggers;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.File;
@@ -104,7 +105,7 @@ namespace Velbebex.ViewModels.MainWindow
             var tools = new[]
             {
                 Tool("About", ShowAboutBox, t => new AboutToolbarViewModel(t), t => new AboutToolViewModel(t), t => new AboutToolsPanelViewModel(t)),
-                Tool("AutoSetup", null, t => new AutoSetupToolbarViewModel(t), t => new AutoSetupToolViewModel(t), t => new AutoSetupToolsPanelViewModel(t)),
+                Tool("AutoSetup", () => AutoSetup(trigger), t => new AutoSetupToolbarViewModel(t), t => new AutoSetupToolViewModel(t), t => new AutoSetupToolsPanelViewModel(t)),
                 Tool("ChannelLabels", ShowChannelLabels, t => new ChannelLabelsToolbarViewModel(t), t => new ChannelLabelsToolViewModel(t), t => new ChannelLabelsToolsPanelViewModel(t)),
                 Tool("ConnectDetect", () => UtilityViewportGridViewModel.Show(connectDetect), t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
                 Tool("ConnectDevice", ConnectDevice, t => new ConnectDeviceToolbarViewModel(t), t => new ConnectDeviceToolViewModel(t), t => new ConnectDeviceToolsPanelViewModel(t)),
@@ -341,6 +342,21 @@ namespace Velbebex.ViewModels.MainWindow
                 channel.Reset();
             timebase.Reset();
             trigger.Engine.Reset();
+        }
+
+        /// <summary>
+        /// The engine sets its channels and timebase up for the signals it captures; the trigger
+        /// goes to Auto, on the first channel set up, as an edge at its signal's middle.
+        /// </summary>
+        private void AutoSetup(TriggerModel trigger)
+        {
+            var source = capture.AutoSetup(out var middle);
+            if (source < 0)
+                return;
+            trigger.Mode = TriggerMode.Auto;
+            trigger.Type = TriggerType.Simple;
+            trigger.Source = trigger.Engine.Sources[source];
+            trigger.Threshold1 = middle;
         }
 
         private static void ShowAboutBox()

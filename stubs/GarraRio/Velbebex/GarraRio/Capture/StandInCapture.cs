@@ -1,6 +1,7 @@
 // Stand-in for the engine's capture: while running it takes a waveform of each enabled channel
 // from the stand-in device, at the timebase in force, at a steady pace into a circular set of
-// buffers, which stay for playback once stopped.
+// buffers, which stay for playback once stopped. Its auto setup fits the channels and the
+// timebase to the signals captured.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,6 +109,43 @@ namespace Velbebex.GarraRio.Capture
             timer?.Dispose();
             timer = null;
             Raise();
+        }
+
+        /// <summary>
+        /// Sets the channels and the timebase up for the signals of the latest buffer, or of a
+        /// capture taken now when there is none. Each captured channel still enabled gets the
+        /// smallest range that holds its peaks. The timebase gets the time per division nearest
+        /// to one whose ten divisions hold two cycles of the first of them with a signal, its
+        /// period taken from its crossings of its middle. Gives the first of them and its signal's
+        /// middle, for the trigger; -1 when there is none.
+        /// </summary>
+        public int AutoSetup(out double middle)
+        {
+            var buffer = Buffers.LastOrDefault() ?? StandInBuffer.Capture(0, DateTime.Now, Timebase.TimePerDivision, Channels);
+            var first = -1;
+            var timebaseSet = false;
+            middle = 0;
+            foreach (var channel in Channels.Where(c => c.IsEnabled && buffer.Waveforms.ContainsKey(c.Index)))
+            {
+                var samples = buffer.Waveforms[channel.Index];
+                var peak = samples.Max(Math.Abs);
+                var fit = channel.Ranges.ToList().FindIndex(r => r >= peak);
+                channel.RangeIndex = fit < 0 ? channel.Ranges.Count - 1 : fit;
+                var level = (samples.Max() + samples.Min()) / 2;
+                if (first < 0)
+                {
+                    first = channel.Index;
+                    middle = level;
+                }
+                var crossings = Enumerable.Range(1, samples.Length - 1).Where(i => samples[i - 1] < level != samples[i] < level).ToList();
+                if (!timebaseSet && crossings.Count > 1)
+                {
+                    var period = 2.0 * (crossings.Last() - crossings[0]) / (crossings.Count - 1) * buffer.SampleInterval;
+                    Timebase.TimePerDivisionIndex = Timebase.IndexOfNearest(2 * period / StandInTimebase.Divisions);
+                    timebaseSet = true;
+                }
+            }
+            return first;
         }
 
         private void Take()
