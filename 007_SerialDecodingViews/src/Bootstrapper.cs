@@ -71,6 +71,7 @@ namespace SerialDecodingViews
             container.Register<Velbebex.Services.PopupService.IPopupService, PopupServiceImpl> ().PreCreateInstance ();
             container.Register<Velbebex.Interfaces.UI.IMessageBoxService, Velbebex.Services.DummyMessageBoxService> ();
             container.Register<Velbebex.Interfaces.UI.ISaveFileDialog, MacSaveFileDialog> ();
+            container.Register<Velbebex.Services.Viewports.IFullscreenModeService, FullscreenModeService> ();
             container.Register<ViewportRequestRegister> ();
             container.Register<AxisLayoutRequestRegister> ();
             container.Register<ThemedCGImageIconProvider> ();

@@ -11,6 +11,7 @@ using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.Interfaces.Triggers;
+using Velbebex.Services.Viewports;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.MoreTools;
@@ -67,6 +68,24 @@ namespace Velbebex.Tests
             panel.Items.Single(i => i.Tool.Name == "Settings").PressButton.Execute(null);
 
             Assert.IsType<SettingsOptionPanelViewModel>(main.OptionsPanel.CurrentOption);
+        }
+
+        [Fact]
+        public void FullscreenModeToolTakesTheMainWindowIntoFullScreenAndExitLeavesIt()
+        {
+            var window = new NSWindow();
+            RegisterViewServices().MainView = window;
+            VelbebexIoC.Default.Register<IFullscreenModeService, FullscreenModeService>();
+            var titleHidden = false;
+            window.WillEnterFullScreen += (s, e) => titleHidden = true;
+
+            PressTool(new MainWindowViewModel(), "FullscreenMode");
+            var entered = window.StyleMask.HasFlag(NSWindowStyle.FullScreenWindow);
+            VelbebexIoC.Default.Resolve<IFullscreenModeService>().ExitFullscreen();
+            VelbebexIoC.Default.Resolve<IFullscreenModeService>().ExitFullscreen();
+
+            Assert.True(entered && titleHidden);
+            Assert.False(window.StyleMask.HasFlag(NSWindowStyle.FullScreenWindow));
         }
 
         [Fact]

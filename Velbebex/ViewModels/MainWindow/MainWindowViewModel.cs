@@ -20,6 +20,7 @@ using Velbebex.MVVM.IoC;
 using Velbebex.Common.Types.Events;
 using Velbebex.Services.EventPublishers;
 using Velbebex.Services.OptionsPanel;
+using Velbebex.Services.Viewports;
 using Velbebex.Interfaces.Triggers;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Dialogs;
@@ -111,7 +112,7 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("ConnectDevice", ConnectDevice, t => new ConnectDeviceToolbarViewModel(t), t => new ConnectDeviceToolViewModel(t), t => new ConnectDeviceToolsPanelViewModel(t)),
                 Tool("CopyAsImage", null, t => new CopyAsImageToolbarViewModel(t), t => new CopyAsImageToolViewModel(t), t => new CopyAsImageToolsPanelViewModel(t)),
                 Tool("CopyAsText", null, t => new CopyAsTextToolbarViewModel(t), t => new CopyAsTextToolViewModel(t), t => new CopyAsTextToolsPanelViewModel(t)),
-                Tool("FullscreenMode", null, t => new FullscreenModeToolbarViewModel(t), t => new FullscreenModeToolViewModel(t), t => new FullscreenModeToolsPanelViewModel(t)),
+                Tool("FullscreenMode", () => VelbebexIoC.Default.Resolve<IFullscreenModeService>().ToggleFullscreen(), t => new FullscreenModeToolbarViewModel(t), t => new FullscreenModeToolViewModel(t), t => new FullscreenModeToolsPanelViewModel(t)),
                 Tool("GuidedTests", null, t => new GuidedTestsToolbarViewModel(t), t => new GuidedTestsToolViewModel(t), t => new GuidedTestsToolsPanelViewModel(t)),
                 Tool("Help", null, t => new HelpToolbarViewModel(t), t => new HelpToolViewModel(t), t => new HelpToolsPanelViewModel(t)),
                 Tool("Instruments", () => OptionsPanel.Show(instruments), t => new InstrumentsToolbarViewModel(t), t => new InstrumentsToolViewModel(t), t => new InstrumentsToolsPanelViewModel(t)),

@@ -138,7 +138,7 @@ namespace AppKit
 			}
 		}
 
-		/// <summary>Every visible window with its visible views, then every shown popover's view, then the main menu, numbered in that order.</summary>
+		/// <summary>Every visible window with its visible views (its title bar's first), then every shown popover's view, then the main menu, numbered in that order.</summary>
 		List<HostEntry> HostEntries ()
 		{
 			var entries = new List<HostEntry> ();
@@ -146,6 +146,9 @@ namespace AppKit
 				if (!window.IsVisible)
 					continue;
 				Add (entries, 0, window, window.GetType ().Name, window.Title, null);
+				foreach (var accessory in window.TitlebarAccessoryViewControllers)
+					if (accessory.View != null)
+						AddView (entries, 1, accessory.View);
 				if (window.ContentView != null)
 					AddView (entries, 1, window.ContentView);
 			}

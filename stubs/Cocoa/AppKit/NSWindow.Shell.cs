@@ -14,6 +14,10 @@ namespace AppKit
 
 		public event EventHandler WillExitFullScreen;
 
+		public event EventHandler DidEnterFullScreen;
+
+		public event EventHandler DidExitFullScreen;
+
 		/// <summary>Asked by the close button; a false answer keeps the window open.</summary>
 		public Func<NSObject, bool> WindowShouldClose { get; set; }
 

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSWindow, headless: collection behaviour, full-screen state, opacity and screen position held.
+// Stand-in for the macOS framework type AppKit.NSWindow, headless: collection behaviour, full screen, opacity and screen position held.
 using System;
 using CoreGraphics;
 
@@ -6,7 +6,6 @@ namespace AppKit
 {
 	public partial class NSWindow
 	{
-		private bool isFullScreen;
 		private static nint lastWindowNumber;
 
 		public nint WindowNumber { get; } = ++lastWindowNumber;
@@ -40,14 +39,24 @@ namespace AppKit
 
 		public NSWindowCollectionBehavior CollectionBehavior { get; set; }
 
-		/// <summary>Enters full screen, or leaves it when the window is already full screen.</summary>
+		/// <summary>Enters full screen, or leaves it when the window is already full screen: as AppKit does,
+		/// the window and its delegate are told before and after, and the style mask says full screen while it is.</summary>
 		public virtual void ToggleFullScreen (Foundation.NSObject sender)
 		{
-			if (isFullScreen)
-				WillExitFullScreen?.Invoke (this, EventArgs.Empty);
+			var entering = !StyleMask.HasFlag (NSWindowStyle.FullScreenWindow);
+			var will = Foundation.NSNotification.FromName (entering ? "NSWindowWillEnterFullScreenNotification" : "NSWindowWillExitFullScreenNotification", this);
+			(entering ? WillEnterFullScreen : WillExitFullScreen)?.Invoke (this, EventArgs.Empty);
+			if (entering)
+				Delegate?.WillEnterFullScreen (will);
 			else
-				WillEnterFullScreen?.Invoke (this, EventArgs.Empty);
-			isFullScreen = !isFullScreen;
+				Delegate?.WillExitFullScreen (will);
+			StyleMask ^= NSWindowStyle.FullScreenWindow;
+			var did = Foundation.NSNotification.FromName (entering ? "NSWindowDidEnterFullScreenNotification" : "NSWindowDidExitFullScreenNotification", this);
+			(entering ? DidEnterFullScreen : DidExitFullScreen)?.Invoke (this, EventArgs.Empty);
+			if (entering)
+				Delegate?.DidEnterFullScreen (did);
+			else
+				Delegate?.DidExitFullScreen (did);
 		}
 	}
 }

@@ -21,5 +21,9 @@ namespace AppKit
 		public virtual void WillExitFullScreen (NSNotification notification)
 		{
 		}
+
+		public virtual void DidExitFullScreen (NSNotification notification)
+		{
+		}
 	}
 }

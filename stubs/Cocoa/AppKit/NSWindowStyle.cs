@@ -13,6 +13,7 @@ namespace AppKit
 		Resizable = 8,
 		DocModal = 64,
 		TexturedBackground = 256,
+		FullScreenWindow = 16384,
 		FullSizeContentView = 32768
 	}
 }
