@@ -72,6 +72,7 @@ namespace SerialDecodingViews
             container.Register<Velbebex.Interfaces.UI.IMessageBoxService, Velbebex.Services.DummyMessageBoxService> ();
             container.Register<Velbebex.Interfaces.UI.ISaveFileDialog, MacSaveFileDialog> ();
             container.Register<Velbebex.Services.Viewports.IFullscreenModeService, FullscreenModeService> ();
+            container.Register<Velbebex.Services.Clipboard.IClipboardService, ClipboardService> ();
             container.Register<ViewportRequestRegister> ();
             container.Register<AxisLayoutRequestRegister> ();
             container.Register<ThemedCGImageIconProvider> ();

@@ -11,6 +11,7 @@ using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.Interfaces.Triggers;
+using Velbebex.Services.Clipboard;
 using Velbebex.Services.Viewports;
 using Velbebex.Services.Themes;
 using Velbebex.ViewModels.MainWindow;
@@ -132,6 +133,26 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void CopyAsTextToolCopiesTheBufferShownASampleALine()
+        {
+            VelbebexIoC.Default.Register<IClipboardService, ClipboardService>();
+            var main = new MainWindowViewModel();
+            var capture = main.ToolbarTray.Toolbars.OfType<CapturePlaybackToolbarViewModel>().Single();
+            capture.Toggle.Execute(null);
+            capture.Toggle.Execute(null);
+
+            PressTool(main, "CopyAsText");
+
+            var lines = NSPasteboard.GeneralPasteboard.GetStringForType(NSPasteboard.NSPasteboardTypeString).Split('\n');
+            var second = lines[1].Split('\t').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToList();
+            // At 1 ms a division, A's sine has twice B's peak, and C and D have nothing connected.
+            Assert.Equal(256, lines.Length);
+            Assert.Equal(1e-3 * 10 / 256, second[0], 9);
+            Assert.Equal(2 * second[2], second[1], 5);
+            Assert.Equal(new[] { 0.0, 0.0 }, second.Skip(3));
+        }
+
+        [Fact]
         public void ShutDownDisposesMainWindowViewModelOnce()
         {
             Velbebex.ViewModels.Bootstrap.Initialise();
@@ -190,25 +211,52 @@ namespace Velbebex.Tests
         [Fact]
         public void ProgramStartShowsTheMainWindowWithItsChildViewsAndMoreToolsListsTheTools()
         {
-            var start = new ProcessStartInfo("dotnet", "SerialDecodingViews.dll")
-            {
-                WorkingDirectory = AppContext.BaseDirectory,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            };
-            using (var program = Process.Start(start))
+            using (var program = StartProgram())
             {
                 var shown = Show(program);
                 Assert.Equal(new[] { "ToolbarTrayView", "PropertiesSheetView", "OptionsPanelView", "DockedPanelView", "UtilityViewportGridView" },
                     shown.Where(l => l.StartsWith("    ") && char.IsDigit(l[4])).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]));
 
-                var moreTools = shown.First(l => l.Contains("ThemedButton3 \"Toolbars.MoreTools.Label\""));
-                program.StandardInput.WriteLine("click " + moreTools.Trim().Split('.')[0]);
+                Click(program, "ThemedButton3 \"Toolbars.MoreTools.Label\"");
                 Assert.Equal(27, Show(program).Count(l => l.EndsWith("ToolItem")));
 
                 program.StandardInput.WriteLine("quit");
                 Assert.True(program.WaitForExit(30000));
             }
+        }
+
+        [Fact]
+        public void CopyAsImageToolPutsTheGraphOnThePasteboardAtItsSize()
+        {
+            using (var program = StartProgram())
+            {
+                Click(program, "\"Toolbars.MoreTools.Label\"");
+                Click(program, "\"Toolbars.CopyAsImage.Label\"");
+                program.StandardInput.WriteLine("paste");
+                program.StandardInput.WriteLine("quit");
+
+                // The text host lays nothing out, so the graph has no size.
+                Assert.Equal("public.tiff: image 0 x 0 pixels", program.StandardOutput.ReadLine());
+                Assert.True(program.WaitForExit(30000));
+            }
+        }
+
+        private static Process StartProgram()
+        {
+            return Process.Start(new ProcessStartInfo("dotnet", "SerialDecodingViews.dll")
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            });
+        }
+
+        /// <summary>
+        /// Clicks the first view the text host lists with the text.
+        /// </summary>
+        private static void Click(Process program, string text)
+        {
+            program.StandardInput.WriteLine("click " + Show(program).First(l => l.Contains(text)).Trim().Split('.')[0]);
         }
 
         /// <summary>

@@ -18,6 +18,7 @@ using Velbebex.MVVM.DialogService;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.Common.Types.Events;
+using Velbebex.Services.Clipboard;
 using Velbebex.Services.EventPublishers;
 using Velbebex.Services.OptionsPanel;
 using Velbebex.Services.Viewports;
@@ -110,8 +111,8 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("ChannelLabels", ShowChannelLabels, t => new ChannelLabelsToolbarViewModel(t), t => new ChannelLabelsToolViewModel(t), t => new ChannelLabelsToolsPanelViewModel(t)),
                 Tool("ConnectDetect", () => UtilityViewportGridViewModel.Show(connectDetect), t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
                 Tool("ConnectDevice", ConnectDevice, t => new ConnectDeviceToolbarViewModel(t), t => new ConnectDeviceToolViewModel(t), t => new ConnectDeviceToolsPanelViewModel(t)),
-                Tool("CopyAsImage", null, t => new CopyAsImageToolbarViewModel(t), t => new CopyAsImageToolViewModel(t), t => new CopyAsImageToolsPanelViewModel(t)),
-                Tool("CopyAsText", null, t => new CopyAsTextToolbarViewModel(t), t => new CopyAsTextToolViewModel(t), t => new CopyAsTextToolsPanelViewModel(t)),
+                Tool("CopyAsImage", () => VelbebexIoC.Default.Resolve<IClipboardService>().CopyGraphImage(), t => new CopyAsImageToolbarViewModel(t), t => new CopyAsImageToolViewModel(t), t => new CopyAsImageToolsPanelViewModel(t)),
+                Tool("CopyAsText", CopyAsText, t => new CopyAsTextToolbarViewModel(t), t => new CopyAsTextToolViewModel(t), t => new CopyAsTextToolsPanelViewModel(t)),
                 Tool("FullscreenMode", () => VelbebexIoC.Default.Resolve<IFullscreenModeService>().ToggleFullscreen(), t => new FullscreenModeToolbarViewModel(t), t => new FullscreenModeToolViewModel(t), t => new FullscreenModeToolsPanelViewModel(t)),
                 Tool("GuidedTests", null, t => new GuidedTestsToolbarViewModel(t), t => new GuidedTestsToolViewModel(t), t => new GuidedTestsToolsPanelViewModel(t)),
                 Tool("Help", null, t => new HelpToolbarViewModel(t), t => new HelpToolViewModel(t), t => new HelpToolsPanelViewModel(t)),
@@ -358,6 +359,16 @@ namespace Velbebex.ViewModels.MainWindow
             trigger.Type = TriggerType.Simple;
             trigger.Source = trigger.Engine.Sources[source];
             trigger.Threshold1 = middle;
+        }
+
+        /// <summary>
+        /// The buffer shown, as text; nothing while none is shown.
+        /// </summary>
+        private void CopyAsText()
+        {
+            var text = waveformBuffers.ShownAsText();
+            if (text != null)
+                VelbebexIoC.Default.Resolve<IClipboardService>().CopyText(text);
         }
 
         private static void ShowAboutBox()

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Velbebex.GarraRio.Capture;
 
 namespace Velbebex.ViewModels.WaveformNavigator
@@ -43,6 +45,22 @@ namespace Velbebex.ViewModels.WaveformNavigator
                 selectedIndex = value;
                 Changed?.Invoke();
             }
+        }
+
+        /// <summary>
+        /// The buffer shown as text: a line a sample, with its time and each captured channel's
+        /// value, in seconds and volts, tab separated; null with none shown.
+        /// </summary>
+        public string ShownAsText()
+        {
+            var buffers = Buffers;
+            if (selectedIndex < 0 || selectedIndex >= buffers.Count)
+                return null;
+            var buffer = buffers[selectedIndex];
+            var waveforms = buffer.Waveforms.OrderBy(w => w.Key).Select(w => w.Value).ToList();
+            // Adding zero writes a negative zero as 0.
+            return string.Join("\n", Enumerable.Range(0, StandInBuffer.Length).Select(i => string.Join("\t",
+                new[] { i * buffer.SampleInterval }.Concat(waveforms.Select(w => w[i])).Select(v => (v + 0).ToString("G6", CultureInfo.InvariantCulture)))));
         }
 
         private void OnCaptureChanged()

@@ -1,8 +1,9 @@
 // Stand-in for the macOS framework type AppKit.NSApplication, headless: the text host's commands, read from standard input
-// one a line: show [N], click N, dclick N, type N TEXT, quit. The end of input quits too.
+// one a line: show [N], click N, dclick N, type N TEXT, paste, quit. The end of input quits too.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using CoreGraphics;
 
@@ -87,6 +88,13 @@ namespace AppKit
 			case "quit":
 				Terminate (this);
 				return;
+			case "paste":
+				var pasteboard = NSPasteboard.GeneralPasteboard;
+				foreach (var type in pasteboard.Types) {
+					var rep = (pasteboard.HostItem (type) as NSImage)?.Representations ().FirstOrDefault ();
+					Console.WriteLine (rep != null ? $"{type}: image {rep.PixelsWide} x {rep.PixelsHigh} pixels" : $"{type}:\n{pasteboard.GetStringForType (type)}");
+				}
+				return;
 			case "show" when parts.Length == 1:
 				entries.ForEach (e => Console.WriteLine (e.Line));
 				return;
@@ -108,7 +116,7 @@ namespace AppKit
 					Console.WriteLine ($"{number} does not take text");
 				return;
 			}
-			Console.WriteLine ($"unknown command or number: {line} (commands: show [N], click N, dclick N, type N TEXT, quit)");
+			Console.WriteLine ($"unknown command or number: {line} (commands: show [N], click N, dclick N, type N TEXT, paste, quit)");
 		}
 
 		static void Click (object target, int clickCount = 1)
