@@ -224,6 +224,14 @@ namespace SerialDecodingViews
             ViewModel.OpenDevice.Execute(null);
         }
 
+        /// <summary>
+        /// Clicking the device opens it.
+        /// </summary>
+        public override void MouseUp(NSEvent theEvent)
+        {
+            Open();
+        }
+
         public string SerialNumber => ViewModel.SerialNumber;
 
         #region Row Selection

@@ -62,27 +62,26 @@ namespace Velbebex.ViewModels
         }
 
         /// <summary>
-        /// The engine's device is the first USB device found, when USB events are watched: its
-        /// departure and arrival tell the device its connection went and came back, until ShutDown.
+        /// The engine is told of each USB device, when USB events are watched: those found at the
+        /// start, then each arrival and departure, until ShutDown.
         /// </summary>
         private static IDisposable WatchDeviceConnection()
         {
             var container = VelbebexIoC.Default;
             if (!container.IsRegistered<Velbebex.GarraRio.B>() || !container.IsRegistered<IUsbEventsProvider>() || !container.IsRegistered<IUsbCollectionProvider>())
                 return null;
-            var found = container.Resolve<IUsbCollectionProvider>().DeviceCollection.FirstOrDefault();
-            if (found == null)
-                return null;
-            var device = container.Resolve<Velbebex.GarraRio.B>().Device;
+            var engine = container.Resolve<Velbebex.GarraRio.B>();
+            void Found(UsbInfo info) => engine.DeviceFound(ushort.Parse(info.VID), ushort.Parse(info.PID), info.LocationId);
+            foreach (var found in container.Resolve<IUsbCollectionProvider>().DeviceCollection)
+                Found(found);
             var usb = container.Resolve<IUsbEventsProvider>();
-            var subscription = usb.UsbEvents.Where(e => e.DeviceInfo.VID == found.VID && e.DeviceInfo.PID == found.PID)
-                .Subscribe(e =>
-                {
-                    if (e.IsDeparture)
-                        device.ConnectionLost();
-                    else
-                        device.ConnectionFound();
-                });
+            var subscription = usb.UsbEvents.Subscribe(e =>
+            {
+                if (e.IsDeparture)
+                    engine.DeviceGone(e.DeviceInfo.LocationId);
+                else
+                    Found(e.DeviceInfo);
+            });
             usb.Start();
             return Disposable.Create(() =>
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Concurrency;
@@ -8,6 +9,9 @@ using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
+using Velbebex.Common.Types.Events;
+using Velbebex.GarraRio.Dialogs;
+using Velbebex.Services.EventPublishers;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.ColorPicker;
 using Velbebex.ViewModels.Dialogs.File.RecentFiles;
@@ -21,9 +25,10 @@ using static Velbebex.Tests.ViewTree;
 namespace Velbebex.Tests
 {
     [Collection("Host")]
-    public class DialogsWindowTests
+    public class DialogsWindowTests : IDisposable
     {
         private readonly ViewLocator locator = new ViewLocator();
+        private readonly LocatedDialogs dialogs = new LocatedDialogs();
 
         public DialogsWindowTests()
         {
@@ -197,26 +202,71 @@ namespace Velbebex.Tests
             }
         }
     
-        [Fact]
-        public void ConnectDeviceToolOffersTheDevicesFound()
+        public void Dispose()
         {
-            var dialogs = new LocatedDialogs();
-            VelbebexIoC.Default.Register<Velbebex.MVVM.DialogService.IDialogService>().Factory(type => dialogs);
-            try
-            {
-                var main = new Velbebex.ViewModels.MainWindow.MainWindowViewModel();
-                main.ToolbarTray.Toolbars.OfType<Velbebex.ViewModels.MoreTools.Toolbar.MoreToolsToolbarViewModel>().Single().ShowPanel.Execute(null);
-                ((Velbebex.ViewModels.OptionsPanel.MoreToolsOptionsPanelViewModel)main.OptionsPanel.CurrentOption).Items.Single(i => i.Tool.Name == "ConnectDevice").PressButton.Execute(null);
+            VelbebexIoC.Default.UnRegister<Velbebex.MVVM.DialogService.IDialogService>();
+        }
 
-                var window = Assert.IsType<DeviceSelectionWindow>(dialogs.Window);
-                Assert.Empty(Tree(window.ContentView).OfType<DeviceItemView>());
-                Button(window, "CommonTerms.Cancel").RaiseClicked();
-                Assert.False(window.IsVisible);
-            }
-            finally
+        [Fact]
+        public void ConnectDeviceListsTheDevicesFoundAndTheOneClickedIsOpenedAndLostWhenItLeaves()
+        {
+            var engine = ConnectDevices((0x1234, 1, 0x100), (0x1234, 2, 0x200));
+            using (var main = new Velbebex.ViewModels.MainWindow.MainWindowViewModel())
             {
-                VelbebexIoC.Default.UnRegister<Velbebex.MVVM.DialogService.IDialogService>();
+                var items = ConnectDevice(main, out var window);
+                Assert.Equal(new[] { "1234:0001 0x100 DeviceOpening.DeviceState_OPEN", "1234:0002 0x200 DeviceOpening.DeviceState_AVAILABLE" }, items.Select(Description));
+                items[1].MouseUp(null);
+
+                Assert.False(window.IsVisible);
+                Assert.Equal("1234:0002 0x200", $"{new AboutBoxModel().DeviceModel} {new AboutBoxModel().SerialNumber}");
+                DeviceLostViewModel lost = null;
+                using (VelbebexIoC.Default.Resolve<IEventPublisher>().GetEvent<LightboxOpeningEvent>().Subscribe(e => lost = e.DialogViewModel as DeviceLostViewModel))
+                    engine.DeviceGone(0x200);
+                Assert.Equal("1234:0002 0x200", $"{lost.Variant} {lost.Serial}");
             }
         }
+
+        [Fact]
+        public void ADeviceNotOpenLeavesTheDevicesFoundWithNoDeviceLostAndOneArrivingJoinsThem()
+        {
+            var engine = ConnectDevices((0x1234, 1, 0x100), (0x1234, 2, 0x200));
+            using (var main = new Velbebex.ViewModels.MainWindow.MainWindowViewModel())
+            {
+                var shown = 0;
+                using (VelbebexIoC.Default.Resolve<IEventPublisher>().GetEvent<LightboxOpeningEvent>().Subscribe(e => shown++))
+                    engine.DeviceGone(0x200);
+                engine.DeviceFound(0x1234, 3, 0x300);
+
+                Assert.Equal(0, shown);
+                Assert.Equal(new[] { "1234:0001 0x100 DeviceOpening.DeviceState_OPEN", "1234:0003 0x300 DeviceOpening.DeviceState_AVAILABLE" }, ConnectDevice(main, out _).Select(Description));
+            }
+        }
+
+        /// <summary>
+        /// A new engine told of the USB devices given, with the dialogs made as on the Mac.
+        /// </summary>
+        private Velbebex.GarraRio.B ConnectDevices(params (ushort Vendor, ushort Product, uint Location)[] devices)
+        {
+            var container = VelbebexIoC.Default;
+            container.Register<Velbebex.MVVM.DialogService.IDialogService>().Factory(type => dialogs);
+            if (!container.IsRegistered<IEventPublisher>())
+                container.Register<IEventPublisher>().Factory(type => new EventPublisher());
+            Velbebex.GarraRio.Bootstrap.CreateDeviceController();
+            Velbebex.ViewModels.Bootstrap.RegisterModelTypes();
+            var engine = container.Resolve<Velbebex.GarraRio.B>();
+            foreach (var device in devices)
+                engine.DeviceFound(device.Vendor, device.Product, device.Location);
+            return engine;
+        }
+
+        private List<DeviceItemView> ConnectDevice(Velbebex.ViewModels.MainWindow.MainWindowViewModel main, out NSWindow window)
+        {
+            main.ToolbarTray.Toolbars.OfType<Velbebex.ViewModels.MoreTools.Toolbar.MoreToolsToolbarViewModel>().Single().ShowPanel.Execute(null);
+            ((Velbebex.ViewModels.OptionsPanel.MoreToolsOptionsPanelViewModel)main.OptionsPanel.CurrentOption).Items.Single(i => i.Tool.Name == "ConnectDevice").PressButton.Execute(null);
+            window = Assert.IsType<DeviceSelectionWindow>(dialogs.Window);
+            return Tree(window.ContentView).OfType<DeviceItemView>().ToList();
+        }
+
+        private static string Description(DeviceItemView item) => string.Join(" ", Tree(item).OfType<NSTextField>().Select(f => f.StringValue));
     }
 }

@@ -39,8 +39,10 @@ namespace Velbebex.Tests
             using (var main = new MainWindowViewModel())
             using (Watch())
             {
-                var device = VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().Device;
-                device.ConnectionLost();
+                var engine = VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>();
+                engine.DeviceFound(0x1234, 1, 0x100);
+                var device = engine.Device;
+                engine.DeviceGone(0x100);
                 var window = new DeviceLostImpl(shown);
                 Assert.Equal(DeviceRecoveryStage.Searching, shown.RecoveryStage);
 
@@ -48,6 +50,8 @@ namespace Velbebex.Tests
 
                 Assert.False(device.IsRecovering);
                 Assert.Equal(1, closed);
+                Assert.Empty(engine.Devices);
+                Assert.False(new Velbebex.GarraRio.Dialogs.AboutBoxModel().Connected);
             }
         }
 

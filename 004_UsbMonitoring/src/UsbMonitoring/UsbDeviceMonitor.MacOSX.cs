@@ -196,6 +196,7 @@ namespace UsbMonitoring {
                     if (found) {
                         pLocationId = 0;
                         Marshal.GetDelegateForFunctionPointer<IoKitNative.GetLocationIdHandler>(deviceInterface.GetLocationID)(kIOUSBDeviceInterfaceInterface, ref pLocationId);
+                        pUsb.LocationId = pLocationId;
                     }
                 }
 

@@ -164,7 +164,7 @@ namespace Velbebex.ViewModels.MainWindow
                 PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, probes, OptionsPanel));
             SerialDecoders = new SerialDecodersViewModel(new SerialDecodingEngine(), PropertiesSheet.SerialDecoderList);
             if (VelbebexIoC.Default.IsRegistered<Velbebex.GarraRio.B>())
-                ShowDeviceLost(VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().Device);
+                ShowDeviceLost(VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>());
             // Each decoder added shows its table below the scopes; deleting the decoder closes it.
             var tableMembers = new Dictionary<SerialDecodingTableViewModel, SerialDecodingTableMemberHeaderViewModel>();
             SerialDecoders.Tables.CollectionChanged += (s, e) =>
@@ -296,19 +296,28 @@ namespace Velbebex.ViewModels.MainWindow
         }
 
         /// <summary>
-        /// The choice of a device to open among those found: no hardware is present, so the
-        /// engine's stand-in finds none.
+        /// The choice of a device to open among those the engine found, its own shown as open:
+        /// opening another makes it the engine's device and ends the choice.
         /// </summary>
         private static void ConnectDevice()
         {
-            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new DeviceSelectionViewModel(Enumerable.Empty<DeviceItemViewModel>()));
+            var engine = VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>();
+            DeviceSelectionViewModel selection = null;
+            selection = new DeviceSelectionViewModel(engine.Devices.Select(device => new DeviceItemViewModel(device.Model, device.Model, device.SerialNumber, string.Empty, false,
+                device == engine.Device ? VelbebexTechMacDriver.DeviceState.OPEN : VelbebexTechMacDriver.DeviceState.AVAILABLE, item =>
+                {
+                    engine.Open(device);
+                    selection.CloseCommand.Execute(null);
+                })).ToArray());
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(selection);
         }
 
         /// <summary>
         /// While the engine recovers its lost device, the device lost dialog shows over the main
-        /// window with the stage reached; cancelling it gives the recovery up and closes it.
+        /// window with the device and the stage reached; cancelling it gives the recovery up and
+        /// closes it.
         /// </summary>
-        private void ShowDeviceLost(Velbebex.GarraRio.StandInDevice device)
+        private void ShowDeviceLost(Velbebex.GarraRio.B engine)
         {
             DeviceLostViewModel dialog = null;
             Action<DeviceRecoveryStage> onStage = stage =>
@@ -318,7 +327,7 @@ namespace Velbebex.ViewModels.MainWindow
                     var details = new AboutBoxModel();
                     dialog = new DeviceLostViewModel(details.DeviceModel, details.SerialNumber, string.Empty, () =>
                     {
-                        device.CancelRecovery();
+                        engine.Device?.CancelRecovery();
                         dialog = null;
                         VelbebexIoC.Default.Resolve<IEventPublisher>().Publish(LightboxClosingEvent.CreateClosingEvent(Result.Cancel));
                     });
@@ -327,8 +336,8 @@ namespace Velbebex.ViewModels.MainWindow
                 if (dialog != null)
                     dialog.RecoveryStage = stage;
             };
-            device.RecoveryStageChanged += onStage;
-            ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => device.RecoveryStageChanged -= onStage));
+            engine.RecoveryStageChanged += onStage;
+            ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => engine.RecoveryStageChanged -= onStage));
         }
 
         private static void ShowAboutBox()

@@ -30,6 +30,11 @@ namespace Velbebex.Common.Dal.Connection
         public DeviceSeries Series { get; }
 
         /// <summary>
+        /// Where the device is plugged in, as IOKit numbers it; 0 until the monitor reads it.
+        /// </summary>
+        public uint LocationId { get; set; }
+
+        /// <summary>
         /// Nothing in the code sets it: no device is known to have failed.
         /// </summary>
         public bool IsVirginFailed { get; }

@@ -1,4 +1,5 @@
-// Stand-in for the acquisition engine's entry point: it holds one engine over a stand-in device.
+// Stand-in for the acquisition engine's entry point: it holds one engine over the stand-in devices
+// it finds.
 using System;
 
 namespace Velbebex.GarraRio
@@ -8,13 +9,17 @@ namespace Velbebex.GarraRio
         private static B engine;
 
         /// <summary>
-        /// Creates the engine and the controller of its stand-in device. A second call replaces
-        /// them.
+        /// Creates the engine, which has found no device yet. A second call replaces it.
         /// </summary>
         public static void CreateDeviceController()
         {
-            engine = new B(new StandInDevice());
+            engine = new B();
         }
+
+        /// <summary>
+        /// The engine once created, else null.
+        /// </summary>
+        internal static B Engine => engine;
 
         public static B b()
         {

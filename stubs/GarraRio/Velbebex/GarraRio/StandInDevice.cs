@@ -1,6 +1,6 @@
-// Stand-in for the scope device: no hardware is present, so it is the one device the engine has.
-// When the connection it is told of goes, the engine recovers it until the connection comes back
-// or the recovery is cancelled.
+// Stand-in for a scope device: no hardware is present, so it stands for a USB device found and
+// knows only its USB ids and location. When the connection it is told of goes, the engine recovers
+// it until the connection comes back or the recovery is cancelled.
 using System;
 using Velbebex.GarraRio.Reactive.Enums;
 
@@ -8,6 +8,24 @@ namespace Velbebex.GarraRio
 {
     public class StandInDevice
     {
+        public StandInDevice(ushort vendorId, ushort productId, uint location)
+        {
+            Model = $"{vendorId:x4}:{productId:x4}";
+            Location = location;
+        }
+
+        /// <summary>
+        /// The model: the USB vendor and product ids, in hex.
+        /// </summary>
+        public string Model { get; }
+
+        /// <summary>
+        /// Where the device is plugged in: it stands for the serial number the stand-in has not.
+        /// </summary>
+        public uint Location { get; }
+
+        public string SerialNumber => $"0x{Location:x}";
+
         /// <summary>
         /// Raised with each stage of a recovery, on the thread that told of the connection.
         /// </summary>

@@ -1,9 +1,19 @@
-// Stand-in for the engine's about-box model: the stand-in device has no hardware, so it reports
-// no device connected and no device details.
+// Stand-in for the engine's about-box model: it describes the engine's open device as the stand-in
+// knows it, by its USB ids and location; with no device open, none is connected.
 namespace Velbebex.GarraRio.Dialogs
 {
     public class AboutBoxModel
     {
+        public AboutBoxModel()
+        {
+            var device = Bootstrap.Engine?.Device;
+            if (device == null)
+                return;
+            Connected = !device.IsRecovering;
+            DeviceModel = device.Model;
+            SerialNumber = device.SerialNumber;
+        }
+
         public bool Connected { get; }
 
         public string DeviceModel { get; } = string.Empty;

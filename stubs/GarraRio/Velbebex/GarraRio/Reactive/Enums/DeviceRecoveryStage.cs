@@ -1,4 +1,4 @@
-// Stand-in for the engine's stages of recovering a lost device; the stand-in device is never lost.
+// Stand-in for the engine's stages of recovering a lost device.
 namespace Velbebex.GarraRio.Reactive.Enums
 {
     public enum DeviceRecoveryStage
