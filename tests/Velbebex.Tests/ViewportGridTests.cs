@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reactive.Concurrency;
 using AppKit;
 using SerialDecodingViews;
+using Velbebex.Common.Types.ConnectDetect;
 using Velbebex.Common.Types.Events;
 using Velbebex.Common.Types.Views;
 using Velbebex.MVVM.Base;
@@ -132,6 +133,53 @@ namespace Velbebex.Tests
             var view = new ConnectDetectView((Velbebex.ViewModels.ConnectDetect.ConnectDetectViewModel)body.MemberContent);
 
             Assert.Equal(new[] { "A", "B", "C", "D" }, Tree(view).OfType<ChannelIndicatorView>().Select(i => Tree(i).OfType<NSTextField>().Single().StringValue));
+        }
+
+        [Fact]
+        public void ConnectDetectFindsNothingBeforeACaptureThenTheChannelsWithASignalConnected()
+        {
+            using (var main = new MainWindowViewModel())
+            {
+                var detect = ConnectDetect(main);
+                Assert.All(detect.ChannelStatuses, c => Assert.Equal(ChannelConnectDetectStatus.Unknown, c.Status));
+
+                ToggleCapture(main);
+
+                Assert.Equal(new[] { ChannelConnectDetectStatus.Passed, ChannelConnectDetectStatus.Passed, ChannelConnectDetectStatus.Failed, ChannelConnectDetectStatus.Failed },
+                    detect.ChannelStatuses.Select(c => c.Status));
+            }
+        }
+
+        [Fact]
+        public void AChannelSwitchedOffIsUnknownAndStaysSoWhenSwitchedOnUntilCapturedAgain()
+        {
+            using (var main = new MainWindowViewModel())
+            {
+                var detect = ConnectDetect(main);
+                var channelB = main.PropertiesSheet.ChannelList[1].PanelViewModel.VerticalTabViewModel.EnabledViewModel;
+                ToggleCapture(main);
+                ToggleCapture(main);
+
+                channelB.SetOff.Execute(null);
+                Assert.Equal(ChannelConnectDetectStatus.Unknown, detect.ChannelStatuses[1].Status);
+                Assert.Equal(ChannelConnectDetectStatus.Passed, detect.ChannelStatuses[0].Status);
+
+                ToggleCapture(main);
+                ToggleCapture(main);
+                channelB.SetManual.Execute(null);
+                Assert.Equal(ChannelConnectDetectStatus.Unknown, detect.ChannelStatuses[1].Status);
+            }
+        }
+
+        private static Velbebex.ViewModels.ConnectDetect.ConnectDetectViewModel ConnectDetect(MainWindowViewModel main)
+        {
+            PressTool(main, "ConnectDetect");
+            return (Velbebex.ViewModels.ConnectDetect.ConnectDetectViewModel)main.UtilityViewportGridViewModel.ViewportGrid.Viewports[1].MemberHeaders.Single().Body.MemberContent;
+        }
+
+        private static void ToggleCapture(MainWindowViewModel main)
+        {
+            main.ToolbarTray.Toolbars.OfType<Velbebex.ViewModels.Toolbars.CapturePlaybackToolbarViewModel>().Single().Toggle.Execute(null);
         }
 
         [Fact]

@@ -97,7 +97,8 @@ namespace Velbebex.ViewModels.MainWindow
             var notes = new NotesMemberHeaderViewModel("Viewports.Notes", new NotesMemberBodyViewModel(new NotesViewModel()));
             var instruments = new InstrumentsOptionsPanelViewModel(new Velbebex.GarraRio.StandInInstruments());
             var waveformLibrary = new AuthenticationControlViewModel(new StandInWaveformLibrary());
-            var connectDetect = new ConnectDetectMemberHeaderViewModel("Viewports.ConnectDetect", new ConnectDetectMemberBodyViewModel(new ConnectDetectViewModel()));
+            // Connect detect, made when first shown, follows the capture and the channels' switches.
+            ConnectDetectMemberHeaderViewModel connectDetect = null;
 
             // A tool whose press action is null opens what a later part brings in.
             var tools = new[]
@@ -105,7 +106,8 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("About", ShowAboutBox, t => new AboutToolbarViewModel(t), t => new AboutToolViewModel(t), t => new AboutToolsPanelViewModel(t)),
                 Tool("AutoSetup", null, t => new AutoSetupToolbarViewModel(t), t => new AutoSetupToolViewModel(t), t => new AutoSetupToolsPanelViewModel(t)),
                 Tool("ChannelLabels", ShowChannelLabels, t => new ChannelLabelsToolbarViewModel(t), t => new ChannelLabelsToolViewModel(t), t => new ChannelLabelsToolsPanelViewModel(t)),
-                Tool("ConnectDetect", () => UtilityViewportGridViewModel.Show(connectDetect), t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
+                Tool("ConnectDetect", () => UtilityViewportGridViewModel.Show(connectDetect = connectDetect ?? new ConnectDetectMemberHeaderViewModel("Viewports.ConnectDetect",
+                    new ConnectDetectMemberBodyViewModel(new ConnectDetectViewModel(capture, PropertiesSheet.ChannelList.Select(c => c.ChannelGroupViewModel))))), t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
                 Tool("ConnectDevice", ConnectDevice, t => new ConnectDeviceToolbarViewModel(t), t => new ConnectDeviceToolViewModel(t), t => new ConnectDeviceToolsPanelViewModel(t)),
                 Tool("CopyAsImage", null, t => new CopyAsImageToolbarViewModel(t), t => new CopyAsImageToolViewModel(t), t => new CopyAsImageToolsPanelViewModel(t)),
                 Tool("CopyAsText", null, t => new CopyAsTextToolbarViewModel(t), t => new CopyAsTextToolViewModel(t), t => new CopyAsTextToolsPanelViewModel(t)),

@@ -188,6 +188,15 @@ namespace Velbebex.GarraRio.Capture
         public IReadOnlyDictionary<int, double[]> Waveforms { get; }
 
         /// <summary>
+        /// Connect detection on a channel's captured signal: one that varies is connected, a flat
+        /// one is not; null when the channel was not captured.
+        /// </summary>
+        public bool? IsConnected(int channel)
+        {
+            return Waveforms.TryGetValue(channel, out var samples) ? samples.Any(v => v != samples[0]) : (bool?)null;
+        }
+
+        /// <summary>
         /// The first captured channel's samples, scaled to between -1 and 1 for a thumbnail; none
         /// when no channel was captured.
         /// </summary>
