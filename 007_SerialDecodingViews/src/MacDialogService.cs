@@ -12,6 +12,7 @@ using Velbebex.ViewModels.Dialogs.Printing;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Concurrency;
 using Velbebex.Services.EventPublishers;
 
 namespace SerialDecodingViews
@@ -68,7 +69,8 @@ namespace SerialDecodingViews
 
         protected void OnLightboxOpening(LightboxOpeningEvent res)
         {
-            Synchronizer.InvokeOnMainThread(() =>
+            // Queued, so the main window hears of the opening before the print preview's modal loop starts.
+            Synchronizer.MainScheduler.Schedule(() =>
             {
                 var view = ViewLocator.CreateView(res.DialogViewModel.GetType(), res.DialogViewModel);
                 // Print-caller view models get an app-modal print preview; every other view model

@@ -124,28 +124,66 @@ namespace Velbebex.Tests
             Assert.Single(Descendants<SettingsToolbarView>(Descendants<FavouritesToolbarTrayView>(tray).Single()));
         }
 
+        private static readonly string[] MainWindowChildren = { "ToolbarTrayView", "PropertiesSheetView", "OptionsPanelView", "DockedPanelView", "UtilityViewportGridView" };
+
         [Fact]
         public void ProgramStartShowsTheMainWindowWithItsChildViewsAndMoreToolsListsTheTools()
         {
-            var start = new ProcessStartInfo("dotnet", "SerialDecodingViews.dll")
-            {
-                WorkingDirectory = AppContext.BaseDirectory,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            };
-            using (var program = Process.Start(start))
+            using (var program = Start())
             {
                 var shown = Show(program);
-                Assert.Equal(new[] { "ToolbarTrayView", "PropertiesSheetView", "OptionsPanelView", "DockedPanelView", "UtilityViewportGridView" },
-                    shown.Where(l => l.StartsWith("    ") && char.IsDigit(l[4])).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]));
+                Assert.Equal(MainWindowChildren, Children(shown));
 
-                var moreTools = shown.First(l => l.Contains("ThemedButton3 \"Toolbars.MoreTools.Label\""));
-                program.StandardInput.WriteLine("click " + moreTools.Trim().Split('.')[0]);
+                Click(program, shown, "Toolbars.MoreTools.Label");
                 Assert.Equal(27, Show(program).Count(l => l.EndsWith("ToolItem")));
 
                 program.StandardInput.WriteLine("quit");
                 Assert.True(program.WaitForExit(30000));
             }
+        }
+
+        [Fact]
+        public void AfterPrintingTheMainWindowIsClearOfItsLightbox()
+        {
+            using (var program = Start())
+            {
+                Click(program, Show(program), "Toolbars.MoreTools.Label");
+                Click(program, Show(program), "Toolbars.Print.Label");
+                while (!program.StandardOutput.ReadLine().StartsWith("NSPrintOperation"))
+                {
+                }
+                System.Threading.Thread.Sleep(1000);
+
+                Assert.Equal(MainWindowChildren, Children(Show(program)));
+                program.StandardInput.WriteLine("quit");
+                Assert.True(program.WaitForExit(30000));
+            }
+        }
+
+        private static Process Start()
+        {
+            return Process.Start(new ProcessStartInfo("dotnet", "SerialDecodingViews.dll")
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            });
+        }
+
+        /// <summary>
+        /// The class of each view the main window's content view lists.
+        /// </summary>
+        private static IEnumerable<string> Children(List<string> shown)
+        {
+            return shown.Where(l => l.StartsWith("    ") && char.IsDigit(l[4])).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]);
+        }
+
+        /// <summary>
+        /// Clicks the button the listing shows with the title given.
+        /// </summary>
+        private static void Click(Process program, List<string> shown, string title)
+        {
+            program.StandardInput.WriteLine("click " + shown.First(l => l.Contains("ThemedButton3 \"" + title + "\"")).Trim().Split('.')[0]);
         }
 
         /// <summary>
