@@ -87,7 +87,7 @@ namespace Velbebex.Tests
         public void OpenFileToolLoadsChosenFileAndNamesIt()
         {
             var path = Path.Combine(folder, "capture.data");
-            File.WriteAllText(path, "data");
+            Velbebex.GarraRio.Bootstrap.b().bt.jp.eo.Save(path, 1e-3, new Velbebex.GarraRio.Capture.StandInBuffer[0]);
             dialogs.Path = path;
 
             var main = PressTool("OpenFile");

@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reactive.Concurrency;
+using System.Threading;
 using System.Threading.Tasks;
 using AppKit;
 using SerialDecodingViews;
+using Velbebex.GarraRio.Capture;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.DialogService;
 using Velbebex.MVVM.Interfaces;
@@ -16,6 +18,7 @@ using Velbebex.ViewModels.Dialogs.File.RecentFiles;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.SaveFileProcess;
+using Velbebex.ViewModels.Toolbars;
 using Xunit;
 using static Velbebex.Tests.ViewTree;
 
@@ -23,7 +26,8 @@ namespace Velbebex.Tests
 {
     /// <summary>
     /// The Open and Save tools: the recent files with Browse to the open dialog, and the save
-    /// window with its folder dialog and test and measurement panel.
+    /// window with its folder dialog and test and measurement panel, saving the waveforms captured
+    /// that Open brings back.
     /// </summary>
     [Collection("Host")]
     public class FilesTests : IDisposable
@@ -97,11 +101,46 @@ namespace Velbebex.Tests
             ((MoreToolsOptionsPanelViewModel)main.OptionsPanel.CurrentOption).Items.Single(i => i.Tool.Name == tool).PressButton.Execute(null);
         }
 
+        /// <summary>
+        /// A file as the engine saves it, with no waveform.
+        /// </summary>
         private string Data(string name)
         {
             var path = Path.Combine(folder, name);
-            File.WriteAllText(path, "data");
+            Velbebex.GarraRio.Bootstrap.b().bt.jp.eo.Save(path, 1e-3, new StandInBuffer[0]);
             return path;
+        }
+
+        /// <summary>
+        /// Runs the capture from its toolbar until it holds the buffers asked for; the engine's
+        /// capture is returned.
+        /// </summary>
+        private static StandInCapture Capture(MainWindowViewModel main, int buffers)
+        {
+            var toggle = main.ToolbarTray.Toolbars.OfType<CapturePlaybackToolbarViewModel>().Single().Toggle;
+            toggle.Execute(null);
+            while (main.ThumbnailViewer.TotalBufferNumber < buffers)
+                Thread.Sleep(10);
+            toggle.Execute(null);
+            return Velbebex.GarraRio.Bootstrap.b().bt.jp.eo.Capture;
+        }
+
+        private void SaveAs(MainWindowViewModel main, string name, int rangeChoice)
+        {
+            Press(main, "SaveFile");
+            var window = dialogs.Windows.Last();
+            var choice = Tree(window.ContentView).OfType<SquaredOutlineCell>().ElementAt(rangeChoice);
+            choice.MouseDown(null);
+            choice.MouseUp(null);
+            Tree(window.ContentView).OfType<ThemedTextField2>().Where(f => f.Editable).ElementAt(1).HostType(name);
+            Button(window, "CommonTerms.Save").RaiseClicked();
+        }
+
+        private void Open(MainWindowViewModel main, string path)
+        {
+            dialogs.Path = path;
+            Press(main, "OpenFile");
+            Button(dialogs.Windows.Last(), "LoadAndSave.Browse").RaiseClicked();
         }
 
         [Fact]
@@ -142,6 +181,73 @@ namespace Velbebex.Tests
 
             Assert.Single(Directory.GetFiles(dialogs.Path, "capture.*"));
             Assert.False(window.IsVisible);
+        }
+
+        [Fact]
+        public void SaveToolWritesEachWaveformChosenToAFileOfItsOwn()
+        {
+            var main = new MainWindowViewModel();
+            var count = Capture(main, 2).Buffers.Count;
+            main.SetupDialogs(Data("opened.data"));
+
+            SaveAs(main, "capture", 1);
+
+            Assert.Equal(Enumerable.Range(1, count).Select(i => "capture_" + i + ".data").OrderBy(n => n),
+                Directory.GetFiles(folder, "capture*").Select(Path.GetFileName).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void OpenToolPutsTheWaveformsOfASavedFileIntoTheBuffers()
+        {
+            var saving = new MainWindowViewModel();
+            var saved = Capture(saving, 1).Buffers.Single();
+            saving.SetupDialogs(Data("opened.data"));
+            SaveAs(saving, "current", 0);
+            // Started again, with nothing captured; the file is opened twice.
+            var main = new MainWindowViewModel();
+
+            Open(main, Path.Combine(folder, "current.data"));
+            Open(main, Path.Combine(folder, "current.data"));
+
+            var loaded = Velbebex.GarraRio.Bootstrap.b().bt.jp.eo.Capture.Buffers.Single();
+            Assert.Equal((saved.Number, saved.Timestamp, saved.TimePerDivision), (loaded.Number, loaded.Timestamp, loaded.TimePerDivision));
+            Assert.Equal(saved.Waveforms, loaded.Waveforms);
+            var toolbar = main.ToolbarTray.Toolbars.OfType<WaveformBufferToolbarViewModel>().Single();
+            Assert.Equal((1, 1), (toolbar.CurrentIndex, toolbar.NumberElements));
+            Assert.Equal(saved.Number, main.ThumbnailViewer.Buffers.Single().BufferNumber);
+        }
+
+        [Fact]
+        public void SavingARangeWritesEachOfItsWaveformsAndARangeBeyondTheBuffersIsRefused()
+        {
+            var saved = new List<(string, int)>();
+            var save = new SaveFileProcessViewModel(folder, 4, 3, (path, index) => { saved.Add((Path.GetFileName(path), index)); return true; })
+            {
+                FileName = "w", SelectedRange = "Range", Range = "3-5"
+            };
+            var beyond = save.IsSaveEnabled;
+            save.Range = "2-3";
+            save.Save.Execute(null);
+
+            Assert.False(beyond);
+            Assert.Equal(new[] { ("w_2.data", 1), ("w_3.data", 2) }, saved);
+        }
+
+        [Fact]
+        public void OpeningAFileThatIsNotOneKeepsTheBuffersAndTheTitle()
+        {
+            var main = new MainWindowViewModel();
+            var held = Capture(main, 1).Buffers;
+            var other = Path.Combine(folder, "other.data");
+
+            foreach (var text in new[] { "notes", "GarraRio stand-in waveforms\nTimebase 0.001\nWaveform 1 yesterday 0.001" })
+            {
+                File.WriteAllText(other, text);
+                Open(main, other);
+            }
+
+            Assert.Equal(held, Velbebex.GarraRio.Bootstrap.b().bt.jp.eo.Capture.Buffers);
+            Assert.Equal(string.Empty, main.FileNameTitle);
         }
     }
 }

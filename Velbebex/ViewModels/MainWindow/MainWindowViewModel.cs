@@ -135,6 +135,9 @@ namespace Velbebex.ViewModels.MainWindow
             Action showMoreTools = () => OptionsPanel.Show(moreToolsOptionsPanel);
 
             capture = new StandInCapture(channels, timebase);
+            // The engine loads the files opened into the capture's buffers.
+            if (VelbebexIoC.Default.IsRegistered<Velbebex.GarraRio.B>())
+                VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Capture = capture;
             waveformBuffers = new WaveformBufferModel(capture);
             var timebaseModel = new TimebaseModel(timebase);
             ShouldDispose(mainViewportGrid.AttachMethodUp(() => mainViewportGrid.ScopeIsSelected, scope => timebaseModel.ScopeIsSelected = scope));
@@ -240,7 +243,8 @@ namespace Velbebex.ViewModels.MainWindow
         }
 
         /// <summary>
-        /// The engine loads the file; once loaded, it is named in the title.
+        /// The engine loads the file, its waveforms into the capture's buffers; once loaded, it is
+        /// named in the title.
         /// </summary>
         private bool LoadFile(string path)
         {
@@ -252,13 +256,15 @@ namespace Velbebex.ViewModels.MainWindow
 
         /// <summary>
         /// The save window, in the folder of the file last opened (else the home folder), over
-        /// the capture's waveforms: the engine saves to the path chosen.
+        /// the capture's waveforms, the one shown being the current one: the engine saves each
+        /// waveform chosen, with the timebase, to its path.
         /// </summary>
         private void SaveFile()
         {
             var folder = recentFiles.Count > 0 ? Path.GetDirectoryName(recentFiles[0]) : Environment.GetEnvironmentVariable("HOME");
-            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveFileProcessViewModel(folder, waveformBuffers.Count, path =>
-                VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Save(path)));
+            var buffers = waveformBuffers.Buffers;
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveFileProcessViewModel(folder, buffers.Count, waveformBuffers.SelectedIndex, (path, index) =>
+                VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Save(path, capture.Timebase.TimePerDivision, buffers.Where((b, i) => i == index))));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -15,27 +16,32 @@ namespace Velbebex.ViewModels.SaveFileProcess
     /// <summary>
     /// The save window: the folder (chosen by typing or with the folder dialog), the file name,
     /// the file type and which waveforms to save. Save is enabled when the folder exists, the
-    /// name is a valid file name and the range is valid; it saves through the given action to
-    /// the folder, name and type's extension, then closes (IsClosed), as Cancel does. There is no
-    /// upload here, nor vehicle details.
+    /// name is a valid file name and the range is valid; it saves each waveform chosen through the
+    /// given action, one file each, to the folder, name and type's extension, then closes
+    /// (IsClosed), as Cancel does. There is no upload here, nor vehicle details.
     /// </summary>
     public class SaveFileProcessViewModel : ViewModelBase
     {
-        private readonly Func<string, bool> save;
+        private readonly int currentBuffer;
         private string folderName;
         private string fileName = string.Empty;
         private string selectedRange = SavePreference.Current.ToString();
         private string range = string.Empty;
         private bool isClosed;
 
-        public SaveFileProcessViewModel(string folderName, int bufferCount, Func<string, bool> save)
+        /// <summary>
+        /// The save window over bufferCount waveforms, of which currentBuffer (from 0) is shown;
+        /// save writes the waveform of the index given (from 0) to the path given.
+        /// </summary>
+        public SaveFileProcessViewModel(string folderName, int bufferCount, int currentBuffer, Func<string, int, bool> save)
         {
-            this.save = save;
+            this.currentBuffer = currentBuffer;
             this.folderName = folderName ?? string.Empty;
             BufferCount = bufferCount;
             Save = new ActionCommand(() =>
             {
-                if (save(FilePath))
+                // More than one waveform: each file's name ends with its waveform's number, counted from 1.
+                if (Chosen().All(i => save(IsManyFiles ? PathOf(fileName.Trim() + "_" + (i + 1)) : FilePath, i)))
                     IsClosed = true;
             }, () => IsSaveEnabled);
             Cancel = new ActionCommand(() => IsClosed = true);
@@ -103,16 +109,7 @@ namespace Velbebex.ViewModels.SaveFileProcess
         /// <summary>
         /// How many waveforms the choice saves; more than one is saved one file each.
         /// </summary>
-        public int FileCount
-        {
-            get
-            {
-                if (selectedRange == SavePreference.All.ToString())
-                    return BufferCount;
-                var bounds = IsBufferRangeInputEnabled ? ParseRange(range) : null;
-                return bounds == null ? 1 : bounds.Value.Last - bounds.Value.First + 1;
-            }
-        }
+        public int FileCount => Chosen().Count();
 
         public bool IsManyFiles => FileCount > 1;
 
@@ -126,7 +123,7 @@ namespace Velbebex.ViewModels.SaveFileProcess
 
         public ViewModelBase AutoControlVm => null;
 
-        public string FilePath => Path.Combine(folderName, fileName.Trim() + "." + FileTypeVm.SelectedItem?.Name.ToLowerInvariant());
+        public string FilePath => PathOf(fileName.Trim());
 
         public bool IsClosed
         {
@@ -141,6 +138,20 @@ namespace Velbebex.ViewModels.SaveFileProcess
         public ICommand FolderFinder { get; }
 
         public ICommand SaveAndUpload { get; }
+
+        private string PathOf(string name) => Path.Combine(folderName, name + "." + FileTypeVm.SelectedItem?.Name.ToLowerInvariant());
+
+        /// <summary>
+        /// The indexes (from 0) of the waveforms the choice saves: the current one, all, or those
+        /// of the range typed.
+        /// </summary>
+        private IEnumerable<int> Chosen()
+        {
+            if (selectedRange == SavePreference.All.ToString())
+                return Enumerable.Range(0, BufferCount);
+            var bounds = IsBufferRangeInputEnabled ? ParseRange(range) : null;
+            return bounds == null ? new[] { currentBuffer } : Enumerable.Range(bounds.Value.First - 1, bounds.Value.Last - bounds.Value.First + 1);
+        }
 
         private (int First, int Last)? ParseRange(string text)
         {

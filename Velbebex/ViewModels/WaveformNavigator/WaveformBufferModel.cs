@@ -47,7 +47,7 @@ namespace Velbebex.ViewModels.WaveformNavigator
 
         private void OnCaptureChanged()
         {
-            selectedIndex = Capture.IsRunning || selectedIndex >= Count ? Count - 1 : selectedIndex;
+            selectedIndex = Capture.IsRunning || selectedIndex >= Count || selectedIndex < 0 ? Count - 1 : selectedIndex;
             Changed?.Invoke();
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for the engine's capture: while running it takes a waveform of each enabled channel
 // from the stand-in device, at the timebase in force, at a steady pace into a circular set of
-// buffers, which stay for playback once stopped.
+// buffers, which stay for playback once stopped; a file loaded puts its own in their place.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,6 +107,21 @@ namespace Velbebex.GarraRio.Capture
             IsRunning = false;
             timer?.Dispose();
             timer = null;
+            Raise();
+        }
+
+        /// <summary>
+        /// Stops capturing and holds the buffers given, those of a file loaded, in place of the
+        /// buffers held.
+        /// </summary>
+        public void Load(IEnumerable<StandInBuffer> loaded)
+        {
+            Stop();
+            lock (gate)
+            {
+                buffers.Clear();
+                buffers.AddRange(loaded);
+            }
             Raise();
         }
 
