@@ -399,6 +399,20 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void ZoomingInTurnsTheUndoButtonsOnAndUndoingTurnsThemOff()
+        {
+            var zoom = new MainWindowViewModel().Graph.ZoomOverviewViewModel;
+            var undo = Descendants<ThemedButton3>(new ZoomOverviewView(zoom)).Where(b => b.Caption == "IconsImages.Zoom_Undo_alpha_104x64").ToArray();
+
+            Assert.Equal(2, undo.Count(b => !b.Enabled));
+            zoom.ZoomInX.Execute(null);
+            Assert.Equal(2, undo.Count(b => b.Enabled));
+            Press(undo[0]);
+            Assert.Equal(1, zoom.ZoomX.Value);
+            Assert.Equal(2, undo.Count(b => !b.Enabled));
+        }
+
+        [Fact]
         public void MarqueeDragZoomsOnTheSpanAndPointerPressShowsTime()
         {
             var graph = new MainWindowViewModel().Graph;

@@ -46,6 +46,7 @@ namespace Velbebex.ViewModels.Graph
                 if (dragStart.HasValue && (dragStart.Value.X.Value != zoomX.Value || dragStart.Value.Y.Value != zoomY.Value))
                     undo.Push(dragStart.Value);
                 dragStart = null;
+                ((ActionCommand)UndoZoom).RaiseCanExecuteChanged();
             });
             ZoomMarquee = new ActionCommand(() => IsZoomMarquee = true);
             Pointer = new ActionCommand(() => IsZoomMarquee = false);
@@ -169,6 +170,7 @@ namespace Velbebex.ViewModels.Graph
         {
             SetProperty(ref zoomX, x, nameof(ZoomX));
             SetProperty(ref zoomY, y, nameof(ZoomY));
+            ((ActionCommand)UndoZoom).RaiseCanExecuteChanged();
         }
 
         private void OnMouse(MouseInput input)
