@@ -19,7 +19,7 @@ namespace SerialDecodingViews
         private readonly MeasurementMainGridViewModel measurementMainGridViewModel;
         private readonly CompositeDisposable compositeDisposable;
         private IViewLocator locator;
-        private ISynchronizer synchronizer;
+        private ISynchronizer synchronizer = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<ISynchronizer>();
         private int _width;
         private bool _isCollapsed;
         private bool _isExpanded;

@@ -14,6 +14,7 @@ using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Mouse;
 using Velbebex.Helpers.Extensions.Engineering;
+using Velbebex.Measurements.Helpers;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.DockedPanel;
 using Velbebex.ViewModels.Graph;
@@ -60,6 +61,8 @@ namespace Velbebex.Tests
             locator.Register<FrequencyRulerMeasurementViewModel, FrequencyRulerView>();
             locator.Register<ZoomOverviewViewModel, ZoomOverviewView>();
             locator.Register<MeasurementEditSettingsViewModel, MeasurementEditSettingsView>();
+            locator.Register<MeasurementMainGridViewModel, MeasurementMainGridView>();
+            locator.Register<MeasurementLozengeViewModel, MeasurementLozengeView>();
         }
 
         [Fact]
@@ -272,6 +275,21 @@ namespace Velbebex.Tests
             Assert.Equal("Summary", grid.CurrentLozengeStyle);
             grid.CurrentLozengeStyle = "Basic";
             Assert.False(grid.ResetStatisticsButtonRequired);
+        }
+
+        [Fact]
+        public void EachLozengeStyleCellOfTheDockedPanelStylesTheLozenges()
+        {
+            var main = new MainWindowViewModel();
+            OpenTool<MeasurementsOptionsPanelViewModel>(main, "Measurements").BasicMeasurements.Single(m => m.Kind == MeasurementKind.Frequency).AddMeasurementCommand.Execute(null);
+            var view = new MeasurementDockedPanelView((MeasurementDockedPanelViewModel)main.DockedPanelViewModel.CurrentOption);
+            var cells = Descendants<CollectionGridView<MeasurementMainGridViewModel>>(view).Single().Subviews.OfType<ThemedButton2>().ToArray();
+
+            foreach (var index in new[] { 2, 1, 0 })
+            {
+                Press(cells[index]);
+                Assert.Equal((ValueLozengeStyle)index, AddedMeasurement(main).LozengeStyle);
+            }
         }
 
         [Fact]
