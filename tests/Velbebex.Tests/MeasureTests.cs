@@ -13,6 +13,8 @@ using Velbebex.ViewModels.Spectrum.Options;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Mouse;
+using Velbebex.GarraRio.Capture;
+using Velbebex.GarraRio.Channels;
 using Velbebex.Helpers.Extensions.Engineering;
 using Velbebex.Measurements.Helpers;
 using Velbebex.MVVM.Base;
@@ -133,6 +135,93 @@ namespace Velbebex.Tests
             var view = new MeasurementLozengeView(lozenge);
 
             Assert.Contains(Descendants<ThemedTextField3>(view), f => f.StringValue == lozenge.Value);
+        }
+
+        [Fact]
+        public void MeasurementsShowTheirValuesOnEachCaptureAtTheTimebaseInForceWithTheirStatistics()
+        {
+            var main = new MainWindowViewModel();
+            var panel = OpenTool<MeasurementsOptionsPanelViewModel>(main, "Measurements");
+            panel.ChannelChoices[1].Select.Execute(null);
+            panel.BasicMeasurements.Single(m => m.Kind == MeasurementKind.Frequency).AddMeasurementCommand.Execute(null);
+            panel.ChannelChoices[0].Select.Execute(null);
+            panel.SpectrumMeasurements.Single(m => m.Kind == MeasurementKind.TotalHarmonicDistortion).AddMeasurementCommand.Execute(null);
+            var grid = ((MeasurementDockedPanelViewModel)main.DockedPanelViewModel.CurrentOption).MeasurementMainGridViewModel;
+            var frequency = grid.Measurements[0];
+            var capture = main.ToolbarTray.Toolbars.OfType<CapturePlaybackToolbarViewModel>().Single().Toggle;
+            var timebase = main.ToolbarTray.Toolbars.OfType<TimebaseToolbarViewModel>().Single();
+
+            capture.Execute(null);
+            capture.Execute(null);
+            Assert.Equal(("200", "0.00"), (frequency.Value, grid.Measurements[1].Value));
+            timebase.Next.Execute(null);
+            timebase.Next.Execute(null);
+            capture.Execute(null);
+            capture.Execute(null);
+
+            Assert.Equal("40.0", frequency.Value);
+            Assert.Equal(("40.0", "200", 2), (frequency.MinimumValue, frequency.MaximumValue, frequency.CountValue));
+        }
+
+        private static StandInBuffer Capture(System.Func<int, double> sample) =>
+            new StandInBuffer(1, System.DateTime.Now, 1e-3, new Dictionary<int, double[]> { [0] = Enumerable.Range(0, StandInBuffer.Length).Select(sample).ToArray() });
+
+        private static MeasurementLozengeViewModel Measured(MeasurementKind kind, params StandInBuffer[] captures)
+        {
+            var channels = StandInChannels.Create();
+            var lozenge = new MeasurementLozengeViewModel(kind, MeasurementDefinitions.CreateEditSettings(kind, channels, channels[0]), new MeasurementMainGridViewModel());
+            foreach (var capture in captures)
+                lozenge.Measure(capture);
+            return lozenge;
+        }
+
+        [Fact]
+        public void TimeMeasurementsOfAPulseTrainComeFromItsEdgesAndLevels()
+        {
+            // 2 V pulses every 64 samples of 39.0625 µs, each ramping over 4 samples and crossing
+            // 1 V 16 samples apart.
+            var pulses = Capture(i => i % 64 < 4 ? i % 64 * 0.5 : i % 64 < 16 ? 2 : i % 64 < 20 ? 2 - (i % 64 - 16) * 0.5 : 0);
+            var kinds = new[] { MeasurementKind.Frequency, MeasurementKind.Period, MeasurementKind.PeakToPeak, MeasurementKind.DutyCycle, MeasurementKind.HighPulseWidth, MeasurementKind.RiseTime, MeasurementKind.FallTime };
+
+            Assert.Equal(new[] { "400", "2.50 ms", "2.00 V", "25.0", "625 µs", "125 µs", "125 µs" }, kinds.Select(k => Measured(k, pulses).Value));
+        }
+
+        [Fact]
+        public void SpectrumMeasurementsOfASineWithASecondHarmonicComeFromItsSpectrum()
+        {
+            // 1 V peak at 400 Hz over the 10 ms, with a tenth of it at 800 Hz.
+            var sine = Capture(i => System.Math.Sin(8 * System.Math.PI * i / 256) + 0.1 * System.Math.Sin(16 * System.Math.PI * i / 256));
+            var kinds = new[] { MeasurementKind.FrequencyAtPeak, MeasurementKind.TotalHarmonicDistortion, MeasurementKind.TotalPower };
+
+            Assert.Equal(new[] { "400", "10.0", "505 m" }, kinds.Select(k => Measured(k, sine).Value));
+        }
+
+        [Fact]
+        public void AMeasurementTheSamplesCannotGiveHasNoValueAndAddsNothingToTheStatistics()
+        {
+            var flat = Capture(i => 0);
+            var sine = Capture(i => System.Math.Sin(8 * System.Math.PI * i / 256));
+
+            var frequency = Measured(MeasurementKind.Frequency, sine, flat);
+            Assert.Equal(("", 1, "400"), (frequency.Value, frequency.CountValue, frequency.AverageValue));
+            Assert.Equal("", Measured(MeasurementKind.FrequencyAtPeak, flat).Value);
+            // A pure sine has neither noise nor a second tone.
+            Assert.Equal("", Measured(MeasurementKind.SignalToNoiseRatio, sine).Value);
+            Assert.Equal("", Measured(MeasurementKind.IntermodulationDistortion, sine).Value);
+            Assert.Equal("0.00 V", Measured(MeasurementKind.PeakToPeak, flat).Value);
+        }
+
+        [Fact]
+        public void StatisticsRunOverTheCapturesSinceTheLastReset()
+        {
+            var peakToPeak = Measured(MeasurementKind.PeakToPeak, Capture(i => i % 2), Capture(i => 2 * (i % 2)), Capture(i => 3 * (i % 2)));
+            Assert.Equal(("3.00 V", "1.00 V", "3.00 V", "2.00 V", "816 mV", 3),
+                (peakToPeak.Value, peakToPeak.MinimumValue, peakToPeak.MaximumValue, peakToPeak.AverageValue, peakToPeak.StandardDeviationValue, peakToPeak.CountValue));
+
+            peakToPeak.ResetStatistics();
+            Assert.Equal(("", 0), (peakToPeak.MinimumValue, peakToPeak.CountValue));
+            peakToPeak.Measure(Capture(i => 4 * (i % 2)));
+            Assert.Equal(("4.00 V", "4.00 V", "0.00 V", 1), (peakToPeak.MinimumValue, peakToPeak.AverageValue, peakToPeak.StandardDeviationValue, peakToPeak.CountValue));
         }
 
         [Fact]

@@ -136,6 +136,8 @@ namespace Velbebex.ViewModels.MainWindow
 
             capture = new StandInCapture(channels, timebase);
             waveformBuffers = new WaveformBufferModel(capture);
+            // The measurements are taken on each new capture.
+            capture.Changed += () => measurementGrid.Measure(capture.Buffers.LastOrDefault());
             var timebaseModel = new TimebaseModel(timebase);
             ShouldDispose(mainViewportGrid.AttachMethodUp(() => mainViewportGrid.ScopeIsSelected, scope => timebaseModel.ScopeIsSelected = scope));
             var thumbnailSize = new ThumbnailSizeViewModel();

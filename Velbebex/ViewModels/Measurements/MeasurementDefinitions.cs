@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Velbebex.Common.Types.Engineering;
 using Velbebex.GarraRio.Channels;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings;
@@ -22,6 +23,19 @@ namespace Velbebex.ViewModels.Measurements
             if (kind <= MeasurementKind.LowPulseWidth)
                 return MeasurementCategory.TimeMeasurements;
             return MeasurementCategory.SpectrumMeasurements;
+        }
+
+        /// <summary>
+        /// The unit a measurement's values are written in: volts for the amplitudes, seconds for
+        /// the times; frequencies, duty cycles, power and distortion are plain numbers.
+        /// </summary>
+        public static EngineeringUnit UnitOf(MeasurementKind kind)
+        {
+            if (kind == MeasurementKind.Period || (CategoryOf(kind) == MeasurementCategory.TimeMeasurements && kind != MeasurementKind.DutyCycle))
+                return EngineeringUnit.Seconds;
+            if ((kind >= MeasurementKind.PeakToPeak && kind <= MeasurementKind.TrueRms) || kind == MeasurementKind.AmplitudeAtPeak)
+                return EngineeringUnit.Volts;
+            return EngineeringUnit.Empty;
         }
 
         public static MeasurementEditViewModelBase CreateEditSettings(MeasurementKind kind, IReadOnlyList<StandInChannel> channels, StandInChannel channel)

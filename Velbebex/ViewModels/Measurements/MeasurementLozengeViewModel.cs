@@ -2,6 +2,10 @@ using System;
 using System.Reactive.Linq;
 using System.Windows.Input;
 using Velbebex.Common.Types.Drawing;
+using Velbebex.Common.Types.Engineering;
+using Velbebex.GarraRio.Capture;
+using Velbebex.GarraRio.Measurements;
+using Velbebex.Helpers.Extensions.Engineering;
 using Velbebex.Measurements.Helpers;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings;
@@ -10,12 +14,14 @@ namespace Velbebex.ViewModels.Measurements
 {
     /// <summary>
     /// One measurement in the grid: its name, its channel (and the rulers' view while the rulers
-    /// bound it) in the channel's colour, its value and statistics, and its settings. The values
-    /// stay empty until a capture gives the measurement something to measure.
+    /// bound it) in the channel's colour, its value on each capture and the statistics of the
+    /// values since the last reset, and its settings. The values stay empty until a capture gives
+    /// the measurement something to measure.
     /// </summary>
     public class MeasurementLozengeViewModel : ViewModelBase
     {
         private readonly IDisposable subscription;
+        private readonly StandInMeasurementStatistics statistics = new StandInMeasurementStatistics();
         private ValueLozengeStyle lozengeStyle;
         private string value = string.Empty;
         private string minimumValue = string.Empty;
@@ -103,10 +109,38 @@ namespace Velbebex.ViewModels.Measurements
         }
 
         /// <summary>
+        /// Takes the measurement on the capture of its channel, as the engine works it out with
+        /// the measurement's settings, and adds the value to the statistics. With the channel not
+        /// captured, or a value the samples can't give, it has no value.
+        /// </summary>
+        public void Measure(StandInBuffer buffer)
+        {
+            var edges = EditSettingsViewModel as MeasurementEditSettingsViewModel;
+            var spectrum = EditSettingsViewModel as SpectrumMeasurementEditViewModel;
+            var measured = buffer.Waveforms.TryGetValue(EditSettingsViewModel.Channel.Index, out var samples)
+                ? StandInMeasurements.Measure(Kind.ToString(), samples, buffer.SampleInterval, (edges?.HysteresisPercent.Value ?? 0) / 100,
+                    edges?.IsThresholdTen == false ? 0.2 : 0.1, (int)(spectrum?.PeakSpanVm.PeakSpan.Value ?? 0))
+                : null;
+            Value = Format(measured);
+            if (measured == null)
+                return;
+            statistics.Add(measured.Value);
+            MinimumValue = Format(statistics.Minimum);
+            MaximumValue = Format(statistics.Maximum);
+            AverageValue = Format(statistics.Average);
+            StandardDeviationValue = Format(statistics.StandardDeviation);
+            CountValue = statistics.Count;
+        }
+
+        private string Format(double? value) =>
+            value == null ? string.Empty : new EngineeringNumber(value.Value, MeasurementDefinitions.UnitOf(Kind)).ToResourceString();
+
+        /// <summary>
         /// Forgets the statistics gathered so far.
         /// </summary>
         public void ResetStatistics()
         {
+            statistics.Reset();
             MinimumValue = string.Empty;
             MaximumValue = string.Empty;
             AverageValue = string.Empty;

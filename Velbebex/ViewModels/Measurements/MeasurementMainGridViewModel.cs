@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Velbebex.GarraRio.Capture;
 using Velbebex.Measurements.Helpers;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.Spectrum.Options;
@@ -16,6 +17,7 @@ namespace Velbebex.ViewModels.Measurements
     {
         private ValueLozengeStyle lozengeStyle = ValueLozengeStyle.Minimum;
         private double sizeRatio;
+        private StandInBuffer measured;
 
         public MeasurementMainGridViewModel()
         {
@@ -75,6 +77,21 @@ namespace Velbebex.ViewModels.Measurements
         {
             measurement.LozengeStyle = lozengeStyle;
             Measurements.Add(measurement);
+            if (measured != null)
+                measurement.Measure(measured);
+        }
+
+        /// <summary>
+        /// Takes each measurement on a capture not measured before; one added later is taken on
+        /// the last capture measured.
+        /// </summary>
+        public void Measure(StandInBuffer buffer)
+        {
+            if (buffer == null || buffer == measured)
+                return;
+            measured = buffer;
+            foreach (var measurement in Measurements)
+                measurement.Measure(buffer);
         }
 
         public void Remove(MeasurementLozengeViewModel measurement)
