@@ -141,6 +141,8 @@ namespace Velbebex.ViewModels.MainWindow
             if (VelbebexIoC.Default.IsRegistered<Velbebex.GarraRio.B>())
                 VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Capture = capture;
             waveformBuffers = new WaveformBufferModel(capture);
+            // The measurements are taken on each new capture.
+            capture.Changed += () => measurementGrid.Measure(capture.Buffers.LastOrDefault());
             var timebaseModel = new TimebaseModel(timebase);
             ShouldDispose(mainViewportGrid.AttachMethodUp(() => mainViewportGrid.ScopeIsSelected, scope => timebaseModel.ScopeIsSelected = scope));
             var thumbnailSize = new ThumbnailSizeViewModel();
