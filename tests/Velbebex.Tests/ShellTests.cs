@@ -208,16 +208,17 @@ namespace Velbebex.Tests
             Assert.Single(Descendants<SettingsToolbarView>(Descendants<FavouritesToolbarTrayView>(tray).Single()));
         }
 
+        private static readonly string[] MainWindowChildren = { "ToolbarTrayView", "PropertiesSheetView", "OptionsPanelView", "DockedPanelView", "UtilityViewportGridView" };
+
         [Fact]
         public void ProgramStartShowsTheMainWindowWithItsChildViewsAndMoreToolsListsTheTools()
         {
-            using (var program = StartProgram())
+            using (var program = Start())
             {
                 var shown = Show(program);
-                Assert.Equal(new[] { "ToolbarTrayView", "PropertiesSheetView", "OptionsPanelView", "DockedPanelView", "UtilityViewportGridView" },
-                    shown.Where(l => l.StartsWith("    ") && char.IsDigit(l[4])).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]));
+                Assert.Equal(MainWindowChildren, Children(shown));
 
-                Click(program, "ThemedButton3 \"Toolbars.MoreTools.Label\"");
+                Click(program, shown, "Toolbars.MoreTools.Label");
                 Assert.Equal(27, Show(program).Count(l => l.EndsWith("ToolItem")));
 
                 program.StandardInput.WriteLine("quit");
@@ -226,12 +227,30 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void AfterPrintingTheMainWindowIsClearOfItsLightbox()
+        {
+            using (var program = Start())
+            {
+                Click(program, Show(program), "Toolbars.MoreTools.Label");
+                Click(program, Show(program), "Toolbars.Print.Label");
+                while (!program.StandardOutput.ReadLine().StartsWith("NSPrintOperation"))
+                {
+                }
+                System.Threading.Thread.Sleep(1000);
+
+                Assert.Equal(MainWindowChildren, Children(Show(program)));
+                program.StandardInput.WriteLine("quit");
+                Assert.True(program.WaitForExit(30000));
+            }
+        }
+
+        [Fact]
         public void CopyAsImageToolPutsTheGraphOnThePasteboardAtItsSize()
         {
-            using (var program = StartProgram())
+            using (var program = Start())
             {
-                Click(program, "\"Toolbars.MoreTools.Label\"");
-                Click(program, "\"Toolbars.CopyAsImage.Label\"");
+                Click(program, Show(program), "Toolbars.MoreTools.Label");
+                Click(program, Show(program), "Toolbars.CopyAsImage.Label");
                 program.StandardInput.WriteLine("paste");
                 program.StandardInput.WriteLine("quit");
 
@@ -241,7 +260,7 @@ namespace Velbebex.Tests
             }
         }
 
-        private static Process StartProgram()
+        private static Process Start()
         {
             return Process.Start(new ProcessStartInfo("dotnet", "SerialDecodingViews.dll")
             {
@@ -252,11 +271,19 @@ namespace Velbebex.Tests
         }
 
         /// <summary>
-        /// Clicks the first view the text host lists with the text.
+        /// The class of each view the main window's content view lists.
         /// </summary>
-        private static void Click(Process program, string text)
+        private static IEnumerable<string> Children(List<string> shown)
         {
-            program.StandardInput.WriteLine("click " + Show(program).First(l => l.Contains(text)).Trim().Split('.')[0]);
+            return shown.Where(l => l.StartsWith("    ") && char.IsDigit(l[4])).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]);
+        }
+
+        /// <summary>
+        /// Clicks the button the listing shows with the title given.
+        /// </summary>
+        private static void Click(Process program, List<string> shown, string title)
+        {
+            program.StandardInput.WriteLine("click " + shown.First(l => l.Contains("ThemedButton3 \"" + title + "\"")).Trim().Split('.')[0]);
         }
 
         /// <summary>

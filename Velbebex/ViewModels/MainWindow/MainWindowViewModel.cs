@@ -100,7 +100,8 @@ namespace Velbebex.ViewModels.MainWindow
             var notes = new NotesMemberHeaderViewModel("Viewports.Notes", new NotesMemberBodyViewModel(new NotesViewModel()));
             var instruments = new InstrumentsOptionsPanelViewModel(new Velbebex.GarraRio.StandInInstruments());
             var waveformLibrary = new AuthenticationControlViewModel(new StandInWaveformLibrary());
-            var connectDetect = new ConnectDetectMemberHeaderViewModel("Viewports.ConnectDetect", new ConnectDetectMemberBodyViewModel(new ConnectDetectViewModel()));
+            // Connect detect, made when first shown, follows the capture and the channels' switches.
+            ConnectDetectMemberHeaderViewModel connectDetect = null;
 
             var trigger = new TriggerModel(new StandInTrigger());
             // A tool whose press action is null opens what a later part brings in.
@@ -109,7 +110,8 @@ namespace Velbebex.ViewModels.MainWindow
                 Tool("About", ShowAboutBox, t => new AboutToolbarViewModel(t), t => new AboutToolViewModel(t), t => new AboutToolsPanelViewModel(t)),
                 Tool("AutoSetup", () => AutoSetup(trigger), t => new AutoSetupToolbarViewModel(t), t => new AutoSetupToolViewModel(t), t => new AutoSetupToolsPanelViewModel(t)),
                 Tool("ChannelLabels", ShowChannelLabels, t => new ChannelLabelsToolbarViewModel(t), t => new ChannelLabelsToolViewModel(t), t => new ChannelLabelsToolsPanelViewModel(t)),
-                Tool("ConnectDetect", () => UtilityViewportGridViewModel.Show(connectDetect), t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
+                Tool("ConnectDetect", () => UtilityViewportGridViewModel.Show(connectDetect = connectDetect ?? new ConnectDetectMemberHeaderViewModel("Viewports.ConnectDetect",
+                    new ConnectDetectMemberBodyViewModel(new ConnectDetectViewModel(capture, PropertiesSheet.ChannelList.Select(c => c.ChannelGroupViewModel))))), t => new ConnectDetectToolbarViewModel(t), t => new ConnectDetectToolViewModel(t), t => new ConnectDetectToolsPanelViewModel(t)),
                 Tool("ConnectDevice", ConnectDevice, t => new ConnectDeviceToolbarViewModel(t), t => new ConnectDeviceToolViewModel(t), t => new ConnectDeviceToolsPanelViewModel(t)),
                 Tool("CopyAsImage", () => VelbebexIoC.Default.Resolve<IClipboardService>().CopyGraphImage(), t => new CopyAsImageToolbarViewModel(t), t => new CopyAsImageToolViewModel(t), t => new CopyAsImageToolsPanelViewModel(t)),
                 Tool("CopyAsText", CopyAsText, t => new CopyAsTextToolbarViewModel(t), t => new CopyAsTextToolViewModel(t), t => new CopyAsTextToolsPanelViewModel(t)),
@@ -139,7 +141,12 @@ namespace Velbebex.ViewModels.MainWindow
             Action showMoreTools = () => OptionsPanel.Show(moreToolsOptionsPanel);
 
             capture = new StandInCapture(channels, timebase);
+            // The engine loads the files opened into the capture's buffers.
+            if (VelbebexIoC.Default.IsRegistered<Velbebex.GarraRio.B>())
+                VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Capture = capture;
             waveformBuffers = new WaveformBufferModel(capture);
+            // The measurements are taken on each new capture.
+            capture.Changed += () => measurementGrid.Measure(capture.Buffers.LastOrDefault());
             var timebaseModel = new TimebaseModel(timebase);
             ShouldDispose(mainViewportGrid.AttachMethodUp(() => mainViewportGrid.ScopeIsSelected, scope => timebaseModel.ScopeIsSelected = scope));
             var thumbnailSize = new ThumbnailSizeViewModel();
@@ -168,7 +175,7 @@ namespace Velbebex.ViewModels.MainWindow
                 PropertiesSheet.ChannelList.Add(new ChannelOptionsViewModel(channel, probes, OptionsPanel));
             SerialDecoders = new SerialDecodersViewModel(new SerialDecodingEngine(), PropertiesSheet.SerialDecoderList);
             if (VelbebexIoC.Default.IsRegistered<Velbebex.GarraRio.B>())
-                ShowDeviceLost(VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().Device);
+                ShowDeviceLost(VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>());
             // Each decoder added shows its table below the scopes; deleting the decoder closes it.
             var tableMembers = new Dictionary<SerialDecodingTableViewModel, SerialDecodingTableMemberHeaderViewModel>();
             SerialDecoders.Tables.CollectionChanged += (s, e) =>
@@ -244,7 +251,8 @@ namespace Velbebex.ViewModels.MainWindow
         }
 
         /// <summary>
-        /// The engine loads the file; once loaded, it is named in the title.
+        /// The engine loads the file, its waveforms into the capture's buffers; once loaded, it is
+        /// named in the title.
         /// </summary>
         private bool LoadFile(string path)
         {
@@ -256,13 +264,15 @@ namespace Velbebex.ViewModels.MainWindow
 
         /// <summary>
         /// The save window, in the folder of the file last opened (else the home folder), over
-        /// the capture's waveforms: the engine saves to the path chosen.
+        /// the capture's waveforms, the one shown being the current one: the engine saves each
+        /// waveform chosen, with the timebase, to its path.
         /// </summary>
         private void SaveFile()
         {
             var folder = recentFiles.Count > 0 ? Path.GetDirectoryName(recentFiles[0]) : Environment.GetEnvironmentVariable("HOME");
-            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveFileProcessViewModel(folder, waveformBuffers.Count, path =>
-                VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Save(path)));
+            var buffers = waveformBuffers.Buffers;
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveFileProcessViewModel(folder, buffers.Count, waveformBuffers.SelectedIndex, (path, index) =>
+                VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Save(path, capture.Timebase.TimePerDivision, buffers.Where((b, i) => i == index))));
         }
 
         /// <summary>
@@ -300,19 +310,28 @@ namespace Velbebex.ViewModels.MainWindow
         }
 
         /// <summary>
-        /// The choice of a device to open among those found: no hardware is present, so the
-        /// engine's stand-in finds none.
+        /// The choice of a device to open among those the engine found, its own shown as open:
+        /// opening another makes it the engine's device and ends the choice.
         /// </summary>
         private static void ConnectDevice()
         {
-            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new DeviceSelectionViewModel(Enumerable.Empty<DeviceItemViewModel>()));
+            var engine = VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>();
+            DeviceSelectionViewModel selection = null;
+            selection = new DeviceSelectionViewModel(engine.Devices.Select(device => new DeviceItemViewModel(device.Model, device.Model, device.SerialNumber, string.Empty, false,
+                device == engine.Device ? VelbebexTechMacDriver.DeviceState.OPEN : VelbebexTechMacDriver.DeviceState.AVAILABLE, item =>
+                {
+                    engine.Open(device);
+                    selection.CloseCommand.Execute(null);
+                })).ToArray());
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(selection);
         }
 
         /// <summary>
         /// While the engine recovers its lost device, the device lost dialog shows over the main
-        /// window with the stage reached; cancelling it gives the recovery up and closes it.
+        /// window with the device and the stage reached; cancelling it gives the recovery up and
+        /// closes it.
         /// </summary>
-        private void ShowDeviceLost(Velbebex.GarraRio.StandInDevice device)
+        private void ShowDeviceLost(Velbebex.GarraRio.B engine)
         {
             DeviceLostViewModel dialog = null;
             Action<DeviceRecoveryStage> onStage = stage =>
@@ -322,7 +341,7 @@ namespace Velbebex.ViewModels.MainWindow
                     var details = new AboutBoxModel();
                     dialog = new DeviceLostViewModel(details.DeviceModel, details.SerialNumber, string.Empty, () =>
                     {
-                        device.CancelRecovery();
+                        engine.Device?.CancelRecovery();
                         dialog = null;
                         VelbebexIoC.Default.Resolve<IEventPublisher>().Publish(LightboxClosingEvent.CreateClosingEvent(Result.Cancel));
                     });
@@ -331,8 +350,8 @@ namespace Velbebex.ViewModels.MainWindow
                 if (dialog != null)
                     dialog.RecoveryStage = stage;
             };
-            device.RecoveryStageChanged += onStage;
-            ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => device.RecoveryStageChanged -= onStage));
+            engine.RecoveryStageChanged += onStage;
+            ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => engine.RecoveryStageChanged -= onStage));
         }
 
         /// <summary>

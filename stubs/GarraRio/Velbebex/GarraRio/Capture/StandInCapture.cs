@@ -1,7 +1,7 @@
 // Stand-in for the engine's capture: while running it takes a waveform of each enabled channel
 // from the stand-in device, at the timebase in force, at a steady pace into a circular set of
-// buffers, which stay for playback once stopped. Its auto setup fits the channels and the
-// timebase to the signals captured.
+// buffers, which stay for playback once stopped; a file loaded puts its own in their place.
+// Its auto setup fits the channels and the timebase to the signals captured.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,6 +108,21 @@ namespace Velbebex.GarraRio.Capture
             IsRunning = false;
             timer?.Dispose();
             timer = null;
+            Raise();
+        }
+
+        /// <summary>
+        /// Stops capturing and holds the buffers given, those of a file loaded, in place of the
+        /// buffers held.
+        /// </summary>
+        public void Load(IEnumerable<StandInBuffer> loaded)
+        {
+            Stop();
+            lock (gate)
+            {
+                buffers.Clear();
+                buffers.AddRange(loaded);
+            }
             Raise();
         }
 
@@ -224,6 +239,15 @@ namespace Velbebex.GarraRio.Capture
         /// Each captured channel's samples in volts, by the channel's index.
         /// </summary>
         public IReadOnlyDictionary<int, double[]> Waveforms { get; }
+
+        /// <summary>
+        /// Connect detection on a channel's captured signal: one that varies is connected, a flat
+        /// one is not; null when the channel was not captured.
+        /// </summary>
+        public bool? IsConnected(int channel)
+        {
+            return Waveforms.TryGetValue(channel, out var samples) ? samples.Any(v => v != samples[0]) : (bool?)null;
+        }
 
         /// <summary>
         /// The first captured channel's samples, scaled to between -1 and 1 for a thumbnail; none
