@@ -59,7 +59,7 @@ namespace Velbebex.ViewModels.WaveformNavigator
             var buffer = buffers[selectedIndex];
             var waveforms = buffer.Waveforms.OrderBy(w => w.Key).Select(w => w.Value).ToList();
             // Adding zero writes a negative zero as 0.
-            return string.Join("\n", Enumerable.Range(0, StandInBuffer.Length).Select(i => string.Join("\t",
+            return string.Join("\n", Enumerable.Range(0, waveforms.Select(w => w.Length).DefaultIfEmpty(0).Min()).Select(i => string.Join("\t",
                 new[] { i * buffer.SampleInterval }.Concat(waveforms.Select(w => w[i])).Select(v => (v + 0).ToString("G6", CultureInfo.InvariantCulture)))));
         }
 
