@@ -367,7 +367,7 @@ namespace Velbebex.ViewModels.MainWindow
 
         /// <summary>
         /// The engine sets its channels and timebase up for the signals it captures; the trigger
-        /// goes to Auto, on the first channel set up, as an edge at its signal's middle.
+        /// goes to Auto, on the first channel set up, at its signal's middle.
         /// </summary>
         private void AutoSetup(TriggerModel trigger)
         {
@@ -375,7 +375,6 @@ namespace Velbebex.ViewModels.MainWindow
             if (source < 0)
                 return;
             trigger.Mode = TriggerMode.Auto;
-            trigger.Type = TriggerType.Simple;
             trigger.Source = trigger.Engine.Sources[source];
             trigger.Threshold1 = middle;
         }
