@@ -206,6 +206,25 @@ namespace Velbebex.Tests
             Assert.True(view.LabelText);
         }
 
+        [Fact]
+        public void StepButtonsComeOnAgainOnceTheValueLeavesTheirEnd()
+        {
+            var panel = OpenPanel(out var group);
+            var groupView = new ChannelGroupView(group);
+            var resEnhance = Tree(new ChannelResEnhanceOptionView(panel.DspTabViewModel.ResEnhanceOptionViewModel)).OfType<ScrollButtons>().Single();
+            var lowPassView = new ChannelLowPassFilterView(panel.DspTabViewModel.LowPassFilterOptionViewModel);
+            var lowPass = Tree(lowPassView).OfType<StepperView>().Single();
+
+            panel.VerticalTabViewModel.RangeOptionsViewModel.RangeList[8].SelectRange.Execute(null);
+            Press(resEnhance.AccessibilityIdentifier);
+            Click(lowPassView, "Toolbars.ChannelLowPassOptionEnabled");
+            Press(lowPass.OffTitle);
+
+            Assert.True(groupView.AccessibilityIdentifier.Enabled);
+            Assert.True(resEnhance.OffTitle.Enabled);
+            Assert.True(lowPass.AccessibilityIdentifier.Enabled);
+        }
+
         /// <summary>
         /// Shows each dialog's window as the program would, and presses its Continue button.
         /// </summary>

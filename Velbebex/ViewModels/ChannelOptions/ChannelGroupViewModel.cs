@@ -101,6 +101,7 @@ namespace Velbebex.ViewModels.ChannelOptions
             channel.RangeIndex = index;
             RaisePropertyChanged(nameof(RangeIndex));
             RaisePropertyChanged(nameof(CurrentRange));
+            this.RaiseCommandsCanExecuteChanged();
         }
 
         public Coupling Coupling

@@ -55,7 +55,8 @@ namespace Velbebex.ViewModels.ChannelOptions
                 if (value == null)
                     return;
                 var clamped = Math.Max(Range.Min.Value, Math.Min(Range.Max.Value, value.Value));
-                SetProperty(ref threshold, new EngineeringNumber(clamped, threshold.Unit));
+                if (SetProperty(ref threshold, new EngineeringNumber(clamped, threshold.Unit)))
+                    this.RaiseCommandsCanExecuteChanged();
             }
         }
     }

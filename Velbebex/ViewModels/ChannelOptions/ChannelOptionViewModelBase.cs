@@ -6,7 +6,8 @@ namespace Velbebex.ViewModels.ChannelOptions
 {
     /// <summary>
     /// Base of the options of one channel: each option shows and changes part of the channel's
-    /// settings, and raises its own properties again when the settings they rest on change.
+    /// settings, and raises its own properties again, and has its commands checked again, when
+    /// the settings they rest on change.
     /// </summary>
     public abstract class ChannelOptionViewModelBase : ViewModelBase
     {
@@ -35,6 +36,7 @@ namespace Velbebex.ViewModels.ChannelOptions
             {
                 foreach (var property in properties)
                     RaisePropertyChanged(property);
+                this.RaiseCommandsCanExecuteChanged();
             }
         }
 
