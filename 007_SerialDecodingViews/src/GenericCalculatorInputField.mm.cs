@@ -448,6 +448,8 @@ namespace SerialDecodingViews
                 PopulateCalcArea();
             }
 
+            // Each opening starts a new entry.
+            _reactor.Reset(true);
             _bandPopup.OnParentClick();
             // Key and mouse events are taken from the popup window only after it has been opened.
             SubscribeKeyEvents();
@@ -465,6 +467,7 @@ namespace SerialDecodingViews
                 PopulateCalcArea();
             }
 
+            _reactor.Reset(true);
             _bandPopup.OnParentClick();
             SubscribeKeyEvents();
         }

@@ -183,6 +183,48 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void EachOpeningOfTheKeypadStartsANewEntryThatItsPrefixKeysScale()
+        {
+            var service = new ShownPopups();
+            using (RegisterPopups(service, out var viewLocator))
+            {
+                var main = new Velbebex.ViewModels.MainWindow.MainWindowViewModel();
+                main.PropertiesSheet.ChannelList[0].ChannelGroupViewModel.ShowPanel.Execute(null);
+                var lowPass = ((Velbebex.ViewModels.OptionsPanel.ChannelOptionsPanelViewModel)main.OptionsPanel.CurrentOption).DspTabViewModel.LowPassFilterOptionViewModel;
+                lowPass.On.Execute(null);
+                var view = new ChannelLowPassFilterView(lowPass);
+                ((NSWindow)viewLocator.MainView).ContentView.AddSubview(view);
+                var value = Descendants<RangeInputView<Velbebex.ViewModels.ChannelOptions.ChannelLowPassFilterOptionViewModel>>(view).Single().Subviews.OfType<NSButton>().Single();
+
+                value.MouseDown(null);
+                Press(service.Last, "2", "5", "0", "k");
+                service.Last.PerformClose(null);
+                value.MouseDown(null);
+                Press(service.Last, "5", "M");
+
+                Assert.Equal(5e6, lowPass.Threshold.Value);
+            }
+        }
+
+        [Fact]
+        public void TheVehicleYearUpToNextYearIsTypedInThousands()
+        {
+            var service = new ShownPopups();
+            using (RegisterPopups(service, out var viewLocator))
+            {
+                var year = new Velbebex.ViewModels.VehicleDetails.Properties.VehicleDetailsYearViewModel();
+                year.Year = new EngineeringNumber(1998, EngineeringUnit.Empty);
+                var view = new VehicleDetailsYearView(year);
+                ((NSWindow)viewLocator.MainView).ContentView.AddSubview(view);
+
+                Descendants<RangeInputView<Velbebex.ViewModels.VehicleDetails.Properties.VehicleDetailsYearViewModel>>(view).Single().Subviews.OfType<NSButton>().Single().MouseDown(null);
+                Press(service.Last, (year.Range.Max.Value / 1000).ToString().Select(c => c.ToString()).ToArray());
+
+                Assert.Equal(year.Range.Max.Value, year.Year.Value);
+            }
+        }
+
+        [Fact]
         public void PopupContainerStaysWithinItsSuperviewAndItsCloseButtonConcealsIt()
         {
             var canvas = new LayerBackedView { Frame = new CGRect(0, 0, 400, 300) };

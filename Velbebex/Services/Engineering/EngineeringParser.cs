@@ -30,9 +30,10 @@ namespace Velbebex.Services.Engineering
                     break;
                 }
             }
-            if (!double.TryParse(rest, NumberStyles.Float, CultureInfo.CurrentCulture, out var value))
+            if (!decimal.TryParse(rest, NumberStyles.Float, CultureInfo.CurrentCulture, out var digits))
                 return false;
-            result = new EngineeringNumber(value * Math.Pow(1000, exponent), unit);
+            // The prefix moves the decimal point of the digits typed, so "2.027 k" is 2027 exactly.
+            result = new EngineeringNumber(double.Parse(digits.ToString(CultureInfo.InvariantCulture) + "E" + 3 * exponent, CultureInfo.InvariantCulture), unit);
             return true;
         }
     }

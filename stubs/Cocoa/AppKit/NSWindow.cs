@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSWindow, headless: a titled holder of a view tree; ordering it in and out tells its controller.
+// Stand-in for the macOS framework type AppKit.NSWindow, headless: a titled holder of a view tree; ordering it in and out tells its controller; a window made key resigns when ordered out.
 using System;
 using CoreGraphics;
 using Foundation;
@@ -73,9 +73,12 @@ namespace AppKit
 			}
 		}
 
+		bool isKey;
+
 		public virtual void MakeKeyAndOrderFront (NSObject sender)
 		{
 			OrderFront (sender);
+			isKey = CanBecomeKeyWindow;
 		}
 
 		public virtual void OrderFront (NSObject sender)
@@ -94,6 +97,11 @@ namespace AppKit
 			contentViewController?.ViewWillDisappear ();
 			isVisible = false;
 			contentViewController?.ViewDidDisappear ();
+			// A key window taken off the screen, closed or not, stops being the key window.
+			if (isKey) {
+				isKey = false;
+				ResignKeyWindow ();
+			}
 		}
 
 		/// <summary>There is no screen here, so the frame stays where it is.</summary>
