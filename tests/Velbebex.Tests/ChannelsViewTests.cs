@@ -149,6 +149,23 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void TheCustomProbeButtonShowsTheNameOfTheProbeAdded()
+        {
+            var probes = OpenPanel(out _).ProbesTabViewModel;
+            var locator = VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>();
+            locator.Register<Velbebex.ViewModels.ChannelOptions.Probes.ProbeGroupRowViewModel, ProbeGroupRowView>();
+            locator.Register<Velbebex.ViewModels.ChannelOptions.Probes.X1ProbeParentButtonViewModel, X1ProbeParentButton>();
+            locator.Register<Velbebex.ViewModels.ChannelOptions.Probes.BuiltInOrIntelligentProbeParentButtonViewModel, BuiltInProbeParentButton>();
+            locator.Register<Velbebex.ViewModels.ChannelOptions.Probes.CustomProbeParentButtonViewModel, CustomProbeParentButton>();
+            locator.Register<Velbebex.ViewModels.ChannelOptions.Probes.ProbeKFactorViewModel, ProbeKFactorView>();
+            var list = new ProbeGroupListView(probes.ProbeOptionViewModel);
+
+            probes.ManageProbesViewModel.AddProbe.Execute(null);
+
+            Assert.Equal(probes.ProbeOptionViewModel.SelectedProbe.Name, Tree(list).OfType<CustomProbeParentButton>().Single().Title);
+        }
+
+        [Fact]
         public void ChannelLabelsViewTakesNotesForEachChannel()
         {
             var main = new MainWindowViewModel();

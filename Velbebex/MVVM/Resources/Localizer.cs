@@ -22,6 +22,8 @@ namespace Velbebex.MVVM.Resources
         private static readonly ISubject<CultureInfo> SharedCultureChanged = Subject.Synchronize(new Subject<CultureInfo>());
         private static CultureInfo _culture = CultureInfo.CurrentUICulture;
 
+        private static readonly string[] LiteralMarks = { "{}", "\\{}" };
+
         private readonly ResourceManager _resources;
 
         public Localizer()
@@ -93,6 +95,10 @@ namespace Velbebex.MVVM.Resources
 
         private object Find(string key)
         {
+            // Text marked with a leading "{}" (or "\{}") is no key: it is shown as it is, unmarked.
+            var mark = key == null ? null : LiteralMarks.FirstOrDefault(m => key.StartsWith(m, StringComparison.Ordinal));
+            if (mark != null)
+                return key.Substring(mark.Length);
             if (key == null || _resources == null)
                 return null;
             try

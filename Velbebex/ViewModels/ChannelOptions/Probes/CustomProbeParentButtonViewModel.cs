@@ -8,6 +8,8 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes
     /// </summary>
     public class CustomProbeParentButtonViewModel : ProbeParentButtonViewModelBase
     {
+        private string shownName = string.Empty;
+
         public CustomProbeParentButtonViewModel(ChannelProbeOptionViewModel owner)
             : base(owner, HardwareGroup.Custom)
         {
@@ -21,6 +23,12 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes
         {
             base.OnSelectedProbeChanged();
             RaisePropertyChanged(nameof(CustomProbeName));
+            // The probe list's button takes the name once, when it is made: the row is put in
+            // again so that its buttons are made anew under a new name.
+            if (shownName == (shownName = CustomProbeName))
+                return;
+            var rows = Owner.ProbeGroupRowViewModels;
+            rows[0] = rows[0];
         }
     }
 }
