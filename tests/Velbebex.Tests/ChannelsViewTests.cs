@@ -149,6 +149,15 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void ScalingExamplesShowEachInputBesideWhatItReadsAs()
+        {
+            var equation = new ProbesScalingEquationViewModel(new Velbebex.GarraRio.Reactive.Probes.LibraryProbe("1", 10, true));
+            var texts = Tree(new ProbesScalingView(equation)).OfType<NSTextField>().Select(f => f.StringValue).ToList();
+
+            Assert.All(equation.TableItems, row => Assert.Equal(row.OutputValue, texts[texts.IndexOf(row.InputValue) + 1]));
+        }
+
+        [Fact]
         public void TheCustomProbeButtonShowsTheNameOfTheProbeAdded()
         {
             var probes = OpenPanel(out _).ProbesTabViewModel;

@@ -56,6 +56,16 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling
             }
         }
 
+        /// <summary>
+        /// Raises the examples' values too: the table binds its rows before they are raised.
+        /// </summary>
+        public override void Invalidate()
+        {
+            base.Invalidate();
+            foreach (var row in TableItems)
+                row.Invalidate();
+        }
+
         public void Apply(LibraryProbe probe)
         {
             Parse(gradient, out var g);
