@@ -1,6 +1,7 @@
 using System.Reactive.Disposables;
 using CoreGraphics;
 using AppKit;
+using Velbebex.MVVM.Base;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Cocoa;
 using Velbebex.MVVM.ViewLocation;
@@ -10,7 +11,8 @@ namespace SerialDecodingViews {
 	public partial class TriggerTypeWindow {
 		/// <summary>
 		/// The window of trigger types the view locator makes from the type selection's view
-		/// model: a grid of the types, titled by its localised name.
+		/// model: a grid of the types, titled by its localised name, which closes once a type is
+		/// chosen.
 		/// </summary>
 		public TriggerTypeWindow(TriggerTypeSelectionOptionViewModel viewModel)
 			: base(new CGRect(0, 0, 225, 225), STYLE, NSBackingStore.Buffered, false) {
@@ -19,6 +21,12 @@ namespace SerialDecodingViews {
 			_viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 			InitializeView();
 			_disposables.Add(this.Localize(() => Title, "Triggers.Type"));
+			// Choosing a type closes the window.
+			foreach (var item in viewModel.AvailableTypeCollection)
+				_disposables.Add(item.AttachMethodUp(() => item.IsSelected, selected => {
+					if (selected && IsVisible)
+						Close();
+				}));
 		}
 	}
 }

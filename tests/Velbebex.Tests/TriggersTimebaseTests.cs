@@ -78,7 +78,7 @@ namespace Velbebex.Tests
         }
 
         [Fact]
-        public void TriggerTypeWindowPicksAType()
+        public void TriggerTypeWindowPicksATypeAndCloses()
         {
             var main = new MainWindowViewModel();
             var panel = (TriggerOptionsPanelViewModel)Toolbar<TriggerOptionsToolbarViewModel>(main).Panel;
@@ -93,6 +93,7 @@ namespace Velbebex.Tests
             }
 
             Assert.Equal("Window", panel.TriggerTypeVM.CurrentTrigger);
+            Assert.False(PickingDialogs.Shown.IsVisible);
             Assert.True(panel.Threshold2ViewVisible);
             Assert.Equal(new[] { "Enter", "Exit", "EnterOrExit" }, panel.TriggerDirectionVM.AvailableDirectionCollection);
         }
@@ -406,12 +407,15 @@ namespace Velbebex.Tests
         /// </summary>
         private class PickingDialogs : Velbebex.MVVM.DialogService.IDialogService
         {
+            public static NSWindow Shown;
+
             public void Show(ViewModelBase viewModel) => ShowModal(viewModel);
 
             public Velbebex.MVVM.DialogService.Result ShowModal(ViewModelBase viewModel)
             {
                 VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>().Register<TriggerTypeSelectionItemViewModel, TriggerItemPanel>();
-                var window = new TriggerTypeWindow((TriggerTypeSelectionOptionViewModel)viewModel);
+                var window = Shown = new TriggerTypeWindow((TriggerTypeSelectionOptionViewModel)viewModel);
+                window.MakeKeyAndOrderFront(null);
                 Click(window.ContentView, "Triggers.Types.Window");
                 return Velbebex.MVVM.DialogService.Result.OK;
             }

@@ -23,6 +23,8 @@ namespace Velbebex.ViewModels.Triggers
         protected override void OnSelect()
         {
             model.Type = type;
+            // Told again when the type was the trigger's already, so that choice is known too.
+            RaisePropertyChanged(nameof(IsSelected));
         }
 
         private void OnModelChanged(string setting)
