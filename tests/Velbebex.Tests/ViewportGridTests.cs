@@ -107,6 +107,24 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void ManageListsAViewUnderItsNewNameUntilItIsClosedAndItsCellGoes()
+        {
+            var main = new MainWindowViewModel();
+            PressTool(main, "Viewports");
+            var panel = Assert.IsType<ViewportsOptionsPanelViewModel>(main.OptionsPanel.CurrentOption);
+            var grid = main.UtilityViewportGridViewModel.MainViewportGrid;
+
+            panel.AddViewportViewModel.AddGraph.Execute(null);
+            panel.ViewportNameViewModel.Name = "Engine";
+            Assert.Equal(new[] { "1", "Engine" }, panel.ManageGraphViewModel.ViewportMembers.Select(m => m.Name));
+            var engine = grid.Viewports[1].MemberHeaders.Single();
+            engine.CloseCommand.Execute(null);
+
+            Assert.Equal("1", Assert.Single(grid.Viewports).MemberHeaders.Single().Name);
+            Assert.Equal(new[] { "1" }, panel.ManageGraphViewModel.ViewportMembers.Select(m => m.Name));
+        }
+
+        [Fact]
         public void TheNotesToolShowsNotesBelowTheScopesAndItsCloseButtonRemovesThem()
         {
             var main = new MainWindowViewModel();

@@ -58,7 +58,7 @@ namespace Velbebex.Tests
         }
 
         [Fact]
-        public void ClosingAMemberHidesItsBodyAndCannotCloseAgain()
+        public void ClosingAMemberHidesItsBodyAndCannotCloseAgainUntilItIsChosen()
         {
             var header = new NotesMemberHeaderViewModel("Notes", new NotesMemberBodyViewModel(new NotesViewModel()));
             var body = new NotesMemberBodyView((NotesMemberBodyViewModel)header.Body);
@@ -67,6 +67,9 @@ namespace Velbebex.Tests
 
             Assert.True(body.Hidden);
             Assert.False(header.CloseCommand.CanExecute(null));
+            header.SelectCommand.Execute(null);
+            Assert.True(header.IsVisible && !body.Hidden);
+            Assert.True(header.CloseCommand.CanExecute(null));
         }
 
         [Fact]

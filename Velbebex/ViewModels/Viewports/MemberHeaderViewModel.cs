@@ -63,6 +63,8 @@ namespace Velbebex.ViewModels.Viewports
 
         private void Select()
         {
+            IsVisible = true;
+            CloseCommand.RaiseCanExecuteChanged();
             IsByTypeSelected = true;
             IsVisuallySelected = true;
             // Selecting a selected member again still tells the grid it was chosen last.

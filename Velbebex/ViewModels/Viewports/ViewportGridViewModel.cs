@@ -74,6 +74,22 @@ namespace Velbebex.ViewModels.Viewports
         }
 
         /// <summary>
+        /// Takes the member out of its viewport; the viewport goes with its last member, else its
+        /// first member is selected.
+        /// </summary>
+        public void RemoveMember(MemberHeaderViewModel member)
+        {
+            var viewport = ViewportOf(member.MemberId);
+            if (viewport == null)
+                return;
+            viewport.MemberHeaders.Remove(member);
+            if (viewport.MemberHeaders.Count == 0)
+                RemoveViewport(viewport);
+            else
+                viewport.MemberHeaders[0].SelectCommand.Execute(null);
+        }
+
+        /// <summary>
         /// The viewport showing the member, or null.
         /// </summary>
         public ViewportViewModel ViewportOf(Guid memberId)

@@ -9,6 +9,7 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
     /// <summary>
     /// The grid of scope views in the main window: it starts with one scope view of the main
     /// graph; more are added, laid out one per channel, or rearranged from the Viewports options.
+    /// A view closed leaves the grid, and its viewport goes with its last view.
     /// </summary>
     public class MainViewportGridViewModel : ViewportGridViewModel
     {
@@ -82,6 +83,8 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
                 RaisePropertyChanged(nameof(SelectedMember));
                 RaisePropertyChanged(nameof(ScopeIsSelected));
             }));
+            // A view closed leaves the grid.
+            ShouldDispose(header.AttachMethodUp(() => header.IsVisible, visible => { if (!visible) RemoveMember(header); }));
             return header;
         }
     }

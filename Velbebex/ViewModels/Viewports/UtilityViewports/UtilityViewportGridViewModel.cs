@@ -68,14 +68,8 @@ namespace Velbebex.ViewModels.Viewports.UtilityViewports
 
         private void Remove(MemberHeaderViewModel member)
         {
-            var viewport = ViewportGrid.ViewportOf(member.MemberId);
-            if (viewport == null || viewport == ViewportGrid.Viewports[0])
-                return;
-            viewport.MemberHeaders.Remove(member);
-            if (viewport.MemberHeaders.Count == 0)
-                ViewportGrid.RemoveViewport(viewport);
-            else
-                viewport.MemberHeaders[0].SelectCommand.Execute(null);
+            if (ViewportGrid.ViewportOf(member.MemberId) != ViewportGrid.Viewports[0])
+                ViewportGrid.RemoveMember(member);
         }
 
         protected override void Dispose(bool disposing)

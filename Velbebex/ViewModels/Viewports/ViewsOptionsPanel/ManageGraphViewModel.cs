@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using Velbebex.Common.Types.Collections;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.Base;
@@ -13,11 +16,13 @@ namespace Velbebex.ViewModels.Viewports.ViewsOptionsPanel
     public class ManageGraphViewModel : ViewModelBase
     {
         private readonly MainViewportGridViewModel _grid;
+        private readonly SerialDisposable _names = new SerialDisposable();
         private ChoiceList _members;
 
         public ManageGraphViewModel(MainViewportGridViewModel grid)
         {
             _grid = grid;
+            ShouldDispose(_names);
             Refresh();
             _grid.Viewports.CollectionChanged += (s, e) => Refresh();
             ShouldDispose(_grid.AttachMethodUp(() => _grid.SelectedMember, _ => Refresh()));
@@ -32,6 +37,8 @@ namespace Velbebex.ViewModels.Viewports.ViewsOptionsPanel
             _members = new ChoiceList(headers.Select(h => h.Name), _grid.SelectedMember?.Name,
                 name => headers.First(h => h.Name == name).SelectCommand.Execute(null));
             RaisePropertyChanged(nameof(ViewportMembers));
+            // A view renamed is listed under its new name.
+            _names.Disposable = headers.Select(h => h.WhenPropertyChanged.Where(name => name == nameof(MemberHeaderViewModel.Name))).Merge().Subscribe(_ => Refresh());
         }
 
         protected override void Dispose(bool disposing)
