@@ -149,6 +149,32 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void ScalingExamplesShowEachInputBesideWhatItReadsAs()
+        {
+            var equation = new ProbesScalingEquationViewModel(new Velbebex.GarraRio.Reactive.Probes.LibraryProbe("1", 10, true));
+            var texts = Tree(new ProbesScalingView(equation)).OfType<NSTextField>().Select(f => f.StringValue).ToList();
+
+            Assert.All(equation.TableItems, row => Assert.Equal(row.OutputValue, texts[texts.IndexOf(row.InputValue) + 1]));
+        }
+
+        [Fact]
+        public void TheCustomProbeButtonShowsTheNameOfTheProbeAdded()
+        {
+            var probes = OpenPanel(out _).ProbesTabViewModel;
+            var locator = VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>();
+            locator.Register<Velbebex.ViewModels.ChannelOptions.Probes.ProbeGroupRowViewModel, ProbeGroupRowView>();
+            locator.Register<Velbebex.ViewModels.ChannelOptions.Probes.X1ProbeParentButtonViewModel, X1ProbeParentButton>();
+            locator.Register<Velbebex.ViewModels.ChannelOptions.Probes.BuiltInOrIntelligentProbeParentButtonViewModel, BuiltInProbeParentButton>();
+            locator.Register<Velbebex.ViewModels.ChannelOptions.Probes.CustomProbeParentButtonViewModel, CustomProbeParentButton>();
+            locator.Register<Velbebex.ViewModels.ChannelOptions.Probes.ProbeKFactorViewModel, ProbeKFactorView>();
+            var list = new ProbeGroupListView(probes.ProbeOptionViewModel);
+
+            probes.ManageProbesViewModel.AddProbe.Execute(null);
+
+            Assert.Equal(probes.ProbeOptionViewModel.SelectedProbe.Name, Tree(list).OfType<CustomProbeParentButton>().Single().Title);
+        }
+
+        [Fact]
         public void ChannelLabelsViewTakesNotesForEachChannel()
         {
             var main = new MainWindowViewModel();
@@ -204,6 +230,25 @@ namespace Velbebex.Tests
             Assert.Equal(10, group.CurrentRange.Max.Value);
             Assert.Same(main.PropertiesSheet.ChannelList[2].PanelViewModel, main.OptionsPanel.CurrentOption);
             Assert.True(view.LabelText);
+        }
+
+        [Fact]
+        public void StepButtonsComeOnAgainOnceTheValueLeavesTheirEnd()
+        {
+            var panel = OpenPanel(out var group);
+            var groupView = new ChannelGroupView(group);
+            var resEnhance = Tree(new ChannelResEnhanceOptionView(panel.DspTabViewModel.ResEnhanceOptionViewModel)).OfType<ScrollButtons>().Single();
+            var lowPassView = new ChannelLowPassFilterView(panel.DspTabViewModel.LowPassFilterOptionViewModel);
+            var lowPass = Tree(lowPassView).OfType<StepperView>().Single();
+
+            panel.VerticalTabViewModel.RangeOptionsViewModel.RangeList[8].SelectRange.Execute(null);
+            Press(resEnhance.AccessibilityIdentifier);
+            Click(lowPassView, "Toolbars.ChannelLowPassOptionEnabled");
+            Press(lowPass.OffTitle);
+
+            Assert.True(groupView.AccessibilityIdentifier.Enabled);
+            Assert.True(resEnhance.OffTitle.Enabled);
+            Assert.True(lowPass.AccessibilityIdentifier.Enabled);
         }
 
         /// <summary>

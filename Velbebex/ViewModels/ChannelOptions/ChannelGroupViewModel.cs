@@ -106,6 +106,7 @@ namespace Velbebex.ViewModels.ChannelOptions
             channel.RangeIndex = index;
             RaisePropertyChanged(nameof(RangeIndex));
             RaisePropertyChanged(nameof(CurrentRange));
+            this.RaiseCommandsCanExecuteChanged();
         }
 
         public Coupling Coupling
