@@ -70,14 +70,8 @@ namespace Velbebex.ViewModels.ChannelOptions
         public bool IsEnabled
         {
             get => channel.IsEnabled;
-            internal set
-            {
-                if (channel.IsEnabled == value)
-                    return;
-                channel.IsEnabled = value;
-                RaisePropertyChanged();
-                RaisePropertyChanged(nameof(CurrentRange));
-            }
+            // The channel tells its change, which raises the properties and checks the commands again.
+            internal set => channel.IsEnabled = value;
         }
 
         public bool IsAutoRange
@@ -97,16 +91,14 @@ namespace Velbebex.ViewModels.ChannelOptions
         }
 
         /// <summary>
-        /// Selects the range at the index; an index past either end is ignored.
+        /// Selects the range at the index; an index past either end is ignored. The channel tells
+        /// its change, which raises the range and checks the commands again.
         /// </summary>
         public void SelectRange(int index)
         {
             if (index < 0 || index >= channel.Ranges.Count || index == channel.RangeIndex)
                 return;
             channel.RangeIndex = index;
-            RaisePropertyChanged(nameof(RangeIndex));
-            RaisePropertyChanged(nameof(CurrentRange));
-            this.RaiseCommandsCanExecuteChanged();
         }
 
         public Coupling Coupling
