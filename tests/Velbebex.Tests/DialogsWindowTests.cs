@@ -37,14 +37,7 @@ namespace Velbebex.Tests
             container.Register<ISynchronizer>().Factory(type => new Synchronizer(ImmediateScheduler.Instance, ImmediateScheduler.Instance, e => throw e));
             container.Register<IViewLocator>().Factory(type => locator);
             Velbebex.Interop.Common.Bootstrap.RegisterDrawing();
-            if (!container.IsRegistered<ThemedCGImageIconProvider>())
-                container.Register<ThemedCGImageIconProvider>().PreCreateInstance();
-            if (!container.IsRegistered<UpDownIconProvider>())
-                container.Register<UpDownIconProvider>();
-            if (!container.IsRegistered<ContextHelpIconProvider>())
-                container.Register<ContextHelpIconProvider>();
-            if (!container.IsRegistered<OptionsPanelTabIconProvider>())
-                container.Register<OptionsPanelTabIconProvider>();
+            ViewServices.RegisterMissing();
             // The views of this area, as Bootstrapper.RegisterViewModels maps them.
             locator.Register<DeviceItemViewModel, DeviceItemView>();
             locator.Register<DeviceSelectionViewModel, DeviceSelectionWindow>();
