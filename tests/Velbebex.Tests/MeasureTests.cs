@@ -169,7 +169,7 @@ namespace Velbebex.Tests
         private static MeasurementLozengeViewModel Measured(MeasurementKind kind, params StandInBuffer[] captures)
         {
             var channels = StandInChannels.Create();
-            var lozenge = new MeasurementLozengeViewModel(kind, MeasurementDefinitions.CreateEditSettings(kind, channels, channels[0]), new MeasurementMainGridViewModel());
+            var lozenge = new MeasurementLozengeViewModel(kind, MeasurementDefinitions.CreateEditSettings(kind, channels, channels[0]), new MeasurementMainGridViewModel(null, null));
             foreach (var capture in captures)
                 lozenge.Measure(capture);
             return lozenge;
@@ -222,6 +222,92 @@ namespace Velbebex.Tests
             Assert.Equal(("", 0), (peakToPeak.MinimumValue, peakToPeak.CountValue));
             peakToPeak.Measure(Capture(i => 4 * (i % 2)));
             Assert.Equal(("4.00 V", "4.00 V", "0.00 V", 1), (peakToPeak.MinimumValue, peakToPeak.AverageValue, peakToPeak.StandardDeviationValue, peakToPeak.CountValue));
+        }
+
+        private static (MeasurementLozengeViewModel, System.Action) Added(MainWindowViewModel main, System.Func<MeasurementsOptionsPanelViewModel, IEnumerable<MeasurementAddViewModel>> group, MeasurementKind kind)
+        {
+            group(OpenTool<MeasurementsOptionsPanelViewModel>(main, "Measurements")).Single(m => m.Kind == kind).AddMeasurementCommand.Execute(null);
+            var capture = main.ToolbarTray.Toolbars.OfType<CapturePlaybackToolbarViewModel>().Single().Toggle;
+            return (AddedMeasurement(main), () => { capture.Execute(null); capture.Execute(null); });
+        }
+
+        [Fact]
+        public void BetweenRulersTheChosenViewsRulersBoundWhatIsMeasured()
+        {
+            var main = new MainWindowViewModel();
+            var (frequency, capture) = Added(main, p => p.BasicMeasurements, MeasurementKind.Frequency);
+            frequency.EditSettingsViewModel.SelectedScope = "BetweenRulers";
+            var time = main.Graph.RulersMeasurementViewModel.TimeRuler;
+
+            capture();
+            Assert.Equal("", frequency.Value);
+            time.First = new EngineeringNumber(0, EngineeringUnit.Seconds);
+            time.Second = new EngineeringNumber(10e-3, EngineeringUnit.Seconds);
+            capture();
+            Assert.Equal("200", frequency.Value);
+            // Under a period between the rulers has too few edges to give one.
+            time.Second = new EngineeringNumber(4e-3, EngineeringUnit.Seconds);
+            capture();
+            Assert.Equal("", frequency.Value);
+
+            frequency.EditSettingsViewModel.MeasurementWindows[1].Select.Execute(null);
+            capture();
+            Assert.Equal("200", frequency.Value);
+        }
+
+        [Fact]
+        public void BetweenTheSpectrumViewsRulersASpectrumMeasurementTakesTheirBins()
+        {
+            var main = new MainWindowViewModel();
+            Click(new AddViewsPanel(OpenTool<ViewportsOptionsPanelViewModel>(main, "Viewports").AddViewportViewModel), "Spectrum.SpectrumLabel");
+            var spectrum = (GraphViewModel)main.UtilityViewportGridViewModel.MainViewportGrid.Viewports[1].MemberHeaders[0].Body.MemberContent;
+            var (peak, capture) = Added(main, p => p.SpectrumMeasurements, MeasurementKind.FrequencyAtPeak);
+            peak.EditSettingsViewModel.SelectedScope = "BetweenRulers";
+            peak.EditSettingsViewModel.MeasurementWindows[1].Select.Execute(null);
+
+            spectrum.RulersMeasurementViewModel.TimeRuler.First = N(100);
+            spectrum.RulersMeasurementViewModel.TimeRuler.Second = N(300);
+            capture();
+            Assert.Equal("200", peak.Value);
+            spectrum.RulersMeasurementViewModel.TimeRuler.First = N(1000);
+            capture();
+            Assert.Equal("", peak.Value);
+        }
+
+        [Fact]
+        public void WithTheChannelRulersEdgesAreFoundAtTheSignalRulers()
+        {
+            var main = new MainWindowViewModel();
+            var (duty, capture) = Added(main, p => p.TimeMeasurements, MeasurementKind.DutyCycle);
+            var settings = (MeasurementEditSettingsViewModel)duty.EditSettingsViewModel;
+            var signal = main.Graph.RulersMeasurementViewModel.SignalRuler;
+            signal.First = new EngineeringNumber(0.9, EngineeringUnit.Volts);
+            signal.Second = new EngineeringNumber(0.8, EngineeringUnit.Volts);
+
+            capture();
+            Assert.Equal("50.0", duty.Value);
+            settings.SetRulerThreshold.Execute(null);
+            capture();
+            Assert.Equal("17.4", duty.Value);
+            signal.Reset();
+            capture();
+            Assert.Equal("", duty.Value);
+        }
+
+        [Fact]
+        public void BoundsTakeTheSamplesBetweenTwoTimesAndEdgesTheTwoLevels()
+        {
+            // A triangle from 0 to 4 V and back every 64 samples, 1 ms apart.
+            var triangle = Enumerable.Range(0, 256).Select(i => i % 64 < 32 ? i % 64 / 8.0 : (64 - i % 64) / 8.0).ToArray();
+            double? Measure(string name, (double, double)? times = null, (double, double)? levels = null) =>
+                Velbebex.GarraRio.Measurements.StandInMeasurements.Measure(name, triangle, 1e-3, 0, 0.1, 0, times, null, levels);
+
+            Assert.Equal(2, Measure("PeakToPeak", (0.0165, 0)));
+            Assert.Null(Measure("PeakToPeak", (0.3, 0.4)));
+            // Rising through 2 V 16 samples in, falling through 1 V 56 samples in.
+            Assert.Equal(0.040, Measure("HighPulseWidth", levels: (2, 1)).Value, 9);
+            Assert.Equal(0.024, Measure("LowPulseWidth", levels: (1, 2)).Value, 9);
+            Assert.Equal(0.032, Measure("HighPulseWidth").Value, 9);
         }
 
         [Fact]
@@ -357,7 +443,7 @@ namespace Velbebex.Tests
         [Fact]
         public void LozengeStyleOffersResetOnlyWithStatistics()
         {
-            var grid = new MeasurementMainGridViewModel();
+            var grid = new MeasurementMainGridViewModel(null, null);
             grid.CurrentLozengeStyle = "Summary";
             Assert.True(grid.IsDetailed && grid.ResetStatisticsButtonRequired);
             grid.CurrentLozengeStyle = "Nothing";
@@ -486,7 +572,7 @@ namespace Velbebex.Tests
         }
 
         [Fact]
-        public void GraphZoomStepsAndUndoesAndDoubleClicksPlaceTimeRulers()
+        public void GraphZoomStepsAndUndoesAndDoubleClicksPlaceTheTimeThenTheSignalRulers()
         {
             var graph = new MainWindowViewModel().Graph;
             var zoom = graph.ZoomOverviewViewModel;
@@ -503,6 +589,8 @@ namespace Velbebex.Tests
             graph.MouseDoubleClick.Execute(new MouseInput(new Point(500, 10), MouseButtons.Left | MouseButtons.Down, 0));
             Assert.Equal(ruler.Range.Max.Value / 2, ruler.Second.Value);
             Assert.True(graph.RulersMeasurementViewModel.FrequencyRulerViewModel.AreBothActive);
+            graph.MouseDoubleClick.Execute(new MouseInput(new Point(0, 375), MouseButtons.Left | MouseButtons.Down, 0));
+            Assert.Equal(graph.RulersMeasurementViewModel.SignalRuler.Range.Max.Value / 2, graph.RulersMeasurementViewModel.SignalRuler.First.Value);
         }
 
         [Fact]

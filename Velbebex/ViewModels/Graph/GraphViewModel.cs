@@ -12,8 +12,8 @@ namespace Velbebex.ViewModels.Graph
     /// <summary>
     /// The graph canvas: its size, its rulers and zoom, and what the mouse does on it. With the
     /// pointer a press shows the time under the mouse until released, and a double click places
-    /// the next time ruler there; with the zoom marquee a drag across the graph zooms in on the
-    /// dragged span. The wheel zooms the time axis in or out.
+    /// the next ruler there, the time rulers first and then the signal rulers; with the zoom
+    /// marquee a drag across the graph zooms in on the dragged span. The wheel zooms the time axis in or out.
     /// </summary>
     public class GraphViewModel : ViewModelBase
     {
@@ -44,7 +44,7 @@ namespace Velbebex.ViewModels.Graph
                 else if (input.Delta < 0)
                     ZoomOverviewViewModel.ZoomOutX.Execute(null);
             });
-            MouseDoubleClick = new ActionCommand<MouseInput>(PlaceTimeRuler);
+            MouseDoubleClick = new ActionCommand<MouseInput>(PlaceRuler);
         }
 
         public RulersMeasurementViewModel RulersMeasurementViewModel { get; }
@@ -118,6 +118,16 @@ namespace Velbebex.ViewModels.Graph
             return new EngineeringNumber(start + span * share, range.Min.Unit);
         }
 
+        /// <summary>
+        /// The signal at a height up the graph, within the signal ruler's range.
+        /// </summary>
+        public EngineeringNumber SignalAt(int y)
+        {
+            var range = RulersMeasurementViewModel.SignalRuler.Range;
+            var share = size.Height > 0 ? Math.Max(0, Math.Min(1, y / (double)size.Height)) : 0;
+            return new EngineeringNumber(range.Min.Value + (range.Max.Value - range.Min.Value) * share, range.Min.Unit);
+        }
+
         private void OnMouse(MouseInput input)
         {
             if (input.Is(MouseButtons.Leave))
@@ -172,13 +182,18 @@ namespace Velbebex.ViewModels.Graph
             ZoomOverviewViewModel.Zoom(new EngineeringNumber(Math.Min(ZoomOverviewViewModel.MaxZoomX, zoom), EngineeringUnit.Empty), ZoomOverviewViewModel.ZoomY);
         }
 
-        private void PlaceTimeRuler(MouseInput input)
+        private void PlaceRuler(MouseInput input)
         {
             var ruler = RulersMeasurementViewModel.TimeRuler;
+            var signal = RulersMeasurementViewModel.SignalRuler;
             if (ruler.First == null)
                 ruler.First = TimeAt(input.Location.X);
-            else
+            else if (ruler.Second == null)
                 ruler.Second = TimeAt(input.Location.X);
+            else if (signal.First == null)
+                signal.First = SignalAt(input.Location.Y);
+            else
+                signal.Second = SignalAt(input.Location.Y);
         }
 
         protected override void Dispose(bool disposing)

@@ -82,18 +82,23 @@ namespace Velbebex.ViewModels.MainWindow
             var settingsPanel = new SettingsOptionPanelViewModel();
             var channels = StandInChannels.Create();
             DockedPanelViewModel = new DockedPanelViewModel();
-            measurementGrid = new MeasurementMainGridViewModel();
+            var timebase = new StandInTimebase();
+            var signalLimit = channels.Max(c => c.Ranges.Max());
+            var signalRange = new Range<EngineeringNumber>(new EngineeringNumber(-signalLimit, EngineeringUnit.Volts), new EngineeringNumber(signalLimit, EngineeringUnit.Volts));
+            Graph = new GraphViewModel(new RulersMeasurementViewModel(
+                new Range<EngineeringNumber>(new EngineeringNumber(0, EngineeringUnit.Seconds), new EngineeringNumber(timebase.TimesPerDivision.Max() * StandInTimebase.Divisions, EngineeringUnit.Seconds)),
+                signalRange));
+            // The spectrum views share rulers of their own, whose first pair is in frequency.
+            var spectrumRulers = new RulersMeasurementViewModel(
+                new Range<EngineeringNumber>(new EngineeringNumber(0, EngineeringUnit.Empty), new EngineeringNumber(timebase.MaxSampleRate / 2, EngineeringUnit.Empty)), signalRange);
+            ShouldDispose(spectrumRulers);
+            measurementGrid = new MeasurementMainGridViewModel(Graph.RulersMeasurementViewModel, spectrumRulers);
             var measurementsPanel = new MeasurementsOptionsPanelViewModel(channels, measurementGrid);
             var measurementDockedPanel = new MeasurementDockedPanelViewModel(measurementGrid);
             measurementGrid.Measurements.CollectionChanged += (s, e) =>
                 DockedPanelViewModel.CurrentOption = measurementGrid.Measurements.Count > 0 ? measurementDockedPanel : null;
-            var timebase = new StandInTimebase();
-            var signalLimit = channels.Max(c => c.Ranges.Max());
-            Graph = new GraphViewModel(new RulersMeasurementViewModel(
-                new Range<EngineeringNumber>(new EngineeringNumber(0, EngineeringUnit.Seconds), new EngineeringNumber(timebase.TimesPerDivision.Max() * StandInTimebase.Divisions, EngineeringUnit.Seconds)),
-                new Range<EngineeringNumber>(new EngineeringNumber(-signalLimit, EngineeringUnit.Volts), new EngineeringNumber(signalLimit, EngineeringUnit.Volts))));
             var rulersPanel = new RulersOptionsPanelViewModel(Graph.RulersMeasurementViewModel);
-            var mainViewportGrid = new MainViewportGridViewModel(Graph, () => new GraphViewModel(Graph.RulersMeasurementViewModel));
+            var mainViewportGrid = new MainViewportGridViewModel(Graph, () => new GraphViewModel(Graph.RulersMeasurementViewModel), () => new GraphViewModel(spectrumRulers));
             UtilityViewportGridViewModel = new UtilityViewportGridViewModel(mainViewportGrid);
             var viewportsPanel = new ViewportsOptionsPanelViewModel(mainViewportGrid, channels.Select(c => c.Name).ToArray(),
                 new string[0], new string[0]);

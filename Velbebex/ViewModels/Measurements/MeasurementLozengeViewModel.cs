@@ -6,8 +6,10 @@ using Velbebex.Common.Types.Engineering;
 using Velbebex.GarraRio.Capture;
 using Velbebex.GarraRio.Measurements;
 using Velbebex.Helpers.Extensions.Engineering;
+using Velbebex.Interfaces.Measurements;
 using Velbebex.Measurements.Helpers;
 using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Graph;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings;
 
 namespace Velbebex.ViewModels.Measurements
@@ -21,6 +23,7 @@ namespace Velbebex.ViewModels.Measurements
     public class MeasurementLozengeViewModel : ViewModelBase
     {
         private readonly IDisposable subscription;
+        private readonly MeasurementMainGridViewModel grid;
         private readonly StandInMeasurementStatistics statistics = new StandInMeasurementStatistics();
         private ValueLozengeStyle lozengeStyle;
         private string value = string.Empty;
@@ -34,6 +37,7 @@ namespace Velbebex.ViewModels.Measurements
         {
             Kind = kind;
             EditSettingsViewModel = editSettings;
+            this.grid = grid;
             DeleteCommand = new ActionCommand(() => grid.Remove(this));
             subscription = editSettings.WhenPropertyChanged
                 .Where(p => p == nameof(MeasurementEditViewModelBase.Channel) || p == nameof(MeasurementEditViewModelBase.Scope)
@@ -110,16 +114,27 @@ namespace Velbebex.ViewModels.Measurements
 
         /// <summary>
         /// Takes the measurement on the capture of its channel, as the engine works it out with
-        /// the measurement's settings, and adds the value to the statistics. With the channel not
-        /// captured, or a value the samples can't give, it has no value.
+        /// the measurement's settings, and adds the value to the statistics. Between rulers, the
+        /// chosen view's rulers bound it: the scope's time rulers bound the samples, the
+        /// spectrum's frequency rulers a spectrum measurement's bins (not a time measurement);
+        /// with the channel rulers as threshold, edges are found at that view's signal rulers.
+        /// With the channel not captured, a ruler it needs not placed, or a value the samples
+        /// can't give, it has no value.
         /// </summary>
         public void Measure(StandInBuffer buffer)
         {
             var edges = EditSettingsViewModel as MeasurementEditSettingsViewModel;
             var spectrum = EditSettingsViewModel as SpectrumMeasurementEditViewModel;
+            var rulers = grid.RulersOf(EditSettingsViewModel.MeasurementWindow);
+            var onSpectrum = EditSettingsViewModel.MeasurementWindow == nameof(MeasurementTypes.Spectrum);
+            var bounded = EditSettingsViewModel.Scope == MeasurementScope.BetweenRulers && (!onSpectrum || edges == null);
+            var between = bounded ? Placed(rulers.TimeRuler) : null;
+            var levels = edges?.UseRulerThreshold == true ? Placed(rulers.SignalRuler) : null;
             var measured = buffer.Waveforms.TryGetValue(EditSettingsViewModel.Channel.Index, out var samples)
+                && (between != null || !bounded) && (levels != null || edges?.UseRulerThreshold != true)
                 ? StandInMeasurements.Measure(Kind.ToString(), samples, buffer.SampleInterval, (edges?.HysteresisPercent.Value ?? 0) / 100,
-                    edges?.IsThresholdTen == false ? 0.2 : 0.1, (int)(spectrum?.PeakSpanVm.PeakSpan.Value ?? 0))
+                    edges?.IsThresholdTen == false ? 0.2 : 0.1, (int)(spectrum?.PeakSpanVm.PeakSpan.Value ?? 0),
+                    onSpectrum ? null : between, onSpectrum ? between : null, levels)
                 : null;
             Value = Format(measured);
             if (measured == null)
@@ -131,6 +146,9 @@ namespace Velbebex.ViewModels.Measurements
             StandardDeviationValue = Format(statistics.StandardDeviation);
             CountValue = statistics.Count;
         }
+
+        private static (double, double)? Placed(SingleRulerMeasurementViewModel ruler) =>
+            ruler.AreBothActive ? (ruler.First.Value, ruler.Second.Value) : ((double, double)?)null;
 
         private string Format(double? value) =>
             value == null ? string.Empty : new EngineeringNumber(value.Value, MeasurementDefinitions.UnitOf(Kind)).ToResourceString();

@@ -2,8 +2,10 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Velbebex.GarraRio.Capture;
+using Velbebex.Interfaces.Measurements;
 using Velbebex.Measurements.Helpers;
 using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Graph;
 using Velbebex.ViewModels.Spectrum.Options;
 
 namespace Velbebex.ViewModels.Measurements
@@ -18,9 +20,13 @@ namespace Velbebex.ViewModels.Measurements
         private ValueLozengeStyle lozengeStyle = ValueLozengeStyle.Minimum;
         private double sizeRatio;
         private StandInBuffer measured;
+        private readonly RulersMeasurementViewModel scopeRulers;
+        private readonly RulersMeasurementViewModel spectrumRulers;
 
-        public MeasurementMainGridViewModel()
+        public MeasurementMainGridViewModel(RulersMeasurementViewModel scopeRulers, RulersMeasurementViewModel spectrumRulers)
         {
+            this.scopeRulers = scopeRulers;
+            this.spectrumRulers = spectrumRulers;
             ResetAllMeasurementStatisticsCommand = new ActionCommand(() =>
             {
                 foreach (var measurement in Measurements)
@@ -72,6 +78,11 @@ namespace Velbebex.ViewModels.Measurements
         }
 
         public ICommand SizeRatioChangeRequest { get; }
+
+        /// <summary>
+        /// The rulers of the scope views or of the spectrum views, by the name of the view.
+        /// </summary>
+        public RulersMeasurementViewModel RulersOf(string window) => window == nameof(MeasurementTypes.Spectrum) ? spectrumRulers : scopeRulers;
 
         public void Add(MeasurementLozengeViewModel measurement)
         {

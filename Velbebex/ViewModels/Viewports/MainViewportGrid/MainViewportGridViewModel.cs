@@ -14,12 +14,14 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
     public class MainViewportGridViewModel : ViewportGridViewModel
     {
         private readonly Func<GraphViewModel> _newGraph;
+        private readonly Func<GraphViewModel> _newSpectrum;
         private int _added;
         private MemberHeaderViewModel _selected;
 
-        public MainViewportGridViewModel(GraphViewModel graph, Func<GraphViewModel> newGraph) : base(false)
+        public MainViewportGridViewModel(GraphViewModel graph, Func<GraphViewModel> newGraph, Func<GraphViewModel> newSpectrum) : base(false)
         {
             _newGraph = newGraph;
+            _newSpectrum = newSpectrum;
             AddViewport(GraphMember(graph));
         }
 
@@ -43,7 +45,7 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
         /// </summary>
         public void AddSpectrum()
         {
-            AddViewport(GraphMember(_newGraph(), true));
+            AddViewport(GraphMember(_newSpectrum(), true));
         }
 
         /// <summary>

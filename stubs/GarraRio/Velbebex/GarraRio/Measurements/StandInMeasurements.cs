@@ -20,15 +20,24 @@ namespace Velbebex.GarraRio.Measurements
         /// decibels (signal to noise); null when the samples can't give it. Edges are found
         /// halfway between the minimum and the maximum, with a hysteresis that is a share of the
         /// peak to peak; rise and fall times run from lowLevel to 1 - lowLevel of the peak to
-        /// peak; a spectrum peak takes in peakSpan bins either side.
+        /// peak; a spectrum peak takes in peakSpan bins either side. Given times (in seconds from
+        /// the first sample), only the samples between them are measured; given frequencies, only
+        /// the spectrum's bins between them; given two levels, edges are found at them in place of
+        /// the automatic level: rising at the higher, falling at the lower.
         /// </summary>
-        public static double? Measure(string name, IReadOnlyList<double> samples, double sampleInterval, double hysteresis, double lowLevel, int peakSpan)
+        public static double? Measure(string name, IReadOnlyList<double> samples, double sampleInterval, double hysteresis, double lowLevel, int peakSpan,
+            (double From, double To)? times = null, (double From, double To)? frequencies = null, (double First, double Second)? levels = null)
         {
+            if (times != null)
+                samples = samples.Where((s, i) => Within(i * sampleInterval, times.Value)).ToArray();
+            if (samples.Count == 0)
+                return null;
             var minimum = samples.Min();
             var maximum = samples.Max();
             var average = samples.Average();
             var span = maximum - minimum;
-            var edges = Edges(samples, (minimum + maximum) / 2, hysteresis * span);
+            var edges = levels == null ? Edges(samples, (minimum + maximum) / 2, hysteresis * span)
+                : Edges(samples, Math.Min(levels.Value.First, levels.Value.Second), Math.Max(levels.Value.First, levels.Value.Second), true);
             // A period runs from each edge to the next edge the same way.
             var period = edges.Count < 3 ? (double?)null : Enumerable.Range(0, edges.Count - 2).Average(i => edges[i + 2].Time - edges[i].Time) * sampleInterval;
             var high = Widths(edges, true, sampleInterval);
@@ -50,8 +59,19 @@ namespace Velbebex.GarraRio.Measurements
                 case "DutyCycle": return 100 * high / (high + low);
                 case "HighPulseWidth": return high;
                 case "LowPulseWidth": return low;
-                default: return MeasureSpectrum(name, Spectrum(samples), samples.Count * sampleInterval, peakSpan);
+                default:
+                    var duration = samples.Count * sampleInterval;
+                    var power = Spectrum(samples).Select((p, k) => frequencies == null || Within(k / duration, frequencies.Value) ? p : 0).ToArray();
+                    return MeasureSpectrum(name, power, duration, peakSpan);
             }
+        }
+
+        /// <summary>
+        /// Whether the value lies between the two bounds, taken either way round.
+        /// </summary>
+        private static bool Within(double value, (double From, double To) bounds)
+        {
+            return value >= Math.Min(bounds.From, bounds.To) && value <= Math.Max(bounds.From, bounds.To);
         }
 
         /// <summary>
@@ -94,15 +114,26 @@ namespace Velbebex.GarraRio.Measurements
         /// </summary>
         private static List<(double Time, bool Rising)> Edges(IReadOnlyList<double> samples, double level, double hysteresis)
         {
+            return Edges(samples, level - hysteresis / 2, level + hysteresis / 2, false);
+        }
+
+        /// <summary>
+        /// The edges that go from under the lower level to over the upper one (rising) or back
+        /// (falling), in order, at the time each crosses the level it reaches (atLevelReached) or
+        /// the middle of the two.
+        /// </summary>
+        private static List<(double Time, bool Rising)> Edges(IReadOnlyList<double> samples, double lower, double upper, bool atLevelReached)
+        {
             var edges = new List<(double, bool)>();
             var side = 0;
             for (var i = 0; i < samples.Count; i++)
             {
-                var now = samples[i] > level + hysteresis / 2 ? 1 : samples[i] < level - hysteresis / 2 ? -1 : 0;
+                var now = samples[i] > upper ? 1 : samples[i] < lower ? -1 : 0;
                 if (now == 0)
                     continue;
                 if (side == -now)
                 {
+                    var level = !atLevelReached ? (lower + upper) / 2 : now > 0 ? upper : lower;
                     var j = i;
                     while ((samples[j - 1] - level) * now > 0)
                         j--;
