@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Foundation;
 
@@ -94,13 +95,18 @@ namespace AppKit
 			Active = true;
 		}
 
-		/// <summary>Finishes launching, then runs the main loop until the application terminates.</summary>
+		/// <summary>
+		/// Finishes launching, then runs the main loop until the application terminates. As the Finder would,
+		/// each argument given to the program is first handed to the delegate as a file to open.
+		/// </summary>
 		public void Run ()
 		{
 			if (mainThread == null)
 				Init ();
 			if (!launched) {
 				launched = true;
+				foreach (var filename in Environment.GetCommandLineArgs ().Skip (1))
+					Delegate?.OpenFile (this, filename);
 				Delegate?.DidFinishLaunching (NSNotification.FromName ("NSApplicationDidFinishLaunchingNotification", this));
 			}
 			StartCommandReader ();

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSApplicationDelegate, headless: the application calls it at launch and termination.
+// Stand-in for the macOS framework type AppKit.NSApplicationDelegate, headless: the application calls it at launch, with each file to open, and at termination.
 using System;
 using Foundation;
 
@@ -16,6 +16,11 @@ namespace AppKit
 
 		public virtual void DidFinishLaunching (NSNotification notification)
 		{
+		}
+
+		public virtual bool OpenFile (NSApplication sender, string filename)
+		{
+			return false;
 		}
 
 		public virtual void WillTerminate (NSNotification notification)
