@@ -93,6 +93,18 @@ namespace SerialDecodingViews
 			AnalyticsReporter.PostTimedEvent("ApplicationBootTime", DateTime.Now - AppDelegate.launchTime, "ApplicationLifeTime");
 		}
 
+		/// <summary>
+		/// A file opened before the main window exists is kept for it to load at launch; after
+		/// that, the window's controller loads it.
+		/// </summary>
+		public override bool OpenFile(NSApplication sender, string filename)
+		{
+			if (mainWindowController != null)
+				return mainWindowController.TryLoadFile(filename, out _);
+			launchFilePath = filename;
+			return true;
+		}
+
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing)

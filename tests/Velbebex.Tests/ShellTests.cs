@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reactive.Concurrency;
 using AppKit;
 using SerialDecodingViews;
+using Velbebex.GarraRio.Capture;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
@@ -260,9 +262,26 @@ namespace Velbebex.Tests
             }
         }
 
-        private static Process Start()
+        [Fact]
+        public void AWaveformFileGivenAtLaunchIsLoadedIntoTheBuffers()
         {
-            return Process.Start(new ProcessStartInfo("dotnet", "SerialDecodingViews.dll")
+            var path = Path.GetTempFileName();
+            new Velbebex.GarraRio.Eo().Save(path, 1e-3, new[] { new StandInBuffer(7, DateTime.Now, 1e-3, new Dictionary<int, double[]> { [0] = new[] { 0.5 } }) });
+
+            using (var program = Start(path))
+            {
+                var shown = Show(program);
+                program.StandardInput.WriteLine("quit");
+
+                // The buffer toolbar's count, two lines below its label.
+                Assert.EndsWith("\"1\" (disabled)", shown[shown.FindIndex(l => l.EndsWith("\"CommonTerms.Buffer\" (disabled)")) + 2]);
+                Assert.True(program.WaitForExit(30000));
+            }
+        }
+
+        private static Process Start(string arguments = "")
+        {
+            return Process.Start(new ProcessStartInfo("dotnet", "SerialDecodingViews.dll " + arguments)
             {
                 WorkingDirectory = AppContext.BaseDirectory,
                 RedirectStandardInput = true,
