@@ -2,10 +2,12 @@
 // plain text, read back by es (see Eo.cs): the header line, "Timebase" and the time per division in force, then
 // for each waveform "Waveform" with its number, timestamp and time per division, followed by a line
 // "Channel" with the channel's index and its samples in volts for each channel captured.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Velbebex.GarraRio.Capture;
 
 namespace Velbebex.GarraRio
@@ -22,17 +24,9 @@ namespace Velbebex.GarraRio
         {
             if (string.IsNullOrEmpty(path))
                 return false;
-            var lines = new List<string> { Header, "Timebase " + Text(timePerDivision) };
-            foreach (var waveform in waveforms)
-            {
-                lines.Add(string.Join(" ", "Waveform", waveform.Number.ToString(CultureInfo.InvariantCulture),
-                    waveform.Timestamp.ToString("o", CultureInfo.InvariantCulture), Text(waveform.TimePerDivision)));
-                lines.AddRange(waveform.Waveforms.OrderBy(w => w.Key).Select(w =>
-                    string.Join(" ", new[] { "Channel", w.Key.ToString(CultureInfo.InvariantCulture) }.Concat(w.Value.Select(Text)))));
-            }
             try
             {
-                File.WriteAllLines(path, lines);
+                File.WriteAllLines(path, Lines(timePerDivision, waveforms));
                 return true;
             }
             catch (IOException)
@@ -43,6 +37,28 @@ namespace Velbebex.GarraRio
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The bytes that Save writes for the waveforms and the time per division: its lines in
+        /// UTF-8, each ended by the new line WriteAllLines puts.
+        /// </summary>
+        public long Size(double timePerDivision, IEnumerable<StandInBuffer> waveforms)
+        {
+            return Lines(timePerDivision, waveforms).Sum(l => (long)Encoding.UTF8.GetByteCount(l + Environment.NewLine));
+        }
+
+        private static List<string> Lines(double timePerDivision, IEnumerable<StandInBuffer> waveforms)
+        {
+            var lines = new List<string> { Header, "Timebase " + Text(timePerDivision) };
+            foreach (var waveform in waveforms)
+            {
+                lines.Add(string.Join(" ", "Waveform", waveform.Number.ToString(CultureInfo.InvariantCulture),
+                    waveform.Timestamp.ToString("o", CultureInfo.InvariantCulture), Text(waveform.TimePerDivision)));
+                lines.AddRange(waveform.Waveforms.OrderBy(w => w.Key).Select(w =>
+                    string.Join(" ", new[] { "Channel", w.Key.ToString(CultureInfo.InvariantCulture) }.Concat(w.Value.Select(Text)))));
+            }
+            return lines;
         }
 
         private static string Text(double value) => value.ToString("R", CultureInfo.InvariantCulture);
