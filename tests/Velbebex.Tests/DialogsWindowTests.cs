@@ -143,7 +143,7 @@ namespace Velbebex.Tests
         {
             var folder = System.IO.Path.GetTempPath();
             var saved = new List<string>();
-            var viewModel = new SaveFileProcessViewModel(folder, 1, 0, (path, index) => { saved.Add(path); return true; });
+            var viewModel = new SaveFileProcessViewModel(folder, 1, 0, (path, index) => { saved.Add(path); return true; }, index => 0);
             var window = (SaveFileWindow)locator.CreateView(viewModel);
             window.MakeKeyAndOrderFront(null);
             var fields = Tree(window.ContentView).OfType<ThemedTextField2>().Where(f => f.Editable).ToList();

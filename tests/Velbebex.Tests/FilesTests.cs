@@ -68,6 +68,7 @@ namespace Velbebex.Tests
         {
             public string Path;
             public List<NSWindow> Windows = new List<NSWindow>();
+            public ViewModelBase Shown;
 
             public void Show(ViewModelBase viewModel) => ShowModal(viewModel);
 
@@ -86,6 +87,7 @@ namespace Velbebex.Tests
                 }
                 else
                 {
+                    Shown = viewModel;
                     Windows.Add((NSWindow)VelbebexIoC.Default.Resolve<IViewLocator>().CreateView(viewModel.GetType(), viewModel));
                     Windows.Last().MakeKeyAndOrderFront(null);
                 }
@@ -197,6 +199,25 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void SaveWindowTellsTheBytesSavedAndItsSizeLabelFollowsTheChoice()
+        {
+            var main = new MainWindowViewModel();
+            Capture(main, 2);
+            main.SetupDialogs(Data("opened.data"));
+            Press(main, "SaveFile");
+            var save = (SaveFileProcessViewModel)dialogs.Shown;
+            var label = Tree(dialogs.Windows.Last().ContentView).OfType<ThemedTextField2>().Single(f => f.StringValue == "CommonTerms.SaveProcess.OneFile");
+
+            save.SelectedRange = "All";
+            save.FileName = "all";
+            var size = save.FileSize.Value;
+            save.Save.Execute(null);
+
+            Assert.Equal("CommonTerms.SaveProcess.ManyFiles", label.StringValue);
+            Assert.Equal(Directory.GetFiles(folder, "all_*").Sum(f => new FileInfo(f).Length), size);
+        }
+
+        [Fact]
         public void OpenToolPutsTheWaveformsOfASavedFileIntoTheBuffers()
         {
             var saving = new MainWindowViewModel();
@@ -221,7 +242,7 @@ namespace Velbebex.Tests
         public void SavingARangeWritesEachOfItsWaveformsAndARangeBeyondTheBuffersIsRefused()
         {
             var saved = new List<(string, int)>();
-            var save = new SaveFileProcessViewModel(folder, 4, 3, (path, index) => { saved.Add((Path.GetFileName(path), index)); return true; })
+            var save = new SaveFileProcessViewModel(folder, 4, 3, (path, index) => { saved.Add((Path.GetFileName(path), index)); return true; }, index => 0)
             {
                 FileName = "w", SelectedRange = "Range", Range = "3-5"
             };

@@ -265,14 +265,16 @@ namespace Velbebex.ViewModels.MainWindow
         /// <summary>
         /// The save window, in the folder of the file last opened (else the home folder), over
         /// the capture's waveforms, the one shown being the current one: the engine saves each
-        /// waveform chosen, with the timebase, to its path.
+        /// waveform chosen, with the timebase, to its path, and tells the bytes it writes.
         /// </summary>
         private void SaveFile()
         {
             var folder = recentFiles.Count > 0 ? Path.GetDirectoryName(recentFiles[0]) : Environment.GetEnvironmentVariable("HOME");
             var buffers = waveformBuffers.Buffers;
-            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveFileProcessViewModel(folder, buffers.Count, waveformBuffers.SelectedIndex, (path, index) =>
-                VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo.Save(path, capture.Timebase.TimePerDivision, buffers.Where((b, i) => i == index))));
+            var engine = VelbebexIoC.Default.Resolve<Velbebex.GarraRio.B>().bt.jp.eo;
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(new SaveFileProcessViewModel(folder, buffers.Count, waveformBuffers.SelectedIndex,
+                (path, index) => engine.Save(path, capture.Timebase.TimePerDivision, buffers.Where((b, i) => i == index)),
+                index => engine.Size(capture.Timebase.TimePerDivision, buffers.Where((b, i) => i == index))));
         }
 
         /// <summary>

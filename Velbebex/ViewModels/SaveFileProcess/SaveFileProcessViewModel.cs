@@ -23,6 +23,7 @@ namespace Velbebex.ViewModels.SaveFileProcess
     public class SaveFileProcessViewModel : ViewModelBase
     {
         private readonly int currentBuffer;
+        private readonly Func<int, long> size;
         private string folderName;
         private string fileName = string.Empty;
         private string selectedRange = SavePreference.Current.ToString();
@@ -31,11 +32,13 @@ namespace Velbebex.ViewModels.SaveFileProcess
 
         /// <summary>
         /// The save window over bufferCount waveforms, of which currentBuffer (from 0) is shown;
-        /// save writes the waveform of the index given (from 0) to the path given.
+        /// save writes the waveform of the index given (from 0) to the path given, and size gives the
+        /// bytes it writes for it.
         /// </summary>
-        public SaveFileProcessViewModel(string folderName, int bufferCount, int currentBuffer, Func<string, int, bool> save)
+        public SaveFileProcessViewModel(string folderName, int bufferCount, int currentBuffer, Func<string, int, bool> save, Func<int, long> size)
         {
             this.currentBuffer = currentBuffer;
+            this.size = size;
             this.folderName = folderName ?? string.Empty;
             BufferCount = bufferCount;
             Save = new ActionCommand(() =>
@@ -113,7 +116,10 @@ namespace Velbebex.ViewModels.SaveFileProcess
 
         public bool IsManyFiles => FileCount > 1;
 
-        public EngineeringNumber FileSize => new EngineeringNumber(0, EngineeringUnit.Bytes);
+        /// <summary>
+        /// The bytes saved for the waveforms the choice saves, all files together.
+        /// </summary>
+        public EngineeringNumber FileSize => new EngineeringNumber(Chosen().Sum(size), EngineeringUnit.Bytes);
 
         public bool IsAutomotive => false;
 
@@ -168,7 +174,7 @@ namespace Velbebex.ViewModels.SaveFileProcess
         {
             if (!SetProperty(ref field, value, propertyName))
                 return;
-            foreach (var name in dependents.Concat(new[] { nameof(FileCount), nameof(IsManyFiles), nameof(IsSaveEnabled) }))
+            foreach (var name in dependents.Concat(new[] { nameof(FileCount), nameof(IsManyFiles), nameof(FileSize), nameof(IsSaveEnabled) }))
                 RaisePropertyChanged(name);
             ((ActionCommand)Save).RaiseCanExecuteChanged();
         }
