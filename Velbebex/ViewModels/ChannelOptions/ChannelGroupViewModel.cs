@@ -18,10 +18,11 @@ namespace Velbebex.ViewModels.ChannelOptions
     {
         private readonly StandInChannel channel;
         private readonly Action showPanel;
+        private readonly Color startColor;
         private bool isAutoRange;
-        private Coupling coupling = Coupling.Choice1;
+        private Coupling coupling;
         private bool isDataInverted;
-        private EngineeringNumber analogOffset = new EngineeringNumber(0, EngineeringUnit.Empty);
+        private EngineeringNumber analogOffset;
         private BandwidthFilter bwFilter;
         private bool isFilterEnabled;
         private int resEnhanceIndex;
@@ -33,8 +34,9 @@ namespace Velbebex.ViewModels.ChannelOptions
         public ChannelGroupViewModel(StandInChannel channel, Color color, Action showPanel)
         {
             this.channel = channel;
-            this.color = color;
+            startColor = color;
             this.showPanel = showPanel;
+            Reset();
             Next = new ActionCommand(() => SelectRange(channel.RangeIndex + 1), () => IsEnabled && channel.RangeIndex < channel.Ranges.Count - 1);
             Previous = new ActionCommand(() => SelectRange(channel.RangeIndex - 1), () => IsEnabled && channel.RangeIndex > 0);
             ShowPanel = new ActionCommand(() => this.showPanel?.Invoke(), () => IsChannelAvailable);
@@ -42,6 +44,8 @@ namespace Velbebex.ViewModels.ChannelOptions
             Action changed = () => { Invalidate(); this.RaiseCommandsCanExecuteChanged(); };
             channel.Changed += changed;
             ShouldDispose(Disposable.Create(() => channel.Changed -= changed));
+            channel.WasReset += Reset;
+            ShouldDispose(Disposable.Create(() => channel.WasReset -= Reset));
         }
 
         public StandInChannel Channel => channel;
@@ -187,6 +191,23 @@ namespace Velbebex.ViewModels.ChannelOptions
         {
             get => isPanelOpen;
             internal set => SetProperty(ref isPanelOpen, value);
+        }
+
+        /// <summary>
+        /// Puts the settings the group holds back to those the program starts with, as the engine
+        /// channel's reset does its own.
+        /// </summary>
+        private void Reset()
+        {
+            IsAutoRange = false;
+            Coupling = Coupling.Choice1;
+            IsDataInverted = false;
+            AnalogOffset = new EngineeringNumber(0, EngineeringUnit.Empty);
+            BwFilter = BandwidthFilter.Full;
+            IsFilterEnabled = false;
+            ResEnhanceIndex = 0;
+            IsZeroOffsetActive = false;
+            Color = startColor;
         }
     }
 }

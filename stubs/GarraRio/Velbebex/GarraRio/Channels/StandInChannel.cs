@@ -27,12 +27,18 @@ namespace Velbebex.GarraRio.Channels
         public event Action Changed;
 
         /// <summary>
+        /// Raised after <see cref="Reset"/> puts the settings back.
+        /// </summary>
+        public event Action WasReset;
+
+        /// <summary>
         /// Puts the settings back to those the device starts with: enabled, on its largest range.
         /// </summary>
         public void Reset()
         {
             IsEnabled = true;
             RangeIndex = FullScaleVolts.Length - 1;
+            WasReset?.Invoke();
         }
 
         public int Index { get; }
