@@ -111,6 +111,28 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void ResetConfigurationToolPutsTheChannelsOwnSettingsBackAndTheirPanelShowsThem()
+        {
+            var main = new MainWindowViewModel();
+            var group = main.PropertiesSheet.ChannelList[0].ChannelGroupViewModel;
+            group.ShowPanel.Execute(null);
+            var panel = (ChannelOptionsPanelViewModel)main.OptionsPanel.CurrentOption;
+            var coupling = panel.VerticalTabViewModel.CouplingOptionViewModel;
+            var probes = panel.ProbesTabViewModel.ProbeOptionViewModel;
+            var start = (coupling.Coupling, group.ProbeName, group.AnalogOffset.Value);
+            coupling.Coupling = "Choice0";
+            probes.SelectedProbe = probes.Library.Probes[1];
+            panel.VerticalTabViewModel.AnalogOffsetOptionViewModel.Increase.Execute(null);
+            var told = new List<string>();
+            coupling.WhenPropertyChanged.Subscribe(told.Add);
+
+            PressTool(main, "ResetConfiguration");
+
+            Assert.Equal(start, (coupling.Coupling, group.ProbeName, group.AnalogOffset.Value));
+            Assert.Contains(nameof(coupling.Coupling), told);
+        }
+
+        [Fact]
         public void AutoSetupToolFitsRangesTimebaseAndTriggerToTheCapturedSignals()
         {
             var main = new MainWindowViewModel();

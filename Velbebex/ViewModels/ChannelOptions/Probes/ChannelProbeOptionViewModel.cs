@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reactive.Disposables;
 using Velbebex.GarraRio.Reactive.Probes;
 using Velbebex.Interfaces.Probes;
 using Velbebex.MVVM.Base;
@@ -27,7 +28,9 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes
                 new CustomProbeParentButtonViewModel(this),
             }, new ProbeKFactorViewModel(this));
             ProbeGroupRowViewModels = new ObservableCollection<ProbeGroupRowViewModel> { row };
-            SelectedProbe = library.Probes[0];
+            Reset();
+            channel.Channel.WasReset += Reset;
+            ShouldDispose(Disposable.Create(() => channel.Channel.WasReset -= Reset));
         }
 
         public ProbeLibrary Library { get; }
@@ -43,6 +46,11 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes
                     channel.ProbeName = value?.Name ?? string.Empty;
             }
         }
+
+        /// <summary>
+        /// Makes the probe the program starts with, the library's first, the channel's probe again.
+        /// </summary>
+        private void Reset() => SelectedProbe = Library.Probes[0];
 
         /// <summary>
         /// Tells the channel and the probe buttons that the chosen probe was edited.
