@@ -121,16 +121,21 @@ namespace Velbebex.Tests
             var panel = (ChannelOptionsPanelViewModel)main.OptionsPanel.CurrentOption;
             var coupling = panel.VerticalTabViewModel.CouplingOptionViewModel;
             var probes = panel.ProbesTabViewModel.ProbeOptionViewModel;
-            var start = (coupling.Coupling, group.ProbeName, group.AnalogOffset.Value);
+            var lowPass = panel.DspTabViewModel.LowPassFilterOptionViewModel;
+            var axis = panel.DisplayTabViewModel.AxisScaleDisplayTabViewModel;
+            var start = (coupling.Coupling, group.ProbeName, group.AnalogOffset.Value, lowPass.Threshold.Value, axis.Scale.Value);
             coupling.Coupling = "Choice0";
             probes.SelectedProbe = probes.Library.Probes[1];
             panel.VerticalTabViewModel.AnalogOffsetOptionViewModel.Increase.Execute(null);
+            lowPass.On.Execute(null);
+            lowPass.Decrease.Execute(null);
+            axis.ScaleNext.Execute(null);
             var told = new List<string>();
             coupling.WhenPropertyChanged.Subscribe(told.Add);
 
             PressTool(main, "ResetConfiguration");
 
-            Assert.Equal(start, (coupling.Coupling, group.ProbeName, group.AnalogOffset.Value));
+            Assert.Equal(start, (coupling.Coupling, group.ProbeName, group.AnalogOffset.Value, lowPass.Threshold.Value, axis.Scale.Value));
             Assert.Contains(nameof(coupling.Coupling), told);
         }
 

@@ -31,6 +31,14 @@ namespace Velbebex.ViewModels.ChannelOptions
             DecreaseUpperThresholdValue = new ActionCommand(() => UpperThresholdValue = Number(upperThresholdValue.Value - Step));
             IncreaseLowerThresholdValue = new ActionCommand(() => LowerThresholdValue = Number(lowerThresholdValue.Value + Step));
             DecreaseLowerThresholdValue = new ActionCommand(() => LowerThresholdValue = Number(lowerThresholdValue.Value - Step));
+            // The input range goes back to the channel's, as reset, and the thresholds a step either side of 0.
+            OnReset(() =>
+            {
+                SetInputRange(Channel.RangeIndex);
+                LowerThresholdValue = Number(-Step);
+                UpperThresholdValue = Number(Step);
+                LowerThresholdValue = Number(-Step);
+            });
         }
 
         public bool IsEnabled

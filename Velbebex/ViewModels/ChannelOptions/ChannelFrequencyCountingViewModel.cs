@@ -16,6 +16,7 @@ namespace Velbebex.ViewModels.ChannelOptions
             Enable = new ActionCommand(() => Set(true));
             Disable = new ActionCommand(() => Set(false));
             Forward(nameof(ChannelGroupViewModel.IsEnabled), nameof(IsAvailable));
+            OnReset(() => Set(false));
         }
 
         public ChannelFrequencyCountingRangesViewModel RangesViewModel { get; }

@@ -26,6 +26,7 @@ namespace Velbebex.ViewModels.ChannelOptions
             Decrease = new ActionCommand(() => Threshold = new EngineeringNumber(threshold.Value / 2, threshold.Unit), () => Enabled && threshold.Value > Range.Min.Value);
             Forward(nameof(ChannelGroupViewModel.IsFilterEnabled), nameof(Enabled), nameof(Disabled));
             Forward(nameof(ChannelGroupViewModel.IsEnabled), nameof(IsAvailable));
+            OnReset(() => Threshold = Range.Max);
         }
 
         public ICommand On { get; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reactive.Disposables;
 using Velbebex.MVVM.Base;
 
 namespace Velbebex.ViewModels.ChannelOptions
@@ -28,6 +29,15 @@ namespace Velbebex.ViewModels.ChannelOptions
         protected void Forward(string channelProperty, params string[] properties)
         {
             forwarded[channelProperty] = properties;
+        }
+
+        /// <summary>
+        /// Puts this option's own settings back, with the action, whenever the channel is reset.
+        /// </summary>
+        protected void OnReset(Action reset)
+        {
+            Channel.Channel.WasReset += reset;
+            ShouldDispose(Disposable.Create(() => Channel.Channel.WasReset -= reset));
         }
 
         private void OnChannelChanged(string name)

@@ -26,6 +26,11 @@ namespace Velbebex.ViewModels.ChannelOptions.Tabs
             OffsetPrevious = new ActionCommand(() => Offset = new EngineeringNumber(offset.Value - OffsetStep, offset.Unit));
             Forward(nameof(ChannelGroupViewModel.CurrentRange), nameof(OffsetRange));
             Forward(nameof(ChannelGroupViewModel.IsEnabled), nameof(IsAvailable));
+            OnReset(() =>
+            {
+                Scale = new EngineeringNumber(1, EngineeringUnit.Empty);
+                Offset = new EngineeringNumber(0, EngineeringUnit.Empty);
+            });
         }
 
         public EngineeringNumber Scale
