@@ -185,9 +185,14 @@ namespace Velbebex.GarraRio.Capture
                 action();
         }
 
+        /// <summary>
+        /// Tells of a change, one at a time: with no context to post to, a capture taken on the
+        /// timer's thread would otherwise be told while a stop is.
+        /// </summary>
         private void Raise()
         {
-            Changed?.Invoke();
+            lock (gate)
+                Changed?.Invoke();
         }
 
         public void Dispose()
