@@ -84,7 +84,7 @@ namespace Velbebex.ViewModels.SaveFileProcess
             set
             {
                 if (Enum.TryParse(value, out SavePreference _))
-                    Change(ref selectedRange, value, new[] { nameof(IsBufferRangeInputEnabled), nameof(IsRangeValid) });
+                    Change(ref selectedRange, value, new[] { nameof(IsBufferRangeInputEnabled), nameof(IsRangeValid), nameof(FileSize) });
             }
         }
 
@@ -94,7 +94,7 @@ namespace Velbebex.ViewModels.SaveFileProcess
         public string Range
         {
             get => range;
-            set => Change(ref range, value ?? string.Empty, new[] { nameof(IsRangeValid) });
+            set => Change(ref range, value ?? string.Empty, new[] { nameof(IsRangeValid), nameof(FileSize) });
         }
 
         public bool IsRangeValid => !IsBufferRangeInputEnabled || ParseRange(range) != null;
@@ -174,7 +174,7 @@ namespace Velbebex.ViewModels.SaveFileProcess
         {
             if (!SetProperty(ref field, value, propertyName))
                 return;
-            foreach (var name in dependents.Concat(new[] { nameof(FileCount), nameof(IsManyFiles), nameof(FileSize), nameof(IsSaveEnabled) }))
+            foreach (var name in dependents.Concat(new[] { nameof(FileCount), nameof(IsManyFiles), nameof(IsSaveEnabled) }))
                 RaisePropertyChanged(name);
             ((ActionCommand)Save).RaiseCanExecuteChanged();
         }
