@@ -110,6 +110,9 @@ namespace Velbebex.WaveformEvents.ViewModel
                 return;
             }
 
+            // A run for a channel that is no longer selected must not overwrite the current values.
+            if (!ReferenceEquals(connector, ChannelReference)) return;
+
             Threshold.Value = result.Threshold;
             Hysteresis.Value = result.Hysteresis;
 
