@@ -136,9 +136,9 @@ namespace Velbebex.WaveformEvents.ViewModel
             uartVm.Threshold.Value = result.Threshold;
             uartVm.Hysteresis.Value = result.Hysteresis;
 
-            if (!channelConfigIsMainChannel && setBaudRate != null)
+            if (!channelConfigIsMainChannel && setBaudRate != null && !double.IsNaN(result.BaudRate))
             {
-                // Unlike the edge view model, there is no NaN check here before the cast to int.
+                // As in the edge view model, a NaN baud rate is skipped before the cast to int.
                 setBaudRate((int)result.BaudRate);
             }
         }
