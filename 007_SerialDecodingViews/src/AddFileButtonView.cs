@@ -54,7 +54,7 @@ namespace SerialDecodingViews
                 _button.WidthAnchor.ConstraintEqualTo(WidthAnchor),
                 _button.HeightAnchor.ConstraintEqualTo(HeightAnchor),
                 WidthAnchor.ConstraintEqualTo(72),
-                HeightAnchor.ConstraintEqualTo(10)
+                HeightAnchor.ConstraintGreaterThanOrEqualTo(10)
             });
         }
 

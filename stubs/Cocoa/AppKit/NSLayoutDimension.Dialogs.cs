@@ -7,5 +7,10 @@ namespace AppKit
 		{
 			return ConstraintEqualToConstant (constant);
 		}
+
+		public NSLayoutConstraint ConstraintGreaterThanOrEqualTo (nfloat constant)
+		{
+			return Make (NSLayoutRelation.GreaterThanOrEqual, null, constant);
+		}
 	}
 }
