@@ -18,6 +18,7 @@ using Velbebex.ViewModels.Controls;
 public class AutoCompleteButton : ThemedButton3
 {
     private readonly CompositeDisposable _subscription;
+    private readonly SerialDisposable _localisation = new SerialDisposable();
 
     private AutoCompleteListBoxViewModelBase _strings;
     private Localizer _localizer;
@@ -39,6 +40,7 @@ public class AutoCompleteButton : ThemedButton3
     public AutoCompleteButton(AutoCompleteListBoxViewModelBase strings, string localisationKeyName, bool hasText = false, bool useAutocomplete = false, bool allowCustom = false, int popupWidth = 240)
     {
         _subscription = new CompositeDisposable();
+        _subscription.Add(_localisation);
         _popupWidth = popupWidth;
         _strings = strings;
         _localisationKeyName = localisationKeyName;
@@ -51,7 +53,7 @@ public class AutoCompleteButton : ThemedButton3
         // the returned subscription.
         if (_strings.SelectedItem == null)
         {
-            _subscription.Add(CocoaLocalisationExtensions.Localize(this, _localisationKeyName));
+            _localisation.Disposable = CocoaLocalisationExtensions.Localize(this, _localisationKeyName);
         }
         else
         {
@@ -84,8 +86,12 @@ public class AutoCompleteButton : ThemedButton3
 
     private void HandleActivated(object sender, EventArgs e)
     {
-        // A new popover is made on every click; each one is added to the subscription and freed
-        // only when the button is disposed.
+        // A new popover is made on every click; the previous one is released first and the current
+        // one is freed when the button is disposed.
+        if (_autocomplite != null)
+        {
+            _subscription.Remove(_autocomplite);
+        }
         _autocomplite = new AutoCompleteListPopover(_strings, _hasText, _useAutocomplete, _allowCustom, _popupWidth);
         _subscription.Add(_autocomplite);
         _autocomplite.Show(Bounds, this, NSRectEdge.MinYEdge);
@@ -97,16 +103,17 @@ public class AutoCompleteButton : ThemedButton3
     }
     
     /// <summary>
-    /// Each switch back to no selection adds another localisation subscription, which lives until
-    /// disposal.
+    /// Each switch back to no selection replaces the single localisation subscription, which lives
+    /// until a selection is made or disposal.
     /// </summary>
     void Recalculate()
     {
+        _localisation.Disposable = null;
         if (_strings.SelectedItem == null)
         {
             if (!string.IsNullOrEmpty(_localisationKeyName))
             {
-                _subscription.Add(CocoaLocalisationExtensions.Localize(this, _localisationKeyName));
+                _localisation.Disposable = CocoaLocalisationExtensions.Localize(this, _localisationKeyName);
             }
             else
             {
