@@ -166,7 +166,7 @@ namespace SerialDecodingViews
 			// Removing the handler during disposal keeps a late close notification from running
 			// ClearSelectionAndFilter on disposed controls.
 			compositeDisposable_.Add (Disposable.Create (() => didCloseHandler_ -= DidCloseHandler));
-			NSPopover.Notifications.ObserveDidClose (this, didCloseHandler_);
+			compositeDisposable_.Add (NSPopover.Notifications.ObserveDidClose (this, didCloseHandler_));
 		}
 
 		void InitializePopoverConstraints ()
@@ -326,6 +326,7 @@ namespace SerialDecodingViews
 			// which is given the same filter text.
 			itemSource_.Clear ();
 			List<AutoCompleteListBoxListItem> filteredList = new List<AutoCompleteListBoxListItem> ();
+			if (ViewModel.ItemSource != null)
 			foreach (var item in ViewModel.ItemSource) {
 				if (string.IsNullOrEmpty (text) || item.Name.Contains (text, StringComparison.CurrentCultureIgnoreCase))
 					filteredList.Add (item);
