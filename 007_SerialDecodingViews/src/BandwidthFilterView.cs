@@ -94,7 +94,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(filterGrid, NSLayoutAttribute.Top, NSLayoutRelation.Equal, labelContainer, NSLayoutAttribute.Bottom, 1, 5),
                 NSLayoutConstraint.Create(filterGrid, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
                 NSLayoutConstraint.Create(filterGrid, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
-                NSLayoutConstraint.Create(filterGrid, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, 0),
+                NSLayoutConstraint.Create(filterGrid, NSLayoutAttribute.Bottom, NSLayoutRelation.GreaterThanOrEqual, this, NSLayoutAttribute.Bottom, 1, 0),
                 NSLayoutConstraint.Create(filterGrid, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, gridHeight)
             });
         }
