@@ -81,9 +81,9 @@ namespace SerialDecodingViews
 			scrollButtons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
 			scrollButtons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 			SetDisplayedView(scrollButtons);
-			// Multiplier -80 with constant 1 is applied as written; the step-button width is
+			// Multiplier 1 with constant -80 is applied as written; the step-button width is
 			// derived from this view's width by those exact factors.
-			AddConstraint(NSLayoutConstraint.Create(scrollButtons, NSLayoutAttribute.Width, NSLayoutRelation.Equal, this, NSLayoutAttribute.Width, -80, 1));
+			AddConstraint(NSLayoutConstraint.Create(scrollButtons, NSLayoutAttribute.Width, NSLayoutRelation.Equal, this, NSLayoutAttribute.Width, 1, -80));
 		}
 
 		void Bind()
