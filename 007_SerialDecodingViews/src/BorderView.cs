@@ -25,7 +25,7 @@ namespace SerialDecodingViews
 			}
 			set {
 				this.borderWidth = value;
-				DrawRect(Frame);
+				this.NeedsDisplay = true;
 			}
 		}
 
@@ -35,7 +35,7 @@ namespace SerialDecodingViews
 			}
 			set {
 				this.edges = value;
-				DrawRect(Frame);
+				this.NeedsDisplay = true;
 			}
 		}
 
@@ -45,7 +45,7 @@ namespace SerialDecodingViews
 			}
 			set {
 				this.theme = value;
-				DrawRect(Frame);
+				this.NeedsDisplay = true;
 			}
 		}
 
@@ -153,7 +153,7 @@ namespace SerialDecodingViews
 
 		private void Redraw ()
 		{
-			DrawRect (Frame);
+			this.NeedsDisplay = true;
 		}
 	}
 
