@@ -115,7 +115,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(_stateButton, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
                 NSLayoutConstraint.Create(_stateButton, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
                 NSLayoutConstraint.Create(_stateButton, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, 0),
-                NSLayoutConstraint.Create(_stateButton, NSLayoutAttribute.Height, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, _width)
+                NSLayoutConstraint.Create(_stateButton, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, _width)
                 );
         }
 
