@@ -110,9 +110,7 @@ public class ChannelCouplingView : NSView
 				_popup, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right,
 				multiplier: 1, constant: 0), 
 			
-			NSLayoutConstraint.Create (
-				_popup, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom,
-				multiplier: 1, constant: 0), 
+			_actualWidthConstraint, 
 			
 			NSLayoutConstraint.Create (
 				_popup, NSLayoutAttribute.Height, NSLayoutRelation.Equal, multiplier: 1, constant: _popupTopPadding)
