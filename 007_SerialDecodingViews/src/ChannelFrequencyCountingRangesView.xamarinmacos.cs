@@ -89,7 +89,7 @@ namespace SerialDecodingViews
             {
                 thresholdImage.LeftAnchor.ConstraintEqualToAnchor(LeftAnchor),
                 thresholdImage.TopAnchor.ConstraintEqualToAnchor(upperThreshold.TopAnchor),
-                thresholdImage.BottomAnchor.ConstraintLessThanOrEqualToAnchor(BottomAnchor),
+                WithBelowRequiredPriority(thresholdImage.BottomAnchor.ConstraintLessThanOrEqualToAnchor(BottomAnchor)),
                 thresholdImage.WidthAnchor.ConstraintEqualToConstant(92),
                 thresholdImage.HeightAnchor.ConstraintEqualToConstant(79),
 
@@ -120,9 +120,15 @@ namespace SerialDecodingViews
                 inputRange.TopAnchor.ConstraintEqualToAnchor(inputRangeLabel.BottomAnchor, 5),
                 inputRange.LeftAnchor.ConstraintEqualToAnchor(LeftAnchor),
                 NSLayoutConstraint.Create(inputRange, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 0.5f, 0),
-                inputRange.BottomAnchor.ConstraintEqualToAnchor(BottomAnchor),
+                WithBelowRequiredPriority(inputRange.BottomAnchor.ConstraintEqualToAnchor(BottomAnchor)),
                 inputRange.HeightAnchor.ConstraintEqualToConstant(22)
             });
+        }
+
+        private static NSLayoutConstraint WithBelowRequiredPriority(NSLayoutConstraint constraint)
+        {
+            constraint.Priority = (float)NSLayoutPriority.Required - 1;
+            return constraint;
         }
 
         private void SetVisible(bool show)
@@ -178,10 +184,12 @@ namespace SerialDecodingViews
             var inputRangeResultLabel = CreateLabel();
             inputRangeResultLabel.Alignment = NSTextAlignment.Center;
 
+            var inputRangeLocalization = new SerialDisposable();
+            disposables.Add(inputRangeLocalization);
             disposables.Add(viewModel.AttachMethodUp(
                 () => viewModel.InputRange,
-                inputRange => disposables.Add(inputRangeResultLabel.Localize(
-                    inputRange?.ToResourceString(3, true) ?? "CommonTerms.Empty"))));
+                inputRange => inputRangeLocalization.Disposable = inputRangeResultLabel.Localize(
+                    inputRange?.ToResourceString(3, true) ?? "CommonTerms.Empty")));
 
             // create label container
             var container = new ConstrainedContainerView(inputRangeResultLabel)
