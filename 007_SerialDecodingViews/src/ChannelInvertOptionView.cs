@@ -67,6 +67,7 @@ namespace SerialDecodingViews
             liveContent.Add(comboButton);
 
             AddSubview(this.comboButton);
+            AddSubview(paddingView);
 
             paddingView.AddConstraints(new NSLayoutConstraint[]
             {
@@ -89,9 +90,6 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(comboButton, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1.0f, comboHeight)
             });
 
-            // paddingView is added after the constraints that reference it; it must be in the
-            // hierarchy before layout runs, or those constraints have no common ancestor.
-            AddSubview(paddingView);
         }
 
         private void BindGui()
