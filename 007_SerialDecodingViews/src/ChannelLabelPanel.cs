@@ -72,6 +72,8 @@ namespace SerialDecodingViews
         {
             m_scrollView = new ThemedScrollView
             {
+                TranslatesAutoresizingMaskIntoConstraints = false,
+                
                 AutohidesScrollers = true,
                 
                 DrawsBackground = false,
