@@ -50,10 +50,10 @@ namespace SerialDecodingViews
 
 		private void AddChannelRangeCollectionViewConstraints() {
 			AddConstraints(new[] {
-				NSLayoutConstraint.Create(ChannelRangeCollectionView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 3, 0),
-				NSLayoutConstraint.Create(ChannelRangeCollectionView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 3, -1),
-				NSLayoutConstraint.Create(ChannelRangeCollectionView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 3, 0),
-				NSLayoutConstraint.Create(ChannelRangeCollectionView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 3, 0)
+				NSLayoutConstraint.Create(ChannelRangeCollectionView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
+				NSLayoutConstraint.Create(ChannelRangeCollectionView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, -1),
+				NSLayoutConstraint.Create(ChannelRangeCollectionView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 1, 0),
+				NSLayoutConstraint.Create(ChannelRangeCollectionView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, 0)
 			});
 		}
 
