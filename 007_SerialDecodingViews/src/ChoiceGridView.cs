@@ -185,14 +185,18 @@ namespace SerialDecodingViews
 
 		public void RebuildItems()
 		{
-			// An empty collection returns before clearing, so the buttons of the previous contents
-			// stay on screen.
-			if (m_Disposables.IsDisposed || m_SynchronizedCollection == null || !m_SynchronizedCollection.Any())
+			// The buttons of the previous contents are cleared before an empty collection returns.
+			if (m_Disposables.IsDisposed)
 			{
 				return;
 			}
 
 			ClearAllButtons();
+
+			if (m_SynchronizedCollection == null || !m_SynchronizedCollection.Any())
+			{
+				return;
+			}
 
 			for (var i = 0; i < m_SynchronizedCollection.Count; i++)
 			{
