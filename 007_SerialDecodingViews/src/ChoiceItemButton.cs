@@ -24,6 +24,8 @@ namespace SerialDecodingViews {
 
 		private bool pathInvalid;
 
+		private CGRect pathBounds;
+
 		protected bool hasLeadingBorder;
 
 		protected bool isRounded;
@@ -362,12 +364,13 @@ namespace SerialDecodingViews {
 
 		public override void DrawRect(CGRect dirtyRect)
 		{
-			// The path is built once and reused. Nothing shown sets pathInvalid to true, so later
-			// size changes keep the first path. It is built from dirtyRect, which is the rect
-			// passed to the first draw.
-			if (path == null || pathInvalid)
+			// The path is reused until the bounds change. Nothing shown sets pathInvalid to true.
+			// It is built from Bounds, not from dirtyRect, which may cover only part of the view.
+			if (path == null || pathInvalid || pathBounds != Bounds)
 			{
-				path = CreatePath(dirtyRect);
+				path?.Dispose();
+				pathBounds = Bounds;
+				path = CreatePath(Bounds);
 			}
 			NSColor fillColor;
 			if (!isEnabled || !acceptsHits)
