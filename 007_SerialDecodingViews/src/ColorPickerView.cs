@@ -80,6 +80,7 @@ namespace SerialDecodingViews
             // Only changes to the bound property refresh the button, and the refresh is marshalled
             // to the main scheduler because the view model may raise from any thread.
             _disposables.Add(_viewModel.WhenPropertyChanged.Where(propName => propName.Equals(_colorProperty.Name)).ObserveOn(_sync.MainScheduler).Subscribe(_ => UpdateView()));
+            UpdateView();
 
             AddConstraints(new[]
             {
