@@ -166,6 +166,7 @@ namespace SerialDecodingViews
         }
 
         public ColorPickerWindow(ColorViewModel vm)
+            : base(CGRect.Empty, WINDOW_STYLE, NSBackingStore.Buffered, false)
         {
             this.vm = vm;
 
