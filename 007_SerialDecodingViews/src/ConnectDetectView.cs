@@ -59,9 +59,9 @@ namespace SerialDecodingViews
       // length equally.
       stackView.Distribution = NSStackViewDistribution.FillEqually;
       disposables.Add( stackView );
-      // The bottom and right constants are positive in the view's direction, so they do not act as
+      // The bottom and right constants are negative in the view's direction, so they act as
       // 75-point insets the way the top and left 14-point constants do.
-      AddConstraints( new[] { NSLayoutConstraint.Create( stackView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 1f, 14f ), NSLayoutConstraint.Create( stackView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1f, 14f ), NSLayoutConstraint.Create( stackView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1f, 75f ), NSLayoutConstraint.Create( stackView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1f, 75f ) } );
+      AddConstraints( new[] { NSLayoutConstraint.Create( stackView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 1f, 14f ), NSLayoutConstraint.Create( stackView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1f, 14f ), NSLayoutConstraint.Create( stackView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1f, -75f ), NSLayoutConstraint.Create( stackView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1f, -75f ) } );
     }
 
     private void OnChannelStatusesChanged( object sender, NotifyCollectionChangedEventArgs e )
