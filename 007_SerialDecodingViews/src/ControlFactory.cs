@@ -305,7 +305,7 @@ namespace SerialDecodingViews
 			disposables.Add(retVal);
 			// With skipConstraints set, the view is added only if the parent is a stack view,
 			// which then positions it as an arranged subview. For any other parent it is left
-			// unattached, though the height constraint below is still added.
+			// unattached, and no height constraint is added.
 			if (skipConstraints){
 				if (superView is NSStackView) {
 					((NSStackView)superView).AddArrangedSubview (retVal);
@@ -315,7 +315,7 @@ namespace SerialDecodingViews
 					superView.AddSubview (retVal);
 				}
 			}
-			SetupControl (superView, retVal, height);
+			SetupControl (retVal.Superview, retVal, height);
 			return retVal;
 		}
 
