@@ -281,7 +281,7 @@ namespace SerialDecodingViews
 					CancelClick(0);
 					break;
 				case DeviceRecoveryStage.Reopened:
-					_deviceStatusView.SetDeviceState(DeviceInstanceState.Open);
+					SharedSynchronizer.InvokeOnMainThread(() => _deviceStatusView.SetDeviceState(DeviceInstanceState.Open));
 					// Waits 110 ms before cancelling, so the Open state and the opened message
 					// stay visible briefly before the dialog goes away.
 					CancelClick(110);
@@ -289,7 +289,7 @@ namespace SerialDecodingViews
 				// Every stage other than Failed and Reopened, unknown ones included, shows the
 				// recovering state.
 				default:
-					_deviceStatusView.SetDeviceState(DeviceInstanceState.Recovering);
+					SharedSynchronizer.InvokeOnMainThread(() => _deviceStatusView.SetDeviceState(DeviceInstanceState.Recovering));
 					break;
 			}
 		}
