@@ -141,6 +141,15 @@ namespace SerialDecodingViews
         {
             this.modernNSTextField.StringValue = name;
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                disposables.Dispose();
+            }
+            base.Dispose(disposing);
+        }
         #endregion Private Methods
     }
 }
