@@ -33,6 +33,8 @@ namespace SerialDecodingViews
         {
             var portView = new NSView { TranslatesAutoresizingMaskIntoConstraints = false };
             var groupView = new NSView { TranslatesAutoresizingMaskIntoConstraints = false };
+            ContentView.AddSubview(portView);
+            ContentView.AddSubview(groupView);
 
             // portView and groupView stack vertically with 9-point side insets. Both bottoms use
             // LessThanOrEqual, so a taller content view leaves free space below groupView instead
@@ -112,10 +114,6 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(createChannelView, NSLayoutAttribute.Width,  NSLayoutRelation.Equal, 1.0f, 32),
             });
 
-            // The constraints above refer to portView and groupView, which become subviews of
-            // ContentView only here.
-            ContentView.AddSubview(portView);
-            ContentView.AddSubview(groupView);
         }
 
         private void SetupLabel()
