@@ -241,9 +241,9 @@ namespace SerialDecodingViews
 			{
 				NSView header = headers[index];
 				header.RemoveFromSuperview();
-				// Unlike RemoveMemberHeader, a reset disposes every header whether or not a
-				// request is pending.
-				header.Dispose();
+				// A reset disposes every header except one still held by a pending request.
+				if (header != viewportRequests.Request && header != axisLayoutRequests.Request)
+					header.Dispose();
 			}
 			NSView[] bodies = bodyHost.Subviews;
 			for (int index = 0; index < bodies.Length; index++)
