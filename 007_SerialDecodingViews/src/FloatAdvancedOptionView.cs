@@ -77,8 +77,8 @@ namespace SerialDecodingViews
             SetDisplayedView(_SelectLabel);
 
             // Keeps the arrows' right edge 27 points in from this view's right edge; the
-            // multiplier argument here is -27 and the constant 1.
-            AddConstraint(NSLayoutConstraint.Create(_SelectLabel, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, -27, 1f));
+            // multiplier argument here is 1 and the constant -27.
+            AddConstraint(NSLayoutConstraint.Create(_SelectLabel, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1f, -27));
         }
 
         void BindSelectLabel()
