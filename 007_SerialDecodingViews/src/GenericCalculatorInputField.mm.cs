@@ -426,6 +426,16 @@ namespace SerialDecodingViews
             // The copy is formatted through the number format and then parsed back into a new
             // EngineeringNumber. This snaps the value to the precision the format shows before it
             // is written to the view model.
+            if (_value == null)
+            {
+                SetValueFromViewModel();
+            }
+
+            if (_value == null)
+            {
+                return;
+            }
+
             var newValue = new EngineeringNumber(_value.Value, _value.Unit);
 
             var errorAdjusted = new EngineeringNumber(_numberFormat.GetFormattedValue(newValue), _value.Unit);
@@ -1154,10 +1164,10 @@ namespace SerialDecodingViews
             var rows = count / 8 + (count % 8 > 0 ? 1 : 0);
 
             nfloat columnWidth = TableCellSize - _sourceTable.IntercellSpacing.Width;
-            // The computed row count is used as the target column count, and each column is
+            // Up to eight items are placed per row as columns, and each column is
             // narrowed by the intercell spacing so the cells stay at TableCellSize including the
             // gap.
-            _sourceTable.TargetColumnCount = rows;
+            _sourceTable.TargetColumnCount = Math.Min(count, 8);
             _sourceTable.ColumnWidth = columnWidth;
         }
 
