@@ -141,11 +141,10 @@ namespace SerialDecodingViews
 
         public override void ViewWillMoveToWindow(NSWindow newWindow)
         {
-            var x = Frame.X;
-            var y = Frame.Y;
-            // The tracking rect is the model's pixel size turned back into view points, but it is
-            // placed at this view's Frame origin. That origin is in the superview's coordinates,
-            // not this view's.
+            var x = Bounds.X;
+            var y = Bounds.Y;
+            // The tracking rect is the model's pixel size turned back into view points, placed at
+            // this view's Bounds origin, which is in this view's own coordinates.
             var width = _viewModel.Size.Width / _viewModel.ScaleFactorX;
             var height = _viewModel.Size.Height / _viewModel.ScaleFactorY;
             var rect = new CGRect(x, y, width, height);
@@ -204,17 +203,20 @@ namespace SerialDecodingViews
             // A null image leaves the previous bitmap on screen.
             if (image == null) return;
 
-            var oldBitmap = _bitmap;
-            // The old CGImage is released before it is replaced, and the source image is disposed
-            // once it has been converted. This view takes ownership of every image the model
-            // publishes.
-            oldBitmap?.Dispose();
-
-            _bitmap = ThemeColorExtensions.ToCGImage(image);
+            // The old CGImage is released on the main thread once it has been replaced, and the
+            // source image is disposed once it has been converted. This view takes ownership of
+            // every image the model publishes.
+            var newBitmap = ThemeColorExtensions.ToCGImage(image);
             ((IDisposable) image).Dispose();
-            // The change notification may arrive off the main thread, and NeedsDisplay must be set
-            // on the main thread.
-            Synchronizer.InvokeOnMainThread(() => NeedsDisplay = true);
+            // The change notification may arrive off the main thread, and the bitmap swap and
+            // NeedsDisplay must happen on the main thread.
+            Synchronizer.InvokeOnMainThread(() =>
+            {
+                var oldBitmap = _bitmap;
+                _bitmap = newBitmap;
+                oldBitmap?.Dispose();
+                NeedsDisplay = true;
+            });
         }
 
         public override void DrawRect(CGRect dirtyRect)
@@ -227,9 +229,8 @@ namespace SerialDecodingViews
             // Interpolation is turned off so the trace pixels are not smoothed when the bitmap is
             // scaled into the rect.
             context.InterpolationQuality = CGInterpolationQuality.None;
-            // The whole bitmap is stretched into dirtyRect, not into the bounds. This only draws
-            // correctly when the dirty rect is the full view.
-            context.DrawImage(dirtyRect, _bitmap);
+            // The whole bitmap is stretched into the bounds; drawing is clipped to the dirty rect.
+            context.DrawImage(Bounds, _bitmap);
         }
 
         private void UpdateTooltipLocation(Point point)
