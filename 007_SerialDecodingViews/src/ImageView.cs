@@ -17,7 +17,7 @@ namespace SerialDecodingViews
 			if (this.image == null) return;
 			var context = NSGraphicsContext.CurrentContext.CGContext;
 			context.InterpolationQuality = this.InterpolationQuality;
-			context.DrawImage(dirtyRect, this.image);
+			context.DrawImage(this.Bounds, this.image);
 		}
 
 		public CGInterpolationQuality InterpolationQuality
