@@ -34,8 +34,8 @@ namespace SerialDecodingViews {
 					previous = view;
 					continue;
 				}
-				PlaceAfter(previous, view);
 				AddSubview(view);
+				PlaceAfter(previous, view);
 				previous = view;
 			}
 		}
