@@ -271,6 +271,7 @@ namespace SerialDecodingViews
                         }
 
                         this.elements.Clear();
+                        this.staticRows = 0;
 
                         notify = true;
                     }
