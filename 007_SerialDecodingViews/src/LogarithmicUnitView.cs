@@ -21,6 +21,8 @@ namespace SerialDecodingViews
         RangeInputView<SpectrumLogarithmicUnitOptionViewModel> _dbmTextField;
 
         readonly CompositeDisposable _cd = new CompositeDisposable();
+        readonly SerialDisposable _customDbLocalization = new SerialDisposable();
+        readonly SerialDisposable _dbmLocalization = new SerialDisposable();
 
         public LogarithmicUnitView(SpectrumLogarithmicUnitOptionViewModel viewModel)
         {
@@ -226,6 +228,8 @@ namespace SerialDecodingViews
         /// </summary>
         void Setup()
         {
+            _cd.Add(_customDbLocalization);
+            _cd.Add(_dbmLocalization);
             _cd.Add(_viewModel.AttachMethodUp(() => _viewModel.ArbitraryDbValue, ApplyArbitraryDbValue));
             _cd.Add(_viewModel.AttachMethodUp(() => _viewModel.IsDbmSelected, ApplyIsDbmSelected));
             _cd.Add(_viewModel.AttachMethodUp(() => _viewModel.IsCustomValueEnabled, ApplyIsCustomValueEnabled));
@@ -254,18 +258,23 @@ namespace SerialDecodingViews
             _cd.Add(input.Localize(() => input.DisplayText, _viewModel, new[] { value }, ValueConverters.FormatEngineeringNumber));
         }
 
+        IDisposable CreateValueLocalization(RangeInputView<SpectrumLogarithmicUnitOptionViewModel> input, Expression<Func<object>> value)
+        {
+            return input.Localize(() => input.DisplayText, _viewModel, new[] { value }, ValueConverters.FormatEngineeringNumber);
+        }
+
         /// <summary>
         /// This runs on each value change, so the displayed text is localised again from the new
         /// value.
         /// </summary>
         void ApplyArbitraryDbValue(EngineeringNumber value)
         {
-            LocalizeValue(_customDbTextField, () => _viewModel.ArbitraryDbValue);
+            _customDbLocalization.Disposable = CreateValueLocalization(_customDbTextField, () => _viewModel.ArbitraryDbValue);
         }
 
         void ApplyDbmValue(EngineeringNumber value)
         {
-            LocalizeValue(_dbmTextField, () => _viewModel.DbmValue);
+            _dbmLocalization.Disposable = CreateValueLocalization(_dbmTextField, () => _viewModel.DbmValue);
         }
 
         void ApplyIsArbitraryDbSelected(bool flag)
