@@ -328,9 +328,9 @@ namespace SerialDecodingViews
                 // The whole filter string is kept as given, while the parsing below rebuilds the
                 // drop-down entries.
                 _filter = value;
-                // Only extensions made of letters after a dot are picked up, so a "*.*" entry
-                // contributes no extension.
-                const string regExpr = @"\.[a-zA-z]+";
+                // Only extensions made of letters or digits after a dot are picked up, so a "*.*"
+                // entry contributes no extension.
+                const string regExpr = @"\.[a-zA-z0-9]+";
 
                 // The string must alternate description and pattern, giving an even number of
                 // parts; an odd count makes the read of parts[++index] go past the end.
