@@ -14,9 +14,8 @@ namespace SerialDecodingViews
         public MacSelectOpenFileDialog(SelectFileOpenDialogViewModel viewModel)
             : base(viewModel)
         {
-            // The view model's Directory is stored as the default extension, not as the initial
-            // directory.
-            DefaultExt = viewModel.Directory;
+            // The view model's Directory is used as the initial directory.
+            InitialDirectory = viewModel.Directory;
 
             // Assigning Filter rebuilds the drop-down and selects its first entry, which sets the
             // panel's allowed types.
