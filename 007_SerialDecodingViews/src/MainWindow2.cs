@@ -222,7 +222,7 @@ namespace SerialDecodingViews
 
         internal bool LightboxVisible
         {
-            get => _lightBox.Hidden;
+            get => !_lightBox.Hidden;
 
             set => _lightBox.Hidden = !value;
         }
