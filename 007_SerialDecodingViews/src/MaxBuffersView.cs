@@ -141,7 +141,7 @@ namespace SerialDecodingViews
                     _spinner, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1, 80),
 
                 NSLayoutConstraint.Create(
-                    _spinner, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, 5)
+                    _spinner, NSLayoutAttribute.Height, NSLayoutRelation.GreaterThanOrEqual, 1, 5)
 
             });
 		}
