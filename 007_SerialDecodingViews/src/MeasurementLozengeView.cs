@@ -751,9 +751,12 @@ namespace SerialDecodingViews
 
         private void onColorChanged(Color color)
         {
-            NSColor nsColor = ValueConverters.ToNativeColor(_viewModel.Color);
-            _channelLabel.TextColor = nsColor;
-            _largeChannelLabel.TextColor = nsColor;
+            _synchronizer.InvokeOnMainThread(() =>
+            {
+                NSColor nsColor = ValueConverters.ToNativeColor(_viewModel.Color);
+                _channelLabel.TextColor = nsColor;
+                _largeChannelLabel.TextColor = nsColor;
+            });
         }
 
         /// <summary>
