@@ -174,9 +174,9 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(this.stackView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1f, 0f),
                 NSLayoutConstraint.Create(this.stackView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1f, 0f)});
 
-            this.lozengeStyleGridView.AddConstraint(NSLayoutConstraint.Create(this.lozengeStyleGridView, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1f, ConstantTable.a(159)));
+            this.lozengeStyleGridView.AddConstraint(NSLayoutConstraint.Create(this.lozengeStyleGridView, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1f, ConstantTable.a(158)));
 
-            this.lozengeStyleGridView.AddConstraint(NSLayoutConstraint.Create(this.lozengeStyleGridView, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1f, 24f));
+            this.lozengeStyleGridView.AddConstraint(NSLayoutConstraint.Create(this.lozengeStyleGridView, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1f, 30f));
         }
 
         #endregion </ApplyLayout...>
