@@ -173,5 +173,14 @@ namespace SerialDecodingViews
 
 			return channelStackView;
 		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				_disposables.Dispose();
+			}
+			base.Dispose(disposing);
+		}
 	}
 }
