@@ -237,9 +237,10 @@ namespace SerialDecodingViews
             for (var i = 0; i < removed.Length; i++) RemoveMeasurementAddViewSource(category, removed[i]);
             break;
           case NotifyCollectionChangedAction.Reset:
-            // Reset only detaches the group and leaves its items in place. A later Add shows the
+            // Reset detaches the group and replaces it with an empty one. A later Add shows the
             // group again because it is no longer an arranged subview.
             RemoveMeasurementAddView(category);
+            viewsByCategory[category] = SetupHeadingAndMeasurementsView(category == MeasurementCategory.SpectrumMeasurements ? SPECTRUM : category.ToString(), new MeasurementAddViewModel[0]);
             break;
           // Move and Replace are not handled, so raising either one throws on the main thread.
           default: throw new ArgumentOutOfRangeException();
