@@ -484,14 +484,14 @@ namespace SerialDecodingViews
 
 		public override void DrawRect(CGRect dirtyRect)
 		{
-			// The geometry is built once, from the first dirty rect. OnVisuallySelectedChanged
-			// clears tabShape so that both paths and the corner points are rebuilt with the new
-			// border width.
+			// The geometry is built from the bounds whenever tabShape is null. OnVisuallySelectedChanged
+			// and SetFrameSize clear tabShape so that both paths and the corner points are rebuilt with
+			// the new border width or size.
 			if(tabShape == null)
 			{
-				tabShape = CreateTabShape(dirtyRect);
+				tabShape = CreateTabShape(Bounds);
 
-				tabOutline = CreateTabOutline(dirtyRect);
+				tabOutline = CreateTabOutline(Bounds);
 			}
 
 			fillColor.SetFill();
@@ -508,6 +508,10 @@ namespace SerialDecodingViews
 		public override void SetFrameSize(CGSize newSize)
 		{
 			base.SetFrameSize(newSize); 
+
+			tabShape = null;
+
+			NeedsDisplay = true;
 
 			// The tracking area is replaced on every resize so enter, exit and move events cover
 			// the current bounds.
