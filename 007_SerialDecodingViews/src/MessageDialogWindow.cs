@@ -78,7 +78,7 @@ namespace SerialDecodingViews
 			// bottom.
 			this.ContentView.AddConstraints(new NSLayoutConstraint[]
 			{
-				NSLayoutConstraint.Create(this.ContentView, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1f, 60f),
+				NSLayoutConstraint.Create(this.ContentView, NSLayoutAttribute.Width, NSLayoutRelation.GreaterThanOrEqual, null, NSLayoutAttribute.NoAttribute, 1f, 60f),
 				NSLayoutConstraint.Create(this.iconImageView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this.ContentView, NSLayoutAttribute.Left, 1f, 10f),
 				NSLayoutConstraint.Create(this.iconImageView, NSLayoutAttribute.CenterY, NSLayoutRelation.Equal, this.messageTextField, NSLayoutAttribute.CenterY, 1f, 0f),
 				NSLayoutConstraint.Create(this.iconImageView, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1f, 50f),
