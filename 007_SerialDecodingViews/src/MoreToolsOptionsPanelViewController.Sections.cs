@@ -115,11 +115,10 @@ namespace SerialDecodingViews
                     // Each item view is owned by this panel and is disposed along with it.
                     this._disposables.Add(moreToolsItemView);
 
-                    // The first column takes ceil(n / 10) entries and the second column takes the
-                    // rest. For example, 25 items gives ceil(2.5) = 3 in the first column and 22
-                    // in the second. With 10 or fewer items, only index 0 goes in the first
-                    // column.
-                    if (i < Math.Ceiling((double)viewModels.Length / 10))
+                    // The first column takes ceil(n / 2) entries and the second column takes the
+                    // rest. For example, 25 items gives ceil(12.5) = 13 in the first column and 12
+                    // in the second, so the two columns stay balanced.
+                    if (i < Math.Ceiling((double)viewModels.Length / 2))
                     {
                         // add items to first column
                         this.AddItemViewToStackView(moreToolsItemView, innerContainerOne);
