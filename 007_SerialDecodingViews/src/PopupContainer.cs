@@ -652,10 +652,10 @@ namespace SerialDecodingViews
             if (!_isInteractive)
                 return;
 
-            // The origin is set from the running totals dragX and dragY, not from the current
-            // frame. dy is subtracted because AppKit's y axis points up.
-            dragX += dx;
-            dragY -= dy;
+            // The origin is set from the current frame plus this event's delta. dy is subtracted
+            // because AppKit's y axis points up.
+            dragX = Frame.X + dx;
+            dragY = Frame.Y - dy;
             SetFrameOrigin(new CGPoint(dragX, dragY));
             titleBar.m();
             // After moving, the panel is clamped back inside the superview.
@@ -907,7 +907,7 @@ namespace SerialDecodingViews
 
         void OnTopRightDragged(CGSize size)
         {
-            if (ResizeRight(size.Width) || ResizeTop(size.Height))
+            if (ResizeRight(size.Width) | ResizeTop(size.Height))
                 ResizeToContent();
         }
 
@@ -919,7 +919,7 @@ namespace SerialDecodingViews
 
         void OnBottomRightDragged(CGSize size)
         {
-            if (ResizeRight(size.Width) || ResizeBottom(size.Height))
+            if (ResizeRight(size.Width) | ResizeBottom(size.Height))
                 ResizeToContent();
         }
 
@@ -931,7 +931,7 @@ namespace SerialDecodingViews
 
         void OnBottomLeftDragged(CGSize size)
         {
-            if (ResizeLeft(size.Width) || ResizeBottom(size.Height))
+            if (ResizeLeft(size.Width) | ResizeBottom(size.Height))
                 ResizeToContent();
         }
 
@@ -943,7 +943,7 @@ namespace SerialDecodingViews
 
         void OnTopLeftDragged(CGSize size)
         {
-            if (ResizeLeft(size.Width) || ResizeTop(size.Height))
+            if (ResizeLeft(size.Width) | ResizeTop(size.Height))
                 ResizeToContent();
         }
 
@@ -1037,7 +1037,7 @@ namespace SerialDecodingViews
             {
                 // Shrinking stops at ContentHeight. The difference goes back into
                 // pendingHeightDelta so the drag has to return before the edge moves again.
-                pendingHeightDelta += step - c_fh.Constant + ContentHeight;
+                pendingHeightDelta += c_fh.Constant + step - ContentHeight;
                 height = ContentHeight;
             }
 
@@ -1076,7 +1076,7 @@ namespace SerialDecodingViews
             {
                 // Width never drops below ContentWidth. The unapplied part of the step is carried
                 // in pendingWidthDelta.
-                pendingWidthDelta += step - c_fw.Constant + ContentWidth;
+                pendingWidthDelta += c_fw.Constant + step - ContentWidth;
                 width = ContentWidth;
             }
 
