@@ -47,7 +47,7 @@ namespace SerialDecodingViews
 					return 0;
 				}
 
-				var viewRect = _view.Window.ConvertRectToScreen(new CGRect(_view.ConvertPointToView(new CGPoint(12, 12), null), new CGSize(12, 12)));
+				var viewRect = _view.Window.ConvertRectToScreen(new CGRect(_view.ConvertPointToView(new CGPoint(0, 0), null), new CGSize(12, 12)));
 				return (int)viewRect.X;
 			}
 		}
@@ -62,7 +62,7 @@ namespace SerialDecodingViews
 				}
 
 				var screenRect = _view.Window.Screen.Frame;
-				var viewRect = _view.Window.ConvertRectToScreen(new CGRect(_view.ConvertPointToView(new CGPoint(12, 12), null), new CGSize(12, 12)));
+				var viewRect = _view.Window.ConvertRectToScreen(new CGRect(_view.ConvertPointToView(new CGPoint(0, 0), null), new CGSize(12, 12)));
 
 				// Screen coordinates grow upwards, so subtracting from the screen height flips Y
 				// to a top-down distance.

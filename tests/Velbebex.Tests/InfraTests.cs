@@ -149,10 +149,10 @@ namespace Velbebex.Tests
 
                 Assert.True(popup.IsVisible);
                 Assert.Same(body, ((NSView)popup.Body).Subviews[0]);
-                // The anchor spans 112..312 across and ends 568 down the 1080-high screen (its
-                // corner is measured 12 points in); constraints are not solved here, so the popup
-                // measures nothing and its top-left sits at the middle of that edge.
-                Assert.Equal(new CGPoint(212, 1080 - 568), popup.Frame.Location);
+                // The anchor spans 100..300 across and ends 580 down the 1080-high screen;
+                // constraints are not solved here, so the popup measures nothing and its top-left
+                // sits at the middle of that edge.
+                Assert.Equal(new CGPoint(200, 1080 - 580), popup.Frame.Location);
                 service.PopDown(popup);
                 Assert.False(popup.IsVisible);
                 Assert.True(popup.IsClosed);
