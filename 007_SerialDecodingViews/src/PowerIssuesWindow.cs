@@ -100,7 +100,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(_messageLabel, NSLayoutAttribute.CenterX, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.CenterX, 1, 0),
                 NSLayoutConstraint.Create(_okButton, NSLayoutAttribute.Top, NSLayoutRelation.Equal, _messageLabel, NSLayoutAttribute.Bottom, 1, 10),
                 NSLayoutConstraint.Create(_okButton, NSLayoutAttribute.CenterX, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.CenterX, 1, 0),
-                NSLayoutConstraint.Create(_okButton, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Bottom, 1, 75),
+                NSLayoutConstraint.Create(_okButton, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Bottom, 1, -75),
                 NSLayoutConstraint.Create(_okButton, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1, 97),
                 NSLayoutConstraint.Create(_okButton, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, 33)
             });
