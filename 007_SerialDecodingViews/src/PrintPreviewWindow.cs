@@ -116,12 +116,12 @@ namespace SerialDecodingViews
             scrollView.Display();
 
             // Set up our NSPrintInfo so it knows how we want to the draw the page
-            printInfo.TopMargin = printInfo.ImageablePageBounds.Y;
+            printInfo.TopMargin = printInfo.PaperSize.Height - printInfo.ImageablePageBounds.Bottom;
             printInfo.LeftMargin = printInfo.ImageablePageBounds.X;
-            // Right and bottom margins are the distance from the imageable rectangle's far edges
+            // Right and top margins are the distance from the imageable rectangle's far edges
             // to the paper edges.
             printInfo.RightMargin = printInfo.PaperSize.Width - printInfo.ImageablePageBounds.Right;
-            printInfo.BottomMargin = printInfo.PaperSize.Height - printInfo.ImageablePageBounds.Bottom;
+            printInfo.BottomMargin = printInfo.ImageablePageBounds.Y;
 
             // Get size of a printed page
             var pageSize = GetPageSize();
