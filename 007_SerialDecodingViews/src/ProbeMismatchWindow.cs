@@ -83,7 +83,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(_cancelButton, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal,
                     bottomView, NSLayoutAttribute.Bottom, 1, (nfloat)ConstantTable.c(83)),
                 NSLayoutConstraint.Create(_cancelButton, NSLayoutAttribute.Width, NSLayoutRelation.Equal,
-                    1, LayoutMetrics.ControlSpacing),
+                    1, (nfloat)ConstantTable.c(84) * LayoutMetrics.ControlSpacing),
                 NSLayoutConstraint.Create(_cancelButton, NSLayoutAttribute.Height, NSLayoutRelation.Equal,
                     1, ConstantTable.a(5)),
 
