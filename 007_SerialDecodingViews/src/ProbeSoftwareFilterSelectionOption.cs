@@ -159,5 +159,14 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(softwareFiltersTableView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, 0)
             });
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _subscriptions.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }
