@@ -491,7 +491,7 @@ namespace SerialDecodingViews
                 return;
             }
 
-            lastTextField.BecomeFirstResponder();
+            Window?.MakeFirstResponder(lastTextField);
         }
         private void MakeLastTableItemFirstResponder()
         {
