@@ -117,7 +117,7 @@ namespace SerialDecodingViews
 			AddConstraints (new[] {
 				NSLayoutConstraint.Create (scrollView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 1, 0f),
 				NSLayoutConstraint.Create (scrollView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0f),
-				NSLayoutConstraint.Create (scrollView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 72f),
+				NSLayoutConstraint.Create (scrollView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0f),
 				NSLayoutConstraint.Create (toolPanel, NSLayoutAttribute.Top, NSLayoutRelation.Equal, scrollView, NSLayoutAttribute.Bottom, 1, 5f),
 				NSLayoutConstraint.Create (toolPanel, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 73f),
 				NSLayoutConstraint.Create (toolPanel, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, -5f),
