@@ -29,7 +29,11 @@ public class ResizeHandleControl : NSControl
     public bool UseResizeCursor
     {
         get => _useResizeCursor;
-        set => _useResizeCursor = value;
+        set
+        {
+            _useResizeCursor = value;
+            SetPosition();
+        }
     }
 
     public double Thickness
