@@ -74,8 +74,9 @@ namespace SerialDecodingViews
 
             //Create a scroll view that contains all of the toggle buttons.
             var scrollView = new ThemedScrollView { Theme = ThemeArgs.Default.ScrollViewContentThemeArgs, HasVerticalScroller = true, HasHorizontalScroller = false, AutohidesScrollers = true, DocumentView = rootView };
-            // Unlike the waveform panel, the scroll view keeps autoresizing masks on while its
-            // edges are pinned by constraints.
+            // The scroll view turns autoresizing masks off, as its edges are pinned by
+            // constraints.
+            scrollView.TranslatesAutoresizingMaskIntoConstraints = false;
             ContentView.AddSubview(scrollView);
             _disposables.Add(scrollView);
 
