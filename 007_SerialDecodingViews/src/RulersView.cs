@@ -224,8 +224,8 @@ namespace SerialDecodingViews
 		}
 
         /// <summary>
-        /// Only managed resources are released on explicit disposal: the bindings and the Concealed
-        /// handler attached in SetupBindings.
+        /// Only managed resources are released on explicit disposal: the bindings, the Concealed
+        /// handler and the ruler list handler attached in SetupBindings.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -233,6 +233,7 @@ namespace SerialDecodingViews
             {
                 _disposables.Dispose();
                 Concealed -= _closeTool_Click;
+                ((System.Collections.Specialized.INotifyCollectionChanged)_vm.RulerList).CollectionChanged-=_rulerListChanged;
             }
 
             base.Dispose(disposing);
