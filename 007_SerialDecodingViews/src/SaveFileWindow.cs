@@ -541,7 +541,8 @@ namespace SerialDecodingViews
             // The local monitor sees key events for the whole app before they are dispatched, as
             // long as it stays installed. This is what makes the shortcuts work regardless of
             // which control has focus.
-            this.disposables.Add(NSEvent.AddLocalMonitorForEventsMatchingMask((NSEventMask)ConstantTable.a(114), this.OnLocalKeyEvent));
+            var keyMonitor = NSEvent.AddLocalMonitorForEventsMatchingMask((NSEventMask)ConstantTable.a(114), this.OnLocalKeyEvent);
+            this.disposables.Add(Disposable.Create(() => NSEvent.RemoveMonitor(keyMonitor)));
             this.BecomeFirstResponder();
         }
 
