@@ -43,10 +43,11 @@ public class SelectableTextField : ThemedTextField2 {
 	public NSRange SelectedRange {
 		get => HasEditor ? CurrentEditor.SelectedRange : new NSRange(_selectionPosition, _selectionLength);
 		set {
-			// Events fire only for the parts that differ from the cached range; an equal range
+			// Events fire only for the parts that differ from the current range; an equal range
 			// raises nothing and changes nothing.
-			bool hasPosition = (value.Location != _selectionPosition);
-			bool hasLength = (value.Length != _selectionLength);
+			NSRange current = SelectedRange;
+			bool hasPosition = (value.Location != current.Location);
+			bool hasLength = (value.Length != current.Length);
 			if (hasPosition) {
 				FocusReceived?.Invoke(value.Location);
 			}
@@ -81,8 +82,8 @@ public class SelectableTextField : ThemedTextField2 {
 	}
 
 	private void observeEditor() {
-		// Subscribes once per instance: a non-null disposable blocks re-subscribing on later
-		// focus, and nothing happens until the current editor is an NSTextView.
+		// Subscribes once per editing session: a non-null disposable blocks re-subscribing until
+		// editing ends, and nothing happens until the current editor is an NSTextView.
 		if (disposable != null || CurrentEditor is not NSTextView editor) {
 			return;
 		}
@@ -91,6 +92,12 @@ public class SelectableTextField : ThemedTextField2 {
 			NSTextView.Notifications.ObserveDidChangeSelection(editor, TextEditor_DidChangeSelection),
 			NSText.Notifications.ObserveDidChange(editor, TextEditor_DidChange),
 		};
+	}
+
+	public override void DidEndEditing(NSNotification notification) {
+		base.DidEndEditing(notification);
+		disposable?.Dispose();
+		disposable = null;
 	}
 
 	private void setPendingSelection() {

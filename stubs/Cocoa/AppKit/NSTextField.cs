@@ -56,9 +56,14 @@ namespace AppKit
 			// whose object is this field.
 			Changed?.Invoke (NSNotification.FromName ("NSControlTextDidChangeNotification", this), EventArgs.Empty);
 			SendAction ();
-			// EditingEnded, likewise, is sent by the did-end-editing notification.
-			EditingEnded?.Invoke (NSNotification.FromName ("NSControlTextDidEndEditingNotification", this), EventArgs.Empty);
+			DidEndEditing (NSNotification.FromName ("NSTextDidEndEditingNotification", this));
 			return true;
+		}
+
+		/// <summary>Ends the editing; EditingEnded, likewise, is sent by the did-end-editing notification.</summary>
+		public virtual void DidEndEditing (NSNotification notification)
+		{
+			EditingEnded?.Invoke (NSNotification.FromName ("NSControlTextDidEndEditingNotification", this), EventArgs.Empty);
 		}
 
 		/// <summary>Clicking a field starts editing it; it sends no action.</summary>
