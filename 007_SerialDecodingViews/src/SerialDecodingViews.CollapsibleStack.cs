@@ -111,7 +111,7 @@ namespace SerialDecodingViews {
 			bja.AddConstraints(new[] {
 				NSLayoutConstraint.Create(
 					bja,
-					NSLayoutAttribute.Right,
+					NSLayoutAttribute.Width,
 					NSLayoutRelation.Equal,
 					multiplier: 1f,
 					constant: 35
