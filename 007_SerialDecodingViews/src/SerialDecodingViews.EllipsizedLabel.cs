@@ -143,10 +143,12 @@ namespace SerialDecodingViews {
 
 						// Keeps only the first two non-empty pieces; e.g. "a, b, c" with ", "
 						// becomes "a," newline "b", dropping "c".
-						s = $"{splitS[0]}{Separator}{Environment.NewLine}{splitS[1].Trim()}";
-						currentFontSize = defaultFontSize;
+						if ( splitS.Length > 1 ) {
+							s = $"{splitS[0]}{Separator}{Environment.NewLine}{splitS[1].Trim()}";
+							currentFontSize = defaultFontSize;
 
-						numberOfLines++;
+							numberOfLines++;
+						}
 					}
 				}
 
