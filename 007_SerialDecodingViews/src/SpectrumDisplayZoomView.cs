@@ -19,6 +19,9 @@ namespace SerialDecodingViews
 
 		private readonly CompositeDisposable _disposables = new CompositeDisposable();
 
+		private readonly SerialDisposable _startDisplayBinding = new SerialDisposable();
+		private readonly SerialDisposable _stopDisplayBinding = new SerialDisposable();
+
 		private ScrollButtons _startButtons;
 		private ScrollButtons _stopButtons;
 
@@ -103,6 +106,8 @@ namespace SerialDecodingViews
 		private void InitialiseBindings()
 		{
 			// Each zoom value change re-applies the formatted display text to its field.
+			_disposables.Add(_startDisplayBinding);
+			_disposables.Add(_stopDisplayBinding);
 			_disposables.Add(_vm.AttachMethodUp(() => _vm.StartZoom, OnStartZoomChanged));
 			_disposables.Add(_vm.AttachMethodUp(() => _vm.StopZoom, OnStopZoomChanged));
 
@@ -212,11 +217,12 @@ namespace SerialDecodingViews
 		
 		/// <summary>
 		/// Formats the bound value as an engineering number and writes it to the control's
-		/// DisplayText. The binding is kept in _disposables.
+		/// DisplayText. The binding replaces the control's previous one and is released with the view.
 		/// </summary>
 		private void Localize(RangeInputView<SpectrumDisplayZoomOptionViewModel> control, Expression<Func<object>> bindable)
 		{
-			_disposables.Add(control.Localize(
+			var binding = control == _startValue ? _startDisplayBinding : _stopDisplayBinding;
+			binding.Disposable = (control.Localize(
 				() => control.DisplayText,
 				_vm,
 				new[] { bindable },
