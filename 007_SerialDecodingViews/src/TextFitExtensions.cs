@@ -240,6 +240,7 @@ namespace SerialDecodingViews
                     // with the number of characters removed.
                     input = input.RemoveCharsFromString(ellipsis, 1);
                     stringSize = input.StringSize(attributes);
+                    fontHeight = VerifiedFontHeight(input, maxWidth, attributes.Font);
                 }
             }
             // The caller's font is replaced through the ref parameter with the final shrunk font,
