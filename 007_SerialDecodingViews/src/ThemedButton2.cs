@@ -184,6 +184,8 @@ namespace SerialDecodingViews
             this.isImageFirst = isImageFirst;
             this.isMultiline = isMultiline;
             this.padding = padding;
+            this.imageWidth = imageWidth;
+            this.imageHeight = imageHeight;
 
             // Falls back to the image identifier only when the label identifier is null; an empty
             // label identifier is kept as the key.
@@ -728,7 +730,7 @@ namespace SerialDecodingViews
                 // When an image is shown, the label starts right after the image width and
                 // TextAlignment has no effect.
                 labelOrigin = new CGPoint(contentFrame.X + imageWidth, labelY / 2);
-                imageOrigin = new CGPoint(imageX, contentFrame.Y - (contentFrame.Height - imageHeight) / 2);
+                imageOrigin = new CGPoint(imageX, contentFrame.Y + (contentFrame.Height - imageHeight) / 2);
 
                 DisplayImage.Size = new CGSize(imageWidth, imageHeight);
             }
