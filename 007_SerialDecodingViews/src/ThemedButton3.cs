@@ -699,6 +699,10 @@ namespace SerialDecodingViews {
 			_borderColourCG?.Dispose();
 			_highlightedBorderColourCG?.Dispose();
 			_disabledBorderColourCG?.Dispose();
+			_borderedBackgroundColourCG?.Dispose();
+			_borderedTextColourCG?.Dispose();
+			_borderedBackgroundColourCG = ThemeColorExtensions.ToCGColor( _borderedBackgroundColourArgs );
+			_borderedTextColourCG = ThemeColorExtensions.ToCGColor( _borderedTextColourArgs );
 			_textColourCG = ThemeColorExtensions.ToCGColor( _textColourArgs );
 			_borderColourCG = ThemeColorExtensions.ToCGColor( _borderColourArgs );
 			_disabledBorderColourCG = ThemeColorExtensions.ToCGColor( _disabledBorderColourArgs );
