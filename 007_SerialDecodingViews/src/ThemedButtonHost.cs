@@ -96,7 +96,7 @@ namespace SerialDecodingViews
         /// Captures all hit testing for the whole host, including the area not covered by the
         /// button.
         /// </summary>
-        public override NSView HitTest(CGPoint aPoint) { return this; }
+        public override NSView HitTest(CGPoint aPoint) { return base.HitTest(aPoint) == null ? null : this; }
         
         public Velbebex.Services.Themes.ThemeArgs LabelText
         {
