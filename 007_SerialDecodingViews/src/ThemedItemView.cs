@@ -108,12 +108,14 @@ namespace SerialDecodingViews
             // here, so the content never needs a horizontal scroller.
             ContainerRightEdgeConstraint = NSLayoutConstraint.Create(documentView, NSLayoutAttribute.Width, NSLayoutRelation.Equal, scrollView, NSLayoutAttribute.Width, 1, spacerSelectedItems);
 
+            // Without the padding the strip has no height: its buttons stay out of sight and the
+            // owner picks the page itself through ActivateItemAt.
             AddConstraints(new[]
             {
                 NSLayoutConstraint.Create(container, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 1, 0),
                 NSLayoutConstraint.Create(container, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
                 NSLayoutConstraint.Create(container, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
-                NSLayoutConstraint.Create(container, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, textItemPadding),
+                NSLayoutConstraint.Create(container, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, add_textItemPadding ? toolStripButtonSize.Height + textItemPadding : 0),
                 NSLayoutConstraint.Create(scrollView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, container, NSLayoutAttribute.Bottom, 1, 0),
                 NSLayoutConstraint.Create(scrollView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
                 NSLayoutConstraint.Create(scrollView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
@@ -182,7 +184,7 @@ namespace SerialDecodingViews
             }
             else
             {
-                stackView.AddConstraint(NSLayoutConstraint.Create(button, NSLayoutAttribute.Width, NSLayoutRelation.Equal, stackView, NSLayoutAttribute.Width, 1f, 0));
+                stackView.AddConstraint(NSLayoutConstraint.Create(button, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1, toolStripButtonSize.Width));
             }
 
             // Pinning each button's bottom to the stack view lines all the buttons up along the
