@@ -23,8 +23,8 @@ using System;
 
           public ThemedTextField2()
           {
-              m_background = ThemeArgs.TextField_AlternativeBackground;
-              m_foreground = ThemeArgs.TextField_AlternativeForeground;
+              m_background = ThemeArgs.TextField_AlternativeForeground;
+              m_foreground = ThemeArgs.TextField_AlternativeBackground;
 
               Editable = false;
 
