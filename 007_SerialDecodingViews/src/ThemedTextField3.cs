@@ -16,6 +16,7 @@ namespace SerialDecodingViews
 		private NSStringAttributes attributes = new NSStringAttributes();
 		private CGPoint textOrigin;
 		private NSColor foregroundColor;
+		private NSColor foregroundHighlightColor;
 		private ThemeArgs theme;
 		private NSColor backgroundColor;
 		private NSFont font;
@@ -40,13 +41,11 @@ namespace SerialDecodingViews
 		{
 			get
 			{
-				return foregroundColor;
+				return foregroundHighlightColor;
 			}
 			set
 			{
-				foregroundColor = value;
-				attributes.ForegroundColor = value;
-				ApplyColors();
+				foregroundHighlightColor = value;
 			}
 		}
 
@@ -127,9 +126,9 @@ namespace SerialDecodingViews
 
 		public override void DrawRect(CGRect dirtyRect)
 		{
-			// The origin is computed from the dirty rectangle, so a partial redraw places text
-			// relative to that rectangle.
-			UpdateTextOrigin(dirtyRect);
+			// The origin is computed from the view bounds, so a partial redraw places text
+			// at the same position as a full one.
+			UpdateTextOrigin(Bounds);
 			if (!string.IsNullOrEmpty((string)text))
 			{
 				text.DrawAtPoint(textOrigin, attributes);
