@@ -75,6 +75,11 @@ namespace SerialDecodingViews
                 // stack's right edge meets the logo's left edge.
                 if (nsView is NotificationLogoToolbarView)
                 {
+                    if (this.logoView != null)
+                    {
+                        nsView.Dispose();
+                        continue;
+                    }
                     this.logoView = nsView as NotificationLogoToolbarView;
                     this.AddSubview((NSView)this.logoView);
                 }
@@ -111,9 +116,9 @@ namespace SerialDecodingViews
             for (int index = 0; index < arrangedSubviews.Length; ++index)
             {
                 NSView nsView = arrangedSubviews[index];
+                nsView.RemoveFromSuperview();
                 if (this.disposables.Contains((IDisposable)nsView))
                     this.disposables.Remove((IDisposable)nsView);
-                nsView.RemoveFromSuperview();
                 nsView.Dispose();
             }
             // Every change, whatever its kind, rebuilds all toolbar views from the full current
