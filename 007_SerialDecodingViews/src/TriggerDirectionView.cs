@@ -88,7 +88,7 @@ namespace SerialDecodingViews
 				NSLayoutConstraint.Create(_textField, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
 				NSLayoutConstraint.Create(_comboBox, NSLayoutAttribute.Top, NSLayoutRelation.Equal, _textField, NSLayoutAttribute.Bottom, 1, 5),
 				NSLayoutConstraint.Create(_comboBox, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
-				NSLayoutConstraint.Create(_comboBox, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
+				NSLayoutConstraint.Create(_comboBox, NSLayoutAttribute.Right, NSLayoutRelation.LessThanOrEqual, this, NSLayoutAttribute.Right, 1, 0),
 				NSLayoutConstraint.Create(_comboBox, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, 22),
 				ExpandedConstraint
 			});
@@ -136,8 +136,8 @@ namespace SerialDecodingViews
 			var count = (nfloat)Math.Min(Math.Max(_viewModel.AvailableDirectionCollection.Count, ComboBoxMinItemsToDisplay), ComboBoxMaxItemsToDisplay);
 
 			// The right edge is pinned at most at count/3 of this view's right edge. Because it is
-			// LessThanOrEqual, the required full-width right constraint from InitConstraints can
-			// still be satisfied alongside it.
+			// LessThanOrEqual, like the full-width right constraint from InitConstraints, both can
+			// be satisfied together.
 			_widthConstraint = NSLayoutConstraint.Create(_comboBox, NSLayoutAttribute.Right, NSLayoutRelation.LessThanOrEqual,
 				this, NSLayoutAttribute.Right, count / ComboBoxMaxItemsToDisplay, 0);
 
