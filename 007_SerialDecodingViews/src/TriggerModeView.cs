@@ -83,7 +83,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(el, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
                 NSLayoutConstraint.Create(em, NSLayoutAttribute.Top, NSLayoutRelation.Equal, el, NSLayoutAttribute.Bottom, 1, 5),
                 NSLayoutConstraint.Create(em, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
-                NSLayoutConstraint.Create(em, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
+                NSLayoutConstraint.Create(em, NSLayoutAttribute.Right, NSLayoutRelation.LessThanOrEqual, this, NSLayoutAttribute.Right, 1, 0),
                 NSLayoutConstraint.Create(em, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, 0)
             });
 
@@ -123,6 +123,7 @@ namespace SerialDecodingViews
             // finaliser.
             if (disposing)
             {
+                viewModel.AvailableModeCollection.CollectionChanged -= CollectionOfModes_OnCollectionChanged;
                 r.Dispose();
             }
 
