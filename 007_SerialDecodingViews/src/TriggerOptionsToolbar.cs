@@ -370,8 +370,11 @@ namespace SerialDecodingViews
 
         private void OnColorChanged(Color color)
         {
-            NSColor textColor = ValueConverters.ToNativeColor(viewModel.Color);
-            this.sourceLabel.TextColor = textColor;
+            synchronizer.InvokeOnMainThread(() =>
+            {
+                NSColor textColor = ValueConverters.ToNativeColor(viewModel.Color);
+                this.sourceLabel.TextColor = textColor;
+            });
         }
 
         private void OnDirectionChanged(ReactiveTriggerThresholdDirection direction)
