@@ -116,7 +116,7 @@ namespace SerialDecodingViews
 			disposables.Add(CocoaLocalisationExtensions.Localize(valueInput, () => valueInput.Text, viewModel, new Expression<Func<object>>[1] { () => viewModel.PulseTime }, ValueConverters.FormatEngineeringNumber));
 			// The caption follows IsTwoAvailable; with anything other than exactly one value it
 			// falls back to the empty term.
-			CocoaLocalisationExtensions.Localize(label, () => label.StringValue, viewModel, new Expression<Func<object>>[1] { () => viewModel.IsTwoAvailable }, values => values.Length != 1 ? "CommonTerms.Empty" : TriggerLocalisations.PulseTimeLabelConverter(values[0]));
+			disposables.Add(CocoaLocalisationExtensions.Localize(label, () => label.StringValue, viewModel, new Expression<Func<object>>[1] { () => viewModel.IsTwoAvailable }, values => values.Length != 1 ? "CommonTerms.Empty" : TriggerLocalisations.PulseTimeLabelConverter(values[0])));
 			valueButton.Activated += new EventHandler(valueButton_Activated);
 			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.AccessibilityIdentifier, viewModel.NextPulseTime));
 			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.OffTitle, viewModel.PreviousPulseTime));
