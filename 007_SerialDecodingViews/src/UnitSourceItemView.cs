@@ -42,11 +42,11 @@ namespace SerialDecodingViews
             radio.Title = viewModel.Name;
 
             // Both constraints use a multiplier of 1 and a constant of 0, so this view's own width
-            // and height pin to itself.
+            // and height follow the button's.
             AddConstraints(new[]
             {
-                NSLayoutConstraint.Create(this, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1, 0),
-                NSLayoutConstraint.Create(this, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, 0)
+                NSLayoutConstraint.Create(this, NSLayoutAttribute.Width, NSLayoutRelation.Equal, radio, NSLayoutAttribute.Width, 1, 0),
+                NSLayoutConstraint.Create(this, NSLayoutAttribute.Height, NSLayoutRelation.Equal, radio, NSLayoutAttribute.Height, 1, 0)
             });
 
             ViewLayoutHelpers.PinToEdges(radio, this);
