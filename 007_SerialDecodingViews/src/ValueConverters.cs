@@ -150,7 +150,7 @@ namespace SerialDecodingViews
         #endregion
 
         /// <summary>
-        /// Truncates the string to a fixed maximum length.
+        /// Truncates the string to the given maximum length.
         /// </summary>
         public static string TruncateString(int length, string text)
         {
@@ -160,7 +160,7 @@ namespace SerialDecodingViews
                 return null;
             }
 
-            return text.Substring(0, Math.Min(ConstantTable.a(12), text.Length));
+            return text.Substring(0, Math.Min(length, text.Length));
         }
 
         #endregion
