@@ -762,7 +762,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(this._transmission, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1, FIELD_WIDTH),
                 NSLayoutConstraint.Create(this._transmission, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this._yearView, NSLayoutAttribute.Bottom, 1, SpacingMetrics.LeadingInset),
                 NSLayoutConstraint.Create(this._transmission, NSLayoutAttribute.Right, NSLayoutRelation.Equal, column, NSLayoutAttribute.Right, 1, 0),
-                NSLayoutConstraint.Create(this._transmission, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this._transmissionLabel, NSLayoutAttribute.Right, 1, 3 * SpacingMetrics.LeadingInset),
+                NSLayoutConstraint.Create(this._transmission, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this._transmissionLabel, NSLayoutAttribute.Right, 1, SpacingMetrics.TrailingInset),
 
                 NSLayoutConstraint.Create(this._testConditionsLabel, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this._transmission, NSLayoutAttribute.Bottom, 1, SpacingMetrics.LeadingInset),
                 NSLayoutConstraint.Create(this._testConditionsLabel, NSLayoutAttribute.Left, NSLayoutRelation.Equal, column, NSLayoutAttribute.Left, 1, 0),
