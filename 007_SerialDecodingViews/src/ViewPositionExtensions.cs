@@ -24,9 +24,9 @@ namespace SerialDecodingViews
             CGPoint point = CGPoint.Empty;
             CGRect frame = parent.Frame;
 
-            // Starting from the window frame origin makes the result land in screen coordinates
-            // rather than window ones.
-            point = frame.Location;
+            // Starting from the zero point keeps the result in window coordinates
+            // rather than screen ones.
+            point = CGPoint.Empty;
             origin.AdjustPointToAncestors(ref point);
             // Only the size comes from the view's own frame; the origin is the accumulated point.
             frame = origin.Frame;
