@@ -978,6 +978,11 @@ namespace SerialDecodingViews
             {
                 UnsubscribeEvents();
 
+                if(_window != null)
+                {
+                    _window.DidChangeBackingProperties -= Window_DidChangeBackingProperties;
+                }
+
                 _overviewImage.Image?.Dispose();
 
                 _disposables.Dispose();
