@@ -188,6 +188,25 @@ namespace Velbebex.Tests
             Assert.Equal("misfire", labels.ChannelsCollection[2].Notes);
         }
 
+        [Fact]
+        public void ChannelLabelPresetKeepsTheChosenNameWhenTheCultureChanges()
+        {
+            var main = new MainWindowViewModel();
+            var labels = new ChannelLabelsViewportMemberViewModel(main.PropertiesSheet.ChannelList.Select(c => c.ChannelGroupViewModel));
+            var view = new ChannelLabelsViewportMemberView(labels);
+            var preset = Tree(Tree(view).OfType<ChannelLabelInformationView>().First()).OfType<AutoCompleteButton>().Single();
+            var presets = labels.ChannelsCollection[0].ChannelLabelAutoCompleteListBoxVm;
+            presets.FilterString = "Crank";
+            presets.AddListItemCommand.Execute(null);
+
+            var localizer = new Localizer();
+            var culture = localizer.Culture;
+            localizer.Culture = new System.Globalization.CultureInfo(culture.Name == "fr" ? "de" : "fr");
+            localizer.Culture = culture;
+
+            Assert.Equal("Crank", preset.Title);
+        }
+
         private static void Press(NSButton button)
         {
             button.MouseDown(null);
