@@ -317,6 +317,18 @@ namespace Velbebex.Tests
             }
         }
 
+        [Fact]
+        public void ColourPickerShowsTheViewModelsColourBeforeAnyChange()
+        {
+            using (RegisterPopups(new ShownPopups(), out _))
+            {
+                var vm = new ColourViewModel();
+                var picker = new ColorPickerView<ColourViewModel>(vm, v => v.Colour);
+
+                Assert.Equal(vm.Colour.ToCGColorFromColor(), FirstButton(picker, button => true).Layer.BackgroundColor);
+            }
+        }
+
         private sealed class ColourViewModel : ViewModelBase
         {
             private Color _colour = Color.Gray;
