@@ -85,6 +85,19 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void MeasurementsPanelViewShowsOnlyTheNewEntriesOfAClearedGroup()
+        {
+            var panel = OpenTool<MeasurementsOptionsPanelViewModel>(new MainWindowViewModel(), "Measurements");
+            var view = new MeasurementsPanel(panel);
+            var others = Descendants<MeasurementAddView>(view).Count() - panel.BasicMeasurements.Count;
+
+            panel.BasicMeasurements.Clear();
+            panel.BasicMeasurements.Add(new MeasurementAddViewModel(MeasurementKind.DutyCycle, _ => { }));
+
+            Assert.Equal(others + 1, Descendants<MeasurementAddView>(view).Count());
+        }
+
+        [Fact]
         public void SpectrumDisplayModeViewSelectsTheViewModelsChoice()
         {
             var axis = new SpectrumAxisConfigViewModel();
