@@ -246,6 +246,22 @@ namespace Velbebex.Tests
             Assert.Equal(1, concealed);
         }
 
+        [Fact]
+        public void PopupContainerDraggedByItsTitleBarMovesByTheDistanceDragged()
+        {
+            var canvas = new LayerBackedView { Frame = new CGRect(0, 0, 400, 300) };
+            var popup = new PopupContainer { IsActive = true, ContentWidth = 200, ContentHeight = 100 };
+            canvas.AddSubview(popup);
+            popup.SetFrameOrigin(new CGPoint(100, 50));
+            var titleBar = Tree(popup).OfType<PopupContent>().First();
+
+            titleBar.MouseDown(new NSEvent(NSEventType.LeftMouseDown, new CGPoint(150, 160), null, 1));
+            titleBar.MouseDragged(new NSEvent(NSEventType.LeftMouseDragged, new CGPoint(160, 170), null, 1));
+            titleBar.MouseDragged(new NSEvent(NSEventType.LeftMouseDragged, new CGPoint(165, 170), null, 1));
+
+            Assert.Equal(new CGPoint(115, 60), popup.Frame.Location);
+        }
+
         private static void Press(NSWindow window, params string[] titles)
         {
             foreach (var title in titles)
