@@ -46,6 +46,17 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void TruncatingATitleCutsItOnlyUntilItFitsOnOneLine()
+        {
+            var font = NSFont.SystemFontOfSize(13);
+
+            var text = "aaaa bbbb cccc".TruncateWithEllipsis(ref font, 60, 15, 12, true);
+
+            Assert.Equal("aaaa bbbb", text);
+            Assert.Equal(12, (double)font.PointSize);
+        }
+
+        [Fact]
         public void ThemedButtonTogglesOnPressAndClicksOnRelease()
         {
             var button = new ThemedButton3 { Title = "Run" };
