@@ -144,6 +144,23 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void FirstPulseTimeCaptionStopsFollowingTheTriggerOnceItsViewIsDisposed()
+        {
+            var model = new TriggerModel(new StandInTrigger());
+            var panel = new TriggerOptionsPanelViewModel(model);
+            model.Type = TriggerType.PulseWidth;
+            var view = new TriggerPulseTimeView(panel.TriggerPulseTime1VM);
+            var caption = view.Subviews.OfType<ThemedTextField2>().Single();
+            var shown = caption.StringValue;
+
+            view.Dispose();
+            model.Condition = PulseWidthType.InRange;
+
+            Assert.Equal("Triggers.Time", shown);
+            Assert.Equal(shown, caption.StringValue);
+        }
+
+        [Fact]
         public void TriggerOffHidesTheSettingsAndStopsStepping()
         {
             var model = new TriggerModel(new StandInTrigger());
