@@ -47,7 +47,7 @@ namespace SerialDecodingViews
 			// constraints below reference it against this view.
 			betweenRulersLabel = ControlFactory.MakeLabel(disposables, this, false);
 			betweenRulersLabel.TranslatesAutoresizingMaskIntoConstraints = false;
-			CocoaLocalisationExtensions.Localize(betweenRulersLabel, "SerialDecoding.BetweenTimeRulers");
+			disposables.Add(CocoaLocalisationExtensions.Localize(betweenRulersLabel, "SerialDecoding.BetweenTimeRulers"));
 
 			onOffButtons = new BoundView<SerialDecodingTimeRulersViewModel>(viewModel, BindingMode.Default, 6);
 			onOffButtons.TranslatesAutoresizingMaskIntoConstraints = false;
@@ -60,7 +60,7 @@ namespace SerialDecodingViews
 
 			rulerViewLabel = ControlFactory.MakeLabel(disposables, this, false);
 			rulerViewLabel.TranslatesAutoresizingMaskIntoConstraints = false;
-			CocoaLocalisationExtensions.Localize(rulerViewLabel, "SerialDecoding.RulerView");
+			disposables.Add(CocoaLocalisationExtensions.Localize(rulerViewLabel, "SerialDecoding.RulerView"));
 			AddSubview(rulerViewLabel);
 
 			viewsGrid = new CollectionGridView<SerialDecodingTimeRulersViewModel>(viewModel, vm => vm.CurrentView, vm => vm.Views, null, null, BindingMode.Default, true, 6, null, -1, -1);
