@@ -504,7 +504,7 @@ namespace SerialDecodingViews
                     return;
                 }
 
-                lastTextField.BecomeFirstResponder();
+                Window?.MakeFirstResponder(lastTextField);
             }
         }
         private void ShowPencilImageForItem(object sender, EventArgs e)
