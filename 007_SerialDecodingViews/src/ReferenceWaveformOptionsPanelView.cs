@@ -63,6 +63,7 @@ namespace SerialDecodingViews
 
             var scrollViewB = new ThemedScrollView
             {
+                TranslatesAutoresizingMaskIntoConstraints = false,
                 Theme = ThemeArgs.ContentBase,
                 HasVerticalScroller = true,
                 HasHorizontalScroller = false,
