@@ -301,7 +301,7 @@ namespace SerialDecodingViews
             string[] filters = this._filter.Split('|');
 
             //Regex to identify filters
-            string pattern = "\\.[a-zA-z]+";
+            string pattern = "\\.[a-zA-z0-9]+";
 
             //If there's already a set of filters, remove them
             if (_filterMap.Count > 0) _filterMap.Clear();
