@@ -44,7 +44,7 @@ public class InsertSectionView : AppKit.NSStackView
 
     private void BuildLayout()
     {
-        titleLabel = ControlFactory.MakeLabel(disposables, this, true);
+        titleLabel = ControlFactory.MakeLabel(disposables, this, false);
 
         // The rows must exist before the constraints below, because the title is positioned
         // against itemsStackView.
