@@ -23,9 +23,7 @@ public class SelectableTextField : ThemedTextField2 {
 	public nint SelectionStart {
 		get => SelectedRange.Location;
 		set {
-			// Compares against the cached position, not the editor's live one, so a value that
-			// only the editor moved to is skipped.
-			if (value != _selectionPosition) {
+			if (value != SelectionStart) {
 				SelectedRange = new NSRange(value, SelectionLength);
 			}
 		}
@@ -34,7 +32,7 @@ public class SelectableTextField : ThemedTextField2 {
 	public nint SelectionLength {
 		get => SelectedRange.Length;
 		set {
-			if (value != _selectionLength) {
+			if (value != SelectionLength) {
 				SelectedRange = new NSRange(SelectionStart, value);
 			}
 		}
