@@ -46,9 +46,9 @@ namespace SerialDecodingViews
         {
             TranslatesAutoresizingMaskIntoConstraints = false;
 
-            // The left constraint is kept so its constant can change: 129 while a content view is
+            // The width constraint is kept so its constant can change: 129 while a content view is
             // shown, 0 otherwise.
-            _leftConstraint = NSLayoutConstraint.Create(this, NSLayoutAttribute.Left, NSLayoutRelation.Equal, 1, 0);
+            _leftConstraint = NSLayoutConstraint.Create(this, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1, 0);
             AddConstraints(new[] { _leftConstraint });
         }
 
@@ -73,7 +73,7 @@ namespace SerialDecodingViews
                 Type type = viewModelBase.GetType();
                 NSView newView;
                 // An option with no registered view, or whose created view is not an NSView,
-                // leaves the panel empty with a zero left offset.
+                // leaves the panel empty with a zero width.
                 if (_viewLocator.IsRegistered(type))
                 {
                     newView = (_viewLocator.CreateView(type, viewModelBase) as NSView);
@@ -89,7 +89,7 @@ namespace SerialDecodingViews
                 _leftConstraint.Constant = 0f;
                 return;
             }
-            // A null option clears the content and resets the left offset to 0.
+            // A null option clears the content and resets the width to 0.
             _leftConstraint.Constant = 0f;
         }
         #endregion
