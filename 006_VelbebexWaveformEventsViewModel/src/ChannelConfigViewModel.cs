@@ -133,6 +133,9 @@ namespace Velbebex.WaveformEvents.ViewModel
                 return;
             }
 
+            // A run for a channel that is no longer selected must not overwrite the current values.
+            if (!ReferenceEquals(channelConfig, input.ChannelReference)) return;
+
             uartVm.Threshold.Value = result.Threshold;
             uartVm.Hysteresis.Value = result.Hysteresis;
 
