@@ -219,11 +219,12 @@ namespace Velbebex.WaveformEvents.ViewModel
             _autoDetectingInstances.Add(me);
             AutoDetecting.Value = true;
             DetectedSettings detectedSettings;
+            // ChannelReference is read again here, so a channel change in between means this
+            // run detects the newer channel.
+            var channel = ChannelReference;
             try
             {
-                // ChannelReference is read again here, so a channel change in between means this
-                // run detects the newer channel.
-                detectedSettings = _executeAutoDetect(ChannelReference);
+                detectedSettings = _executeAutoDetect(channel);
             }
             finally
             {
@@ -240,6 +241,9 @@ namespace Velbebex.WaveformEvents.ViewModel
                 _cancelledInstances.Remove(me);
                 return;
             }
+
+            // A run for a channel that is no longer selected must not overwrite the current values.
+            if (!ReferenceEquals(channel, ChannelReference)) return;
 
             // Runs on a worker thread, so Changing and Changed handlers for these values are
             // raised off the UI thread.
