@@ -23,9 +23,7 @@ public class SelectableTextField : ThemedTextField2 {
 	public nint SelectionStart {
 		get => SelectedRange.Location;
 		set {
-			// Compares against the cached position, not the editor's live one, so a value that
-			// only the editor moved to is skipped.
-			if (value != _selectionPosition) {
+			if (value != SelectionStart) {
 				SelectedRange = new NSRange(value, SelectionLength);
 			}
 		}
@@ -34,7 +32,7 @@ public class SelectableTextField : ThemedTextField2 {
 	public nint SelectionLength {
 		get => SelectedRange.Length;
 		set {
-			if (value != _selectionLength) {
+			if (value != SelectionLength) {
 				SelectedRange = new NSRange(SelectionStart, value);
 			}
 		}
@@ -43,10 +41,11 @@ public class SelectableTextField : ThemedTextField2 {
 	public NSRange SelectedRange {
 		get => HasEditor ? CurrentEditor.SelectedRange : new NSRange(_selectionPosition, _selectionLength);
 		set {
-			// Events fire only for the parts that differ from the cached range; an equal range
+			// Events fire only for the parts that differ from the current range; an equal range
 			// raises nothing and changes nothing.
-			bool hasPosition = (value.Location != _selectionPosition);
-			bool hasLength = (value.Length != _selectionLength);
+			NSRange current = SelectedRange;
+			bool hasPosition = (value.Location != current.Location);
+			bool hasLength = (value.Length != current.Length);
 			if (hasPosition) {
 				FocusReceived?.Invoke(value.Location);
 			}
@@ -81,8 +80,8 @@ public class SelectableTextField : ThemedTextField2 {
 	}
 
 	private void observeEditor() {
-		// Subscribes once per instance: a non-null disposable blocks re-subscribing on later
-		// focus, and nothing happens until the current editor is an NSTextView.
+		// Subscribes once per editing session: a non-null disposable blocks re-subscribing until
+		// editing ends, and nothing happens until the current editor is an NSTextView.
 		if (disposable != null || CurrentEditor is not NSTextView editor) {
 			return;
 		}
@@ -91,6 +90,12 @@ public class SelectableTextField : ThemedTextField2 {
 			NSTextView.Notifications.ObserveDidChangeSelection(editor, TextEditor_DidChangeSelection),
 			NSText.Notifications.ObserveDidChange(editor, TextEditor_DidChange),
 		};
+	}
+
+	public override void DidEndEditing(NSNotification notification) {
+		base.DidEndEditing(notification);
+		disposable?.Dispose();
+		disposable = null;
 	}
 
 	private void setPendingSelection() {

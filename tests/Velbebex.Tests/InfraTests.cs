@@ -46,6 +46,17 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void TruncatingATitleCutsItOnlyUntilItFitsOnOneLine()
+        {
+            var font = NSFont.SystemFontOfSize(13);
+
+            var text = "aaaa bbbb cccc".TruncateWithEllipsis(ref font, 60, 15, 12, true);
+
+            Assert.Equal("aaaa bbbb", text);
+            Assert.Equal(12, (double)font.PointSize);
+        }
+
+        [Fact]
         public void ThemedButtonTogglesOnPressAndClicksOnRelease()
         {
             var button = new ThemedButton3 { Title = "Run" };
@@ -149,10 +160,10 @@ namespace Velbebex.Tests
 
                 Assert.True(popup.IsVisible);
                 Assert.Same(body, ((NSView)popup.Body).Subviews[0]);
-                // The anchor spans 112..312 across and ends 568 down the 1080-high screen (its
-                // corner is measured 12 points in); constraints are not solved here, so the popup
-                // measures nothing and its top-left sits at the middle of that edge.
-                Assert.Equal(new CGPoint(212, 1080 - 568), popup.Frame.Location);
+                // The anchor spans 100..300 across and ends 580 down the 1080-high screen;
+                // constraints are not solved here, so the popup measures nothing and its top-left
+                // sits at the middle of that edge.
+                Assert.Equal(new CGPoint(200, 1080 - 580), popup.Frame.Location);
                 service.PopDown(popup);
                 Assert.False(popup.IsVisible);
                 Assert.True(popup.IsClosed);
@@ -246,6 +257,22 @@ namespace Velbebex.Tests
             Assert.Equal(1, concealed);
         }
 
+        [Fact]
+        public void PopupContainerDraggedByItsTitleBarMovesByTheDistanceDragged()
+        {
+            var canvas = new LayerBackedView { Frame = new CGRect(0, 0, 400, 300) };
+            var popup = new PopupContainer { IsActive = true, ContentWidth = 200, ContentHeight = 100 };
+            canvas.AddSubview(popup);
+            popup.SetFrameOrigin(new CGPoint(100, 50));
+            var titleBar = Tree(popup).OfType<PopupContent>().First();
+
+            titleBar.MouseDown(new NSEvent(NSEventType.LeftMouseDown, new CGPoint(150, 160), null, 1));
+            titleBar.MouseDragged(new NSEvent(NSEventType.LeftMouseDragged, new CGPoint(160, 170), null, 1));
+            titleBar.MouseDragged(new NSEvent(NSEventType.LeftMouseDragged, new CGPoint(165, 170), null, 1));
+
+            Assert.Equal(new CGPoint(115, 60), popup.Frame.Location);
+        }
+
         private static void Press(NSWindow window, params string[] titles)
         {
             foreach (var title in titles)
@@ -314,6 +341,18 @@ namespace Velbebex.Tests
 
                 Assert.Equal(picker.Colors[5], vm.Colour);
                 Assert.False(popup.IsVisible);
+            }
+        }
+
+        [Fact]
+        public void ColourPickerShowsTheViewModelsColourBeforeAnyChange()
+        {
+            using (RegisterPopups(new ShownPopups(), out _))
+            {
+                var vm = new ColourViewModel();
+                var picker = new ColorPickerView<ColourViewModel>(vm, v => v.Colour);
+
+                Assert.Equal(vm.Colour.ToCGColorFromColor(), FirstButton(picker, button => true).Layer.BackgroundColor);
             }
         }
 
