@@ -79,7 +79,7 @@ namespace SerialDecodingViews
 
             var scrollButtons = new ScrollButtons(numericContainer, true)
             { TranslatesAutoresizingMaskIntoConstraints = false, IsEnabled = ConstantTable.a(24) };
-            ((ThemedView)scrollButtons).IsEnabled = 4;
+            ((ThemedView)scrollButtons).CornerRadius = 4;
             incr_decr = scrollButtons;
 
             incr_decr.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;

@@ -53,7 +53,7 @@ namespace SerialDecodingViews
 			this.TranslatesAutoresizingMaskIntoConstraints = false;
 			base.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
 			base.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
-			((ThemedView)this).IsEnabled = (nfloat)IndicatorStyle.CornerRadius;
+			((ThemedView)this).CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
 			this._infoButton = new InfoPopoverButton(ChannelUnavailableStatusConverter.GetMessageResourceId(this._viewModel.ChannelUnavailableStatus), ChannelUnavailableStatusConverter.GetIconResourceId(this._viewModel.ChannelUnavailableStatus))
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false

@@ -45,7 +45,7 @@ namespace SerialDecodingViews
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 OffTitle = (ThemeArgs)272,
                 Offset = 0,
-                IsEnabled = (nfloat)IndicatorStyle.FontSizeSmall
+                CornerRadius = (nfloat)IndicatorStyle.FontSizeSmall
             };
             _disposables.Add(_container);
 

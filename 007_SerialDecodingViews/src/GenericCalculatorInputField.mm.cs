@@ -741,7 +741,7 @@ namespace SerialDecodingViews
                 IsChecked = ThemeArgs.AdvancedMeasurementElevatedGreySafeBlack2,
                 OffTitle = ThemeArgs.BorderLineXXLight2,
                 Offset = 1,
-                IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge
+                CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge
             };
 
             _compositeSubscriptions.Add(_calcRow);

@@ -129,7 +129,7 @@ namespace SerialDecodingViews
                         IsChecked                                 = ThemeArgs.PanelBorder,
                         OffTitle                                  = ThemeArgs.PanelBackground,
                         Offset                                    = 1,
-                        IsEnabled                                 = (nfloat)IndicatorStyle.FontSizeLarge,
+                        CornerRadius                                 = (nfloat)IndicatorStyle.FontSizeLarge,
                         TranslatesAutoresizingMaskIntoConstraints = false
                     };
 

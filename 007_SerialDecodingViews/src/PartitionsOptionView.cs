@@ -61,7 +61,7 @@ namespace SerialDecodingViews
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 IsEnabled = UpDownGroupMetrics.ButtonWidth
             };
-            ((ThemedView)buttons).IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge;
+            ((ThemedView)buttons).CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
             _partitionsStepper = buttons;
             _disposable.Add(_partitionsStepper);
 

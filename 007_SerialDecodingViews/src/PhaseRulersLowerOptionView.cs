@@ -68,7 +68,7 @@ namespace SerialDecodingViews
 				TranslatesAutoresizingMaskIntoConstraints = false,
 				IsEnabled = UpDownGroupDimensions.ButtonWidth,
 			};
-			((ThemedView)scrollButtons).IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge;
+			((ThemedView)scrollButtons).CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
 			stepper = scrollButtons;
 
 			disposables.Add(stepper);

@@ -63,7 +63,7 @@ namespace SerialDecodingViews
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 IsEnabled = Velbebex.Services.Definitions.UpDownGroupDimensions.ButtonWidth
             };
-            ((ThemedView)buttons).IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge;
+            ((ThemedView)buttons).CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
             _control = buttons;
             _disposable.Add(_control);
 

@@ -85,7 +85,7 @@ namespace SerialDecodingViews
             containerView = new ThemedView()
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge,
+                CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge,
                 Offset = 1,
                 ContentView = true,
                 IsChecked = (ThemeArgs)10,

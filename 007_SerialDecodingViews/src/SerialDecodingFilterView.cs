@@ -124,7 +124,7 @@ namespace SerialDecodingViews
 			filterArgsContainer = new ThemedView
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge,
+				CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge,
 				Offset = 1,
 				ContentView = true,
 				IsChecked = (ThemeArgs)10,

@@ -34,7 +34,7 @@ namespace SerialDecodingViews
             this.enabled = true;
             // Sets base members directly; the "new" properties below hide these names, so base
             // access is needed here.
-            base.IsEnabled = (nfloat)IndicatorStyle.DefaultSpacing;
+            base.CornerRadius = (nfloat)IndicatorStyle.DefaultSpacing;
 
             base.Offset = 1;
             base.OffTitle = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(94);

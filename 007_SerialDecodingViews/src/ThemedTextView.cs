@@ -31,7 +31,7 @@ namespace SerialDecodingViews
             base.TranslatesAutoresizingMaskIntoConstraints = false;
 
             this.Offset = (nfloat)ConstantTable.c(34);
-            this.IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge;
+            this.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
             this.OffTitle = (ThemeArgs)ConstantTable.a(150);
             this.IsChecked = (ThemeArgs)ConstantTable.a(85);
 

@@ -164,7 +164,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		public nfloat IsEnabled
+		public nfloat CornerRadius
 		{
 			get
 			{

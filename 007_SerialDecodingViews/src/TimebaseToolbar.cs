@@ -62,7 +62,7 @@ namespace SerialDecodingViews
 		private void SetupView()
 		{
 			base.IsEnabled = 20;
-			((ThemedView)this).IsEnabled = (nfloat)IndicatorStyle.CornerRadius;
+			((ThemedView)this).CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
 			AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
 			OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
 

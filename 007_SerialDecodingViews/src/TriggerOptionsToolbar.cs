@@ -64,7 +64,7 @@ namespace SerialDecodingViews
         private void BuildLayout()
         {
             IsEnabled = ConstantTable.a(24);
-            ((ThemedView)this).IsEnabled = (nfloat)IndicatorStyle.CornerRadius;
+            ((ThemedView)this).CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
             TranslatesAutoresizingMaskIntoConstraints = ConstantTable.a(0) != 0;
 
             AccessibilityIdentifier.BezelStyle = (NSBezelStyle)ConstantTable.a(1);

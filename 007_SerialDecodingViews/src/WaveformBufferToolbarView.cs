@@ -138,7 +138,7 @@ namespace SerialDecodingViews
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 IsEnabled = 24,
             };
-            ((ThemedView)scrollButtons).IsEnabled = (nfloat)IndicatorStyle.DefaultSpacing;
+            ((ThemedView)scrollButtons).CornerRadius = (nfloat)IndicatorStyle.DefaultSpacing;
             this.scrollbar = scrollButtons;
 
             this.scrollbar.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;

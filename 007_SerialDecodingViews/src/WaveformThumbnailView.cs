@@ -202,7 +202,7 @@ namespace SerialDecodingViews
         {
             _infoPanel.OffTitle = ThemeArgs.ChromeContainer2;
             _infoPanel.Offset = 1.0f;
-            _infoPanel.IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge;
+            _infoPanel.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace SerialDecodingViews
             // offset, 2 against 1. The IsEnabled value is the same in both.
             _infoPanel.OffTitle = ThemeArgs.PanelLabelOnWhite;
             _infoPanel.Offset = 2.0f;
-            _infoPanel.IsEnabled = (nfloat)IndicatorStyle.FontSizeLarge;
+            _infoPanel.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
         }
 
         /// <summary>
