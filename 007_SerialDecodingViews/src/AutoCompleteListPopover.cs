@@ -51,7 +51,7 @@ namespace SerialDecodingViews
 				WantsLayer = true
 			};
 			headerViewContainer_ = new ThemedView () {
-				IsChecked = ThemeArgs.Pop1,
+				BackgroundTheme = ThemeArgs.Pop1,
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
 			compositeDisposable_.Add (headerViewContainer_);

@@ -19,7 +19,7 @@ namespace SerialDecodingViews
 
 		//Properties.
 
-		public nfloat FrameSizeChanged {
+		public nfloat BorderWidth {
 			get {
 				return this.borderWidth;
 			}
@@ -59,7 +59,7 @@ namespace SerialDecodingViews
 			NSBezierPath path = NSBezierPath.FromRect (rectangle);
 			{
 				// FrameSizeChanged holds the border width set through that property.
-				path.LineWidth = this.FrameSizeChanged;
+				path.LineWidth = this.BorderWidth;
 				path.LineCapStyle = NSLineCapStyle.Square;
 				path.LineJoinStyle = NSLineJoinStyle.Round;
 
@@ -79,10 +79,10 @@ namespace SerialDecodingViews
 				p6 = new CGPoint (rectangle.Right, rectangle.Bottom);
 				p7 = new CGPoint (rectangle.Left, rectangle.Bottom);
 
-				p2 = new CGPoint (p1.X + this.FrameSizeChanged / 2, p1.Y + this.FrameSizeChanged / 2);
-				p3 = new CGPoint (p4.X - this.FrameSizeChanged / 2, p4.Y + this.FrameSizeChanged / 2);
-				p5 = new CGPoint (p6.X - this.FrameSizeChanged / 2, p6.Y - this.FrameSizeChanged / 2);
-				p8 = new CGPoint (p7.X + this.FrameSizeChanged / 2, p7.Y - this.FrameSizeChanged / 2);
+				p2 = new CGPoint (p1.X + this.BorderWidth / 2, p1.Y + this.BorderWidth / 2);
+				p3 = new CGPoint (p4.X - this.BorderWidth / 2, p4.Y + this.BorderWidth / 2);
+				p5 = new CGPoint (p6.X - this.BorderWidth / 2, p6.Y - this.BorderWidth / 2);
+				p8 = new CGPoint (p7.X + this.BorderWidth / 2, p7.Y - this.BorderWidth / 2);
 
 				// The rectangle from FromRect is cleared, and the path is rebuilt from p2 round
 				// the four inset corners.

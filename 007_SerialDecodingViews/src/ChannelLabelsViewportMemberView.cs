@@ -79,7 +79,7 @@ namespace SerialDecodingViews
 
             AddSubview(_channelsCollectionView);
 
-            IsChecked = ThemeArgs.PanelBackground;
+            BackgroundTheme = ThemeArgs.PanelBackground;
         }
 
         // ----------

@@ -38,9 +38,9 @@ namespace SerialDecodingViews
 			containerView = new ThemedView
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsChecked = ThemeArgs.All,
-				OffTitle = ThemeArgs.PanelAComponent,
-				Offset = 1
+				BackgroundTheme = ThemeArgs.All,
+				BorderTheme = ThemeArgs.PanelAComponent,
+				BorderWidth = 1
 			};
 
 			lblName = new ThemedTextField2()

@@ -59,7 +59,7 @@ namespace SerialDecodingViews
 
             TitlebarAppearsTransparent = true;
 
-            ContentView = new ThemedView() { IsChecked = ThemeArgs.Dialog };
+            ContentView = new ThemedView() { BackgroundTheme = ThemeArgs.Dialog };
 
             // The view-model collections are wrapped so their changes are delivered on the main
             // scheduler before the table views see them.

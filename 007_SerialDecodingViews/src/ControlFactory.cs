@@ -29,8 +29,8 @@ namespace SerialDecodingViews
 				throw new System.ArgumentNullException("MakeDivider : Parameter disposables can not be null.");
 			}
 			ThemedView retVal = MakeControl<ThemedView>(disposables, superView, 1, false);
-			retVal.OffTitle = ThemeArgs.PanelDivider;
-			retVal.Offset = 1;
+			retVal.BorderTheme = ThemeArgs.PanelDivider;
+			retVal.BorderWidth = 1;
 			return retVal;
 
 		}
@@ -174,9 +174,9 @@ namespace SerialDecodingViews
 		{
 			if (disposables== null)  { throw new System.ArgumentNullException("MakeContainer : Parameter disposables can not be null."); }
 			ThemedView retVal = MakeControl<ThemedView>(disposables, superView, 20, false);
-			retVal.IsChecked = ThemeArgs.PanelBackground;
-			retVal.OffTitle = ThemeArgs.ContentBackground;
-			retVal.Offset = 1;
+			retVal.BackgroundTheme = ThemeArgs.PanelBackground;
+			retVal.BorderTheme = ThemeArgs.ContentBackground;
+			retVal.BorderWidth = 1;
 			return retVal;
 		}
 		#endregion
@@ -557,7 +557,7 @@ namespace SerialDecodingViews
 		{ 
 			if (disposables== null)  { throw new System.ArgumentNullException("BindBorderValidity : Parameter disposables can not be null."); }
 			System.IDisposable disp = viewModel.AttachMethodUp(watchBool, (bool value) => {
-						box.OffTitle = value ? ThemeArgs.PanelBorderValid : ThemeArgs.PanelBorderError;
+						box.BorderTheme = value ? ThemeArgs.PanelBorderValid : ThemeArgs.PanelBorderError;
 					});
 			disposables.Add(disp);
 		}

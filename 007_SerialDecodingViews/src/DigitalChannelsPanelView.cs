@@ -86,8 +86,8 @@ namespace SerialDecodingViews
 
             var separatorView = new ThemedView
             {
-                Offset = 1,
-                OffTitle = ThemeArgs.Separator,
+                BorderWidth = 1,
+                BorderTheme = ThemeArgs.Separator,
                 TranslatesAutoresizingMaskIntoConstraints = false
             };
             disposables.Add(separatorView);

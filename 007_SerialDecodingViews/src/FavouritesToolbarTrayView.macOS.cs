@@ -43,8 +43,8 @@ namespace SerialDecodingViews
             _container = new ThemedView
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                OffTitle = (ThemeArgs)272,
-                Offset = 0,
+                BorderTheme = (ThemeArgs)272,
+                BorderWidth = 0,
                 CornerRadius = (nfloat)IndicatorStyle.FontSizeSmall
             };
             _disposables.Add(_container);

@@ -51,14 +51,14 @@ namespace SerialDecodingViews
 			{
 				WantsLayer = true,
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsChecked = ThemeArgs.BackgroundView0,
+				BackgroundTheme = ThemeArgs.BackgroundView0,
 			};
 
 			stackViewer = new ThemedView
 			{
-				OffTitle = ThemeArgs.BorderedView0,
-				Offset = 1,
-				IsChecked = ThemeArgs.BackgroundView1
+				BorderTheme = ThemeArgs.BorderedView0,
+				BorderWidth = 1,
+				BackgroundTheme = ThemeArgs.BackgroundView1
 			};
 
 			heading = new ThemedTextField2
@@ -101,8 +101,8 @@ namespace SerialDecodingViews
 
 			var rpmBorder = new ThemedView
 			{
-				OffTitle = ThemeArgs.BorderedView0,
-				Offset = 1
+				BorderTheme = ThemeArgs.BorderedView0,
+				BorderWidth = 1
 			};
 			stackViewer.AddSubview(rpmBorder);
 

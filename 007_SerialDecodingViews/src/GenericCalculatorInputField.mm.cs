@@ -717,9 +717,9 @@ namespace SerialDecodingViews
             _calcArea = new ThemedView
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked = ThemeArgs.AdvancedMeasurementElevatedGreySafeBlack1,
-                OffTitle = ThemeArgs.BorderLineXLight3,
-                Offset = 1
+                BackgroundTheme = ThemeArgs.AdvancedMeasurementElevatedGreySafeBlack1,
+                BorderTheme = ThemeArgs.BorderLineXLight3,
+                BorderWidth = 1
             };
 
             _compositeSubscriptions.Add(_calcArea);
@@ -738,9 +738,9 @@ namespace SerialDecodingViews
             _calcRow = new ThemedView
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked = ThemeArgs.AdvancedMeasurementElevatedGreySafeBlack2,
-                OffTitle = ThemeArgs.BorderLineXXLight2,
-                Offset = 1,
+                BackgroundTheme = ThemeArgs.AdvancedMeasurementElevatedGreySafeBlack2,
+                BorderTheme = ThemeArgs.BorderLineXXLight2,
+                BorderWidth = 1,
                 CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge
             };
 
@@ -1194,7 +1194,7 @@ namespace SerialDecodingViews
             // marshalled there.
             _synchronized.InvokeOnMainThread(() =>
             {
-                _calcRow.OffTitle =
+                _calcRow.BorderTheme =
                     hasErrors ? ThemeArgs.TextBoxErrorForeground : ThemeArgs.BorderLineXXLight2;
             });
         }

@@ -73,7 +73,7 @@ namespace SerialDecodingViews
 
             _footer = ControlFactory.MakeControl<ThemedView>(_disposables, null, 22, false);
             ContentView.AddSubview(_footer);
-            _footer.IsChecked = ThemeArgs.Footer;
+            _footer.BackgroundTheme = ThemeArgs.Footer;
 
             int footerHeight = 75;
 

@@ -55,8 +55,8 @@ namespace SerialDecodingViews
 		{
 			var container = new ThemedView
 			{
-				IsChecked = ThemeArgs.Panel,
-				Offset = 0,
+				BackgroundTheme = ThemeArgs.Panel,
+				BorderWidth = 0,
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
 			// The container is disposed with this view because its lifetime is tied to the view.

@@ -126,9 +126,9 @@ namespace SerialDecodingViews
             _headerView =
                     new ThemedView
                     {
-                        IsChecked                                 = ThemeArgs.PanelBorder,
-                        OffTitle                                  = ThemeArgs.PanelBackground,
-                        Offset                                    = 1,
+                        BackgroundTheme                                 = ThemeArgs.PanelBorder,
+                        BorderTheme                                  = ThemeArgs.PanelBackground,
+                        BorderWidth                                    = 1,
                         CornerRadius                                 = (nfloat)IndicatorStyle.FontSizeLarge,
                         TranslatesAutoresizingMaskIntoConstraints = false
                     };

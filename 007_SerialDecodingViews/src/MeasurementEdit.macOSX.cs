@@ -54,9 +54,9 @@ namespace SerialDecodingViews
         {
             // Offset, OffTitle and IsChecked are set to a panel background and border theme here;
             // the names are kept as the base class declares them.
-            Offset = 1;
-            OffTitle = ThemeArgs.PanelBackground;
-            IsChecked = ThemeArgs.PanelBorder;
+            BorderWidth = 1;
+            BorderTheme = ThemeArgs.PanelBackground;
+            BackgroundTheme = ThemeArgs.PanelBorder;
             TranslatesAutoresizingMaskIntoConstraints = false;
         }
 

@@ -37,9 +37,9 @@ namespace SerialDecodingViews
 
         private void Configure()
         {
-            this.Offset = 1;
-            this.OffTitle = ThemeArgs.PanelBackground;
-            this.IsChecked = ThemeArgs.PanelBorder;
+            this.BorderWidth = 1;
+            this.BorderTheme = ThemeArgs.PanelBackground;
+            this.BackgroundTheme = ThemeArgs.PanelBorder;
             this.TranslatesAutoresizingMaskIntoConstraints = false;
 
             NSStackView outerStack = new ThemedStackView

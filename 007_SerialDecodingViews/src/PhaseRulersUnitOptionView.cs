@@ -96,7 +96,7 @@ namespace SerialDecodingViews
 			_label.Enabled = _field.Enabled = enabled;
 			// The container's themed background marks the disabled state, because the field alone
 			// shows little change when disabled.
-			_fieldContainer.OffTitle = enabled ? ThemeArgs.ControlBackground : ThemeArgs.ControlBackgroundDisabled;
+			_fieldContainer.BorderTheme = enabled ? ThemeArgs.ControlBackground : ThemeArgs.ControlBackgroundDisabled;
 		}
 
         protected override void Dispose(bool disposing)

@@ -26,7 +26,7 @@ namespace SerialDecodingViews
 
     public PopUpButtonView()
     {
-      IsChecked = ThemeArgs.Background2;
+      BackgroundTheme = ThemeArgs.Background2;
 
       button = new ThemedButton3
       {

@@ -75,7 +75,7 @@ namespace SerialDecodingViews
 				new ThemedView
 				{
 					TranslatesAutoresizingMaskIntoConstraints = false,
-					IsChecked = ThemeArgs.Popover
+					BackgroundTheme = ThemeArgs.Popover
 				};
 
 			_compositeDisposable.Add(mainView);

@@ -78,9 +78,9 @@ namespace SerialDecodingViews
             // Subviews.
             frame = new ThemedView
             {
-                IsChecked = ThemeArgs.PopupBackground,
-                OffTitle = ThemeArgs.PopupBorder,
-                Offset = 1,
+                BackgroundTheme = ThemeArgs.PopupBackground,
+                BorderTheme = ThemeArgs.PopupBorder,
+                BorderWidth = 1,
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 WantsLayer = true,
             };

@@ -35,7 +35,7 @@ namespace SerialDecodingViews
 		public PopupContent()
 		{
 			TranslatesAutoresizingMaskIntoConstraints = false;
-			IsChecked = ThemeArgs.PopupBackground;
+			BackgroundTheme = ThemeArgs.PopupBackground;
 			titleField = new ThemedTextField2 { TranslatesAutoresizingMaskIntoConstraints = false, Editable = false, Bezeled = false, Bordered = false, DrawsBackground = false, Font = AppFonts.SystemFontMedium };
 			lockButton = MakeButton("IconsImages.lock_alpha_16x16", () => (IsLocked ? LockOffRequested : LockOnRequested)?.Invoke());
 			minimizeButton = MakeButton("IconsImages.minimize_alpha_16x16", () => (IsMinimized ? RestoreRequested : MinimizeRequested)?.Invoke());

@@ -42,12 +42,12 @@ namespace SerialDecodingViews
         {
             // The content view is replaced first because every later subview and constraint is
             // attached to this instance.
-            ContentView = new ThemedView { IsChecked = ThemeArgs.Sidebar };
+            ContentView = new ThemedView { BackgroundTheme = ThemeArgs.Sidebar };
 
             var bottomView = new ThemedView
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked = ThemeArgs.Toolbar
+                BackgroundTheme = ThemeArgs.Toolbar
             };
 
             _onlyShowDialogForBNCProbesCheckbox = ControlFactory.MakeCheckBoxButton(_disposables, bottomView);

@@ -302,9 +302,9 @@ namespace SerialDecodingViews
             var pencilContainer = new ThemedView()
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked                                 = ThemeArgs.ColourControlBorder,
-                OffTitle                                  = ThemeArgs.ColourControlBackground,
-                Offset                                    = 1
+                BackgroundTheme                                 = ThemeArgs.ColourControlBorder,
+                BorderTheme                                  = ThemeArgs.ColourControlBackground,
+                BorderWidth                                    = 1
             };
             _d_table.Add(pencilContainer);
 
@@ -324,7 +324,7 @@ namespace SerialDecodingViews
             {
                 // An invalid input value switches the cell background to the invalid-control
                 // colour.
-                pencilContainer.OffTitle = _ ? ThemeArgs.ColourControlBackground : ThemeArgs.ColourInvalidControlBackground;
+                pencilContainer.BorderTheme = _ ? ThemeArgs.ColourControlBackground : ThemeArgs.ColourInvalidControlBackground;
             }));
 
             return pencilContainer;
@@ -334,9 +334,9 @@ namespace SerialDecodingViews
             var outputContainer = new ThemedView()
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked                                 = ThemeArgs.ColourControlBorder,
-                OffTitle                                  = ThemeArgs.ColourControlBackground,
-                Offset                                    = 1
+                BackgroundTheme                                 = ThemeArgs.ColourControlBorder,
+                BorderTheme                                  = ThemeArgs.ColourControlBackground,
+                BorderWidth                                    = 1
             };
             _d_table.Add(outputContainer);
 
@@ -356,7 +356,7 @@ namespace SerialDecodingViews
             {
                 // An invalid output value switches the cell background to the invalid-control
                 // colour.
-                outputContainer.OffTitle = _ ? ThemeArgs.ColourControlBackground : ThemeArgs.ColourInvalidControlBackground;
+                outputContainer.BorderTheme = _ ? ThemeArgs.ColourControlBackground : ThemeArgs.ColourInvalidControlBackground;
             }));
 
             return outputContainer;

@@ -257,15 +257,15 @@ namespace SerialDecodingViews
             var gradientHolder = new ThemedView
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked = (ThemeArgs)ConstantTable.a(218),
-                OffTitle = (ThemeArgs)ConstantTable.a(102),
-                Offset = 1
+                BackgroundTheme = (ThemeArgs)ConstantTable.a(218),
+                BorderTheme = (ThemeArgs)ConstantTable.a(102),
+                BorderWidth = 1
             };
             // The border theme of the holder follows GradientValid. A valid value uses the same
             // theme the holder starts with; an invalid one switches it. Changing one constant
             // without the other makes the initial and the "valid" look differ.
             _disposables.Add(gradientHolder.AttachMethodUp(_viewModel, () => _viewModel.GradientValid,
-                b => gradientHolder.OffTitle = (ThemeArgs)(b ? ConstantTable.a(102) : ConstantTable.a(108))));
+                b => gradientHolder.BorderTheme = (ThemeArgs)(b ? ConstantTable.a(102) : ConstantTable.a(108))));
             _disposables.Add(gradientHolder);
 
             gradientHolder.AddSubview(_gradient);
@@ -314,14 +314,14 @@ namespace SerialDecodingViews
             var offsetHolder = new ThemedView
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked = (ThemeArgs)ConstantTable.a(218),
-                OffTitle = (ThemeArgs)ConstantTable.a(102),
-                Offset = 1
+                BackgroundTheme = (ThemeArgs)ConstantTable.a(218),
+                BorderTheme = (ThemeArgs)ConstantTable.a(102),
+                BorderWidth = 1
             };
             // Offset validity drives the border theme the same way GradientValid does for the
             // gradient holder.
             _disposables.Add(offsetHolder.AttachMethodUp(_viewModel, () => _viewModel.OffsetValid,
-                b => offsetHolder.OffTitle = (ThemeArgs)(b ? ConstantTable.a(102) : ConstantTable.a(108))));
+                b => offsetHolder.BorderTheme = (ThemeArgs)(b ? ConstantTable.a(102) : ConstantTable.a(108))));
             _disposables.Add(offsetHolder);
 
             offsetHolder.AddSubview(_offset);

@@ -120,10 +120,10 @@ namespace SerialDecodingViews
 				TranslatesAutoresizingMaskIntoConstraints
 					= false,
 
-				OffTitle = ThemeArgs.
+				BorderTheme = ThemeArgs.
 					NsView_SerialDecoding_BackgroundField,
 
-				Offset = 1
+				BorderWidth = 1
 			};
 
 			// The text field sits inside the background view, so hiding queryBackground hides the
@@ -378,7 +378,7 @@ namespace SerialDecodingViews
 
 			// The background theme follows the enabled state, so a disabled box also looks
 			// disabled rather than only ignoring input.
-			this.queryBackground.OffTitle = isQueryTextBoxEnabled ?
+			this.queryBackground.BorderTheme = isQueryTextBoxEnabled ?
 				ThemeArgs.NsView_SerialDecoding_BackgroundField :
 				ThemeArgs.NsView_SerialDecoding_BackgroundField_Disabled;
 		}

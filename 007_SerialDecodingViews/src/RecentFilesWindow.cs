@@ -40,12 +40,12 @@ namespace SerialDecodingViews
         {
             ContentView = new ThemedView
             {
-                IsChecked = (ThemeArgs)ConstantTable.a(14)
+                BackgroundTheme = (ThemeArgs)ConstantTable.a(14)
             };
 
             buttonBar = ControlFactory.MakeControl<ThemedView>(disposables, null, ConstantTable.a(5), false);
 
-            buttonBar.IsChecked = (ThemeArgs)ConstantTable.a(17);
+            buttonBar.BackgroundTheme = (ThemeArgs)ConstantTable.a(17);
 
             ContentView.AddSubview(buttonBar);
 

@@ -126,14 +126,14 @@ namespace SerialDecodingViews
 
             topContainer = new ThemedView
             {
-                OffTitle = ThemeArgs.LighterBorderC,
-                Offset = 1
+                BorderTheme = ThemeArgs.LighterBorderC,
+                BorderWidth = 1
             };
 
             middleContainer = new ThemedView
             {
-                OffTitle = ThemeArgs.LighterBorderC,
-                Offset = 1
+                BorderTheme = ThemeArgs.LighterBorderC,
+                BorderWidth = 1
             };
 
             AddSubview(colorIndicator);

@@ -36,19 +36,19 @@ namespace SerialDecodingViews
 
         void CreateSubviews()
         {
-            ThemedBody.OffTitle = ThemeArgs.RulersToolBackground;
-            ThemedBody.IsChecked = ThemeArgs.RulersToolBorder;
-            ThemedBody.Offset = 1;
+            ThemedBody.BorderTheme = ThemeArgs.RulersToolBackground;
+            ThemedBody.BackgroundTheme = ThemeArgs.RulersToolBorder;
+            ThemedBody.BorderWidth = 1;
 
             // The container calls RefreshFrame when its frame size changes, so the panel follows
             // the number of ruler rows.
             _listContainer = new FrameSizeNotifier(RefreshFrame){TranslatesAutoresizingMaskIntoConstraints=false};
 
-            var header = new ThemedView(){TranslatesAutoresizingMaskIntoConstraints=false, OffTitle=ThemeArgs.RulersToolBackground, Offset=1};
+            var header = new ThemedView(){TranslatesAutoresizingMaskIntoConstraints=false, BorderTheme=ThemeArgs.RulersToolBackground, BorderWidth=1};
             var firstLabel = new ThemedTextField2(){StringValue="1", Editable=false, TranslatesAutoresizingMaskIntoConstraints=false, DrawsBackground=false, Bordered=false};
             var secondLabel = new ThemedTextField2(){StringValue="2", Editable=false, TranslatesAutoresizingMaskIntoConstraints=false, DrawsBackground=false, Bordered=false};
             var deltaLabel = new ThemedTextField2(){StringValue="Δ", Editable=false, TranslatesAutoresizingMaskIntoConstraints=false, DrawsBackground=false, Bordered=false};
-            var secondCell = new ThemedView(){TranslatesAutoresizingMaskIntoConstraints=false, OffTitle=ThemeArgs.RulersToolBackground, Offset=1};
+            var secondCell = new ThemedView(){TranslatesAutoresizingMaskIntoConstraints=false, BorderTheme=ThemeArgs.RulersToolBackground, BorderWidth=1};
 
             // The middle label sits in its own cell so it can be centred horizontally in the
             // header while the other two labels are pinned to the left and right edges.

@@ -432,7 +432,7 @@ namespace SerialDecodingViews
         {
             this.ContentView = new ThemedView
             {
-                IsChecked = (ThemeArgs)ConstantTable.a(14)
+                BackgroundTheme = (ThemeArgs)ConstantTable.a(14)
             };
             this.mainPanel = new ResizableView();
             this.componentPanel = new ResizableView();
@@ -634,9 +634,9 @@ namespace SerialDecodingViews
         private void SetFileInputEnabled(bool enabled)
         {
             this.fileNameTextBox.Enabled = enabled;
-            this.fileNameContainer.OffTitle = (ThemeArgs)(enabled ? (this.viewModel.IsFileValid ? ConstantTable.a(102) : ConstantTable.a(108)) : ConstantTable.a(22));
+            this.fileNameContainer.BorderTheme = (ThemeArgs)(enabled ? (this.viewModel.IsFileValid ? ConstantTable.a(102) : ConstantTable.a(108)) : ConstantTable.a(22));
             this.folderTextBox.Enabled = enabled;
-            this.folderContainer.OffTitle = (ThemeArgs)(enabled ? (this.viewModel.IsFolderValid ? ConstantTable.a(102) : ConstantTable.a(108)) : ConstantTable.a(22));
+            this.folderContainer.BorderTheme = (ThemeArgs)(enabled ? (this.viewModel.IsFolderValid ? ConstantTable.a(102) : ConstantTable.a(108)) : ConstantTable.a(22));
         }
 
         public override bool AcceptsFirstResponder()

@@ -295,8 +295,8 @@ namespace SerialDecodingViews
             ThemedView bar = new ThemedView()
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked = (ThemeArgs)ConstantTable.a(197),
-                Offset = 0
+                BackgroundTheme = (ThemeArgs)ConstantTable.a(197),
+                BorderWidth = 0
             };
             disposables.Add(bar);
 

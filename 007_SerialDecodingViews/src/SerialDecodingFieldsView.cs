@@ -68,7 +68,7 @@ namespace SerialDecodingViews
 			_heightConstraint = NSLayoutConstraint.Create(_gridCollectionView, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1, 0);
 			_gridCollectionView.AddConstraint(_heightConstraint);
 
-			var content = new ThemedView() {TranslatesAutoresizingMaskIntoConstraints = false, ContentView = true, IsChecked = ThemeArgs.DarkToolTip, OffTitle = ThemeArgs.DarkToolTipBorder};
+			var content = new ThemedView() {TranslatesAutoresizingMaskIntoConstraints = false, DrawsBackground = true, BackgroundTheme = ThemeArgs.DarkToolTip, BorderTheme = ThemeArgs.DarkToolTipBorder};
 
 			_disposables.Add(content);
 			

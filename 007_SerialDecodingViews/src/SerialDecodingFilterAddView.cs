@@ -86,10 +86,10 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge,
-                Offset = 1,
-                ContentView = true,
-                IsChecked = (ThemeArgs)10,
-                OffTitle = (ThemeArgs)8
+                BorderWidth = 1,
+                DrawsBackground = true,
+                BackgroundTheme = (ThemeArgs)10,
+                BorderTheme = (ThemeArgs)8
             };
             disposable.Add(containerView);
             // Kept as a local because the constraint list below anchors the operator selector, the

@@ -125,10 +125,10 @@ namespace SerialDecodingViews
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
 				CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge,
-				Offset = 1,
-				ContentView = true,
-				IsChecked = (ThemeArgs)10,
-				OffTitle = (ThemeArgs)8
+				BorderWidth = 1,
+				DrawsBackground = true,
+				BackgroundTheme = (ThemeArgs)10,
+				BorderTheme = (ThemeArgs)8
 			};
 			disposable.Add(filterArgsContainer);
 

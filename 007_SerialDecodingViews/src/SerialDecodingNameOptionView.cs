@@ -47,9 +47,9 @@ namespace SerialDecodingViews
 			containerView = new ThemedView
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsChecked = ThemeArgs.All,
-				OffTitle = ThemeArgs.PanelAComponent,
-				Offset = 1
+				BackgroundTheme = ThemeArgs.All,
+				BorderTheme = ThemeArgs.PanelAComponent,
+				BorderWidth = 1
 			};
 
 			lblName = new ThemedTextField2()
@@ -169,7 +169,7 @@ namespace SerialDecodingViews
 		{
 			// An invalid name swaps the container's theme to the warning highlight; a valid one
 			// restores the normal panel look set at creation.
-			containerView.OffTitle = isValid ? ThemeArgs.PanelAComponent : ThemeArgs.WarningHighlight;
+			containerView.BorderTheme = isValid ? ThemeArgs.PanelAComponent : ThemeArgs.WarningHighlight;
 		}
 
 		protected override void Dispose(bool disposing)

@@ -65,7 +65,7 @@ namespace SerialDecodingViews
         {
             TranslatesAutoresizingMaskIntoConstraints = false;
 
-            IsChecked = ThemeArgs.TableBackground;
+            BackgroundTheme = ThemeArgs.TableBackground;
 
             _tableView = new SerialTableView()
             {

@@ -63,20 +63,20 @@ namespace SerialDecodingViews
             // The split flag reaches base.Offset as 1 or 0. This is the base member, not this
             // class's bool Offset property, which holds the scroll-wheel flag.
             var nOffset = (nfloat)((bShowSplit) ? 1 : 0);
-            base.Offset = nOffset;
+            base.BorderWidth = nOffset;
 
             // This depends on m_bEnabled already being true from the constructor, so a new stepper
             // starts in the resting colour.
             if (this.InputText)
             {
-                base.OffTitle = ThemeArgs.HorizontalRanger_RestingColor;
+                base.BorderTheme = ThemeArgs.HorizontalRanger_RestingColor;
             }
             else
             {
-                base.OffTitle = ThemeArgs.HorizontalRanger_DisabledColor;
+                base.BorderTheme = ThemeArgs.HorizontalRanger_DisabledColor;
             }
 
-            base.IsChecked = ThemeArgs.HorizontalRanger_BackgroundColor;
+            base.BackgroundTheme = ThemeArgs.HorizontalRanger_BackgroundColor;
             this.ContentView = ThemeArgs.HorizontalRanger_BorderColor;
 
             // Left button
@@ -390,10 +390,10 @@ namespace SerialDecodingViews
         /// </summary>
         public new bool LabelText
         {
-            get { return base.AccessibilityIdentifier; }
+            get { return base.IsHovered; }
             set
             {
-                base.AccessibilityIdentifier = value;
+                base.IsHovered = value;
             }
         }
         public new bool InputText
@@ -422,16 +422,16 @@ namespace SerialDecodingViews
 
                 // This mirrors the colour choice made in Initialize, so enabled and disabled stay
                 // consistent after construction.
-                base.OffTitle = ((value) ? ThemeArgs.HorizontalRanger_RestingColor : ThemeArgs.HorizontalRanger_DisabledColor);
+                base.BorderTheme = ((value) ? ThemeArgs.HorizontalRanger_RestingColor : ThemeArgs.HorizontalRanger_DisabledColor);
             }
         }
         public new ThemeArgs ContentView
         {
-            get { return base.AlternateAccessibilityIdentifier; }
+            get { return base.HoverBackgroundTheme; }
 
             set
             {
-                base.AlternateAccessibilityIdentifier = value;
+                base.HoverBackgroundTheme = value;
             }
         }
 

@@ -36,8 +36,8 @@ namespace SerialDecodingViews
             // access is needed here.
             base.CornerRadius = (nfloat)IndicatorStyle.DefaultSpacing;
 
-            base.Offset = 1;
-            base.OffTitle = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(94);
+            base.BorderWidth = 1;
+            base.BorderTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(94);
             this.command = command;
 
             this.button = new ThemedButton3
@@ -191,7 +191,7 @@ namespace SerialDecodingViews
                 // overrides the button colours.
                 if (!value)
                 {
-                    base.IsChecked = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(23);
+                    base.BackgroundTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(23);
                 }
 
                 this.UpdateAppearance(this.IsChecked);
@@ -226,8 +226,8 @@ namespace SerialDecodingViews
             if (isChecked)
             {
                 this.AddConstraint(this.checkedConstraint);
-                base.IsChecked = this.LabelText;
-                base.OffTitle = this.LabelText;
+                base.BackgroundTheme = this.LabelText;
+                base.BorderTheme = this.LabelText;
                 this.button.IconTheme = this.LabelText;
                 this.button.DisabledTheme = this.LabelText;
                 this.button.Title = this.ContentView;
@@ -238,8 +238,8 @@ namespace SerialDecodingViews
                 // Unlike the checked branch, DisabledTheme is not reassigned here, so it keeps its
                 // previous value.
                 this.AddConstraint(this.uncheckedConstraint);
-                base.IsChecked = this.InputText;
-                base.OffTitle = this.InputText;
+                base.BackgroundTheme = this.InputText;
+                base.BorderTheme = this.InputText;
                 this.button.IconTheme = this.InputText;
                 this.button.Title = this.OffTitle;
                 this.button.Caption = this.uncheckedIdentifier;
@@ -251,8 +251,8 @@ namespace SerialDecodingViews
             {
                 this.button.IconTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(21);
                 this.button.DisabledTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(21);
-                base.IsChecked = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(33);
-                base.OffTitle = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(33);
+                base.BackgroundTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(33);
+                base.BorderTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(33);
             }
         }
 

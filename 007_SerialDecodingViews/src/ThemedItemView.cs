@@ -61,7 +61,7 @@ namespace SerialDecodingViews
             // Container
             container = new ThemedView
             {
-                IsChecked = Theme_ToolStripContainerView,
+                BackgroundTheme = Theme_ToolStripContainerView,
                 TranslatesAutoresizingMaskIntoConstraints = false
             };
 

@@ -30,15 +30,15 @@ namespace SerialDecodingViews
             this.mDisposables = new CompositeDisposable();
             base.TranslatesAutoresizingMaskIntoConstraints = false;
 
-            this.Offset = (nfloat)ConstantTable.c(34);
+            this.BorderWidth = (nfloat)ConstantTable.c(34);
             this.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
-            this.OffTitle = (ThemeArgs)ConstantTable.a(150);
-            this.IsChecked = (ThemeArgs)ConstantTable.a(85);
+            this.BorderTheme = (ThemeArgs)ConstantTable.a(150);
+            this.BackgroundTheme = (ThemeArgs)ConstantTable.a(85);
 
             var lLayoutView = new ThemedView
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked = (ThemeArgs)ConstantTable.a(151),
+                BackgroundTheme = (ThemeArgs)ConstantTable.a(151),
             };
             // Every subview goes into mDisposables so that disposing this view also disposes them.
             // Dispose only releases them when disposing is true.

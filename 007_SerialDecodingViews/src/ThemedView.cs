@@ -15,7 +15,7 @@ namespace SerialDecodingViews
 	/// </summary>
 	public class ThemedView : NSView
 	{
-		public event Action<CGSize> LabelText
+		public event Action<CGSize> FrameSizeChanged
 		{
 			add
 			{
@@ -67,7 +67,7 @@ namespace SerialDecodingViews
 			base.SetFrameSize(newSize);
 		}
 
-		public bool InputText
+		public bool DrawsBorder
 		{
 			get
 			{
@@ -80,7 +80,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		public bool ContentView
+		public bool DrawsBackground
 		{
 			get
 			{
@@ -93,7 +93,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		public ThemeArgs OffTitle
+		public ThemeArgs BorderTheme
 		{
 			get
 			{
@@ -109,7 +109,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		protected new bool AccessibilityIdentifier
+		protected new bool IsHovered
 		{
 			get
 			{
@@ -122,7 +122,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		protected ThemeArgs AlternateAccessibilityIdentifier
+		protected ThemeArgs HoverBackgroundTheme
 		{
 			get
 			{
@@ -137,7 +137,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		public ThemeArgs IsChecked
+		public ThemeArgs BackgroundTheme
 		{
 			get
 			{
@@ -151,7 +151,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		public nfloat Offset
+		public nfloat BorderWidth
 		{
 			get
 			{

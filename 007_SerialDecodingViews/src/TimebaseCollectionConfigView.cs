@@ -167,7 +167,7 @@ namespace SerialDecodingViews
                 disposables.Add(table);
                 groupView.AddSubview(table);
 
-                var separator = new ThemedView { Offset = 1, OffTitle = ThemeArgs.TimebaseEnumSeparator, TranslatesAutoresizingMaskIntoConstraints = false };
+                var separator = new ThemedView { BorderWidth = 1, BorderTheme = ThemeArgs.TimebaseEnumSeparator, TranslatesAutoresizingMaskIntoConstraints = false };
                 groupView.AddSubview(separator);
 
                 groupView.AddConstraints(new[]

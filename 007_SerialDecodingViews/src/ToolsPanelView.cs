@@ -29,7 +29,7 @@ namespace SerialDecodingViews
 		{
 			viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
 			this.viewModel = viewModel;
-			var separatorLine = new ThemedView() { Offset = 1, OffTitle = ThemeArgs.VelbebexLeftToolbar_Separator, TranslatesAutoresizingMaskIntoConstraints = false };
+			var separatorLine = new ThemedView() { BorderWidth = 1, BorderTheme = ThemeArgs.VelbebexLeftToolbar_Separator, TranslatesAutoresizingMaskIntoConstraints = false };
 			AddSubview(separatorLine);
 			disposables.Add(separatorLine);
 			// A copy of the favourites list, kept in step by OnCollectionChanged; the extra "more

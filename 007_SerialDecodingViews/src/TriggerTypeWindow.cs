@@ -20,9 +20,9 @@ namespace SerialDecodingViews {
 		
 		private void InitializeView() {
 			ContentView = new ThemedView() {
-				OffTitle = ThemeArgs.Toolbar,
-				Offset = 1,
-				IsChecked = ThemeArgs.WindowMargins,
+				BorderTheme = ThemeArgs.Toolbar,
+				BorderWidth = 1,
+				BackgroundTheme = ThemeArgs.WindowMargins,
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
 

@@ -190,7 +190,7 @@ namespace SerialDecodingViews
       this.ContentView = new ThemedView()
       {
         TranslatesAutoresizingMaskIntoConstraints = false,
-        IsChecked = Theme.WindowBackground(),
+        BackgroundTheme = Theme.WindowBackground(),
       };
 
       this.OK = ControlFactory.MakeControl<ThemedButton3>(

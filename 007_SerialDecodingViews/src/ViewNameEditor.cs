@@ -57,9 +57,9 @@ namespace SerialDecodingViews
             this._viewNameEditorBox = new ThemedView
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked = Border,
-                OffTitle = this._viewNameSource.IsValidViewportName ? ValidNameBackground : InvalidNameBackground,
-                Offset = 1,
+                BackgroundTheme = Border,
+                BorderTheme = this._viewNameSource.IsValidViewportName ? ValidNameBackground : InvalidNameBackground,
+                BorderWidth = 1,
             };
             this._viewNameEditor = new ThemedTextField2
             {
@@ -162,7 +162,7 @@ namespace SerialDecodingViews
                 if (this.isHighlighted == value)
                     return;
                 this.isHighlighted = value;
-                this._viewNameEditorBox.OffTitle = this.isHighlighted ? ValidNameBackground : InvalidNameBackground;
+                this._viewNameEditorBox.BorderTheme = this.isHighlighted ? ValidNameBackground : InvalidNameBackground;
             }
         }
 

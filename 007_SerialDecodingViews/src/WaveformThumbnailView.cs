@@ -200,8 +200,8 @@ namespace SerialDecodingViews
         /// </remarks>
         private void UpdateInfoPanelThemeToUnselected()
         {
-            _infoPanel.OffTitle = ThemeArgs.ChromeContainer2;
-            _infoPanel.Offset = 1.0f;
+            _infoPanel.BorderTheme = ThemeArgs.ChromeContainer2;
+            _infoPanel.BorderWidth = 1.0f;
             _infoPanel.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
         }
 
@@ -215,8 +215,8 @@ namespace SerialDecodingViews
         {
             // The selected and unselected themes differ only in the colour argument and the
             // offset, 2 against 1. The IsEnabled value is the same in both.
-            _infoPanel.OffTitle = ThemeArgs.PanelLabelOnWhite;
-            _infoPanel.Offset = 2.0f;
+            _infoPanel.BorderTheme = ThemeArgs.PanelLabelOnWhite;
+            _infoPanel.BorderWidth = 2.0f;
             _infoPanel.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
         }
 
@@ -412,7 +412,7 @@ namespace SerialDecodingViews
             _infoPanel = new ThemedView
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsChecked = ThemeArgs.ThumbnailViewOnWhite
+                BackgroundTheme = ThemeArgs.ThumbnailViewOnWhite
             };
             _imageView = new ImageView
             {

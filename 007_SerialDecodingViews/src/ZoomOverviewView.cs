@@ -145,9 +145,9 @@ namespace SerialDecodingViews
 
         void InitialiseExpandedView()
         {
-            ThemedBody.OffTitle = (ThemeArgs)8;
-            ThemedBody.IsChecked = (ThemeArgs)10;
-            ThemedBody.Offset = 1;
+            ThemedBody.BorderTheme = (ThemeArgs)8;
+            ThemedBody.BackgroundTheme = (ThemeArgs)10;
+            ThemedBody.BorderWidth = 1;
             ContentWidth = 300;
             ContentHeight = 260;
             DragOffsetX = 300;

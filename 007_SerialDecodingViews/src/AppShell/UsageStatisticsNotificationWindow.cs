@@ -38,7 +38,7 @@ namespace SerialDecodingViews
         {
             _bag.Add(this.Localize(() => Title, "CommonTerms.UsageStatisticsNotificationHeader"));
 
-            ContentView = new ThemedView { IsChecked = ThemeArgs.Dialogs };
+            ContentView = new ThemedView { BackgroundTheme = ThemeArgs.Dialogs };
             NSTextField tExplanation = new ThemedTextField2
             {
                 Enabled = true,
