@@ -78,12 +78,12 @@ namespace SerialDecodingViews
                 });
 
             var scrollButtons = new ScrollButtons(numericContainer, true)
-            { TranslatesAutoresizingMaskIntoConstraints = false, IsEnabled = ConstantTable.a(24) };
+            { TranslatesAutoresizingMaskIntoConstraints = false, ButtonWidth = ConstantTable.a(24) };
             ((ThemedView)scrollButtons).CornerRadius = 4;
             incr_decr = scrollButtons;
 
-            incr_decr.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            incr_decr.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            incr_decr.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            incr_decr.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
         }
 
         private void AddSubviews()
@@ -137,9 +137,9 @@ namespace SerialDecodingViews
             disposables.Add(this.vm.AttachMethodUp(() => this.vm.IsAvailable, SetAvailable));
             // Every binding goes into disposables so the subscriptions to the view model end when
             // this view is disposed.
-            disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(incr_decr.OffTitle, this.vm.Decrease));
-            disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(incr_decr.AccessibilityIdentifier, this.vm.Increase));
-            disposables.Add((IDisposable)incr_decr.AttachPropertyUp(() => incr_decr.InputText, this.vm, () => this.vm.IsEnabled));
+            disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(incr_decr.LeftButton, this.vm.Decrease));
+            disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(incr_decr.RightButton, this.vm.Increase));
+            disposables.Add((IDisposable)incr_decr.AttachPropertyUp(() => incr_decr.IsEnabled, this.vm, () => this.vm.IsEnabled));
             disposables.Add((IDisposable)numeric.AttachPropertyUp(() => numeric.IsEnabled, this.vm, () => this.vm.IsEnabled));
         }
 

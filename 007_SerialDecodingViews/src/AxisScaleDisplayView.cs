@@ -80,12 +80,12 @@ namespace SerialDecodingViews
 
             scaleStepper = new ScrollButtons(scaleContainer, true)
             {
-                IsEnabled = 16,
+                ButtonWidth = 16,
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                InputText = _viewModel.IsAvailable
+                IsEnabled = _viewModel.IsAvailable
             };
-            scaleStepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            scaleStepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            scaleStepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            scaleStepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             AddSubview(scaleStepper);
 
             offsetLabel = new ThemedTextField2
@@ -117,12 +117,12 @@ namespace SerialDecodingViews
 
             offsetStepper = new ScrollButtons(offsetContainer, true)
             {
-                IsEnabled = 16,
+                ButtonWidth = 16,
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                InputText = _viewModel.IsAvailable
+                IsEnabled = _viewModel.IsAvailable
             };
-            offsetStepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            offsetStepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            offsetStepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            offsetStepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             AddSubview(offsetStepper);
 
             // Containers are registered as well as their contents, so every view created in this
@@ -197,13 +197,13 @@ namespace SerialDecodingViews
 
             // The two stepper buttons are bound to the Next and Previous commands; swapping them
             // reverses the direction of the step.
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(scaleStepper.AccessibilityIdentifier, _viewModel.ScaleNext));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(scaleStepper.RightButton, _viewModel.ScaleNext));
 
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(scaleStepper.OffTitle, _viewModel.ScalePrevious));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(scaleStepper.LeftButton, _viewModel.ScalePrevious));
 
             // Keeps the stepper and the entry tracking IsAvailable, so both are disabled together
             // when the option is not available.
-            _disposables.Add(scaleStepper.AttachPropertyUp(() => scaleStepper.InputText, _viewModel,
+            _disposables.Add(scaleStepper.AttachPropertyUp(() => scaleStepper.IsEnabled, _viewModel,
                                                            () => _viewModel.IsAvailable));
 
             _disposables.Add(scaleEntry.AttachPropertyUp(() => scaleEntry.IsEnabled, _viewModel, () => _viewModel.IsAvailable));
@@ -215,11 +215,11 @@ namespace SerialDecodingViews
                                                   new Expression<Func<object>>[] { () => _viewModel.Offset },
                                                   ValueConverters.FormatEngineeringNumber));
 
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(offsetStepper.AccessibilityIdentifier, _viewModel.OffsetNext));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(offsetStepper.RightButton, _viewModel.OffsetNext));
 
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(offsetStepper.OffTitle, _viewModel.OffsetPrevious));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(offsetStepper.LeftButton, _viewModel.OffsetPrevious));
 
-            _disposables.Add(offsetStepper.AttachPropertyUp(() => offsetStepper.InputText, _viewModel,
+            _disposables.Add(offsetStepper.AttachPropertyUp(() => offsetStepper.IsEnabled, _viewModel,
                                                             () => _viewModel.IsAvailable));
 
             _disposables.Add(offsetEntry.AttachPropertyUp(() => offsetEntry.IsEnabled, _viewModel, () => _viewModel.IsAvailable));

@@ -77,9 +77,9 @@ namespace SerialDecodingViews
 					1,
 					0)
 			});
-			scrollButtons = new ScrollButtons(button, true) { TranslatesAutoresizingMaskIntoConstraints = false, IsEnabled = 12 };
-			scrollButtons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			scrollButtons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			scrollButtons = new ScrollButtons(button, true) { TranslatesAutoresizingMaskIntoConstraints = false, ButtonWidth = 12 };
+			scrollButtons.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			scrollButtons.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 			SetDisplayedView(scrollButtons);
 			// Multiplier 1 with constant -80 is applied as written; the step-button width is
 			// derived from this view's width by those exact factors.
@@ -96,8 +96,8 @@ namespace SerialDecodingViews
 				new Expression<Func<object>>[] {() => viewModel.CurrentValue},
 				ValueConverters.FormatEngineeringNumber));
 			button.Activated += OnButtonActivated;
-			disposables.Add(scrollButtons.AccessibilityIdentifier.BindCommand<ThemeSettingsItem>(viewModel.Next));
-			disposables.Add(scrollButtons.OffTitle.BindCommand<ThemeSettingsItem>(viewModel.Previous));
+			disposables.Add(scrollButtons.RightButton.BindCommand<ThemeSettingsItem>(viewModel.Next));
+			disposables.Add(scrollButtons.LeftButton.BindCommand<ThemeSettingsItem>(viewModel.Previous));
 		}
 
 		void OnButtonActivated(object sender, EventArgs args)

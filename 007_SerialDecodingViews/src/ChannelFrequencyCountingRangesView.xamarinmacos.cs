@@ -294,19 +294,19 @@ namespace SerialDecodingViews
 
             var wrapper = new ScrollButtons(containerView, true)
             {
-                IsEnabled = 16,
+                ButtonWidth = 16,
                 TranslatesAutoresizingMaskIntoConstraints = false
             };
 
-            wrapper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            wrapper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            wrapper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            wrapper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             disposables.Add(wrapper);
 
-            wrapper.OffTitle.Clicked += Decrease;
-            disposables.Add(Disposable.Create(() => wrapper.OffTitle.Clicked -= Decrease));
+            wrapper.LeftButton.Clicked += Decrease;
+            disposables.Add(Disposable.Create(() => wrapper.LeftButton.Clicked -= Decrease));
 
-            wrapper.AccessibilityIdentifier.Clicked += Increase;
-            disposables.Add(Disposable.Create(() => wrapper.AccessibilityIdentifier.Clicked -= Increase));
+            wrapper.RightButton.Clicked += Increase;
+            disposables.Add(Disposable.Create(() => wrapper.RightButton.Clicked -= Increase));
 
             return wrapper;
         }

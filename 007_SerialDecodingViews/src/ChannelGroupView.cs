@@ -51,8 +51,8 @@ namespace SerialDecodingViews
 		private void CreateLayout()
 		{
 			this.TranslatesAutoresizingMaskIntoConstraints = false;
-			base.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			base.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			base.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			base.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 			((ThemedView)this).CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
 			this._infoButton = new InfoPopoverButton(ChannelUnavailableStatusConverter.GetMessageResourceId(this._viewModel.ChannelUnavailableStatus), ChannelUnavailableStatusConverter.GetIconResourceId(this._viewModel.ChannelUnavailableStatus))
 			{
@@ -148,8 +148,8 @@ namespace SerialDecodingViews
 				NSLayoutConstraint.Create(this._infoStack, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this._panelButton, NSLayoutAttribute.Right, 1, -this._inset),
 				NSLayoutConstraint.Create(this._infoStack, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this._panelButton, NSLayoutAttribute.Bottom, 1, -2)
 			});
-			base.IsChecked.AddSubview(this._infoButton);
-			base.IsChecked.AddConstraints(new NSLayoutConstraint[]
+			base.ContentView.AddSubview(this._infoButton);
+			base.ContentView.AddConstraints(new NSLayoutConstraint[]
 			{
 				NSLayoutConstraint.Create(this._infoButton, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this._infoStack, NSLayoutAttribute.Top, 1, 0),
 				NSLayoutConstraint.Create(this._infoButton, NSLayoutAttribute.Bottom, NSLayoutRelation.GreaterThanOrEqual, this._infoStack, NSLayoutAttribute.Top, 1, 0),
@@ -212,9 +212,9 @@ namespace SerialDecodingViews
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.ProbeName, new Action<string>(this.OnProbeNameChanged)));
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.ChannelName, new Action<string>(this.OnChannelNameChanged)));
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.Color, new Action<Color>(this.OnColorChanged)));
-			this._disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(base.AccessibilityIdentifier, this._viewModel.Next));
-			this._disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(base.OffTitle, this._viewModel.Previous));
-			this._disposables.Add(this.AttachPropertyUp<bool>(this._viewModel, () => this.LabelText, () => this._viewModel.IsPanelOpen));
+			this._disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(base.RightButton, this._viewModel.Next));
+			this._disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(base.LeftButton, this._viewModel.Previous));
+			this._disposables.Add(this.AttachPropertyUp<bool>(this._viewModel, () => this.IsHovered, () => this._viewModel.IsPanelOpen));
 			this._disposables.Add(this._panelButton.AttachObserver(this._viewModel.ShowPanel));
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.IsChannelAvailable, new Action<bool>(this.OnChannelAvailabilityChanged)));
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.HasInformationIcon, new Action<bool>(this.OnHasInformationIconChanged)));

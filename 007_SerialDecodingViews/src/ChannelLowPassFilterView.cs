@@ -83,13 +83,13 @@ namespace SerialDecodingViews
 			// step buttons.
 			stepper = new ScrollButtons(rangeButton, true)
 			{
-				IsEnabled = ConstantTable.GetInt32(20),
+				ButtonWidth = ConstantTable.GetInt32(20),
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
-			// AccessibilityIdentifier is the increase button and OffTitle the decrease button, as
+			// RightButton is the increase button and LeftButton the decrease button, as
 			// bound in BindViews.
-			stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 			AddSubview(stepper);
 			TranslatesAutoresizingMaskIntoConstraints = false;
 			AddConstraints(new[]
@@ -110,8 +110,8 @@ namespace SerialDecodingViews
 
 		private void BindViews()
 		{
-			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.AccessibilityIdentifier, viewModel.Increase));
-			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.OffTitle, viewModel.Decrease));
+			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.RightButton, viewModel.Increase));
+			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.LeftButton, viewModel.Decrease));
 			disposables.Add(viewModel.AttachMethodUp(() => viewModel.Enabled, OnEnabledChanged));
 			disposables.Add(viewModel.AttachMethodUp(() => viewModel.IsAvailable, OnAvailabilityChanged));
 			toggleView.Bind(viewModel.Off, vm => vm.Disabled, "CommonTerms.Off", null, null, null, true, true, false, -1, -1).Alignment = NSTextAlignment.Center;
@@ -144,14 +144,14 @@ namespace SerialDecodingViews
 		/// </summary>
 		private void UpdateControls(bool isEnabled, bool isAvailable)
 		{
-			stepper.InputText = isEnabled && isAvailable;
+			stepper.IsEnabled = isEnabled && isAvailable;
 			rangeInput.IsEnabled = isEnabled && isAvailable;
 			// Step buttons are re-evaluated only while on; when off, their enabled flags keep
-			// their last value and the stepper's InputText flag carries the disabled state.
+			// their last value and the stepper's IsEnabled flag carries the disabled state.
 			if (isEnabled)
 			{
-				stepper.AccessibilityIdentifier.Enabled = viewModel.Increase.CanExecute(null);
-				stepper.OffTitle.Enabled = viewModel.Decrease.CanExecute(null);
+				stepper.RightButton.Enabled = viewModel.Increase.CanExecute(null);
+				stepper.LeftButton.Enabled = viewModel.Decrease.CanExecute(null);
 			}
 		}
 

@@ -123,13 +123,13 @@ namespace SerialDecodingViews
             // decrease buttons; it is not added to this view directly.
             resEnhanceScrollButtons = new ScrollButtons(resEnhanceValueView, true)
             {
-                IsEnabled = ConstantTable.a(20),
+                ButtonWidth = ConstantTable.a(20),
                 TranslatesAutoresizingMaskIntoConstraints = false,
             };
 
             // Both step buttons get the same bezel style so they look alike.
-            resEnhanceScrollButtons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            resEnhanceScrollButtons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            resEnhanceScrollButtons.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            resEnhanceScrollButtons.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             AddSubview(resEnhanceView);
             AddSubview(resEnhanceScrollButtons);
@@ -179,8 +179,8 @@ namespace SerialDecodingViews
         private void BindControls()
         {
             _disposables.Add(resEnhanceLabel.Localize("Toolbars.ChannelResEnhanceOptionLabel"));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(resEnhanceScrollButtons.OffTitle, _viewModel.Decrease));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(resEnhanceScrollButtons.AccessibilityIdentifier, _viewModel.Increase));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(resEnhanceScrollButtons.LeftButton, _viewModel.Decrease));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(resEnhanceScrollButtons.RightButton, _viewModel.Increase));
             // Each change of SelectedValue is shown as text in the value label.
             _disposables.Add(resEnhanceScrollButtons.AttachMethodUp(_viewModel, () => _viewModel.SelectedValue, ResEnhanceChanged));
             // IsAvailable enables or disables the step buttons and the value label as one.
@@ -214,7 +214,7 @@ namespace SerialDecodingViews
         /// </summary>
         private void SetEnabled(bool isEnabled)
         {
-            resEnhanceScrollButtons.InputText = isEnabled;
+            resEnhanceScrollButtons.IsEnabled = isEnabled;
             resEnhanceValueLabel.Enabled = isEnabled;
         }
     }

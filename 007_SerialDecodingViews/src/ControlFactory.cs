@@ -269,15 +269,15 @@ namespace SerialDecodingViews
 			ret = value;
 
 			ScrollButtons buttons = new ScrollButtons (container, true) {
-				IsEnabled = LayoutMetrics.MaxItems,
+				ButtonWidth = LayoutMetrics.MaxItems,
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
 			disposables.Add (buttons);
-			buttons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
-			buttons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+			buttons.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
+			buttons.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
 
-			disposables.Add (CommandBindingExtensions.BindCommand<ThemeSettingsItem> (buttons.OffTitle, buttonUp));
-			disposables.Add (CommandBindingExtensions.BindCommand<ThemeSettingsItem> (buttons.AccessibilityIdentifier, buttonDown));
+			disposables.Add (CommandBindingExtensions.BindCommand<ThemeSettingsItem> (buttons.LeftButton, buttonUp));
+			disposables.Add (CommandBindingExtensions.BindCommand<ThemeSettingsItem> (buttons.RightButton, buttonDown));
 
 			if (superView != null) {
 				superView.AddSubview (buttons);

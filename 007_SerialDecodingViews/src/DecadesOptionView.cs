@@ -76,11 +76,11 @@ namespace SerialDecodingViews
             this._scrollButtons = new ScrollButtons(container, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = 20
+                ButtonWidth = 20
             };
 
-            this._scrollButtons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            this._scrollButtons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            this._scrollButtons.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            this._scrollButtons.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             this._bindings.Add(this._scrollButtons);
             this.AddSubview(this._scrollButtons);
@@ -109,12 +109,12 @@ namespace SerialDecodingViews
             this._bindings.Add(this._viewModel.AttachMethodUp(() => this._viewModel.DecadesNumber, this.SetDecadeCountEnableState));
             // Without these two assignments the panel would show an empty value and default button
             // state until the first change.
-            this._scrollButtons!.InputText = this._viewModel.IsEnabled;
+            this._scrollButtons!.IsEnabled = this._viewModel.IsEnabled;
             this._label!.StringValue = this._viewModel.DecadesNumber.ToString();
             // Each button runs its view model command when clicked; the binding is kept so it is
             // detached on Dispose.
-            this._bindings.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this._scrollButtons.AccessibilityIdentifier, this._viewModel.IncreaseCommand));
-            this._bindings.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this._scrollButtons.OffTitle, this._viewModel.DecreaseCommand));
+            this._bindings.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this._scrollButtons.RightButton, this._viewModel.IncreaseCommand));
+            this._bindings.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this._scrollButtons.LeftButton, this._viewModel.DecreaseCommand));
         }
 
         /// <inheritdoc />
@@ -130,7 +130,7 @@ namespace SerialDecodingViews
         }
 
         /// <remarks>This method is attached by <see cref="InitBinding"/>.</remarks>
-        private void SetIsEnabled(bool enable) => this._scrollButtons!.InputText = enable;
+        private void SetIsEnabled(bool enable) => this._scrollButtons!.IsEnabled = enable;
         /// <summary>
         /// Despite its name, this only writes the new decade count as text into the value label.
         /// </summary>

@@ -13,21 +13,21 @@ namespace SerialDecodingViews
             TranslatesAutoresizingMaskIntoConstraints = false;
 
             // An empty title leaves only the delete icon visible.
-            AccessibilityIdentifier.Title = string.Empty;
-            AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            AccessibilityIdentifier.ContentSize = size;
-            AccessibilityIdentifier.Caption = "IconsImages.Measurements_Delete_alpha_48x64";
+            RightButton.Title = string.Empty;
+            RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            RightButton.ContentSize = size;
+            RightButton.Caption = "IconsImages.Measurements_Delete_alpha_48x64";
         }
 
         // 
         //   Events
         //
-        public event EventHandler LabelText
+        public event EventHandler Clicked
         {
             // Handlers are forwarded to the inner Clicked event, so removing one needs the same
             // delegate instance that was added.
-            add => AccessibilityIdentifier.Clicked += value;
-            remove => AccessibilityIdentifier.Clicked -= value;
+            add => RightButton.Clicked += value;
+            remove => RightButton.Clicked -= value;
         }
     }
 }

@@ -93,7 +93,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(modernNSTextField,NSLayoutAttribute.CenterY,NSLayoutRelation.Equal,optionsButton,NSLayoutAttribute.CenterY,1,0),
                 NSLayoutConstraint.Create(modernNSTextField,NSLayoutAttribute.Right,NSLayoutRelation.Equal,optionsButton,NSLayoutAttribute.Right,1,-SpacingMetrics.LeadingInset)
             });
-            StepperView buttonContainer = new StepperView(optionsButton, false, false, false, true) { Offset = false, IsEnabled = 21 };
+            StepperView buttonContainer = new StepperView(optionsButton, false, false, false, true) { StepsOnScrollWheel = false, ButtonWidth = 21 };
             disposables.Add(buttonContainer);
             this.AddSubview(buttonContainer);
             this.AddConstraints(new[] {

@@ -76,10 +76,10 @@ namespace SerialDecodingViews
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
-			this.scrollButtons.IsEnabled = (int)IndicatorStyle.FontSizeLarge;
-			this.scrollButtons.Offset = false;
-			this.scrollButtons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
-			this.scrollButtons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+			this.scrollButtons.ButtonWidth = (int)IndicatorStyle.FontSizeLarge;
+			this.scrollButtons.StepsOnScrollWheel = false;
+			this.scrollButtons.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
+			this.scrollButtons.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
 			base.AddSubview(this.scrollButtons);
 			// The scroll buttons, labels and bindings are collected here so one Dispose call
 			// releases them all.
@@ -117,8 +117,8 @@ namespace SerialDecodingViews
 		}
 		private void Bind()
 		{
-			this.disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollButtons.OffTitle, this.viewModel.DecrementThresholdCommand));
-			this.disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollButtons.AccessibilityIdentifier, this.viewModel.IncrementThresholdCommand));
+			this.disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollButtons.LeftButton, this.viewModel.DecrementThresholdCommand));
+			this.disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollButtons.RightButton, this.viewModel.IncrementThresholdCommand));
 			this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.HasEnabledPins, new Action<bool>(this.OnHasEnabledPinsChanged)));
 			this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.PortThreshold, new Action<Velbebex.Common.Types.Engineering.EngineeringNumber>(this.OnPortThresholdChanged)));
 			this.disposables.Add(this.button.AttachObserver(this.viewModel.OpenOptionsPanelCommand));

@@ -123,12 +123,12 @@ namespace SerialDecodingViews
             _thresholdStepper = new ScrollButtons(_containerContainer, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = ConstantTable.a(20)
+                ButtonWidth = ConstantTable.a(20)
             };
             _disposable.Add(_thresholdStepper);
 
-            _thresholdStepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _thresholdStepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            _thresholdStepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _thresholdStepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             AddConstraints(new[]
             {
@@ -188,8 +188,8 @@ namespace SerialDecodingViews
 
             // The left button lowers the threshold and the right button raises it; each binding is added
             // to the composite disposable so it is released with the view.
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdStepper.OffTitle, _viewModel.DecreaseThresholdValue));
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdStepper.AccessibilityIdentifier, _viewModel.IncreaseThresholdValue));
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdStepper.LeftButton, _viewModel.DecreaseThresholdValue));
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdStepper.RightButton, _viewModel.IncreaseThresholdValue));
 
             // Reformats the field's text as an engineering number each time ThresholdValue
             // changes, instead of showing the raw number.

@@ -70,10 +70,10 @@ namespace SerialDecodingViews
             _SelectLabel = new ScrollButtons(_SelectValueContainerView, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = 20,
+                ButtonWidth = 20,
             };
-            _SelectLabel.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _SelectLabel.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            _SelectLabel.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _SelectLabel.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             SetDisplayedView(_SelectLabel);
 
             // Keeps the arrows' right edge 27 points in from this view's right edge; the
@@ -86,11 +86,11 @@ namespace SerialDecodingViews
             // Displayed text re-formats in engineering notation whenever CurrentValue changes.
             _disposable.Add(_SelectValue.Localize(() => _SelectValue.Text, _vm, new Expression<Func<object>>[] { () => _vm.CurrentValue }, ValueConverters.FormatEngineeringNumber));
 
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_SelectLabel.AccessibilityIdentifier, _vm.Next));
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_SelectLabel.RightButton, _vm.Next));
             // Not added to the disposable, so this handler stays attached for the container's
             // lifetime.
             _SelectValueContainerView.Activated += HandleClick;
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_SelectLabel.OffTitle, _vm.Previous));
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_SelectLabel.LeftButton, _vm.Previous));
         }
 
         /// <summary>

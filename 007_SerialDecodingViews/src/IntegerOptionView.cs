@@ -108,10 +108,10 @@ namespace SerialDecodingViews
             _scrollButtons = new ScrollButtons(_buttonView, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = 25
+                ButtonWidth = 25
             };
-            _scrollButtons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _scrollButtons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            _scrollButtons.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _scrollButtons.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             SetDisplayedView(_scrollButtons);
 
             AddConstraint(NSLayoutConstraint.Create(_scrollButtons,
@@ -138,8 +138,8 @@ namespace SerialDecodingViews
                 ValueConverters.FormatEngineeringNumber));
 
             // Actions
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_scrollButtons.OffTitle, _viewModel.PreviousValue));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_scrollButtons.AccessibilityIdentifier, _viewModel.NextValue));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_scrollButtons.LeftButton, _viewModel.PreviousValue));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_scrollButtons.RightButton, _viewModel.NextValue));
             _buttonView.Activated += ValueActivatedHandler;
         }
 

@@ -142,12 +142,12 @@ namespace SerialDecodingViews
             var view = new ScrollButtons(button, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = 16
+                ButtonWidth = 16
             };
             // Both step buttons use the square bezel so they match the 16-point button width set
             // above.
-            view.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            view.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            view.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            view.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             _cd.Add(view);
             return view;
@@ -184,10 +184,10 @@ namespace SerialDecodingViews
             var view = new ScrollButtons(button, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = 16
+                ButtonWidth = 16
             };
-            view.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            view.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            view.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            view.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             _cd.Add(view);
             return view;
@@ -236,10 +236,10 @@ namespace SerialDecodingViews
             _cd.Add(_viewModel.AttachMethodUp(() => _viewModel.IsEnabled, ApplyIsEnabled));
             // The step buttons run the view-model commands, so range limits on stepping are
             // applied there and not in this view.
-            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_customDbButtons.AccessibilityIdentifier, _viewModel.IncreaseArbitraryDb));
-            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_customDbButtons.OffTitle, _viewModel.DecreaseArbitraryDb));
-            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_dbmButtons.AccessibilityIdentifier, _viewModel.IncreaseDbm));
-            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_dbmButtons.OffTitle, _viewModel.DecreaseDbm));
+            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_customDbButtons.RightButton, _viewModel.IncreaseArbitraryDb));
+            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_customDbButtons.LeftButton, _viewModel.DecreaseArbitraryDb));
+            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_dbmButtons.RightButton, _viewModel.IncreaseDbm));
+            _cd.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_dbmButtons.LeftButton, _viewModel.DecreaseDbm));
             // The field text comes from the engineering-number formatter and follows the current
             // localisation instead of the raw value.
             LocalizeValue(_customDbTextField, () => _viewModel.ArbitraryDbValue);
@@ -303,10 +303,10 @@ namespace SerialDecodingViews
         /// </summary>
         void ApplyIsCustomValueEnabled(bool flag)
         {
-            _customDbButtons.InputText = flag;
+            _customDbButtons.IsEnabled = flag;
             _customDbTextField.IsEnabled = flag;
             _customDbTextField.Hidden = !flag;
-            _dbmButtons.InputText = flag;
+            _dbmButtons.IsEnabled = flag;
             _dbmTextField.IsEnabled = flag;
             _dbmTextField.Hidden = !flag;
         }

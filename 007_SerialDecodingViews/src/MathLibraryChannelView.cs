@@ -98,7 +98,7 @@ namespace SerialDecodingViews
             _comboBox = new StepperView(labelContainer, false, false, false, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                Offset = false
+                StepsOnScrollWheel = false
             };
             AddSubview(_comboBox);
 
@@ -182,9 +182,9 @@ namespace SerialDecodingViews
 
         private void SelectedChanged(bool selected)
         {
-            // The selected flag drives the stepper's LabelText, which is how the row is
+            // The selected flag drives the stepper's IsHovered, which is how the row is
             // highlighted.
-            _comboBox.LabelText = selected;
+            _comboBox.IsHovered = selected;
         }
 
         /// <summary>

@@ -248,8 +248,8 @@ namespace SerialDecodingViews
         /// </summary>
         void SetScaleAndOffsetEnabled(bool v)
         {
-            this.offsetStepper.InputText = v;
-            this.scaleStepper.InputText = v;
+            this.offsetStepper.IsEnabled = v;
+            this.scaleStepper.IsEnabled = v;
             this.scaleInput.IsEnabled = v;
             this.offsetInput.IsEnabled = v;
         }

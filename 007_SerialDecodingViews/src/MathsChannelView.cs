@@ -68,7 +68,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(label, NSLayoutAttribute.Right, NSLayoutRelation.Equal, button, NSLayoutAttribute.Right, 1f, -spacing)
             });
             this.stepperView = new StepperView(button, false, false, false, true) {
-                TranslatesAutoresizingMaskIntoConstraints = false, Offset = false
+                TranslatesAutoresizingMaskIntoConstraints = false, StepsOnScrollWheel = false
             };
             AddSubview(stepperView);
             // The stepper fills this view, and this view is pinned to width by height, matching

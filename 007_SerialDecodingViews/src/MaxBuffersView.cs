@@ -81,11 +81,11 @@ namespace SerialDecodingViews
 			_spinner = new ScrollButtons(container, true)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsEnabled = 0
+				ButtonWidth = 0
 			};
 
-			_spinner.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			_spinner.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			_spinner.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			_spinner.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
 			_disposables.Add(_spinner);
 		}
@@ -163,10 +163,10 @@ namespace SerialDecodingViews
 			// Increment and Decrement step the value through the view model's commands; the view
 			// never writes MaxBuffers itself.
 			_disposables.Add(
-				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_spinner.AccessibilityIdentifier, _viewModel.NextMaxBuffers));
+				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_spinner.RightButton, _viewModel.NextMaxBuffers));
 
 			_disposables.Add(
-				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_spinner.OffTitle, _viewModel.PreviousMaxBuffers));
+				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_spinner.LeftButton, _viewModel.PreviousMaxBuffers));
 		}
 
 		/// <summary>

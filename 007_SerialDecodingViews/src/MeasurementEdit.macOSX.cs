@@ -52,8 +52,8 @@ namespace SerialDecodingViews
 
         private void ConfigureAppearance()
         {
-            // Offset, OffTitle and IsChecked are set to a panel background and border theme here;
-            // the names are kept as the base class declares them.
+            // The border takes the panel background theme and the background the panel border
+            // theme.
             BorderWidth = 1;
             BorderTheme = ThemeArgs.PanelBackground;
             BackgroundTheme = ThemeArgs.PanelBorder;

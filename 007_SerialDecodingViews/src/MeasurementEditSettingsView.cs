@@ -312,13 +312,13 @@ namespace SerialDecodingViews
             ((ThemedView)buttons).CornerRadius = (nfloat)IndicatorStyle.DefaultSpacing;
             // Both buttons are a fixed 16 points wide, with square bezels so they sit flush beside
             // the input.
-            buttons.IsEnabled = 16;
-            buttons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
-            buttons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+            buttons.ButtonWidth = 16;
+            buttons.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
+            buttons.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
             // Down and up go to separate view model commands, so any stepping and clamping happens
             // there, not in this view.
-            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(buttons.OffTitle, this.viewModel.DecreaseHysteresis));
-            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(buttons.AccessibilityIdentifier, this.viewModel.IncreaseHysteresis));
+            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(buttons.LeftButton, this.viewModel.DecreaseHysteresis));
+            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(buttons.RightButton, this.viewModel.IncreaseHysteresis));
 
             control.AddSubview(label);
             control.AddSubview(buttons);

@@ -295,19 +295,19 @@ namespace SerialDecodingViews
             _background.AddSubview(_iconBackground);
 
             // The container wraps _background and supplies the delete button. That button is
-            // configured through AccessibilityIdentifier below and bound to DeleteCommand in
+            // configured through RightButton below and bound to DeleteCommand in
             // wireUpEventHandlers.
             _container = new StepperView(_background, true, false, false, false)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = 25,
-                Offset = false
+                ButtonWidth = 25,
+                StepsOnScrollWheel = false
             };
-            _container.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _container.AccessibilityIdentifier.Title = string.Empty;
-            _container.AccessibilityIdentifier.ContentSize = new CGSize(ConstantTable.c(8), ConstantTable.c(19));
-            _container.AccessibilityIdentifier.HasBorder = false;
-            _container.AccessibilityIdentifier.Caption = "IconsImages.Measurements_Delete_alpha_48x64";
+            _container.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _container.RightButton.Title = string.Empty;
+            _container.RightButton.ContentSize = new CGSize(ConstantTable.c(8), ConstantTable.c(19));
+            _container.RightButton.HasBorder = false;
+            _container.RightButton.Caption = "IconsImages.Measurements_Delete_alpha_48x64";
 
             // These starting values are overwritten by applyLozengeStyle once the style is known.
             // They are kept as fields so that method can change Constant in place instead of
@@ -380,7 +380,7 @@ namespace SerialDecodingViews
         private void wireUpEventHandlers()
         {
             // Disposing the binding detaches the delete button from the command.
-            _disposables.Add(CommandBindingExtensions.BindCommand(_container.AccessibilityIdentifier, _viewModel.DeleteCommand));
+            _disposables.Add(CommandBindingExtensions.BindCommand(_container.RightButton, _viewModel.DeleteCommand));
 
             // The icon resource key is built from the measurement name at wiring time. A later
             // name change does not re-localise the icon or the name label.

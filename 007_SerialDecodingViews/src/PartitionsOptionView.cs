@@ -59,14 +59,14 @@ namespace SerialDecodingViews
             var buttons = new ScrollButtons(container, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = UpDownGroupMetrics.ButtonWidth
+                ButtonWidth = UpDownGroupMetrics.ButtonWidth
             };
             ((ThemedView)buttons).CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
             _partitionsStepper = buttons;
             _disposable.Add(_partitionsStepper);
 
-            _partitionsStepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _partitionsStepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            _partitionsStepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _partitionsStepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             // Only the stepper is added here; the value field reaches the layout through the
             // container wrapped by the stepper.
@@ -96,15 +96,15 @@ namespace SerialDecodingViews
             // engineering number.
             _disposable.Add(_partitionsValue.Localize(() => _partitionsValue.Text, _vm, new Expression<Func<object>>[] { () => _vm.PartitionsValue }, ValueConverters.FormatEngineeringNumberPlain));
             // One stepper button runs Next and the other runs Previous.
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_partitionsStepper.AccessibilityIdentifier, _vm.Next));
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_partitionsStepper.OffTitle, _vm.Previous));
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_partitionsStepper.RightButton, _vm.Next));
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_partitionsStepper.LeftButton, _vm.Previous));
             // Keeps the stepper and the value field in step with the setting's enabled state.
             _disposable.Add(_vm.AttachMethodUp(() => _vm.IsEnabled, Enable));
         }
 
         void Enable (bool b)
         {
-            _partitionsStepper.InputText = b;
+            _partitionsStepper.IsEnabled = b;
             _partitionsValue.IsEnabled = b;
         }
 

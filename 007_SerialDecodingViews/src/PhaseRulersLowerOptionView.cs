@@ -66,15 +66,15 @@ namespace SerialDecodingViews
 			var scrollButtons = new ScrollButtons(container, true)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsEnabled = UpDownGroupDimensions.ButtonWidth,
+				ButtonWidth = UpDownGroupDimensions.ButtonWidth,
 			};
 			((ThemedView)scrollButtons).CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
 			stepper = scrollButtons;
 
 			disposables.Add(stepper);
 
-			stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
 			AddSubview(stepper);
 
@@ -100,9 +100,9 @@ namespace SerialDecodingViews
 
 			// The stepper's two buttons map to Previous and Next on the shared boundary base
 			// model.
-			disposables.Add(stepper.OffTitle.BindCommand<ThemeSettingsItem>(((PhaseRulersBoundaryOptionViewModelBase)viewModel).Previous));
+			disposables.Add(stepper.LeftButton.BindCommand<ThemeSettingsItem>(((PhaseRulersBoundaryOptionViewModelBase)viewModel).Previous));
 
-			disposables.Add(stepper.AccessibilityIdentifier.BindCommand<ThemeSettingsItem>(((PhaseRulersBoundaryOptionViewModelBase)viewModel).Next));
+			disposables.Add(stepper.RightButton.BindCommand<ThemeSettingsItem>(((PhaseRulersBoundaryOptionViewModelBase)viewModel).Next));
 
 			// SetEnabled runs whenever IsEnabled changes, so the stepper and field never disagree
 			// with the model.
@@ -115,7 +115,7 @@ namespace SerialDecodingViews
 
 		private void SetEnabled(bool isEnabled)
 		{
-			stepper.InputText = isEnabled;
+			stepper.IsEnabled = isEnabled;
 
 			rangeInput.IsEnabled = isEnabled;
 		}

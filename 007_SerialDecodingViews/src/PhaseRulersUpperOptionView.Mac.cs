@@ -61,14 +61,14 @@ namespace SerialDecodingViews
             var buttons = new ScrollButtons(container, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = Velbebex.Services.Definitions.UpDownGroupDimensions.ButtonWidth
+                ButtonWidth = Velbebex.Services.Definitions.UpDownGroupDimensions.ButtonWidth
             };
             ((ThemedView)buttons).CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
             _control = buttons;
             _disposable.Add(_control);
 
-            _control.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _control.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            _control.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _control.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             AddSubview(_control);
         }
@@ -96,8 +96,8 @@ namespace SerialDecodingViews
             // SetEnabled runs whenever the model's IsEnabled changes, keeping the stepper and
             // entry in step with it.
             _disposable.Add(_vm.AttachMethodUp(() => _vm.IsEnabled, SetEnabled));
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_control.OffTitle, _vm.Previous));
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_control.AccessibilityIdentifier, _vm.Next));
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_control.LeftButton, _vm.Previous));
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_control.RightButton, _vm.Next));
             // Re-formats the entry text through the engineering number converter each time
             // BoundaryValue changes.
             _disposable.Add(_input.Localize(() => _input.Text, _vm, new Expression<Func<object>>[] { () => _vm.BoundaryValue }, ValueConverters.FormatEngineeringNumber));
@@ -109,7 +109,7 @@ namespace SerialDecodingViews
         /// </summary>
         private void SetEnabled(bool enabled)
         {
-            _control.InputText = enabled;
+            _control.IsEnabled = enabled;
             _input.IsEnabled = enabled;
         }
 

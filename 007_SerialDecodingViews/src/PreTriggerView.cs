@@ -58,10 +58,10 @@ namespace SerialDecodingViews
             _stepper = new ScrollButtons(new ConstrainedContainerView(_value) { TranslatesAutoresizingMaskIntoConstraints = false }, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = 20
+                ButtonWidth = 20
             };
-            _stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            _stepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _stepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             _disposables.Add(_stepper);
 
             AddSubview(_label);
@@ -83,9 +83,9 @@ namespace SerialDecodingViews
         {
             _disposables.Add(_label.Localize("Triggers.PreTrigger"));
             _disposables.Add(_value.Localize(() => _value.StringValue, _viewModel, new Expression<Func<object>>[] { () => _viewModel.PreTrigger }, ValueConverters.FormatEngineeringNumber));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stepper.AccessibilityIdentifier, _viewModel.NextPreTrigger));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stepper.OffTitle, _viewModel.PreviousPreTrigger));
-            _disposables.Add(_stepper.AttachPropertyUp(() => _stepper.InputText, _viewModel, () => _viewModel.IsAvailable));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stepper.RightButton, _viewModel.NextPreTrigger));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stepper.LeftButton, _viewModel.PreviousPreTrigger));
+            _disposables.Add(_stepper.AttachPropertyUp(() => _stepper.IsEnabled, _viewModel, () => _viewModel.IsAvailable));
         }
 
         protected override void Dispose(bool disposing)

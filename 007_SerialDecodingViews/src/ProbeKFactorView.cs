@@ -55,12 +55,12 @@ namespace SerialDecodingViews {
 
 			stepper = new ScrollButtons(kFactorInput, true) {
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsEnabled = ConstantTable.a(20)
+				ButtonWidth = ConstantTable.a(20)
 			};
 
 			// Both stepper buttons get the same square bezel so they match.
-			stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
 			disposable.Add(stepper);
 
@@ -86,8 +86,8 @@ namespace SerialDecodingViews {
 		private void BindData() {
 			// Increase and decrease go through view model commands, so range checks stay in the
 			// view model.
-			disposable.Add((IDisposable)CommandBindingExtensions.BindCommand(stepper.AccessibilityIdentifier, viewModel.IncreaseKFactor));
-			disposable.Add((IDisposable)CommandBindingExtensions.BindCommand(stepper.OffTitle, viewModel.DecreaseKFactor));
+			disposable.Add((IDisposable)CommandBindingExtensions.BindCommand(stepper.RightButton, viewModel.IncreaseKFactor));
+			disposable.Add((IDisposable)CommandBindingExtensions.BindCommand(stepper.LeftButton, viewModel.DecreaseKFactor));
 			disposable.Add(viewModel.AttachMethodUp(() => viewModel.KFactor, UpdateKFactor));
 			// Added last so that Invalidate in the constructor sets the first visibility after the
 			// other bindings are in place.

@@ -63,10 +63,10 @@ namespace SerialDecodingViews
 				NSLayoutConstraint.Create(_lw, NSLayoutAttribute.CenterY, NSLayoutRelation.Equal, _btn, NSLayoutAttribute.CenterY, 1, 0)
 			});
 			
-			_tc = new ScrollButtons(_btn, true) { IsEnabled = 20, TranslatesAutoresizingMaskIntoConstraints = false };
+			_tc = new ScrollButtons(_btn, true) { ButtonWidth = 20, TranslatesAutoresizingMaskIntoConstraints = false };
 			_subs.Add(_tc);
-			_tc.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			_tc.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			_tc.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			_tc.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 			AddSubview(_tc);
 			
 			AddConstraints(new NSLayoutConstraint[] {
@@ -95,10 +95,10 @@ namespace SerialDecodingViews
 				_lw.IsEnabled = e;
 			}));
 			_subs.Add(_vm.AttachMethodUp(() => _vm.Enabled, (e) => {
-				_tc.InputText = e;
+				_tc.IsEnabled = e;
 			}));
-			_subs.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_tc.AccessibilityIdentifier, _vm.IncreaseCommand));
-			_subs.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_tc.OffTitle, _vm.DecreaseCommand));
+			_subs.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_tc.RightButton, _vm.IncreaseCommand));
+			_subs.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_tc.LeftButton, _vm.DecreaseCommand));
 		}
 		
 		/// <summary>

@@ -72,13 +72,13 @@ namespace SerialDecodingViews
             {
                 outputField.StringValue = _;
             }));
-            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(inputStepper.AccessibilityIdentifier, _vm.IncreaseInputExponent));
-            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(inputStepper.OffTitle, _vm.DecreaseInputExponent));
-            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(exponentCell.AccessibilityIdentifier, _vm.IncreaseOutputExponent));
-            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(exponentCell.OffTitle, _vm.DecreaseOutputExponent));
+            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(inputStepper.RightButton, _vm.IncreaseInputExponent));
+            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(inputStepper.LeftButton, _vm.DecreaseInputExponent));
+            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(exponentCell.RightButton, _vm.IncreaseOutputExponent));
+            _d_cell.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(exponentCell.LeftButton, _vm.DecreaseOutputExponent));
             _d_cell.Add(_vm.AttachMethodUp(() => _vm.OutputExponentEnabled, _ =>
             {
-                exponentCell.InputText = _;
+                exponentCell.IsEnabled = _;
             }));
 
             headerV.AddSubview(inputLabel);
@@ -115,12 +115,12 @@ namespace SerialDecodingViews
 
             var stepper = new ScrollButtons(container, true)
             {
-                IsEnabled = 12,
+                ButtonWidth = 12,
                 TranslatesAutoresizingMaskIntoConstraints = false
             };
             _d_cell.Add(stepper);
-            stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            stepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            stepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             return stepper;
         }
         private ThemedTextField2 ReadOnlyField()

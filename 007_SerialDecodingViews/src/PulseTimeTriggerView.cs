@@ -59,9 +59,9 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(entry, NSLayoutAttribute.CenterY, NSLayoutRelation.Equal, checkbox, NSLayoutAttribute.CenterY, 1, 0)
             });
 
-            scrollButtons = new ScrollButtons(checkbox, true) { TranslatesAutoresizingMaskIntoConstraints = false, IsEnabled = 20 };
-            scrollButtons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            scrollButtons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            scrollButtons = new ScrollButtons(checkbox, true) { TranslatesAutoresizingMaskIntoConstraints = false, ButtonWidth = 20 };
+            scrollButtons.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            scrollButtons.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             AddSubview(label);
             AddSubview(scrollButtons);
@@ -111,20 +111,20 @@ namespace SerialDecodingViews
             // previous one.
             disposables.Add(
                 CommandBindingExtensions.BindCommand<ThemeSettingsItem>(
-                    scrollButtons.AccessibilityIdentifier,
+                    scrollButtons.RightButton,
                     m_vm.NextPulseTime
                 )
             );
             disposables.Add(
                 CommandBindingExtensions.BindCommand<ThemeSettingsItem>(
-                    scrollButtons.OffTitle,
+                    scrollButtons.LeftButton,
                     m_vm.PreviousPulseTime
                 )
             );
 
             // The stepper's input follows the model's IsEnabled value.
             disposables.Add(scrollButtons.AttachPropertyUp(
-              () => scrollButtons.InputText,
+              () => scrollButtons.IsEnabled,
               m_vm,
               () => m_vm.IsEnabled
             ));

@@ -141,7 +141,7 @@ namespace SerialDecodingViews
 			this._myManageSection = new StepperView(groupButton, false, false, false, true)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				Offset = false
+				StepsOnScrollWheel = false
 			};
 			this.AddSubview(this._myManageSection);
 			// The manage section fills this view exactly, and this view is held at the fixed

@@ -231,9 +231,9 @@ namespace SerialDecodingViews
         {
             // Despite the name, the delay field is locked together with scale and offset whenever
             // CanEditScaleOffset is false.
-            _delayStepper.InputText = isEnabled;
-            _offsetStepper.InputText = isEnabled;
-            _scaleStepper.InputText = isEnabled;
+            _delayStepper.IsEnabled = isEnabled;
+            _offsetStepper.IsEnabled = isEnabled;
+            _scaleStepper.IsEnabled = isEnabled;
             // The range inputs come back through the out parameters in InitialiseContent, so this
             // method must not run before that has finished.
             _scaleRangeInput.IsEnabled = isEnabled;

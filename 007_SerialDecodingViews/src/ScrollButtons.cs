@@ -13,15 +13,15 @@ namespace SerialDecodingViews
 
         public ScrollButtons()
         {
-            AccessibilityIdentifier.Caption = "IconsImages.General_UpButtonPlus_alpha_40x40";
-            AccessibilityIdentifier.ContentSize = ButtonSize;
-            AccessibilityIdentifier.Title = "";
-            OffTitle.Caption = "IconsImages.General_DownButtonMinus_alpha_40x40";
-            OffTitle.ContentSize = ButtonSize;
-            OffTitle.Title = "";
-            // Both constructors set the same captions, sizes and IsEnabled value; change them
+            RightButton.Caption = "IconsImages.General_UpButtonPlus_alpha_40x40";
+            RightButton.ContentSize = ButtonSize;
+            RightButton.Title = "";
+            LeftButton.Caption = "IconsImages.General_DownButtonMinus_alpha_40x40";
+            LeftButton.ContentSize = ButtonSize;
+            LeftButton.Title = "";
+            // Both constructors set the same captions, sizes and ButtonWidth value; change them
             // together.
-            IsEnabled = 4;
+            ButtonWidth = 4;
         }
         /// <summary>
         /// showTopButton is passed through to the base view; the other base flags are fixed here.
@@ -29,13 +29,13 @@ namespace SerialDecodingViews
         public ScrollButtons(NSView pv, bool showTopButton = true) :
             base(pv, true, true, false, showTopButton)
         {
-            AccessibilityIdentifier.Caption = "IconsImages.General_UpButtonPlus_alpha_40x40";
-            AccessibilityIdentifier.ContentSize = ButtonSize;
-            AccessibilityIdentifier.Title = "";
-            OffTitle.Caption = "IconsImages.General_DownButtonMinus_alpha_40x40";
-            OffTitle.ContentSize = ButtonSize;
-            OffTitle.Title = "";
-            IsEnabled = 4;
+            RightButton.Caption = "IconsImages.General_UpButtonPlus_alpha_40x40";
+            RightButton.ContentSize = ButtonSize;
+            RightButton.Title = "";
+            LeftButton.Caption = "IconsImages.General_DownButtonMinus_alpha_40x40";
+            LeftButton.ContentSize = ButtonSize;
+            LeftButton.Title = "";
+            ButtonWidth = 4;
         }
     }
 }

@@ -103,13 +103,13 @@ namespace SerialDecodingViews
             // subview of this row.
             deleteButton = new DeleteButton(button, true, new CGSize(ConstantTable.GetSingle(8), ConstantTable.GetSingle(19)))
             {
-                Offset = false,
-                IsEnabled = ConstantTable.GetInt32(24)
+                StepsOnScrollWheel = false,
+                ButtonWidth = ConstantTable.GetInt32(24)
             };
             subscriptions.Add(deleteButton);
-            // The delete action comes through the LabelText event.
-            deleteButton.LabelText += DeleteClicked;
-            subscriptions.Add(Disposable.Create(() => { deleteButton.LabelText -= DeleteClicked; }));
+            // The delete action comes through the Clicked event.
+            deleteButton.Clicked += DeleteClicked;
+            subscriptions.Add(Disposable.Create(() => { deleteButton.Clicked -= DeleteClicked; }));
             AddSubview(deleteButton);
 
             // Pins the delete control to all four edges and fixes this view to rightWidth by

@@ -157,19 +157,19 @@ namespace SerialDecodingViews
                 new Expression<Func<object>>[] {() => _viewModel.Threshold}, ValueConverters.FormatEngineeringNumber));
             _disposable.Add(CocoaLocalisationExtensions.Localize(_hysteresisTextBox, () => _hysteresisTextBox.Text, _viewModel,
                 new Expression<Func<object>>[] {() => _viewModel.Hysteresis}, ValueConverters.FormatEngineeringNumber));
-            // AccessibilityIdentifier and OffTitle of each stepper view are used as the increase
+            // RightButton and LeftButton of each stepper view are used as the increase
             // and decrease buttons here. The same two members also get their bezel style set when
             // the rows are built.
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdButton.AccessibilityIdentifier,
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdButton.RightButton,
                 _viewModel.IncreaseThreshold));
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdButton.OffTitle,
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_thresholdButton.LeftButton,
                 _viewModel.DecreaseThreshold));
             // Enabled-state changes drive both the stepper and the text box through the
             // On...EnabledChanged handlers below.
             _disposable.Add(_viewModel.AttachMethodUp(() => _viewModel.ThresholdEnabled, OnThresholdEnabledChanged));
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_hysteresisButton.AccessibilityIdentifier,
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_hysteresisButton.RightButton,
                 _viewModel.IncreaseHysteresis));
-            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_hysteresisButton.OffTitle,
+            _disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_hysteresisButton.LeftButton,
                 _viewModel.DecreaseHysteresis));
             _disposable.Add(_viewModel.AttachMethodUp(() => _viewModel.HysteresisEnabled, OnHysteresisEnabledChanged));
             // These assignments copy the current enabled flags once. Without them, the controls
@@ -177,9 +177,9 @@ namespace SerialDecodingViews
             // For example, the hysteresis text box is created with IsEnabled false.
             _invertButton.IsHighlighted = _viewModel.InvertEnabled;
             _thresholdTextBox.IsEnabled = _viewModel.ThresholdEnabled;
-            _thresholdButton.InputText = _viewModel.ThresholdEnabled;
+            _thresholdButton.IsEnabled = _viewModel.ThresholdEnabled;
             _hysteresisTextBox.IsEnabled = _viewModel.HysteresisEnabled;
-            _hysteresisButton.InputText = _viewModel.HysteresisEnabled;
+            _hysteresisButton.IsEnabled = _viewModel.HysteresisEnabled;
         }
 
         /// <summary>
@@ -226,9 +226,9 @@ namespace SerialDecodingViews
                     NSLayoutRelation.Equal, _thresholdIncrement, NSLayoutAttribute.CenterY,1, 0)
             });
             _thresholdButton = new ScrollButtons(_thresholdIncrement, true)
-                {TranslatesAutoresizingMaskIntoConstraints = false, IsEnabled = 16};
-            _thresholdButton.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _thresholdButton.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+                {TranslatesAutoresizingMaskIntoConstraints = false, ButtonWidth = 16};
+            _thresholdButton.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _thresholdButton.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             _disposable.Add(_thresholdButton);
             return _thresholdButton;
         }
@@ -277,8 +277,8 @@ namespace SerialDecodingViews
             });
             _hysteresisButton = new ScrollButtons(_hysteresisIncrement, true)
                 {TranslatesAutoresizingMaskIntoConstraints = false};
-            _hysteresisButton.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _hysteresisButton.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            _hysteresisButton.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _hysteresisButton.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             _disposable.Add(_hysteresisButton);
             return _hysteresisButton;
         }
@@ -339,13 +339,13 @@ namespace SerialDecodingViews
         /// </summary>
         private void OnThresholdEnabledChanged(bool value)
         {
-            _thresholdButton.InputText = value;
+            _thresholdButton.IsEnabled = value;
             _thresholdTextBox.IsEnabled = value;
         }
 
         private void OnHysteresisEnabledChanged(bool value)
         {
-            _hysteresisButton.InputText = value;
+            _hysteresisButton.IsEnabled = value;
             _hysteresisTextBox.IsEnabled = value;
         }
 

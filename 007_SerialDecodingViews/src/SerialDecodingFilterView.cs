@@ -90,14 +90,14 @@ namespace SerialDecodingViews
 			deleteIcon = new StepperView(overlayButton, true, false, false, true)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsEnabled = 25,
-				Offset = false
+				ButtonWidth = 25,
+				StepsOnScrollWheel = false
 			};
-			deleteIcon.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			deleteIcon.AccessibilityIdentifier.Title = string.Empty;
-			deleteIcon.AccessibilityIdentifier.ContentSize = new CGSize(ConstantTable.c(8), ConstantTable.c(19));
-			deleteIcon.AccessibilityIdentifier.HasBorder = false;
-			deleteIcon.AccessibilityIdentifier.Caption = "IconsImages.Measurements_Delete_alpha_48x64";
+			deleteIcon.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			deleteIcon.RightButton.Title = string.Empty;
+			deleteIcon.RightButton.ContentSize = new CGSize(ConstantTable.c(8), ConstantTable.c(19));
+			deleteIcon.RightButton.HasBorder = false;
+			deleteIcon.RightButton.Caption = "IconsImages.Measurements_Delete_alpha_48x64";
 			disposable.Add(deleteIcon);
 			AddSubview(deleteIcon);
 
@@ -304,7 +304,7 @@ namespace SerialDecodingViews
 		private void Invalidate()
 		{
 			disposable.Add(serialDecodingTableFilterItemViewModel.AttachMethodUp(() => serialDecodingTableFilterItemViewModel.Name, SetNameLabel));
-			disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(deleteIcon.AccessibilityIdentifier, serialDecodingTableFilterItemViewModel.Delete));
+			disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(deleteIcon.RightButton, serialDecodingTableFilterItemViewModel.Delete));
 			disposable.Add(updateButton.AttachObserver(serialDecodingTableFilterItemViewModel.Update));
 			// A culture change rebuilds the name text so the operator part is localized again.
 			disposable.Add(localizer.CultureChanged.Subscribe(SetFilterOptionsTexts));

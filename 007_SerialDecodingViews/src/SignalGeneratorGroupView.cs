@@ -82,14 +82,14 @@ namespace SerialDecodingViews
             _mainView = new ScrollButtons(_button, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = (int)IndicatorStyle.DefaultSpacing,
-                Offset = false
+                ButtonWidth = (int)IndicatorStyle.DefaultSpacing,
+                StepsOnScrollWheel = false
             };
 
             _disposables.Add(_mainView);
             // Both scroll arrows get the same bezel so the group looks uniform.
-            _mainView.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _mainView.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            _mainView.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _mainView.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             AddSubview(_mainView);
         }
 

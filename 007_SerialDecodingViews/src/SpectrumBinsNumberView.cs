@@ -92,11 +92,11 @@ namespace SerialDecodingViews
             _control = new ScrollButtons(view, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = 20
+                ButtonWidth = 20
             };
             // Both buttons get the same bezel style so they match the square look of the row.
-            _control.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _control.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            _control.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _control.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             Disposables.Add(_control);
             AddSubview(_control);
@@ -160,8 +160,8 @@ namespace SerialDecodingViews
 
             // The command bindings are disposed with the panel, so the buttons stop invoking the
             // view model's commands after close.
-            Disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_control.OffTitle, _viewModel.DecreaseCommand));
-            Disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_control.AccessibilityIdentifier, _viewModel.IncreaseCommand));
+            Disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_control.LeftButton, _viewModel.DecreaseCommand));
+            Disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_control.RightButton, _viewModel.IncreaseCommand));
         }
 
         private readonly SpectrumBinsNumberOptionViewModel _viewModel;

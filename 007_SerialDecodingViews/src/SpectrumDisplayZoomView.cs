@@ -113,10 +113,10 @@ namespace SerialDecodingViews
 
             // Each button runs its command on the view model. The field shows new values through
             // the change handlers above, not through these bindings.
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_startButtons.OffTitle, _vm.DecreaseStartZoom));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_startButtons.AccessibilityIdentifier, _vm.IncreaseStartZoom));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stopButtons.OffTitle, _vm.DecreaseStopZoom));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stopButtons.AccessibilityIdentifier, _vm.IncreaseStopZoom));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_startButtons.LeftButton, _vm.DecreaseStartZoom));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_startButtons.RightButton, _vm.IncreaseStartZoom));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stopButtons.LeftButton, _vm.DecreaseStopZoom));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stopButtons.RightButton, _vm.IncreaseStopZoom));
 		}
 
 		private RangeInputView<SpectrumDisplayZoomOptionViewModel> CreateZoomField(
@@ -174,11 +174,11 @@ namespace SerialDecodingViews
 			var result = new ScrollButtons(button, true)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsEnabled = 16
+				ButtonWidth = 16
 			};
 
-			result.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			result.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			result.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			result.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
 			_disposables.Add(result);
 			return result;

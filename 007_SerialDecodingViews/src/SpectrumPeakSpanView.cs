@@ -94,8 +94,8 @@ namespace SerialDecodingViews
         {
             // e is bound to Increase and d to Decrease; swapping them reverses the step direction.
             // Each binding is kept in _disposables so it ends when the view is disposed.
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_scrollButtons.AccessibilityIdentifier, _viewModel.Increase));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_scrollButtons.OffTitle, _viewModel.Decrease));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_scrollButtons.RightButton, _viewModel.Increase));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_scrollButtons.LeftButton, _viewModel.Decrease));
 
             // The field text follows PeakSpan through FormatEngineeringNumber; the expression
             // array lists PeakSpan as the property whose changes re-run the formatting.
@@ -187,12 +187,12 @@ namespace SerialDecodingViews
             var scrollButtons = new ScrollButtons(button, true)
                                     {
                                         TranslatesAutoresizingMaskIntoConstraints = false,
-                                        IsEnabled = ConstantTable.a(20)
+                                        ButtonWidth = ConstantTable.a(20)
                                     };
 
             // Both step buttons get the same square bezel so they match each other.
-            scrollButtons.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
-            scrollButtons.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+            scrollButtons.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
+            scrollButtons.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             _disposables.Add(scrollButtons);
 

@@ -21,7 +21,7 @@ namespace SerialDecodingViews
 
         private NSView m_SplitView;
         private bool m_bEnabled;
-        private bool m_bSliderLeftwards;
+        private bool m_bStepsOnScrollWheel;
 
         // Constraint controls
         private NSLayoutConstraint m_RightButtonASpaceConstraint;
@@ -30,14 +30,14 @@ namespace SerialDecodingViews
         private int m_nWidth;
 
         /// <summary>
-        /// The fields must be set before Initialize. It reads InputText, which returns m_bEnabled,
+        /// The fields must be set before Initialize. It reads IsEnabled, which returns m_bEnabled,
         /// and builds its width constraints from m_nWidth.
         /// </summary>
         public StepperView()
         {
             m_nWidth = 20;
             m_bEnabled = true;
-            m_bSliderLeftwards = true;
+            m_bStepsOnScrollWheel = true;
 
             Initialize();
         }
@@ -49,7 +49,7 @@ namespace SerialDecodingViews
         {
             m_nWidth = 20;
             m_bEnabled = true;
-            m_bSliderLeftwards = true;
+            m_bStepsOnScrollWheel = true;
 
             Initialize(bShowRight, bShowLeft, bShowCenter, bShowSplit);
             if (container != null)
@@ -60,14 +60,13 @@ namespace SerialDecodingViews
 
         private void Initialize(bool bShowRight = true, bool bShowLeft = true, bool bShowCenter = false, bool bShowSplit = false)
         {
-            // The split flag reaches base.Offset as 1 or 0. This is the base member, not this
-            // class's bool Offset property, which holds the scroll-wheel flag.
+            // The split flag reaches base.BorderWidth as 1 or 0.
             var nOffset = (nfloat)((bShowSplit) ? 1 : 0);
             base.BorderWidth = nOffset;
 
             // This depends on m_bEnabled already being true from the constructor, so a new stepper
             // starts in the resting colour.
-            if (this.InputText)
+            if (this.IsEnabled)
             {
                 base.BorderTheme = ThemeArgs.HorizontalRanger_RestingColor;
             }
@@ -77,7 +76,7 @@ namespace SerialDecodingViews
             }
 
             base.BackgroundTheme = ThemeArgs.HorizontalRanger_BackgroundColor;
-            this.ContentView = ThemeArgs.HorizontalRanger_BorderColor;
+            this.HoverBackgroundTheme = ThemeArgs.HorizontalRanger_BorderColor;
 
             // Left button
             this.m_LeftButton = new ThemeSettingsItem()
@@ -91,7 +90,7 @@ namespace SerialDecodingViews
 
             if (bShowLeft)
             {
-                AddSubview(this.OffTitle);
+                AddSubview(this.LeftButton);
             }
 
             // Right button
@@ -105,7 +104,7 @@ namespace SerialDecodingViews
             };
             if (bShowRight)
             {
-                AddSubview(this.AccessibilityIdentifier);
+                AddSubview(this.RightButton);
             }
 
             // Center button
@@ -121,38 +120,38 @@ namespace SerialDecodingViews
             // edge is pinned to the right button's left edge.
             if (bShowRight && bShowCenter)
             {
-                AddSubview(this.AlternateAccessibilityIdentifier);
+                AddSubview(this.CenterButton);
             }
 
             // Splitview content
-            this.IsChecked = new NSView()
+            this.ContentView = new NSView()
             {
                 TranslatesAutoresizingMaskIntoConstraints = false
             };
 
             // Set structure 
-            AddSubview(this.IsChecked);
+            AddSubview(this.ContentView);
 
             // Width rule for the left button is m_nWidth - 4, so the default width of 20 gives 16.
-            m_LeftButtonASpaceConstraint = NSLayoutConstraint.Create(view1: this.OffTitle
+            m_LeftButtonASpaceConstraint = NSLayoutConstraint.Create(view1: this.LeftButton
                 , attribute1: NSLayoutAttribute.Width
                 , relation: NSLayoutRelation.Equal
                 , multiplier: 1
                 , constant: (m_nWidth - 4));
 
-            // This constraint sizes the right button (AccessibilityIdentifier), not the centre
-            // one. It is m_nWidth - 4, so 16 by default, and IsEnabled updates it together with
+            // This constraint sizes the right button (RightButton), not the centre
+            // one. It is m_nWidth - 4, so 16 by default, and ButtonWidth updates it together with
             // the left width.
-            m_CenterButtonASpaceConstraint = NSLayoutConstraint.Create(view1: this.AccessibilityIdentifier
+            m_CenterButtonASpaceConstraint = NSLayoutConstraint.Create(view1: this.RightButton
                 , attribute1: NSLayoutAttribute.Width
                 , relation: NSLayoutRelation.Equal
                 , multiplier: 1
                 , constant: (m_nWidth - 4));
 
-            // This constraint sizes the centre button (AlternateAccessibilityIdentifier). It is 7
-            // narrower than the others, so 9 by default. IsEnabled never changes it, so it stays
+            // This constraint sizes the centre button (CenterButton). It is 7
+            // narrower than the others, so 9 by default. ButtonWidth never changes it, so it stays
             // at the width present during Initialize.
-            m_RightButtonASpaceConstraint = NSLayoutConstraint.Create(view1: this.AlternateAccessibilityIdentifier
+            m_RightButtonASpaceConstraint = NSLayoutConstraint.Create(view1: this.CenterButton
                 , attribute1: NSLayoutAttribute.Width
                 , relation: NSLayoutRelation.Equal
                 , multiplier: 1
@@ -165,7 +164,7 @@ namespace SerialDecodingViews
                 AddConstraints(new NSLayoutConstraint[]
                 {
                 // Left button
-                NSLayoutConstraint.Create(view1: this.OffTitle
+                NSLayoutConstraint.Create(view1: this.LeftButton
                 , attribute1: NSLayoutAttribute.Top
                 , relation: NSLayoutRelation.Equal
                 , view2: this
@@ -173,7 +172,7 @@ namespace SerialDecodingViews
                 , multiplier: 1
                 , constant: 2),
 
-                NSLayoutConstraint.Create(view1: this.OffTitle
+                NSLayoutConstraint.Create(view1: this.LeftButton
                 , attribute1: NSLayoutAttribute.Left
                 , relation: NSLayoutRelation.Equal
                 , view2: this
@@ -181,7 +180,7 @@ namespace SerialDecodingViews
                 , multiplier: 1
                 , constant: 2),
 
-                NSLayoutConstraint.Create(view1: this.OffTitle
+                NSLayoutConstraint.Create(view1: this.LeftButton
                 , attribute1: NSLayoutAttribute.Bottom
                 , relation: NSLayoutRelation.Equal
                 , view2: this
@@ -189,10 +188,10 @@ namespace SerialDecodingViews
                 , multiplier: 1
                 , constant: -2),
 
-                NSLayoutConstraint.Create(view1: this.IsChecked
+                NSLayoutConstraint.Create(view1: this.ContentView
                 , attribute1: NSLayoutAttribute.Left
                 , relation: NSLayoutRelation.Equal
-                , view2: this.OffTitle
+                , view2: this.LeftButton
                 , attribute2: NSLayoutAttribute.Right
                 , multiplier: 1
                 , constant: 0),
@@ -203,7 +202,7 @@ namespace SerialDecodingViews
             else
             {
                 // With no left button, the content area starts at the view's left edge.
-                AddConstraint(NSLayoutConstraint.Create(view1: this.IsChecked
+                AddConstraint(NSLayoutConstraint.Create(view1: this.ContentView
                     , attribute1: NSLayoutAttribute.Left
                     , relation: NSLayoutRelation.Equal
                     , view2: this
@@ -217,7 +216,7 @@ namespace SerialDecodingViews
             this.AddConstraints(new NSLayoutConstraint[]
             {
                 // Div container 
-                NSLayoutConstraint.Create(view1: this.IsChecked
+                NSLayoutConstraint.Create(view1: this.ContentView
                 , attribute1: NSLayoutAttribute.Top
                 , relation: NSLayoutRelation.Equal
                 , view2: this
@@ -225,7 +224,7 @@ namespace SerialDecodingViews
                 , multiplier: 1
                 , constant: 0),
 
-                NSLayoutConstraint.Create(view1: this.IsChecked
+                NSLayoutConstraint.Create(view1: this.ContentView
                 , attribute1: NSLayoutAttribute.Bottom
                 , relation: NSLayoutRelation.Equal
                 , view2: this
@@ -238,7 +237,7 @@ namespace SerialDecodingViews
             // centre and right constraints, which would reference views that were never added.
             if (!bShowRight)
             {
-                AddConstraint(NSLayoutConstraint.Create(view1: this.IsChecked
+                AddConstraint(NSLayoutConstraint.Create(view1: this.ContentView
                     , attribute1: NSLayoutAttribute.Right
                     , relation: NSLayoutRelation.Equal
                     , view2: this
@@ -255,7 +254,7 @@ namespace SerialDecodingViews
                 AddConstraints(new NSLayoutConstraint[]
                 {
                 // Center button
-                NSLayoutConstraint.Create(view1: this.AlternateAccessibilityIdentifier
+                NSLayoutConstraint.Create(view1: this.CenterButton
                 , attribute1: NSLayoutAttribute.Top
                 , relation: NSLayoutRelation.Equal
                 , view2: this
@@ -263,15 +262,15 @@ namespace SerialDecodingViews
                 , multiplier: 1
                 , constant: 2),
 
-                NSLayoutConstraint.Create(view1: this.AlternateAccessibilityIdentifier
+                NSLayoutConstraint.Create(view1: this.CenterButton
                 , attribute1: NSLayoutAttribute.Right
                 , relation: NSLayoutRelation.Equal
-                , view2: this.AccessibilityIdentifier
+                , view2: this.RightButton
                 , attribute2: NSLayoutAttribute.Left
                 , multiplier: 1
                 , constant: -2),
 
-                NSLayoutConstraint.Create(view1: this.AlternateAccessibilityIdentifier
+                NSLayoutConstraint.Create(view1: this.CenterButton
                 , attribute1: NSLayoutAttribute.Bottom
                 , relation: NSLayoutRelation.Equal
                 , view2: this
@@ -281,10 +280,10 @@ namespace SerialDecodingViews
 
                 m_RightButtonASpaceConstraint,
 
-                NSLayoutConstraint.Create(view1: this.IsChecked
+                NSLayoutConstraint.Create(view1: this.ContentView
                 , attribute1: NSLayoutAttribute.Right
                 , relation: NSLayoutRelation.Equal
-                , view2: this.AlternateAccessibilityIdentifier
+                , view2: this.CenterButton
                 , attribute2: NSLayoutAttribute.Left
                 , multiplier: 1
                 , constant: 0)
@@ -294,10 +293,10 @@ namespace SerialDecodingViews
             {
                 // Without a centre button, the content ends directly at the right button's left
                 // edge.
-                AddConstraint(NSLayoutConstraint.Create(view1: this.IsChecked
+                AddConstraint(NSLayoutConstraint.Create(view1: this.ContentView
                     , attribute1: NSLayoutAttribute.Right
                     , relation: NSLayoutRelation.Equal
-                    , view2: this.AccessibilityIdentifier
+                    , view2: this.RightButton
                     , attribute2: NSLayoutAttribute.Left
                     , multiplier: 1
                     , constant: 0));
@@ -306,7 +305,7 @@ namespace SerialDecodingViews
             AddConstraints(new NSLayoutConstraint[]
             {
                 // Right button
-                NSLayoutConstraint.Create(view1: this.AccessibilityIdentifier
+                NSLayoutConstraint.Create(view1: this.RightButton
                 , attribute1: NSLayoutAttribute.Top
                 , relation: NSLayoutRelation.Equal
                 , view2: this
@@ -314,7 +313,7 @@ namespace SerialDecodingViews
                 , multiplier: 1
                 , constant: 2),
 
-                NSLayoutConstraint.Create(view1: this.AccessibilityIdentifier
+                NSLayoutConstraint.Create(view1: this.RightButton
                 , attribute1: NSLayoutAttribute.Right
                 , relation: NSLayoutRelation.Equal
                 , view2: this
@@ -322,7 +321,7 @@ namespace SerialDecodingViews
                 , multiplier: 1
                 , constant: -2),
 
-                NSLayoutConstraint.Create(view1: this.AccessibilityIdentifier
+                NSLayoutConstraint.Create(view1: this.RightButton
                 , attribute1: NSLayoutAttribute.Bottom
                 , relation: NSLayoutRelation.Equal
                 , view2: this
@@ -343,15 +342,15 @@ namespace SerialDecodingViews
             control.TranslatesAutoresizingMaskIntoConstraints = false;
 
             // Add control to content area
-            this.IsChecked.AddSubview(control);
+            this.ContentView.AddSubview(control);
 
-            this.IsChecked.AddConstraints(new NSLayoutConstraint[]
+            this.ContentView.AddConstraints(new NSLayoutConstraint[]
             {   
                 // Anchor Top
                 NSLayoutConstraint.Create(view1: control 
                     , attribute1: NSLayoutAttribute.Top
                     , relation: NSLayoutRelation.Equal
-                    , view2: this.IsChecked
+                    , view2: this.ContentView
                     , attribute2: NSLayoutAttribute.Top
                     , multiplier: 1
                     , constant: 0),
@@ -360,7 +359,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(view1: control
                     , attribute1: NSLayoutAttribute.Left
                     , relation: NSLayoutRelation.Equal
-                    , view2: this.IsChecked
+                    , view2: this.ContentView
                     , attribute2: NSLayoutAttribute.Left
                     , multiplier: 1
                     , constant: 0),
@@ -369,7 +368,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(view1: control
                     , attribute1: NSLayoutAttribute.Bottom
                     , relation: NSLayoutRelation.Equal
-                    , view2: this.IsChecked
+                    , view2: this.ContentView
                     , attribute2: NSLayoutAttribute.Bottom
                     , multiplier: 1
                     , constant: 0),
@@ -378,7 +377,7 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(view1: control
                     , attribute1: NSLayoutAttribute.Right
                     , relation: NSLayoutRelation.Equal
-                    , view2: this.IsChecked
+                    , view2: this.ContentView
                     , attribute2: NSLayoutAttribute.Right
                     , multiplier: 1
                     , constant: 0)
@@ -388,7 +387,7 @@ namespace SerialDecodingViews
         /// <summary>
         /// This passes straight through to the base member and is not backed by a field here.
         /// </summary>
-        public new bool LabelText
+        public new bool IsHovered
         {
             get { return base.IsHovered; }
             set
@@ -396,7 +395,7 @@ namespace SerialDecodingViews
                 base.IsHovered = value;
             }
         }
-        public new bool InputText
+        public bool IsEnabled
         {
             get { return m_bEnabled; }
 
@@ -425,7 +424,7 @@ namespace SerialDecodingViews
                 base.BorderTheme = ((value) ? ThemeArgs.HorizontalRanger_RestingColor : ThemeArgs.HorizontalRanger_DisabledColor);
             }
         }
-        public new ThemeArgs ContentView
+        public new ThemeArgs HoverBackgroundTheme
         {
             get { return base.HoverBackgroundTheme; }
 
@@ -439,7 +438,7 @@ namespace SerialDecodingViews
         /// Returns the left button.
         /// </summary>
         /// <value>The left button.</value>
-        public new ThemeSettingsItem OffTitle
+        public ThemeSettingsItem LeftButton
         {
             get
             {
@@ -451,7 +450,7 @@ namespace SerialDecodingViews
         /// Returns the right button.
         /// </summary>
         /// <value>The right button.</value>
-        public new ThemeSettingsItem AccessibilityIdentifier
+        public ThemeSettingsItem RightButton
         {
             get
             {
@@ -463,7 +462,7 @@ namespace SerialDecodingViews
         /// Returns the center button.
         /// </summary>
         /// <value>The center button.</value>
-        public new ThemeSettingsItem AlternateAccessibilityIdentifier
+        public ThemeSettingsItem CenterButton
         {
             get
             {
@@ -471,7 +470,7 @@ namespace SerialDecodingViews
             }
         }
 
-        public new NSView IsChecked
+        public NSView ContentView
         {
             get
             {
@@ -484,18 +483,18 @@ namespace SerialDecodingViews
         }
 
         /// <summary>
-        /// This flag is m_bSliderLeftwards. When it is true, ScrollWheel consumes wheel events and
+        /// This flag is m_bStepsOnScrollWheel. When it is true, ScrollWheel consumes wheel events and
         /// steps the buttons instead of passing them to base.
         /// </summary>
-        public new bool Offset
+        public bool StepsOnScrollWheel
         {
             get
             {
-                return this.m_bSliderLeftwards;
+                return this.m_bStepsOnScrollWheel;
             }
             set
             {
-                this.m_bSliderLeftwards = value;
+                this.m_bStepsOnScrollWheel = value;
             }
         }
 
@@ -504,7 +503,7 @@ namespace SerialDecodingViews
         /// those buttons size themselves. Returning to 0 or above re-adds the constraints. Example:
         /// setting 30 makes both constraint constants 26.
         /// </summary>
-        public new int IsEnabled
+        public int ButtonWidth
         {
             get
             {
@@ -542,9 +541,9 @@ namespace SerialDecodingViews
         /// </summary>
         public override void ScrollWheel(NSEvent theEvent)
         {
-            if (m_bSliderLeftwards)
+            if (m_bStepsOnScrollWheel)
             {
-                ThemeSettingsItem button = (theEvent.ScrollingDeltaY > 0) ? this.AccessibilityIdentifier : this.OffTitle;
+                ThemeSettingsItem button = (theEvent.ScrollingDeltaY > 0) ? this.RightButton : this.LeftButton;
                 // The buttons are created in Initialize, so this only matters if one has been
                 // cleared since construction.
                 if (button == null)
@@ -567,9 +566,9 @@ namespace SerialDecodingViews
         {
             if (disposing)
             {
-                this.AccessibilityIdentifier.Dispose();
-                this.OffTitle.Dispose();
-                this.AlternateAccessibilityIdentifier.Dispose();
+                this.RightButton.Dispose();
+                this.LeftButton.Dispose();
+                this.CenterButton.Dispose();
             }
 
             base.Dispose(disposing);

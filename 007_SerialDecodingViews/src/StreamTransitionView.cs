@@ -111,13 +111,13 @@ namespace SerialDecodingViews
 
 			_sampleModeStepper = new ScrollButtons(wrapperView99, true)
 			{
-				IsEnabled = 20,
+				ButtonWidth = 20,
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
 
-			_sampleModeStepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
+			_sampleModeStepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
 
-			_sampleModeStepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			_sampleModeStepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
 			AddSubview(view);
 
@@ -155,11 +155,11 @@ namespace SerialDecodingViews
 			_disposables.Add(_sampleModeLabel.Localize("CommonTerms.StreamingTransition"));
 
 			_disposables.Add(
-				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_sampleModeStepper.OffTitle,
+				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_sampleModeStepper.LeftButton,
 					_viewModel.Decrease));
 
 			_disposables.Add(
-				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_sampleModeStepper.AccessibilityIdentifier,
+				CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_sampleModeStepper.RightButton,
 					_viewModel.Increase));
 
 			// The text field shows SelectedValue in engineering notation and is bound again

@@ -109,7 +109,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		protected new bool IsHovered
+		protected bool IsHovered
 		{
 			get
 			{

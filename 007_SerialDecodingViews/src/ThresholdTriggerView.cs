@@ -139,11 +139,11 @@ namespace SerialDecodingViews
             _labelStackView = new ScrollButtons(_button, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = ConstantTable.a(20)
+                ButtonWidth = ConstantTable.a(20)
             };
 
-            _labelStackView.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _labelStackView.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            _labelStackView.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _labelStackView.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
         }
 
         private void AddControls()
@@ -253,12 +253,12 @@ namespace SerialDecodingViews
             _button.Activated += OnButtonClicked;
 
             // The two step buttons run NextThreshold and PreviousThreshold.
-            _bindings.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_labelStackView.AccessibilityIdentifier, _vm.NextThreshold));
+            _bindings.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_labelStackView.RightButton, _vm.NextThreshold));
 
-            _bindings.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_labelStackView.OffTitle, _vm.PreviousThreshold));
+            _bindings.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_labelStackView.LeftButton, _vm.PreviousThreshold));
 
             // The step buttons follow IsAvailable.
-            _bindings.Add(_labelStackView.AttachPropertyUp(() => _labelStackView.InputText, _vm,
+            _bindings.Add(_labelStackView.AttachPropertyUp(() => _labelStackView.IsEnabled, _vm,
                 () => _vm.IsAvailable));
 
             // The editor is enabled only while the threshold is available.

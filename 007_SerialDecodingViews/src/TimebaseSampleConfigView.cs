@@ -62,18 +62,18 @@ namespace SerialDecodingViews
             var stepper = new ScrollButtons(new ConstrainedContainerView(value) { TranslatesAutoresizingMaskIntoConstraints = false }, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = 20
+                ButtonWidth = 20
             };
-            stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            stepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            stepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
             _disposables.Add(label);
             _disposables.Add(value);
             _disposables.Add(stepper);
 
             _disposables.Add(label.Localize("PropertiesSheet.NumSamplesLabel"));
             _disposables.Add(value.Localize(() => value.StringValue, _viewModel, new Expression<Func<object>>[] { () => _viewModel.Samples }, ValueConverters.FormatEngineeringNumber));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.AccessibilityIdentifier, _viewModel.NextSamples));
-            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.OffTitle, _viewModel.PreviousSamples));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.RightButton, _viewModel.NextSamples));
+            _disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.LeftButton, _viewModel.PreviousSamples));
 
             view.AddSubview(label);
             view.AddSubview(stepper);

@@ -61,10 +61,10 @@ namespace SerialDecodingViews
 
 		private void SetupView()
 		{
-			base.IsEnabled = 20;
+			base.ButtonWidth = 20;
 			((ThemedView)this).CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
-			AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
 			_timebaseValue        = CreateTextField(AppFonts.SystemFontLarge, NSTextAlignment.Left, (ThemeArgs)ConstantTable.GetInt(73));
 
@@ -176,8 +176,8 @@ namespace SerialDecodingViews
 			_disposable.Add(_timebaseTitle.Localize("Toolbars.TimebaseLabel"));
 			_disposable.Add(_spectrumTitle.Localize("Spectrum.SpectrumLabel"));
 
-			_disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(OffTitle, _viewModel.Previous));
-			_disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(AccessibilityIdentifier, _viewModel.Next));
+			_disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(LeftButton, _viewModel.Previous));
+			_disposable.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(RightButton, _viewModel.Next));
 
 			// DisplayValue and Current both feed the same handler, which rewrites _timebaseValue.
 			// Whichever of them notifies last decides the text shown.
@@ -189,9 +189,9 @@ namespace SerialDecodingViews
 			// their own.
 			_disposable.Add(_localizer.CultureChanged.Subscribe(OnCultureChanged));
 
-			// LabelText is bound to IsPanelOpen in one direction, from the view model into this
+			// IsHovered is bound to IsPanelOpen in one direction, from the view model into this
 			// control.
-			_disposable.Add(NSObjectBindingExtensions.AttachPropertyUp(this, _viewModel, () => LabelText, () => _viewModel.IsPanelOpen));
+			_disposable.Add(NSObjectBindingExtensions.AttachPropertyUp(this, _viewModel, () => IsHovered, () => _viewModel.IsPanelOpen));
 
 			_disposable.Add(_numSamplesTitle.Localize("PropertiesSheet.NumSamplesLabel"));
 			_disposable.Add(_viewModel.AttachMethodUp(() => _viewModel.SampleQuantity, OnSampleQuantityChanged));

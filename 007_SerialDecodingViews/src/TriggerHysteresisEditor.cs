@@ -109,11 +109,11 @@ namespace SerialDecodingViews
             _stepper = new ScrollButtons(_activationButton, true)
                        {
                            TranslatesAutoresizingMaskIntoConstraints = false,
-                           IsEnabled                                 = 16
+                           ButtonWidth                                 = 16
                        };
             
-            _stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            _stepper.OffTitle.BezelStyle                = NSBezelStyle.RegularSquare;
+            _stepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            _stepper.LeftButton.BezelStyle                = NSBezelStyle.RegularSquare;
 
             AddSubview(_hysteresisLabel);
             AddSubview(_stepper);
@@ -161,10 +161,10 @@ namespace SerialDecodingViews
 
             // The stepper's two buttons step the hysteresis through the view model's next and
             // previous commands.
-            _propertyDisposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stepper.AccessibilityIdentifier, _viewModel.NextHysteresis));
-            _propertyDisposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stepper.OffTitle, _viewModel.PreviousHysteresis));
+            _propertyDisposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stepper.RightButton, _viewModel.NextHysteresis));
+            _propertyDisposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(_stepper.LeftButton, _viewModel.PreviousHysteresis));
             
-            _propertyDisposables.Add(_stepper.AttachPropertyUp(() => _stepper.InputText, _viewModel, () => _viewModel.IsAvailable));
+            _propertyDisposables.Add(_stepper.AttachPropertyUp(() => _stepper.IsEnabled, _viewModel, () => _viewModel.IsAvailable));
             // The value field is enabled only while the setting is available.
             _propertyDisposables.Add(_hysteresisInput.AttachPropertyUp(() => _hysteresisInput.IsEnabled, _viewModel, () => _viewModel.IsAvailable));
             // The label is dimmed together with the controls when the setting is unavailable.

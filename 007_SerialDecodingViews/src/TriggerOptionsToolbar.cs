@@ -63,12 +63,12 @@ namespace SerialDecodingViews
         /// </summary>
         private void BuildLayout()
         {
-            IsEnabled = ConstantTable.a(24);
+            ButtonWidth = ConstantTable.a(24);
             ((ThemedView)this).CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
             TranslatesAutoresizingMaskIntoConstraints = ConstantTable.a(0) != 0;
 
-            AccessibilityIdentifier.BezelStyle = (NSBezelStyle)ConstantTable.a(1);
-            OffTitle.BezelStyle = (NSBezelStyle)ConstantTable.a(1);
+            RightButton.BezelStyle = (NSBezelStyle)ConstantTable.a(1);
+            LeftButton.BezelStyle = (NSBezelStyle)ConstantTable.a(1);
 
             this.button = new NSButton()
             {
@@ -194,11 +194,11 @@ namespace SerialDecodingViews
                 this.FormatTriggerType));
 
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.Available, this.OnAvailableChanged));
-            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(AccessibilityIdentifier, viewModel.NextThreshold));
+            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(RightButton, viewModel.NextThreshold));
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.Threshold2, this.OnThreshold2Changed));
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.Source, this.OnSourceChanged));
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.IsTriggerOn, this.OnTriggerOnChanged));
-            this.disposables.Add((IDisposable)NSObjectBindingExtensions.AttachPropertyUp<bool>(this, viewModel, () => this.LabelText, () => viewModel.IsPanelOpen));
+            this.disposables.Add((IDisposable)NSObjectBindingExtensions.AttachPropertyUp<bool>(this, viewModel, () => this.IsHovered, () => viewModel.IsPanelOpen));
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.Threshold1, this.OnThreshold1Changed));
 
             this.disposables.Add(CocoaLocalisationExtensions.Localize(
@@ -209,7 +209,7 @@ namespace SerialDecodingViews
                 this.FormatTriggerMode));
 
             this.disposables.Add(viewModel.AttachMethodUp(() => viewModel.Direction, this.OnDirectionChanged));
-            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(OffTitle, viewModel.PreviousThreshold));
+            this.disposables.Add((IDisposable)CommandBindingExtensions.BindCommand<ThemeSettingsItem>(LeftButton, viewModel.PreviousThreshold));
 
             this.disposables.Add(CocoaLocalisationExtensions.Localize(
                 this.offsetLabel,

@@ -86,10 +86,10 @@ namespace SerialDecodingViews
 			stepper = new ScrollButtons(valueButton, true)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsEnabled = ConstantTable.a(20)
+				ButtonWidth = ConstantTable.a(20)
 			};
-			stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 			AddSubview(label);
 			AddSubview(stepper);
 			// Pins the bottom to the top, giving zero height when collapsed; only one of the two
@@ -118,10 +118,10 @@ namespace SerialDecodingViews
 			// falls back to the empty term.
 			disposables.Add(CocoaLocalisationExtensions.Localize(label, () => label.StringValue, viewModel, new Expression<Func<object>>[1] { () => viewModel.IsTwoAvailable }, values => values.Length != 1 ? "CommonTerms.Empty" : TriggerLocalisations.PulseTimeLabelConverter(values[0])));
 			valueButton.Activated += new EventHandler(valueButton_Activated);
-			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.AccessibilityIdentifier, viewModel.NextPulseTime));
-			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.OffTitle, viewModel.PreviousPulseTime));
+			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.RightButton, viewModel.NextPulseTime));
+			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.LeftButton, viewModel.PreviousPulseTime));
 			// The stepper and the input are enabled only while the setting applies.
-			disposables.Add(NSObjectBindingExtensions.AttachPropertyUp<bool>(stepper, () => stepper.InputText, viewModel, () => viewModel.IsAvailable));
+			disposables.Add(NSObjectBindingExtensions.AttachPropertyUp<bool>(stepper, () => stepper.IsEnabled, viewModel, () => viewModel.IsAvailable));
 			disposables.Add(NSObjectBindingExtensions.AttachPropertyUp<bool>(valueInput, () => valueInput.IsEnabled, viewModel, () => viewModel.IsAvailable));
 		}
 

@@ -87,10 +87,10 @@ namespace SerialDecodingViews
             stepper = new ScrollButtons(thresholdButton, true)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = ValueSource.a(20)
+                ButtonWidth = ValueSource.a(20)
             };
-            stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            stepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            stepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             AddSubview(titleLabel);
             AddSubview(stepper);
@@ -132,14 +132,14 @@ namespace SerialDecodingViews
             // has to detach it separately.
             thresholdButton.Activated += OnThresholdButtonActivated;
 
-            // AccessibilityIdentifier is bound to the next-threshold command and OffTitle to the
+            // RightButton is bound to the next-threshold command and LeftButton to the
             // previous-threshold command, so the two buttons step in opposite directions.
-            disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.AccessibilityIdentifier, viewModel.NextThreshold));
-            disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.OffTitle, viewModel.PreviousThreshold));
+            disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.RightButton, viewModel.NextThreshold));
+            disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.LeftButton, viewModel.PreviousThreshold));
 
             // Both the stepper and the range input follow IsAvailable. This overrides the
             // IsEnabled = false set on the input at creation.
-            disposables.Add(NSObjectBindingExtensions.AttachPropertyUp<bool>(stepper, () => stepper.InputText, viewModel, () => viewModel.IsAvailable));
+            disposables.Add(NSObjectBindingExtensions.AttachPropertyUp<bool>(stepper, () => stepper.IsEnabled, viewModel, () => viewModel.IsAvailable));
             disposables.Add(NSObjectBindingExtensions.AttachPropertyUp<bool>(rangeInput, () => rangeInput.IsEnabled, viewModel, () => viewModel.IsAvailable));
         }
 

@@ -79,10 +79,10 @@ namespace SerialDecodingViews
 			stepper = new ScrollButtons(container, true)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				IsEnabled = 20
+				ButtonWidth = 20
 			};
-			stepper.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-			stepper.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+			stepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 			AddSubview(stepper);
 
 			// Repeats the flag for every direct subview so none of them gets autoresizing-mask
@@ -113,9 +113,9 @@ namespace SerialDecodingViews
 			// engineering notation.
 			disposables.Add(valueControl.Localize(() => valueControl.Text, viewModel, new Expression<Func<object>>[] { () => viewModel.TimeDelay }, ValueConverters.FormatEngineeringNumber));
 			// One stepper button runs NextTimeDelay and the other PreviousTimeDelay.
-			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.AccessibilityIdentifier, viewModel.NextTimeDelay));
-			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.OffTitle, viewModel.PreviousTimeDelay));
-			disposables.Add(stepper.AttachPropertyUp(() => stepper.InputText, viewModel, () => viewModel.IsAvailable));
+			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.RightButton, viewModel.NextTimeDelay));
+			disposables.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(stepper.LeftButton, viewModel.PreviousTimeDelay));
+			disposables.Add(stepper.AttachPropertyUp(() => stepper.IsEnabled, viewModel, () => viewModel.IsAvailable));
 			disposables.Add(valueControl.AttachPropertyUp(() => valueControl.IsEnabled, viewModel, () => viewModel.IsAvailable));
 			disposables.Add(label.AttachPropertyUp(() => label.Enabled, viewModel, () => viewModel.IsAvailable));
 		}

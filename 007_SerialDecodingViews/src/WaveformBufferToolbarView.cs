@@ -136,13 +136,13 @@ namespace SerialDecodingViews
             ScrollButtons scrollButtons = new ScrollButtons(this._scrollbar, false)
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                IsEnabled = 24,
+                ButtonWidth = 24,
             };
             ((ThemedView)scrollButtons).CornerRadius = (nfloat)IndicatorStyle.DefaultSpacing;
             this.scrollbar = scrollButtons;
 
-            this.scrollbar.AccessibilityIdentifier.BezelStyle = NSBezelStyle.RegularSquare;
-            this.scrollbar.OffTitle.BezelStyle = NSBezelStyle.RegularSquare;
+            this.scrollbar.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
+            this.scrollbar.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
             this.AddSubview(this.scrollbar);
                 
@@ -163,9 +163,9 @@ namespace SerialDecodingViews
             this.subscriptionTokens.Add(this._label.Localize("CommonTerms.Buffer"));
             this.subscriptionTokens.Add(this.totalTextBox.Localize("Toolbars.CircularBufferTextBox", this.viewModel, () => this.viewModel.NumberElements));
             this.subscriptionTokens.Add(this.textBox.AttachPropertyUp(viewModel, () => this.textBox.StringValue, () => this.viewModel.CurrentIndex));
-            this.subscriptionTokens.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollbar.OffTitle, this.viewModel.Previous));
-            this.subscriptionTokens.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollbar.AccessibilityIdentifier, this.viewModel.Next));
-            this.subscriptionTokens.Add(this.scrollbar.AttachPropertyUp(viewModel, () => this.scrollbar.LabelText, () => this.viewModel.IsPanelOpen));
+            this.subscriptionTokens.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollbar.LeftButton, this.viewModel.Previous));
+            this.subscriptionTokens.Add(CommandBindingExtensions.BindCommand<ThemeSettingsItem>(this.scrollbar.RightButton, this.viewModel.Next));
+            this.subscriptionTokens.Add(this.scrollbar.AttachPropertyUp(viewModel, () => this.scrollbar.IsHovered, () => this.viewModel.IsPanelOpen));
             // The panel button is enabled only while IsAvailable is true, which also gates
             // ShowPanel below.
             this.subscriptionTokens.Add(this._scrollbar.AttachPropertyUp(viewModel, () => _scrollbar.Enabled, () => this.viewModel.IsAvailable));

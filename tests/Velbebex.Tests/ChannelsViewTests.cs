@@ -93,9 +93,9 @@ namespace Velbebex.Tests
             var lowPass = panel.DspTabViewModel.LowPassFilterOptionViewModel;
             var lowPassView = new ChannelLowPassFilterView(lowPass);
 
-            Press(Tree(offsetView).OfType<StepperView>().Single().AccessibilityIdentifier);
+            Press(Tree(offsetView).OfType<StepperView>().Single().RightButton);
             Click(lowPassView, "Toolbars.ChannelLowPassOptionEnabled");
-            Press(Tree(lowPassView).OfType<StepperView>().Single().OffTitle);
+            Press(Tree(lowPassView).OfType<StepperView>().Single().LeftButton);
 
             Assert.Equal(group.CurrentRange.Max.Value / 10, group.AnalogOffset.Value, 9);
             Assert.Equal(ValueConverters.FormatEngineeringNumber(new object[] { group.AnalogOffset }), Tree(offsetView).OfType<RangeInputView<ChannelAnalogOffsetOptionViewModel>>().Single().Text);
@@ -134,7 +134,7 @@ namespace Velbebex.Tests
             Tree(scaling).OfType<ProbesScalingView>().Single().Subviews.SelectMany(Tree).OfType<NSTextField>().First(f => f.Editable).HostType("10");
             var options = new ProbeOptionsView(editor.Options);
             Click(options, "HighPass");
-            Press(Tree(options).OfType<StepperView>().Single().AccessibilityIdentifier);
+            Press(Tree(options).OfType<StepperView>().Single().RightButton);
             editor.Lightbox.NextCommand.Execute(null);
             editor.Lightbox.NextCommand.Execute(null);
             editor.Lightbox.NextCommand.Execute(null);
@@ -241,14 +241,14 @@ namespace Velbebex.Tests
             var view = new ChannelGroupView(group);
             var labels = Tree(view).OfType<EllipsizedLabel>().ToArray();
 
-            view.OffTitle.MouseDown(null);
-            view.OffTitle.MouseUp(null);
+            view.LeftButton.MouseDown(null);
+            view.LeftButton.MouseUp(null);
             Tree(view).OfType<NSButton>().First(b => b.GetType() == typeof(NSButton)).MouseDown(null);
 
             Assert.Equal(group.CurrentRange.ToResourceString(1, true), labels[1].StringValue);
             Assert.Equal(10, group.CurrentRange.Max.Value);
             Assert.Same(main.PropertiesSheet.ChannelList[2].PanelViewModel, main.OptionsPanel.CurrentOption);
-            Assert.True(view.LabelText);
+            Assert.True(view.IsHovered);
         }
 
         [Fact]
@@ -261,13 +261,13 @@ namespace Velbebex.Tests
             var lowPass = Tree(lowPassView).OfType<StepperView>().Single();
 
             panel.VerticalTabViewModel.RangeOptionsViewModel.RangeList[8].SelectRange.Execute(null);
-            Press(resEnhance.AccessibilityIdentifier);
+            Press(resEnhance.RightButton);
             Click(lowPassView, "Toolbars.ChannelLowPassOptionEnabled");
-            Press(lowPass.OffTitle);
+            Press(lowPass.LeftButton);
 
-            Assert.True(groupView.AccessibilityIdentifier.Enabled);
-            Assert.True(resEnhance.OffTitle.Enabled);
-            Assert.True(lowPass.AccessibilityIdentifier.Enabled);
+            Assert.True(groupView.RightButton.Enabled);
+            Assert.True(resEnhance.LeftButton.Enabled);
+            Assert.True(lowPass.RightButton.Enabled);
         }
 
         /// <summary>

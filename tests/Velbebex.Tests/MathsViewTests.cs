@@ -153,8 +153,8 @@ namespace Velbebex.Tests
             var before = port.PortThreshold.Value;
             var stepper = Tree(new DigitalChannelsPanelView(port.OptionsPanel)).OfType<ScrollButtons>().Single();
 
-            stepper.AccessibilityIdentifier.MouseDown(null);
-            stepper.AccessibilityIdentifier.MouseUp(null);
+            stepper.RightButton.MouseDown(null);
+            stepper.RightButton.MouseUp(null);
 
             Assert.True(port.PortThreshold.Value > before);
         }

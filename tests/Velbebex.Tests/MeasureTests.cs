@@ -334,7 +334,7 @@ namespace Velbebex.Tests
 
             Click(view, "Measurements._useChannelRulersRadioButton.Text");
             Click(view, "90/10%");
-            Press(Descendants<ScrollButtons>(view).Single().AccessibilityIdentifier);
+            Press(Descendants<ScrollButtons>(view).Single().RightButton);
 
             Assert.True(settings.UseRulerThreshold && settings.IsThresholdTen);
             Assert.Equal(before + 0.5, settings.HysteresisPercent.Value);
@@ -346,7 +346,7 @@ namespace Velbebex.Tests
             var zoom = TimebasePanel(new MainWindowViewModel()).TimebaseCollectionConfigVM.SpectrumDisplayZoomOptionVm;
             var view = View("SpectrumDisplayZoomView", zoom);
 
-            Press(Descendants<ScrollButtons>(view).First().AccessibilityIdentifier);
+            Press(Descendants<ScrollButtons>(view).First().RightButton);
 
             Assert.Equal(1, zoom.StartZoom.Value);
             Assert.Equal(zoom.StartZoom.ToResourceString(2, false), Descendants<RangeInputView<SpectrumDisplayZoomOptionViewModel>>(view).First().DisplayText);
@@ -375,7 +375,7 @@ namespace Velbebex.Tests
 
             Assert.True(rows[0].Hidden && rows[1].Hidden);
             Press(Descendants<ThemedButton2>(view).Single(c => c.ResourceKey == "Dbm"));
-            Press(rows[1].AccessibilityIdentifier);
+            Press(rows[1].RightButton);
 
             Assert.True(rows[0].Hidden && !rows[1].Hidden);
             Assert.Equal(51, unit.DbmValue.Value);
@@ -389,7 +389,7 @@ namespace Velbebex.Tests
             var peakSpan = ((SpectrumMeasurementWithHarmonicsEditViewModel)AddedMeasurement(main).EditSettingsViewModel).PeakSpanVm;
             var view = View("SpectrumPeakSpanView", peakSpan);
 
-            Press(Descendants<ScrollButtons>(view).Single().OffTitle);
+            Press(Descendants<ScrollButtons>(view).Single().LeftButton);
 
             Assert.Equal(4, peakSpan.PeakSpan.Value);
         }
@@ -526,14 +526,14 @@ namespace Velbebex.Tests
             var view = new PhaseRulersView(phase);
             var partitions = Descendants<PartitionsOptionView>(view).Single();
 
-            Press(Descendants<ScrollButtons>(partitions).Single().AccessibilityIdentifier);
+            Press(Descendants<ScrollButtons>(partitions).Single().RightButton);
             Assert.Equal(4, phase.PartitionsOptionViewModel.PartitionsValue.Value);
             Click(Descendants<PhaseRulersEnabledOptionView>(view).Single(), "CommonTerms.On");
-            Press(Descendants<ScrollButtons>(partitions).Single().AccessibilityIdentifier);
+            Press(Descendants<ScrollButtons>(partitions).Single().RightButton);
             Assert.Equal(5, phase.PartitionsOptionViewModel.PartitionsValue.Value);
             Assert.False(custom.LowerOptionViewModel.IsEnabled);
             Press(Descendants<ThemedButton2>(view).Single(c => c.ResourceKey == "Custom"));
-            Press(Descendants<ScrollButtons>(Descendants<UpperRulerOptionView>(view).Single()).Single().OffTitle);
+            Press(Descendants<ScrollButtons>(Descendants<UpperRulerOptionView>(view).Single()).Single().LeftButton);
             Descendants<NSTextField>(Descendants<PhaseRulersUnitOptionView>(view).Single()).First(f => f.Editable).HostType("turns");
             Click(Descendants<PhaseRulersWrapOptionView>(view).Single(), "CommonTerms.On");
 

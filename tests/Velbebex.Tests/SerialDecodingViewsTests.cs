@@ -181,7 +181,7 @@ namespace Velbebex.Tests
 
             Click(Descendants<NSButton>(view).First(b => b.Transparent));
             Assert.Same(group.Decoder, main.SerialDecoders.Editor.Decoder);
-            Click(Descendants<DeleteButton>(view).Single().AccessibilityIdentifier);
+            Click(Descendants<DeleteButton>(view).Single().RightButton);
 
             Assert.Equal("UART", Descendants<EllipsizedLabel>(view).Single().StringValue);
             Assert.Empty(main.PropertiesSheet.SerialDecoderList);
@@ -193,7 +193,7 @@ namespace Velbebex.Tests
             var option = editor.Configuration.AdvancedOptions.OfType<BaudRateAdvancedOptionViewModel>().Single();
             var view = new BaudRateAdvancedOptionView(option);
 
-            Click(Descendants<ScrollButtons>(view).Single().AccessibilityIdentifier);
+            Click(Descendants<ScrollButtons>(view).Single().RightButton);
 
             Assert.Equal(19200, option.CurrentValue.Value);
         }
@@ -204,7 +204,7 @@ namespace Velbebex.Tests
             var option = editor.Configuration.AdvancedOptions.OfType<IntegerAdvancedOptionViewModel>().Single();
             var view = new IntegerOptionView(option);
 
-            Click(Descendants<ScrollButtons>(view).Single().OffTitle);
+            Click(Descendants<ScrollButtons>(view).Single().LeftButton);
 
             Assert.Equal(7, option.CurrentValue.Value);
         }
@@ -215,7 +215,7 @@ namespace Velbebex.Tests
             var option = editor.Configuration.AdvancedOptions.OfType<FloatAdvancedOptionViewModel>().Single();
             var view = new FloatAdvancedOptionView(option);
 
-            Click(Descendants<ScrollButtons>(view).Single().AccessibilityIdentifier);
+            Click(Descendants<ScrollButtons>(view).Single().RightButton);
 
             Assert.Equal(1.5, option.CurrentValue.Value);
         }

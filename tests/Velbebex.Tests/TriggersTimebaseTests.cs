@@ -107,7 +107,7 @@ namespace Velbebex.Tests
             var preTrigger = new PreTriggerView(panel.TriggerPreTriggerVM);
 
             panel.TriggerAnalogSourceVM.TriggerSources.Single(s => s.Name == "B").Select.Execute(null);
-            Click(Tree(preTrigger).OfType<StepperView>().First().AccessibilityIdentifier);
+            Click(Tree(preTrigger).OfType<StepperView>().First().RightButton);
 
             Assert.Equal("B", toolbar.Source);
             Assert.Equal(55, toolbar.Offset.Value);
@@ -174,7 +174,7 @@ namespace Velbebex.Tests
             Assert.Equal(TriggerType.None, panel.TriggerTimeDelayVM.TriggerType);
         }
 
-        private static void StepUp(NSView view) => Click(Tree(view).OfType<StepperView>().First().AccessibilityIdentifier);
+        private static void StepUp(NSView view) => Click(Tree(view).OfType<StepperView>().First().RightButton);
 
         [Fact]
         public void WindowThresholdsAndHysteresisStepThroughTheirEditors()
@@ -242,7 +242,7 @@ namespace Velbebex.Tests
             var view = new TimebaseToolbar(toolbar);
             var before = toolbar.Current.Value;
 
-            Click(view.AccessibilityIdentifier);
+            Click(view.RightButton);
             Click(Tree(view).OfType<NSButton>().First(b => b.Title == string.Empty && !(b is ThemedButton3)));
 
             Assert.Equal(before * 2, toolbar.Current.Value, 12);
@@ -276,7 +276,7 @@ namespace Velbebex.Tests
             var transition = new StreamTransitionView(samples.StreamingTransitionVM);
             var before = samples.StreamingTransitionVM.SelectedValue.Value;
 
-            Click(Tree(transition).OfType<StepperView>().First().AccessibilityIdentifier);
+            Click(Tree(transition).OfType<StepperView>().First().RightButton);
             samples.NextSamples.Execute(null);
 
             Assert.Equal(before * 2, samples.StreamingTransitionVM.SelectedValue.Value, 12);
@@ -305,7 +305,7 @@ namespace Velbebex.Tests
             var panel = (TimebaseOptionsPanelViewModel)Toolbar<TimebaseToolbarViewModel>(main).Panel;
             var view = new TimebaseSampleConfigView(panel.TimebaseSampleConfigVM);
 
-            Click(Tree(view).OfType<StepperView>().First().OffTitle);
+            Click(Tree(view).OfType<StepperView>().First().LeftButton);
 
             Assert.Equal(5000, Toolbar<TimebaseToolbarViewModel>(main).SampleQuantity);
         }
@@ -345,7 +345,7 @@ namespace Velbebex.Tests
             System.Threading.Thread.Sleep(20);
             var newest = toolbar.CurrentIndex;
 
-            Click(Tree(view).OfType<StepperView>().First().OffTitle);
+            Click(Tree(view).OfType<StepperView>().First().LeftButton);
 
             Assert.False(whileRunning);
             Assert.Equal(toolbar.NumberElements, newest);

@@ -351,7 +351,7 @@ namespace Velbebex.Tests
         public void SteppingTheLitresUpShowsTheSameCapacityInCubicInches()
         {
             var details = new VehicleDetailsPropertiesViewModel(new SynchronizedCollection<ChannelLabelInformationViewModel>(), true, null);
-            var up = Tree(new CapacityLitresBinding(details.LitresViewModel)).OfType<StepperView>().Single().AccessibilityIdentifier;
+            var up = Tree(new CapacityLitresBinding(details.LitresViewModel)).OfType<StepperView>().Single().RightButton;
 
             up.MouseDown(null);
             up.MouseUp(null);
