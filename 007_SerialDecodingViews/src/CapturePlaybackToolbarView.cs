@@ -100,8 +100,8 @@ namespace SerialDecodingViews
             // The button's IsOn state follows the view model's IsRunning value.
             this.disposables.Add(this.button.AttachPropertyUp<bool>(() => this.button.IsChecked, this.viewModel, () => this.viewModel.IsRunning));
 
-            this.disposables.Add(this.button.Localize(() => this.button.OffTitle, "CommonTerms.Stopped"));
-            this.disposables.Add(this.button.Localize(() => this.button.ContentView, "CommonTerms.Running"));
+            this.disposables.Add(this.button.Localize(() => this.button.UncheckedTitle, "CommonTerms.Stopped"));
+            this.disposables.Add(this.button.Localize(() => this.button.CheckedTitle, "CommonTerms.Running"));
         }
 
         private static string GetStateLabelKey(object[] values)

@@ -8,7 +8,7 @@ namespace SerialDecodingViews
 {
     /// <summary>
     /// Toggle host that slides an inner button to the left edge when checked and the right edge
-    /// when unchecked, swapping theme, title and accessibility caption with the state.
+    /// when unchecked, swapping theme, title and icon name with the state.
     /// </summary>
     public class ThemedButtonHost : ThemedView
     {
@@ -21,8 +21,8 @@ namespace SerialDecodingViews
         Velbebex.Services.Themes.ThemeArgs uncheckedTheme;
         string checkedTitle;
         string uncheckedTitle;
-        string checkedIdentifier;
-        string uncheckedIdentifier;
+        string checkedIconName;
+        string uncheckedIconName;
         bool enabled;
         ICommand command;
 
@@ -59,8 +59,8 @@ namespace SerialDecodingViews
             // removes both before adding the one matching the state.
             this.checkedConstraint = NSLayoutConstraint.Create(this.button, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0);
             this.uncheckedConstraint = NSLayoutConstraint.Create(this.button, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0);
-            // Button width follows the host width plus a constant; Offset stores that constant
-            // negated, so Offset 10 makes the button 10 points narrower than the host.
+            // Button width follows the host width plus a constant; WidthInset stores that constant
+            // negated, so WidthInset 10 makes the button 10 points narrower than the host.
             this.widthConstraint = NSLayoutConstraint.Create(this.button, NSLayoutAttribute.Width, NSLayoutRelation.Equal, this, NSLayoutAttribute.Width, 1, ConstantTable.a(154));
 
             AddSubview(this.button);
@@ -98,7 +98,7 @@ namespace SerialDecodingViews
         /// </summary>
         public override NSView HitTest(CGPoint aPoint) { return base.HitTest(aPoint) == null ? null : this; }
         
-        public Velbebex.Services.Themes.ThemeArgs LabelText
+        public Velbebex.Services.Themes.ThemeArgs CheckedTheme
         {
             get { return this.checkedTheme; }
             set
@@ -108,7 +108,7 @@ namespace SerialDecodingViews
             }
         }
 
-        public Velbebex.Services.Themes.ThemeArgs InputText
+        public Velbebex.Services.Themes.ThemeArgs UncheckedTheme
         {
             get { return this.uncheckedTheme; }
             set
@@ -118,7 +118,7 @@ namespace SerialDecodingViews
             }
         }
 
-        public string ContentView
+        public string CheckedTitle
         {
             get { return this.checkedTitle; }
             set
@@ -128,7 +128,7 @@ namespace SerialDecodingViews
             }
         }
 
-        public new string OffTitle
+        public string UncheckedTitle
         {
             get { return this.uncheckedTitle; }
             set
@@ -138,22 +138,22 @@ namespace SerialDecodingViews
             }
         }
 
-        public string AccessibilityIdentifier
+        public string CheckedIconName
         {
-            get { return this.checkedIdentifier; }
+            get { return this.checkedIconName; }
             set
             {
-                this.checkedIdentifier = value;
+                this.checkedIconName = value;
                 this.UpdateAppearance(this.IsChecked);
             }
         }
 
-        public string AlternateAccessibilityIdentifier
+        public string UncheckedIconName
         {
-            get { return this.uncheckedIdentifier; }
+            get { return this.uncheckedIconName; }
             set
             {
-                this.uncheckedIdentifier = value;
+                this.uncheckedIconName = value;
                 this.UpdateAppearance(this.IsChecked);
             }
         }
@@ -162,7 +162,7 @@ namespace SerialDecodingViews
         /// State lives on the button, not in a field, so the getter always reflects what the button
         /// shows.
         /// </summary>
-        public new bool IsChecked
+        public bool IsChecked
         {
             get { return this.button.State == NSCellStateValue.On; }
             set
@@ -174,13 +174,13 @@ namespace SerialDecodingViews
             }
         }
 
-        public new int Offset
+        public int WidthInset
         {
             get { return (int)-this.widthConstraint.Constant; }
             set { this.widthConstraint.Constant = -value; }
         }
 
-        public new bool IsEnabled
+        public bool IsEnabled
         {
             get { return this.enabled; }
             set
@@ -226,23 +226,23 @@ namespace SerialDecodingViews
             if (isChecked)
             {
                 this.AddConstraint(this.checkedConstraint);
-                base.BackgroundTheme = this.LabelText;
-                base.BorderTheme = this.LabelText;
-                this.button.IconTheme = this.LabelText;
-                this.button.DisabledTheme = this.LabelText;
-                this.button.Title = this.ContentView;
-                this.button.Caption = this.checkedIdentifier;
+                base.BackgroundTheme = this.CheckedTheme;
+                base.BorderTheme = this.CheckedTheme;
+                this.button.IconTheme = this.CheckedTheme;
+                this.button.DisabledTheme = this.CheckedTheme;
+                this.button.Title = this.CheckedTitle;
+                this.button.Caption = this.checkedIconName;
             }
             else
             {
                 // Unlike the checked branch, DisabledTheme is not reassigned here, so it keeps its
                 // previous value.
                 this.AddConstraint(this.uncheckedConstraint);
-                base.BackgroundTheme = this.InputText;
-                base.BorderTheme = this.InputText;
-                this.button.IconTheme = this.InputText;
-                this.button.Title = this.OffTitle;
-                this.button.Caption = this.uncheckedIdentifier;
+                base.BackgroundTheme = this.UncheckedTheme;
+                base.BorderTheme = this.UncheckedTheme;
+                this.button.IconTheme = this.UncheckedTheme;
+                this.button.Title = this.UncheckedTitle;
+                this.button.Caption = this.uncheckedIconName;
             }
 
             // Runs after the state branch so the disabled themes override whatever that branch
