@@ -5,78 +5,78 @@ using AppKit;
 
 namespace SerialDecodingViews {
     /// <summary>
-    /// Only HWCheckbox is active at first; HWTransition is built here but added only when
-    /// RaiseClicked runs.
+    /// Only _normalConstraint is active at first; _compactConstraint is built here but added only when
+    /// EnterCompactMode runs.
     /// </summary>
     public abstract class ConstrainedButton : ThemedButton3 {
         public ConstrainedButton() {
-            HWCheckbox = NSLayoutConstraint.Create(this, (NSLayoutAttribute)ConstantTable.a(2), (NSLayoutRelation)ConstantTable.a(0), ConstantTable.a(3), ConstantTable.a(97));
-            AddConstraint(HWCheckbox);
-            HWTransition = NSLayoutConstraint.Create(this, (NSLayoutAttribute)ConstantTable.a(2), (NSLayoutRelation)ConstantTable.a(0), ConstantTable.a(3), ConstantTable.a(43));
+            _normalConstraint = NSLayoutConstraint.Create(this, (NSLayoutAttribute)ConstantTable.a(2), (NSLayoutRelation)ConstantTable.a(0), ConstantTable.a(3), ConstantTable.a(97));
+            AddConstraint(_normalConstraint);
+            _compactConstraint = NSLayoutConstraint.Create(this, (NSLayoutAttribute)ConstantTable.a(2), (NSLayoutRelation)ConstantTable.a(0), ConstantTable.a(3), ConstantTable.a(43));
         }
 
         /// <summary>
         /// Enters the image-only mode. Calling it again keeps the saved caption, because an empty
         /// Title is never saved.
         /// </summary>
-        public void RaiseClicked() {
+        public void EnterCompactMode() {
             if (!string.IsNullOrEmpty(Title))
             {
-                _HWTitle = Title;
+                _savedTitle = Title;
             }
 
-            // HWView is still false here, so the empty caption reaches base.Title; it must be set
-            // before line 35.
+            // _isCompact is still false here, so the empty caption reaches base.Title; it must be set
+            // before _isCompact is set below.
             Title = "";
 
             // The Contains checks keep each constraint from being added twice or removed when
             // absent.
-            if (Constraints.Contains(HWCheckbox)) {
-                RemoveConstraint(HWCheckbox);
+            if (Constraints.Contains(_normalConstraint)) {
+                RemoveConstraint(_normalConstraint);
             }
 
-            if (!Constraints.Contains(HWTransition)) {
-                AddConstraint(HWTransition);
+            if (!Constraints.Contains(_compactConstraint)) {
+                AddConstraint(_compactConstraint);
             }
 
             ImagePosition = (NSCellImagePosition)ConstantTable.a(3);
-            HWView = true;
+            _isCompact = true;
         }
 
         public void ExitCompactMode() {
             // With no saved caption there is nothing to restore, so the mode is left unchanged.
-            if (_HWTitle == null) {
+            if (_savedTitle == null) {
                 return;
             }
 
             // Must come before the Title assignment, or the setter would hold the caption back
             // again.
-            HWView = false;
+            _isCompact = false;
 
-            Title = _HWTitle;
-            _HWTitle = null;
+            Title = _savedTitle;
+            _savedTitle = null;
 
-            if (Constraints.Contains(HWTransition)) {
-                RemoveConstraint(HWTransition);
+            if (Constraints.Contains(_compactConstraint)) {
+                RemoveConstraint(_compactConstraint);
             }
 
-            if (!Constraints.Contains(HWCheckbox)) {
-                AddConstraint(HWCheckbox);
+            if (!Constraints.Contains(_normalConstraint)) {
+                AddConstraint(_normalConstraint);
             }
 
             ImagePosition = (NSCellImagePosition)ConstantTable.a(1);
         }
 
-        public nfloat PrimaryConstant
+        public nfloat NormalConstant
         {
-            get { return HWCheckbox.Constant; }
-            set { HWCheckbox.Constant = value; }
+            get { return _normalConstraint.Constant; }
+            set { _normalConstraint.Constant = value; }
         }
 
-        public nfloat ForcesRedraw
+        public nfloat CompactConstant
         {
-            get { return HWTransition.Constant; }
-            set { HWTransition.Constant = value; }
+            get { return _compactConstraint.Constant; }
+            set { _compactConstraint.Constant = value; }
         }
 
         public override string Title
@@ -84,13 +84,13 @@ namespace SerialDecodingViews {
             get { return base.Title; }
             set
             {
-                // While HWView is true, a non-empty caption is kept in _HWTitle for
+                // While _isCompact is true, a non-empty caption is kept in _savedTitle for
                 // ExitCompactMode and not shown.
                 if(!string.IsNullOrEmpty(value)) {
-                    _HWTitle = value;
+                    _savedTitle = value;
                 }
 
-                if (HWView)
+                if (_isCompact)
                 {
                     return;
                 }
@@ -98,19 +98,19 @@ namespace SerialDecodingViews {
             }
         }
 
-        private string _HWTitle = null;
-        private bool HWView = false;
+        private string _savedTitle = null;
+        private bool _isCompact = false;
 
-        private NSLayoutConstraint HWTransition;
-        private NSLayoutConstraint HWCheckbox;
+        private NSLayoutConstraint _compactConstraint;
+        private NSLayoutConstraint _normalConstraint;
 
-        private readonly CompositeDisposable dip = new CompositeDisposable();
+        private readonly CompositeDisposable _disposables = new CompositeDisposable();
 
         protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
-                dip.Dispose();
+                _disposables.Dispose();
             }
 
             base.Dispose(disposing);

@@ -44,7 +44,7 @@ namespace SerialDecodingViews
 
 			Caption = "IconsImages.SerialDecoding_Link_104x64";
 
-			PrimaryConstant = 6;
+			NormalConstant = 6;
 
 			// The button's own caption and the popover's header label share the same localization
 			// key, so both show the same text.

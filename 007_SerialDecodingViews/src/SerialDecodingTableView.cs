@@ -580,7 +580,7 @@ namespace SerialDecodingViews
                 _isCompact = true;
 
                 foreach (var button in _toolbarView.Subviews.OfType<ConstrainedButton>())
-                    button.RaiseClicked();
+                    button.EnterCompactMode();
             }
             else
             {
