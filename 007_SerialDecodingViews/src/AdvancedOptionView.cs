@@ -51,13 +51,13 @@ namespace SerialDecodingViews
         {
             if (isSelected)
             {
-                this.ShadowThemeProperty = ThemeArgs.GeneralDialogButtonLabelForegroundBorderBrush;
-                this.IconTheme = ThemeArgs.GeneralDialogButtonSelected;
+                this.BackgroundTheme = ThemeArgs.GeneralDialogButtonLabelForegroundBorderBrush;
+                this.TextTheme = ThemeArgs.GeneralDialogButtonSelected;
             }
             else
             {
-                this.ShadowThemeProperty = ThemeArgs.GeneralDialogButtonLabelForegroundBrush;
-                this.IconTheme = ThemeArgs.GeneralDialogButton;
+                this.BackgroundTheme = ThemeArgs.GeneralDialogButtonLabelForegroundBrush;
+                this.TextTheme = ThemeArgs.GeneralDialogButton;
             }
         }
 

@@ -62,8 +62,8 @@ public class AutoCompleteButton : ThemedButton3
 
         TruncatesTail = true;
         ImagePosition = NSCellImagePosition.ImageTrailing;
-        Caption = "IconsImages.General_Down_Arrow_40x40";
-        ContentSize = new CGSize(19, 19);
+        IconName = "IconsImages.General_Down_Arrow_40x40";
+        ImageSize = new CGSize(19, 19);
         LineBreakMode = NSLineBreakMode.TruncatingTail;
         TextPadding = (float) AppFonts.SystemFontExtraSmall.PointSize;
         IsCompact = true;

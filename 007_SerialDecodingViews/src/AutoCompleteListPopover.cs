@@ -90,8 +90,8 @@ namespace SerialDecodingViews
 				Hidden = !IsListEditable,
 				Enabled = ViewModel.AddListItemCommand.CanExecute (null),
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				Caption = "IconsImages.General_UpButtonPlus_alpha_40x40",
-				ContentSize = ButtonContentSize,
+				IconName = "IconsImages.General_UpButtonPlus_alpha_40x40",
+				ImageSize = ButtonContentSize,
 				Title = string.Empty
 			};
 			compositeDisposable_.Add (addButton_);
@@ -99,8 +99,8 @@ namespace SerialDecodingViews
 				Hidden = !IsListEditable,
 				Enabled = ViewModel.DeleteListItemCommand.CanExecute (null),
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				Caption = "IconsImages.General_DownButtonMinus_alpha_40x40",
-				ContentSize = ButtonContentSize,
+				IconName = "IconsImages.General_DownButtonMinus_alpha_40x40",
+				ImageSize = ButtonContentSize,
 				Title = string.Empty
 			};
 			compositeDisposable_.Add (deleteButton_);

@@ -31,8 +31,8 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 BorderWidth = 1,
-                AccentTheme = ThemeArgs.Badge_Gold,
-                HoverBorderTheme = ThemeArgs.Badge_MediumBlack,
+                HighlightedBackgroundTheme = ThemeArgs.Badge_Gold,
+                HighlightedBorderTheme = ThemeArgs.Badge_MediumBlack,
                 Title = ""
             };
 
@@ -136,7 +136,7 @@ namespace SerialDecodingViews
             var autoEnabled = viewModel.AutoEnabled;
 
             // Set box style depending on selection
-            rangeButton.ShadowThemeProperty = (selected && !autoEnabled) ? ThemeArgs.Badge_Gold : ThemeArgs.General_AccentAlternative_1;
+            rangeButton.BackgroundTheme = (selected && !autoEnabled) ? ThemeArgs.Badge_Gold : ThemeArgs.General_AccentAlternative_1;
 
             // Change text colour depending on whether selected
             rangeLabel.TextColor = (selected && !autoEnabled) ? ThemeColorExtensions.ToNSColor(ThemeArgs.Badge_MediumBlack) : ThemeColorExtensions.ToNSColor(ThemeArgs.Badge_White);

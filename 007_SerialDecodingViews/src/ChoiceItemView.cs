@@ -69,13 +69,13 @@ namespace SerialDecodingViews
         {
             if (isSelected)
             {
-                this.button.ShadowThemeProperty = ThemeArgs.GeneralDialogButtonLabelForegroundBorderBrush;
-                this.button.IconTheme = ThemeArgs.GeneralDialogButtonSelected;
+                this.button.BackgroundTheme = ThemeArgs.GeneralDialogButtonLabelForegroundBorderBrush;
+                this.button.TextTheme = ThemeArgs.GeneralDialogButtonSelected;
             }
             else
             {
-                this.button.ShadowThemeProperty = ThemeArgs.GeneralDialogButtonLabelForegroundBrush;
-                this.button.IconTheme = ThemeArgs.GeneralDialogButton;
+                this.button.BackgroundTheme = ThemeArgs.GeneralDialogButtonLabelForegroundBrush;
+                this.button.TextTheme = ThemeArgs.GeneralDialogButton;
             }
         }
 

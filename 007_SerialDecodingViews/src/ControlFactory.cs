@@ -100,12 +100,12 @@ namespace SerialDecodingViews
 
 		public static void ConfigureButton(ThemedButton3 retVal)
 		{
-			retVal.IconTheme = ThemeArgs.PanelButtonText;
+			retVal.TextTheme = ThemeArgs.PanelButtonText;
 			retVal.BorderWidth = 0;
-			retVal.DisabledTheme = ThemeArgs.PanelButtonDisabled;
+			retVal.HighlightedTextTheme = ThemeArgs.PanelButtonDisabled;
 			retVal.Enabled = true;
-			retVal.ShadowThemeProperty = ThemeArgs.PanelButton;
-			retVal.AccentTheme = ThemeArgs.PanelButtonBox;
+			retVal.BackgroundTheme = ThemeArgs.PanelButton;
+			retVal.HighlightedBackgroundTheme = ThemeArgs.PanelButtonBox;
 		}
 
 		/// <summary>
@@ -156,9 +156,9 @@ namespace SerialDecodingViews
 			// stack view. Its fixed width is set on the button itself.
 			ThemedButton3 retVal = MakeButton(disposables, superView, ConstantTable.a(67), true);
 			retVal.ImagePosition = NSCellImagePosition.ImageAbove;
-			retVal.ContentSize = ButtonDimensions.TallButtonSize;
+			retVal.ImageSize = ButtonDimensions.TallButtonSize;
 			if (!string.IsNullOrEmpty (title)) {
-				retVal.Caption = title;
+				retVal.IconName = title;
 			}
 			retVal.BorderWidth = 0;
 			retVal.Enabled = true;

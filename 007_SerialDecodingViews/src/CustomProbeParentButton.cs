@@ -50,7 +50,7 @@ namespace SerialDecodingViews
             ConstrainsWidth = true;
             TextPadding = (float)AppFonts.SystemFontExtraSmall.PointSize;
             ImagePosition = NSCellImagePosition.ImageAbove;
-            ContentSize = new CGSize(ValueSource.c(23), ValueSource.c(24));
+            ImageSize = new CGSize(ValueSource.c(23), ValueSource.c(24));
             BorderWidth = 0;
             Font = AppFonts.SystemFontExtraSmall;
 
@@ -68,8 +68,8 @@ namespace SerialDecodingViews
         /// </summary>
         private void Bind()
         {
-            // Caption is filled from the hardware group here, before the name is localized below.
-            Caption = HardwareGroupLocalizations.ToImageResourceString(_viewModel.HardwareGroup);
+            // IconName is filled from the hardware group here, before the name is localized below.
+            IconName = HardwareGroupLocalizations.ToImageResourceString(_viewModel.HardwareGroup);
 
             _disposables.Add(CommandBindingExtensions.BindCommand(this, _viewModel.SelectProbe));
 
@@ -92,9 +92,9 @@ namespace SerialDecodingViews
         private void OnSelectedChanged(bool selected)
         {
             // Only a selected button gets a border; an unselected one blends into the surface.
-            HasBorder = selected;
-            ShadowThemeProperty = selected ? ThemeArgs.Primary : ThemeArgs.Surface;
-            IconTheme = selected ? ThemeArgs.OnPrimary : ThemeArgs.OnSurface;
+            IconHighlighted = selected;
+            BackgroundTheme = selected ? ThemeArgs.Primary : ThemeArgs.Surface;
+            TextTheme = selected ? ThemeArgs.OnPrimary : ThemeArgs.OnSurface;
             BorderTheme = selected ? ThemeArgs.Primary : ThemeArgs.Surface;
         }
 

@@ -100,11 +100,11 @@ namespace SerialDecodingViews {
             // to the plain text and surface themes, so every call sets both properties and no
             // state is left over from the last toggle.
             if (selected) {
-                _openButton.ShadowThemeProperty = ThemeArgs.SelectedButtonTextView;
-                _openButton.IconTheme  = ThemeArgs.SelectedButtonOverlayView;
+                _openButton.BackgroundTheme = ThemeArgs.SelectedButtonTextView;
+                _openButton.TextTheme  = ThemeArgs.SelectedButtonOverlayView;
             } else {
-                _openButton.ShadowThemeProperty = ThemeArgs.SelectedTextView;
-                _openButton.IconTheme  = ThemeArgs.SelectedSurfaceOverlayEnumView;
+                _openButton.BackgroundTheme = ThemeArgs.SelectedTextView;
+                _openButton.TextTheme  = ThemeArgs.SelectedSurfaceOverlayEnumView;
             }
         }
 

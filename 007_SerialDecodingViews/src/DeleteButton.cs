@@ -15,8 +15,8 @@ namespace SerialDecodingViews
             // An empty title leaves only the delete icon visible.
             RightButton.Title = string.Empty;
             RightButton.BezelStyle = NSBezelStyle.RegularSquare;
-            RightButton.ContentSize = size;
-            RightButton.Caption = "IconsImages.Measurements_Delete_alpha_48x64";
+            RightButton.ImageSize = size;
+            RightButton.IconName = "IconsImages.Measurements_Delete_alpha_48x64";
         }
 
         // 

@@ -172,13 +172,13 @@ namespace SerialDecodingViews
         {
             if (isWhite)
             {
-                _button.ShadowThemeProperty = ThemeArgs.COLOR_PALETTE_WHITE;
-                _button.IconTheme = ThemeArgs.COLOR_PALETTE_WHITE;
+                _button.BackgroundTheme = ThemeArgs.COLOR_PALETTE_WHITE;
+                _button.TextTheme = ThemeArgs.COLOR_PALETTE_WHITE;
                 return;
             }
             
-            _button.ShadowThemeProperty = ThemeArgs.COLOR_PALETTE_5;
-            _button.IconTheme = ThemeArgs.COLOR_PALETTE_2;
+            _button.BackgroundTheme = ThemeArgs.COLOR_PALETTE_5;
+            _button.TextTheme = ThemeArgs.COLOR_PALETTE_2;
         }
     }
 }

@@ -38,7 +38,7 @@ namespace SerialDecodingViews
     private void SetLayout()
     {
       TranslatesAutoresizingMaskIntoConstraints = false;
-      ContentSize = _imageSize;
+      ImageSize = _imageSize;
       TranslatesAutoresizingMaskIntoConstraints = false;
       AddConstraints(new[]{
               NSLayoutConstraint.Create(this, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1, 80),
@@ -48,7 +48,7 @@ namespace SerialDecodingViews
       RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
       ImageScaling = NSImageScale.None;
       ImagePosition = NSCellImagePosition.ImageLeft;
-      Caption = "IconsImages.SerialDecoding_Export_alpha_104x64";
+      IconName = "IconsImages.SerialDecoding_Export_alpha_104x64";
     }
 
     private void SetBindings()

@@ -61,13 +61,13 @@ namespace SerialDecodingViews
 		{
 			if (enabled)
 			{
-				ShadowThemeProperty = ThemeArgs.LightButtonHover;
-				IconTheme = ThemeArgs.DarkText;
+				BackgroundTheme = ThemeArgs.LightButtonHover;
+				TextTheme = ThemeArgs.DarkText;
 			}
 			else
 			{
-				ShadowThemeProperty = ThemeArgs.LightButton;
-				IconTheme = ThemeArgs.MidText;
+				BackgroundTheme = ThemeArgs.LightButton;
+				TextTheme = ThemeArgs.MidText;
 			}
 		}
 	}

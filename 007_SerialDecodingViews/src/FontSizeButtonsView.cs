@@ -27,7 +27,7 @@ namespace SerialDecodingViews
 			// Autoresizing masks are turned off so the containing view can position this one
 			// purely through constraints.
 			TranslatesAutoresizingMaskIntoConstraints = false;
-			// The string is passed as Caption, not as an image name.
+			// The string is passed as the icon name.
 			fontUpButton = CreateButton("SerialDecoding.FontSizeUp");
 			fontDownButton = CreateButton("SerialDecoding.FontSizeDown");
 			AddSubview(fontUpButton);
@@ -63,8 +63,8 @@ namespace SerialDecodingViews
 				ImagePosition = NSCellImagePosition.ImageAbove,
 				BorderWidth = 1.0f,
 				RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge,
-				Caption = iconName,
-				ContentSize = new CGSize(20L, 19L)
+				IconName = iconName,
+				ImageSize = new CGSize(20L, 19L)
 			};
 
 			// Buttons join the same CompositeDisposable as the command bindings, so disposing the

@@ -61,9 +61,9 @@ namespace SerialDecodingViews
 
             m_BackspaceButton = ControlFactory.MakeButton(m_CompositeDisposable, this, 32, false);
             m_BackspaceButton.Title = "";
-            m_BackspaceButton.Caption = "IconsImages.Backspace_alpha_88x64";
+            m_BackspaceButton.IconName = "IconsImages.Backspace_alpha_88x64";
             m_BackspaceButton.ImagePosition = NSCellImagePosition.ImageOnly;
-            m_BackspaceButton.ContentSize = new CGSize(22, 16);
+            m_BackspaceButton.ImageSize = new CGSize(22, 16);
 
             m_ClearButton = ControlFactory.MakeButton(m_CompositeDisposable, this, 32, false);
 

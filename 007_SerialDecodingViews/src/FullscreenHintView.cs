@@ -278,12 +278,12 @@ namespace SerialDecodingViews
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = string.Empty,
                 BorderWidth = 0f,
-                ContentSize = new CGSize(ConstantTable.c(63), ConstantTable.c(63)),
+                ImageSize = new CGSize(ConstantTable.c(63), ConstantTable.c(63)),
                 ImagePosition = NSCellImagePosition.ImageOnly,
-                Caption = "IconsImages.Mismatch_DeviceMismatchCross_alpha_216x216",
-                ShadowThemeProperty = ThemeArgs.BACKGROUND_BUTTONS,
-                AccentTheme = ThemeArgs.BACKGROUND_BUTTONS,
-                HoverIconState = ThemedIconState.Normal,
+                IconName = "IconsImages.Mismatch_DeviceMismatchCross_alpha_216x216",
+                BackgroundTheme = ThemeArgs.BACKGROUND_BUTTONS,
+                HighlightedBackgroundTheme = ThemeArgs.BACKGROUND_BUTTONS,
+                HighlightedIconState = ThemedIconState.Normal,
             };
             // The button's Layer is used directly here, so ThemedButton3 must already have a layer
             // at this point.

@@ -667,8 +667,8 @@ namespace SerialDecodingViews
                 // buttons can keep stale titles from an earlier, larger magnitude list and would
                 // still be compared here.
                 bool unitIsSelected = mag.Title == value;
-                mag.IconTheme = unitIsSelected ? ThemeArgs.BtnPinkyViolet2Foreground : ThemeArgs.TransparentButtonContentBackground;
-                mag.ShadowThemeProperty = unitIsSelected ? ThemeArgs.BtnPinkyViolet1Foreground : ThemeArgs.Foreground;
+                mag.TextTheme = unitIsSelected ? ThemeArgs.BtnPinkyViolet2Foreground : ThemeArgs.TransparentButtonContentBackground;
+                mag.BackgroundTheme = unitIsSelected ? ThemeArgs.BtnPinkyViolet1Foreground : ThemeArgs.Foreground;
             }
 
             _buttonMinus.Hidden = !_allowsNegative;
@@ -926,13 +926,13 @@ namespace SerialDecodingViews
             _buttonBack = new ThemedButton3
             {
                 BorderWidth = 0,
-                ShadowThemeProperty = ThemeArgs.Foreground
+                BackgroundTheme = ThemeArgs.Foreground
             };
             _buttonBack.Title = string.Empty;
-            _buttonBack.ContentSize = new CGSize(BackIconWidth, BackIconHeight);
+            _buttonBack.ImageSize = new CGSize(BackIconWidth, BackIconHeight);
             _buttonBack.ImagePosition = NSCellImagePosition.ImageOnly;
 
-            _buttonBack.Caption = "IconsImages.Backspace_alpha_144x104";
+            _buttonBack.IconName = "IconsImages.Backspace_alpha_144x104";
             _compositeSubscriptions.Add(_buttonBack);
             _buttonBack.AddConstraints(new[]
             {
@@ -1222,11 +1222,11 @@ namespace SerialDecodingViews
             var button = new ThemedButton3
             {
                 Title = value,
-                IconTheme = ThemeArgs.TransparentButtonContentBackground,
-                DisabledTheme = ThemeArgs.BtnPinkyViolet2Foreground,
+                TextTheme = ThemeArgs.TransparentButtonContentBackground,
+                HighlightedTextTheme = ThemeArgs.BtnPinkyViolet2Foreground,
                 BorderWidth = 0,
-                ShadowThemeProperty = ThemeArgs.Foreground,
-                AccentTheme = ThemeArgs.BtnPinkyViolet1Foreground
+                BackgroundTheme = ThemeArgs.Foreground,
+                HighlightedBackgroundTheme = ThemeArgs.BtnPinkyViolet1Foreground
             };
 
             button.Font = baseFont;
@@ -1245,11 +1245,11 @@ namespace SerialDecodingViews
             var button = new ThemedButton3
             {
                 Title = value,
-                IconTheme = ThemeArgs.TransparentButtonContentBackground,
-                DisabledTheme = ThemeArgs.BtnPinkyViolet2Foreground,
+                TextTheme = ThemeArgs.TransparentButtonContentBackground,
+                HighlightedTextTheme = ThemeArgs.BtnPinkyViolet2Foreground,
                 BorderWidth = 0,
-                ShadowThemeProperty = ThemeArgs.Foreground,
-                AccentTheme = ThemeArgs.BtnPinkyViolet1Foreground,
+                BackgroundTheme = ThemeArgs.Foreground,
+                HighlightedBackgroundTheme = ThemeArgs.BtnPinkyViolet1Foreground,
                 IsCompact = true,
                 TextPadding = MagnitudeTextPadding
             };

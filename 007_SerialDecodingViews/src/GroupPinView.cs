@@ -43,7 +43,7 @@ namespace SerialDecodingViews
 		{
 			this.TranslatesAutoresizingMaskIntoConstraints = false;
 			NSView toggleView = this.CreateToggleView();
-			// The image resource name goes in Caption; Title stays empty so only the icon shows.
+			// The image resource name goes in IconName; Title stays empty so only the icon shows.
 			this.upButton = this.CreateArrowButton("IconsImages.MSO_UpArrow_Alpha_76x64");
 			this.downButton = this.CreateArrowButton("IconsImages.MSO_DownArrow_Alpha_76x64");
 			this.AddSubview(toggleView);
@@ -94,9 +94,9 @@ namespace SerialDecodingViews
 			ThemedButton3 button = new ThemedButton3
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				Caption = imageName,
+				IconName = imageName,
 				Title = "",
-				ContentSize = new CGSize(GroupPinView.buttonWidth - GroupPinView.buttonInset, 22f - GroupPinView.buttonInset)
+				ImageSize = new CGSize(GroupPinView.buttonWidth - GroupPinView.buttonInset, 22f - GroupPinView.buttonInset)
 			};
 			// Visibility is read once here from IncludedInGroup; nothing shown updates it if group
 			// membership changes later.

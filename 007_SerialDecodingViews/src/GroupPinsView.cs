@@ -55,9 +55,9 @@ namespace SerialDecodingViews
             _msbRadioButton = new ThemedButton3
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                Caption = "IconsImages.MSO_Reverse_Alpha_76x64",
+                IconName = "IconsImages.MSO_Reverse_Alpha_76x64",
                 Title = "",
-                ContentSize = new CGSize(RadioButtonWidth - RadioButtonXPadding, 22 - RadioButtonXPadding),
+                ImageSize = new CGSize(RadioButtonWidth - RadioButtonXPadding, 22 - RadioButtonXPadding),
             };
 
             _compositeDisposable.Add(_msbRadioButton);

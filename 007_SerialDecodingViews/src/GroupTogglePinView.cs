@@ -87,13 +87,13 @@ namespace SerialDecodingViews
             // theme from the previous state is left behind.
             if (included)
             {
-                _name.ShadowThemeProperty = ThemeArgs.IncludedShadow;
-                _name.IconTheme = ThemeArgs.IncludedIcon;
+                _name.BackgroundTheme = ThemeArgs.IncludedShadow;
+                _name.TextTheme = ThemeArgs.IncludedIcon;
             }
             else
             {
-                _name.ShadowThemeProperty = ThemeArgs.ExcludedShadow;
-                _name.IconTheme = ThemeArgs.ExcludedIcon;
+                _name.BackgroundTheme = ThemeArgs.ExcludedShadow;
+                _name.TextTheme = ThemeArgs.ExcludedIcon;
             }
         }
 

@@ -93,14 +93,14 @@ namespace SerialDecodingViews
             button = new ThemedButton3
             {
                 Title = "",
-                Caption = captionText,
+                IconName = captionText,
                 BorderWidth = 0,
-                ContentSize = size,
+                ImageSize = size,
                 ImagePosition = NSCellImagePosition.ImageAbove,
                 RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadius,
-                SecondaryTheme = (ThemeArgs)ConstantTable.a(94),
+                DisabledBackgroundTheme = (ThemeArgs)ConstantTable.a(94),
                 Font = AppFonts.SystemFontExtraSmall,
-                ShadowThemeProperty = (ThemeArgs)ConstantTable.a(94),
+                BackgroundTheme = (ThemeArgs)ConstantTable.a(94),
                 ShadowsEnabled = true
             };
             imageView = new NSImageView {Hidden = true};

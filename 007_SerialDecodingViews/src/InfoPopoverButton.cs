@@ -45,17 +45,17 @@ namespace SerialDecodingViews
         {
             BorderWidth = 2;
             BorderTheme = (ThemeArgs)ConstantTable.a(193);
-            HoverBorderTheme = (ThemeArgs)ConstantTable.a(193);
-            ShadowThemeProperty = (ThemeArgs)ConstantTable.a(97);
-            AccentTheme = (ThemeArgs)ConstantTable.a(26);
+            HighlightedBorderTheme = (ThemeArgs)ConstantTable.a(193);
+            BackgroundTheme = (ThemeArgs)ConstantTable.a(97);
+            HighlightedBackgroundTheme = (ThemeArgs)ConstantTable.a(26);
             RoundedCornerRadius = 9;
-            HoverIconState = (ThemedIconState)ConstantTable.a(1);
+            HighlightedIconState = (ThemedIconState)ConstantTable.a(1);
             NormalIconState = (ThemedIconState)ConstantTable.a(1);
             TranslatesAutoresizingMaskIntoConstraints = false;
             // The base setter is used because this class's Title override ignores every
             // assignment.
             base.Title = String.Empty; //Reset the button's title so only the image is displayed.
-            ContentSize = new CGSize(ConstantTable.c(51), ConstantTable.c(51));
+            ImageSize = new CGSize(ConstantTable.c(51), ConstantTable.c(51));
 
             textField = new ThemedTextField2
             {

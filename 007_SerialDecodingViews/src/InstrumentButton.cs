@@ -39,13 +39,13 @@ namespace SerialDecodingViews
 			//
 			// Button properties.
 			//
-			ContentSize   = IMAGE_SIZE_;
+			ImageSize   = IMAGE_SIZE_;
 			ImagePosition = NSCellImagePosition.ImageAbove;
 			Font          = AppFonts.SystemFontExtraSmall;
 			BorderWidth   = 0;
-			// Caption is built from the instrument name, so every instrument needs a matching icon
+			// IconName is built from the instrument name, so every instrument needs a matching icon
 			// resource under this key.
-			Caption       = $"IconsImages.Instruments_{ provider_.Instrument }_alpha_216x136";
+			IconName       = $"IconsImages.Instruments_{ provider_.Instrument }_alpha_216x136";
 
 			//
 			// Set up localisable text for the button.
@@ -83,9 +83,9 @@ namespace SerialDecodingViews
 		/// </summary>
 		void HandleCommandChanged(bool executable)
 		{
-			HasBorder           = executable;
-			ShadowThemeProperty = executable ? ThemeArgs.SelectedButtonShadow : ThemeArgs.ButtonShadow;
-			IconTheme           = executable ? ThemeArgs.SelectedButtonIcon : ThemeArgs.ButtonIcon;
+			IconHighlighted           = executable;
+			BackgroundTheme = executable ? ThemeArgs.SelectedButtonShadow : ThemeArgs.ButtonShadow;
+			TextTheme           = executable ? ThemeArgs.SelectedButtonIcon : ThemeArgs.ButtonIcon;
 		}
 
 		protected override void Dispose(bool disposing)

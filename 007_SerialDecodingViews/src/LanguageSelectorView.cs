@@ -69,7 +69,7 @@ namespace SerialDecodingViews
 
         private void AddCustomButton(string language)
         {
-            var themedButton = new ThemedButton3 { TranslatesAutoresizingMaskIntoConstraints = false, IconTheme = ThemeArgs.ButtonContent, DisabledTheme = ThemeArgs.ComponentContentSelected, ShadowThemeProperty = ThemeArgs.ComponentNormal, AccentTheme = ThemeArgs.ComponentSelected, Font = AppFonts.SystemFont };
+            var themedButton = new ThemedButton3 { TranslatesAutoresizingMaskIntoConstraints = false, TextTheme = ThemeArgs.ButtonContent, HighlightedTextTheme = ThemeArgs.ComponentContentSelected, BackgroundTheme = ThemeArgs.ComponentNormal, HighlightedBackgroundTheme = ThemeArgs.ComponentSelected, Font = AppFonts.SystemFont };
 
             // Add throws on a duplicate key, but each button is new, so a language listed twice
             // just gets two buttons.
@@ -79,8 +79,8 @@ namespace SerialDecodingViews
             // language matches, so one button at most is selected.
             _disposables.Add(themedButton.AttachMethodUp(_viewModel, () => _viewModel.CurrentLanguage, currentLanguage =>
             {
-                themedButton.ShadowThemeProperty = (language == currentLanguage) ? ThemeArgs.ComponentSelected : ThemeArgs.ComponentNormal;
-                themedButton.IconTheme = (language == currentLanguage) ? ThemeArgs.ComponentContentSelected : ThemeArgs.ButtonContent;
+                themedButton.BackgroundTheme = (language == currentLanguage) ? ThemeArgs.ComponentSelected : ThemeArgs.ComponentNormal;
+                themedButton.TextTheme = (language == currentLanguage) ? ThemeArgs.ComponentContentSelected : ThemeArgs.ButtonContent;
             }));
 
             _disposables.Add(themedButton);

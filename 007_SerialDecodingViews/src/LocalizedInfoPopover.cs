@@ -55,10 +55,10 @@ namespace SerialDecodingViews
 			this.BorderWidth = 2;
 			this.RoundedCornerRadius = 10;
 			this.BorderTheme = ThemeArgs.TranslucentDarkAccentedPrimarySolid;
-			this.HoverBorderTheme = ThemeArgs.TranslucentDarkAccentedPrimarySolid;
-			this.AccentTheme = ThemeArgs.AccentedPrimary;
-			this.ShadowThemeProperty = ThemeArgs.Shadow;
-			this.HoverIconState = ThemedIconState.Accented;
+			this.HighlightedBorderTheme = ThemeArgs.TranslucentDarkAccentedPrimarySolid;
+			this.HighlightedBackgroundTheme = ThemeArgs.AccentedPrimary;
+			this.BackgroundTheme = ThemeArgs.Shadow;
+			this.HighlightedIconState = ThemedIconState.Accented;
 			this.NormalIconState = ThemedIconState.Accented;
 
 			this._info_text = new ThemedTextField2
@@ -84,7 +84,7 @@ namespace SerialDecodingViews
 
 			this._disposables.Add(this._anchored_view_controller);
 
-			this.ContentSize = new CGSize(16, 16);
+			this.ImageSize = new CGSize(16, 16);
 			this.TranslatesAutoresizingMaskIntoConstraints = false;
 			base.Title = "";
 

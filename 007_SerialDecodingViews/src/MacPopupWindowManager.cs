@@ -122,10 +122,10 @@ namespace SerialDecodingViews
 			{
 				RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
 				BorderWidth = 0,
-				Caption = "IconsImages.pop_down_alpha_16x16",
+				IconName = "IconsImages.pop_down_alpha_16x16",
 				Title = "",
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				ContentSize = new CGSize(19, 19)
+				ImageSize = new CGSize(19, 19)
 			};
 			var size = 25;
 			popInButtonView.AddConstraints(new NSLayoutConstraint[]

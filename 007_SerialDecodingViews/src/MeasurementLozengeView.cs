@@ -305,9 +305,9 @@ namespace SerialDecodingViews
             };
             _container.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
             _container.RightButton.Title = string.Empty;
-            _container.RightButton.ContentSize = new CGSize(ConstantTable.c(8), ConstantTable.c(19));
-            _container.RightButton.HasBorder = false;
-            _container.RightButton.Caption = "IconsImages.Measurements_Delete_alpha_48x64";
+            _container.RightButton.ImageSize = new CGSize(ConstantTable.c(8), ConstantTable.c(19));
+            _container.RightButton.IconHighlighted = false;
+            _container.RightButton.IconName = "IconsImages.Measurements_Delete_alpha_48x64";
 
             // These starting values are overwritten by applyLozengeStyle once the style is known.
             // They are kept as fields so that method can change Constant in place instead of

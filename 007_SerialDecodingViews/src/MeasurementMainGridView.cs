@@ -133,8 +133,8 @@ namespace SerialDecodingViews
             this.resetButtonControl = new ThemedButton3()
             {
                 ImagePosition = NSCellImagePosition.ImageLeading,
-                Caption = "CommonTerms.ResetAll.Image",
-                ContentSize = new CGSize(ConstantTable.c(61), ConstantTable.c(61)),
+                IconName = "CommonTerms.ResetAll.Image",
+                ImageSize = new CGSize(ConstantTable.c(61), ConstantTable.c(61)),
                 Font = AppFonts.SystemFontLarge
             };
 

@@ -113,9 +113,9 @@ namespace SerialDecodingViews
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
 				Title = string.Empty,
-				Caption = "IconsImages.close_small_alpha_64x64",
-				ShadowThemeProperty = ThemeArgs.BackPanel,
-				ContentSize = buttonSize,
+				IconName = "IconsImages.close_small_alpha_64x64",
+				BackgroundTheme = ThemeArgs.BackPanel,
+				ImageSize = buttonSize,
 				RoundedCornerRadius = 9f,
 				BorderWidth = 0f
 			};
@@ -127,9 +127,9 @@ namespace SerialDecodingViews
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
 				Title = string.Empty,
-				Caption = "IconsImages.close_small_alpha_64x64",
-				ShadowThemeProperty = ThemeArgs.BackPanel,
-				ContentSize = buttonSize,
+				IconName = "IconsImages.close_small_alpha_64x64",
+				BackgroundTheme = ThemeArgs.BackPanel,
+				ImageSize = buttonSize,
 				RoundedCornerRadius = 9f,
 				BorderWidth = 0f
 			};

@@ -53,9 +53,9 @@ namespace SerialDecodingViews
                 Title = "",
                 ImagePosition = NSCellImagePosition.ImageAbove,
                 BorderWidth = 0,
-                Caption = "IconsImages.MoreTools_More_alpha_216x88",
+                IconName = "IconsImages.MoreTools_More_alpha_216x88",
                 Font = AppFonts.SystemFontExtraSmall,
-                ContentSize = ButtonContentSize
+                ImageSize = ButtonContentSize
             };
         }
 

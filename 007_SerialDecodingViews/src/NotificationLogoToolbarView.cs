@@ -52,11 +52,11 @@ namespace SerialDecodingViews
 				TranslatesAutoresizingMaskIntoConstraints = false,
 				RoundedCornerRadius = (nfloat)(circleDiameter / 2),
 				Font = NSFont.BoldSystemFontOfSize(AppFonts.SystemFontMedium.PointSize),
-				IconTheme = ThemeArgs.VelbebexLeftToolbar_NotificationButton,
-				ShadowThemeProperty = ThemeArgs.VelbebexLeftToolbar_NotificationTextAndBorder,
+				TextTheme = ThemeArgs.VelbebexLeftToolbar_NotificationButton,
+				BackgroundTheme = ThemeArgs.VelbebexLeftToolbar_NotificationTextAndBorder,
 				BorderTheme = ThemeArgs.VelbebexLeftToolbar_NotificationButtonHighlighted,
-				AccentTheme = ThemeArgs.VelbebexLeftToolbar_NotificationTextAndBorder,
-				HoverBorderTheme = ThemeArgs.VelbebexLeftToolbar_NotificationTextAndBorder
+				HighlightedBackgroundTheme = ThemeArgs.VelbebexLeftToolbar_NotificationTextAndBorder,
+				HighlightedBorderTheme = ThemeArgs.VelbebexLeftToolbar_NotificationTextAndBorder
 			};
 			notificationButton.Hidden = (!viewModel.IsNotificationButtonVisible);
 			notificationButton.Title = viewModel.NumberOfUpdates;

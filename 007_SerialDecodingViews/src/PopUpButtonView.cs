@@ -32,13 +32,13 @@ namespace SerialDecodingViews
       {
         RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
         BorderWidth = 0,
-        Caption = "IconsImages.pop_up_alpha_16x16",
+        IconName = "IconsImages.pop_up_alpha_16x16",
         Title = "",
         TranslatesAutoresizingMaskIntoConstraints = false,
-        ContentSize = new CGSize(16, 16),
-        ShadowThemeProperty = ThemeArgs.Transparent,
-        AccentTheme = ThemeArgs.SurfaceDefault,
-        HasBorder = true
+        ImageSize = new CGSize(16, 16),
+        BackgroundTheme = ThemeArgs.Transparent,
+        HighlightedBackgroundTheme = ThemeArgs.SurfaceDefault,
+        IconHighlighted = true
       };
 
       AddSubview(button);

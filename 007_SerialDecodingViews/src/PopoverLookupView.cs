@@ -40,9 +40,9 @@ namespace SerialDecodingViews
 		{
 			ImagePosition = NSCellImagePosition.ImageLeft;
 
-			ContentSize = new CGSize(26f, 16f);
+			ImageSize = new CGSize(26f, 16f);
 
-			Caption = "IconsImages.SerialDecoding_Link_104x64";
+			IconName = "IconsImages.SerialDecoding_Link_104x64";
 
 			NormalConstant = 6;
 

@@ -122,9 +122,9 @@ namespace SerialDecodingViews
 			var button = new ThemedButton3
 			{
 				Title = "",
-				Caption = icon,
+				IconName = icon,
 				BorderWidth = 0,
-				ContentSize = new CGSize(16, 16),
+				ImageSize = new CGSize(16, 16),
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
 			button.Clicked += (sender, e) => clicked();

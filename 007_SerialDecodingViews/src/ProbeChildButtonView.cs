@@ -48,18 +48,18 @@ namespace SerialDecodingViews {
 		}
 
 		private void UpdateStyle(bool selected) {
-			ShadowThemeProperty = selected ? ThemeArgs.BUTTON_DEFAULT : ThemeArgs.BUTTON;
-			IconTheme = selected ? ThemeArgs.BUTTON_BORDER_SELECTED : ThemeArgs.BUTTON_BORDER_DEFAULT;
+			BackgroundTheme = selected ? ThemeArgs.BUTTON_DEFAULT : ThemeArgs.BUTTON;
+			TextTheme = selected ? ThemeArgs.BUTTON_BORDER_SELECTED : ThemeArgs.BUTTON_BORDER_DEFAULT;
 			BorderTheme = selected ? ThemeArgs.BUTTON_DEFAULT : ThemeArgs.BUTTON;
-			HoverBorderTheme = ThemeArgs.BUTTON_TEXT_DEFAULT;
-			DisabledTheme = ThemeArgs.BUTTON_SHADOW_DEFAULT;
+			HighlightedBorderTheme = ThemeArgs.BUTTON_TEXT_DEFAULT;
+			HighlightedTextTheme = ThemeArgs.BUTTON_SHADOW_DEFAULT;
 		}
 
 		/// <summary>
 		/// Reads the selection back from the shadow theme, which UpdateStyle sets to BUTTON_DEFAULT
 		/// only when selected.
 		/// </summary>
-		internal bool IsSelectedTheme => ShadowThemeProperty == ThemeArgs.BUTTON_DEFAULT;
+		internal bool IsSelectedTheme => BackgroundTheme == ThemeArgs.BUTTON_DEFAULT;
 
 		/// <summary>
 		/// Releases the command binding and the selection subscription together with the view.

@@ -82,13 +82,13 @@ namespace SerialDecodingViews
         {
             if (isSelected)
             {
-                _filterMenu.ShadowThemeProperty = ThemeArgs.FilterMenuSelectedBrush;
-                _filterMenu.IconTheme = ThemeArgs.Background1;
+                _filterMenu.BackgroundTheme = ThemeArgs.FilterMenuSelectedBrush;
+                _filterMenu.TextTheme = ThemeArgs.Background1;
             }
             else
             {
-                _filterMenu.ShadowThemeProperty = ThemeArgs.FilterMenuDeselectedBrush;
-                _filterMenu.IconTheme = ThemeArgs.FilterMenuDeselectedTextBrush;
+                _filterMenu.BackgroundTheme = ThemeArgs.FilterMenuDeselectedBrush;
+                _filterMenu.TextTheme = ThemeArgs.FilterMenuDeselectedTextBrush;
             }
         }
 

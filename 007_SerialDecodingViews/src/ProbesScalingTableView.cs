@@ -383,10 +383,10 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.ManageOptions_Delete_alpha_216x136",
-                ContentSize = new CGSize(_decreaseWidth, _decreaseHeight),
+                IconName = "IconsImages.ManageOptions_Delete_alpha_216x136",
+                ImageSize = new CGSize(_decreaseWidth, _decreaseHeight),
                 BorderWidth = 0,
-                ShadowThemeProperty = ThemeArgs.ColourControlBackground
+                BackgroundTheme = ThemeArgs.ColourControlBackground
             };
             _d_table.Add(button);
             _d_table.Add(CommandBindingExtensions.BindCommand<ThemedButton3>(button, probeRow.DeleteRow));

@@ -121,7 +121,7 @@ namespace SerialDecodingViews
                 BorderWidth = 0,
                 RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
                 Title = "",
-                ContentSize = new CGSize(ConstantTable.c(19), ConstantTable.c(19))
+                ImageSize = new CGSize(ConstantTable.c(19), ConstantTable.c(19))
             };
 
             topContainer = new ThemedView
@@ -360,9 +360,9 @@ namespace SerialDecodingViews
 
         private void SetLockIcon(bool x)
         {
-            // Caption holds an image resource key, not display text; the icon shows the current
+            // IconName holds an image resource key, not display text; the icon shows the current
             // lock state.
-            lockButton!.Caption = x ? "IconsImages.General_Lock_alpha_64x64" : "IconsImages.General_Unlock_alpha_64x64";
+            lockButton!.IconName = x ? "IconsImages.General_Lock_alpha_64x64" : "IconsImages.General_Unlock_alpha_64x64";
         }
 
         private void SetActiveHeight(bool x)

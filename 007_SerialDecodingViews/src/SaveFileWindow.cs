@@ -440,20 +440,20 @@ namespace SerialDecodingViews
             // controls are registered for disposal and already parented. Views from the view
             // locator are added to disposables by hand instead.
             this.folderFinderButton = ControlFactory.MakeControl<ThemedButton3>(this.disposables, this.mainPanel, ButtonDimensions.TallButtonHeight, false);
-            this.folderFinderButton.Caption = "IconsImages.MoreTools_Open_alpha_216x136";
+            this.folderFinderButton.IconName = "IconsImages.MoreTools_Open_alpha_216x136";
             this.folderFinderButton.ImagePosition = NSCellImagePosition.ImageLeft;
             this.folderFinderButton.ImageScaling = NSImageScale.ProportionallyUpOrDown;
-            this.folderFinderButton.ContentSize = buttonContentSize;
+            this.folderFinderButton.ImageSize = buttonContentSize;
             this.folderFinderButton.RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
             this.folderFinderButton.Alignment = NSTextAlignment.Center;
             if (this.isUploadAvailable)
             {
                 this.requiredForUploadLabel = ControlFactory.MakeLabel(this.disposables, this.mainPanel, false);
                 this.saveAndUploadButton = ControlFactory.MakeControl<ThemedButton3>(this.disposables, this.mainPanel, ButtonDimensions.TallButtonHeight, false);
-                this.saveAndUploadButton.Caption = "IconsImages.MoreTools_WaveformLibrary_alpha_216x136";
+                this.saveAndUploadButton.IconName = "IconsImages.MoreTools_WaveformLibrary_alpha_216x136";
                 this.saveAndUploadButton.ImagePosition = NSCellImagePosition.ImageLeft;
                 this.saveAndUploadButton.ImageScaling = NSImageScale.ProportionallyUpOrDown;
-                this.saveAndUploadButton.ContentSize = buttonContentSize;
+                this.saveAndUploadButton.ImageSize = buttonContentSize;
                 this.saveAndUploadButton.RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
                 // The view locator picks the view class from the runtime type of the child view
                 // model. The `as` cast yields null if the located view is not an NSView.
@@ -461,10 +461,10 @@ namespace SerialDecodingViews
                 this.disposables.Add(this.autoControlView);
             }
             this.saveButton = ControlFactory.MakeControl<ThemedButton3>(this.disposables, this.mainPanel, ButtonDimensions.TallButtonHeight, false);
-            this.saveButton.Caption = "IconsImages.MoreTools_Save_alpha_216x136";
+            this.saveButton.IconName = "IconsImages.MoreTools_Save_alpha_216x136";
             this.saveButton.ImagePosition = NSCellImagePosition.ImageLeading;
             this.saveButton.ImageScaling = NSImageScale.ProportionallyUpOrDown;
-            this.saveButton.ContentSize = buttonContentSize;
+            this.saveButton.ImageSize = buttonContentSize;
             this.saveButton.RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
             this.saveButton.Alignment = NSTextAlignment.Center;
             this.cancelButton = ControlFactory.MakeControl<ThemedButton3>(this.disposables, this.mainPanel, ButtonDimensions.TallButtonHeight, false);

@@ -13,11 +13,11 @@ namespace SerialDecodingViews
 
         public ScrollButtons()
         {
-            RightButton.Caption = "IconsImages.General_UpButtonPlus_alpha_40x40";
-            RightButton.ContentSize = ButtonSize;
+            RightButton.IconName = "IconsImages.General_UpButtonPlus_alpha_40x40";
+            RightButton.ImageSize = ButtonSize;
             RightButton.Title = "";
-            LeftButton.Caption = "IconsImages.General_DownButtonMinus_alpha_40x40";
-            LeftButton.ContentSize = ButtonSize;
+            LeftButton.IconName = "IconsImages.General_DownButtonMinus_alpha_40x40";
+            LeftButton.ImageSize = ButtonSize;
             LeftButton.Title = "";
             // Both constructors set the same captions, sizes and ButtonWidth value; change them
             // together.
@@ -29,11 +29,11 @@ namespace SerialDecodingViews
         public ScrollButtons(NSView pv, bool showTopButton = true) :
             base(pv, true, true, false, showTopButton)
         {
-            RightButton.Caption = "IconsImages.General_UpButtonPlus_alpha_40x40";
-            RightButton.ContentSize = ButtonSize;
+            RightButton.IconName = "IconsImages.General_UpButtonPlus_alpha_40x40";
+            RightButton.ImageSize = ButtonSize;
             RightButton.Title = "";
-            LeftButton.Caption = "IconsImages.General_DownButtonMinus_alpha_40x40";
-            LeftButton.ContentSize = ButtonSize;
+            LeftButton.IconName = "IconsImages.General_DownButtonMinus_alpha_40x40";
+            LeftButton.ImageSize = ButtonSize;
             LeftButton.Title = "";
             ButtonWidth = 4;
         }

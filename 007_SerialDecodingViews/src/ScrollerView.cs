@@ -315,16 +315,16 @@ namespace SerialDecodingViews
 
             decrementButton = new ThemedButton3()
             {
-                ShadowThemeProperty = primaryTheme,
-                AccentTheme = accentTheme,
-                IconTheme = iconTheme,
-                DisabledTheme = iconTheme,
-                SecondaryTheme = primaryTheme,
+                BackgroundTheme = primaryTheme,
+                HighlightedBackgroundTheme = accentTheme,
+                TextTheme = iconTheme,
+                HighlightedTextTheme = iconTheme,
+                DisabledBackgroundTheme = primaryTheme,
                 BorderWidth = 0,
                 Title = "",
-                ContentSize = new CGSize(ConstantTable.c(19), ConstantTable.c(19)),
+                ImageSize = new CGSize(ConstantTable.c(19), ConstantTable.c(19)),
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                Caption = "IconsImages.Scrollbar_Decrement_alpha_64x64"
+                IconName = "IconsImages.Scrollbar_Decrement_alpha_64x64"
             };
             disposables.Add(decrementButton);
             bar.AddSubview(decrementButton);
@@ -332,16 +332,16 @@ namespace SerialDecodingViews
 
             incrementButton = new ThemedButton3()
             {
-                ShadowThemeProperty = primaryTheme,
-                AccentTheme = accentTheme,
-                IconTheme = iconTheme,
-                DisabledTheme = iconTheme,
-                SecondaryTheme = primaryTheme,
+                BackgroundTheme = primaryTheme,
+                HighlightedBackgroundTheme = accentTheme,
+                TextTheme = iconTheme,
+                HighlightedTextTheme = iconTheme,
+                DisabledBackgroundTheme = primaryTheme,
                 BorderWidth = 0,
                 Title = "",
-                ContentSize = new CGSize(ConstantTable.c(19), ConstantTable.c(19)),
+                ImageSize = new CGSize(ConstantTable.c(19), ConstantTable.c(19)),
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                Caption = "IconsImages.Scrollbar_Increment_alpha_64x64"
+                IconName = "IconsImages.Scrollbar_Increment_alpha_64x64"
             };
             disposables.Add(incrementButton);
             bar.AddSubview(incrementButton);

@@ -32,7 +32,7 @@ namespace SerialDecodingViews
 
             ImagePosition = NSCellImagePosition.ImageBelow;
 
-            ContentSize = new CGSize { Width = 50, Height = 50 };
+            ImageSize = new CGSize { Width = 50, Height = 50 };
 
             BorderWidth = 0;
 
@@ -55,7 +55,7 @@ namespace SerialDecodingViews
             // view.
             Clicked += OnActivated;
 
-            Caption = SerialDecodingLocalisations.GetImageResourceID(_viewModel.Name);
+            IconName = SerialDecodingLocalisations.GetImageResourceID(_viewModel.Name);
 
             // Each change to IsSelected re-themes the button, and each change to Name refreshes
             // the image.
@@ -74,18 +74,18 @@ namespace SerialDecodingViews
         {
             // Reads Name from the view model rather than from the argument, so both always give
             // the same resource.
-            Caption = SerialDecodingLocalisations.GetImageResourceID(_viewModel.Name);
+            IconName = SerialDecodingLocalisations.GetImageResourceID(_viewModel.Name);
         }
 
         private void SetTheme(bool isSelected)
         {
             // Selection shows a border, a highlight shadow and the selected icon theme;
             // deselection reverts all three together.
-            HasBorder = isSelected;
+            IconHighlighted = isSelected;
 
-            ShadowThemeProperty = isSelected ? ThemeArgs.Lite_Regular_Button_Highlight : ThemeArgs.Lite_Regular_Button_Default;
+            BackgroundTheme = isSelected ? ThemeArgs.Lite_Regular_Button_Highlight : ThemeArgs.Lite_Regular_Button_Default;
             
-            IconTheme = isSelected ? ThemeArgs.Lite_Regular_Title_Selected : ThemeArgs.Lite_Regular_Title_UnSelected;
+            TextTheme = isSelected ? ThemeArgs.Lite_Regular_Title_Selected : ThemeArgs.Lite_Regular_Title_UnSelected;
         }
 
         protected override void Dispose(bool disposing)

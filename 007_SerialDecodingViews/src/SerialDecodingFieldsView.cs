@@ -51,7 +51,7 @@ namespace SerialDecodingViews
 
 			ImagePosition = NSCellImagePosition.ImageLeft;
 
-			ContentSize = new CGSize(52, 32);
+			ImageSize = new CGSize(52, 32);
 
 			_gridCollectionView = new DataTableView<SerialDecodingFieldItemViewModel>(_serialDecodingFieldsViewModel.Fields, null, false)
 			{
@@ -116,7 +116,7 @@ namespace SerialDecodingViews
 
 			_disposables.Add(this.Localize("SerialDecoding._viewColumnsSubMenu.Text"));
 
-			Caption = "IconsImages.SerialDecoding_FieldsMid_104x64";
+			IconName = "IconsImages.SerialDecoding_FieldsMid_104x64";
 		}
 
 		private void Fields_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

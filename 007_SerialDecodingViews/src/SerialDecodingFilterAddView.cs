@@ -50,10 +50,10 @@ namespace SerialDecodingViews
         private void SetupButton()
         {
             TranslatesAutoresizingMaskIntoConstraints = false;
-            Caption = "IconsImages.SerialDecoding_Filter_104x64";
+            IconName = "IconsImages.SerialDecoding_Filter_104x64";
             ImagePosition = NSCellImagePosition.ImageLeft;
             ImageScaling = NSImageScale.None;
-            ContentSize = buttonSizeDesired;
+            ImageSize = buttonSizeDesired;
             RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
             disposable.Add(this.Localize("SerialDecoding.Filter"));
             // Each += is paired with a disposable that removes the handler, so disposing the view

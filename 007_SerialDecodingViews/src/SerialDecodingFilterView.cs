@@ -95,9 +95,9 @@ namespace SerialDecodingViews
 			};
 			deleteIcon.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
 			deleteIcon.RightButton.Title = string.Empty;
-			deleteIcon.RightButton.ContentSize = new CGSize(ConstantTable.c(8), ConstantTable.c(19));
-			deleteIcon.RightButton.HasBorder = false;
-			deleteIcon.RightButton.Caption = "IconsImages.Measurements_Delete_alpha_48x64";
+			deleteIcon.RightButton.ImageSize = new CGSize(ConstantTable.c(8), ConstantTable.c(19));
+			deleteIcon.RightButton.IconHighlighted = false;
+			deleteIcon.RightButton.IconName = "IconsImages.Measurements_Delete_alpha_48x64";
 			disposable.Add(deleteIcon);
 			AddSubview(deleteIcon);
 

@@ -117,8 +117,8 @@ namespace SerialDecodingViews
 			button.ImagePosition = NSCellImagePosition.ImageAbove;
 			button.BorderWidth = 1;
 			button.RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
-			button.Caption = caption;
-			button.ContentSize = new CGSize (16, 16);
+			button.IconName = caption;
+			button.ImageSize = new CGSize (16, 16);
 
 			this.allSubscriptions.Add (button);
 			return button;

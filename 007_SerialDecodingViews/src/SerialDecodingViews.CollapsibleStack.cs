@@ -127,9 +127,9 @@ namespace SerialDecodingViews {
 			Font = AppFonts.SystemFont,
 			Enabled = true,
 
-			ShadowThemeProperty = ThemeArgs.settings_primaryText,
-			AccentTheme = ThemeArgs.settings_primaryText,
-			IconTheme = ThemeArgs.settings_selectedRowText,
+			BackgroundTheme = ThemeArgs.settings_primaryText,
+			HighlightedBackgroundTheme = ThemeArgs.settings_primaryText,
+			TextTheme = ThemeArgs.settings_selectedRowText,
 		};
 
 		/// <summary>

@@ -15,11 +15,11 @@ namespace SerialDecodingViews
         {
             // Five theme slots are set in the constructor so the button is already themed before
             // the base ever draws it.
-            ShadowThemeProperty = (ThemeArgs)ConstantTable.GetInt32(62);
-            IconTheme = (ThemeArgs)ConstantTable.GetInt32(61);
-            DisabledTheme = (ThemeArgs)ConstantTable.GetInt32(67);
-            AccentTheme = (ThemeArgs)ConstantTable.GetInt32(68);
-            SecondaryTheme = (ThemeArgs)ConstantTable.GetInt32(66);
+            BackgroundTheme = (ThemeArgs)ConstantTable.GetInt32(62);
+            TextTheme = (ThemeArgs)ConstantTable.GetInt32(61);
+            HighlightedTextTheme = (ThemeArgs)ConstantTable.GetInt32(67);
+            HighlightedBackgroundTheme = (ThemeArgs)ConstantTable.GetInt32(68);
+            DisabledBackgroundTheme = (ThemeArgs)ConstantTable.GetInt32(66);
         }
     }
 }

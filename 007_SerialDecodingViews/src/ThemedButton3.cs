@@ -13,7 +13,7 @@ namespace SerialDecodingViews {
 
 		readonly CALayerDelegate _layerDelegate = new CALayerDelegate();
 		System.IDisposable m_themeDisposal;
-		readonly ISynchronizer _appArgs;
+		readonly ISynchronizer _synchronizer;
 		readonly CATextLayer _textLayer = new CATextLayer();
 		readonly ThemedIconBase _imageView;
 		bool _isMouseInside;
@@ -62,7 +62,7 @@ namespace SerialDecodingViews {
 		/// Initializes a new instance of the <see cref="ThemedButton3"/> class.
 		/// </summary>
 		public ThemedButton3( ThemedIconBase cal ) {
-			_appArgs = VelbebexIoC.Default.Resolve<ISynchronizer>( "VelbebexIoC.DefaultInstanceName" );
+			_synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>( "VelbebexIoC.DefaultInstanceName" );
 
 			_intrinsicSize = new CGSize( ConstantTable.c( 12 ), ConstantTable.c( 12 ) );
 
@@ -100,7 +100,7 @@ namespace SerialDecodingViews {
 			_imageSize = new CGSize( nfloat.NaN, nfloat.NaN );
 			_enabledBorderWidth = 0;
 
-			ForcesRedraw = true;
+			IsMomentary = true;
 			TextPadding = ConstantTable.c( 7 );
 			NormalDuration = ConstantTable.d( 2 );
 
@@ -127,18 +127,18 @@ namespace SerialDecodingViews {
 			Clicked?.Invoke( this, new EventArgs() );
 		}
 
-		public event EventHandler<NSCellStateValue> PrimaryConstant;
+		public event EventHandler<NSCellStateValue> StateChanged;
 
 		public bool ShadowsEnabled { get; set; }
 
-		public bool ForcesRedraw { get; set; }
+		public bool IsMomentary { get; set; }
 
 		public override bool Enabled {
 			get => base.Enabled;
 			set {
 				// Reapplies colours and icon state so the enabled change shows at once.
 				base.Enabled = value;
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace SerialDecodingViews {
 
 				_bordered = value;
 
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 
 				NeedsDisplay = true;
 			}
@@ -203,11 +203,11 @@ namespace SerialDecodingViews {
 				_borderColourArgs = value;
 				_borderColourCG?.Dispose();
 				_borderColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemeArgs HoverBorderTheme {
+		public ThemeArgs HighlightedBorderTheme {
 			get => _highlightedBorderColourArgs;
 			set {
 				if ( _highlightedBorderColourArgs == value )
@@ -216,11 +216,11 @@ namespace SerialDecodingViews {
 				_highlightedBorderColourArgs = value;
 				_highlightedBorderColourCG.Dispose();
 				_highlightedBorderColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemeArgs FillTheme {
+		public ThemeArgs DisabledBorderTheme {
 			get => _disabledBorderColourArgs;
 			set {
 				if ( _disabledBorderColourArgs == value )
@@ -229,11 +229,11 @@ namespace SerialDecodingViews {
 				_disabledBorderColourArgs = value;
 				_disabledBorderColourCG.Dispose();
 				_disabledBorderColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemeArgs ShadowThemeProperty {
+		public ThemeArgs BackgroundTheme {
 			get => _backgroundColourArgs;
 			set {
 				if ( _backgroundColourArgs == value )
@@ -242,7 +242,7 @@ namespace SerialDecodingViews {
 				_backgroundColourArgs = value;
 				_backgroundColourCG.Dispose();
 				_backgroundColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
@@ -258,11 +258,11 @@ namespace SerialDecodingViews {
 				// here and the current one on Dispose.
 				_focusColourCG?.Dispose();
 				_focusColourCG = value;
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemeArgs AccentTheme {
+		public ThemeArgs HighlightedBackgroundTheme {
 			get => _highlightedBackgroundColourArgs;
 			set {
 				if ( _highlightedBackgroundColourArgs == value )
@@ -271,11 +271,11 @@ namespace SerialDecodingViews {
 				_highlightedBackgroundColourArgs = value;
 				_highlightedBackgroundColourCG.Dispose();
 				_highlightedBackgroundColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemeArgs SecondaryTheme {
+		public ThemeArgs DisabledBackgroundTheme {
 			get => _disabledBackgroundColourArgs;
 			set {
 				if ( _disabledBackgroundColourArgs == value )
@@ -284,11 +284,11 @@ namespace SerialDecodingViews {
 				_disabledBackgroundColourArgs = value;
 				_disabledBackgroundColourCG.Dispose();
 				_disabledBackgroundColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemeArgs ContrastTheme {
+		public ThemeArgs BorderedBackgroundTheme {
 			get => _borderedBackgroundColourArgs;
 			set {
 				if ( _borderedBackgroundColourArgs == value )
@@ -297,7 +297,7 @@ namespace SerialDecodingViews {
 				_borderedBackgroundColourArgs = value;
 				_borderedBackgroundColourCG.Dispose();
 				_borderedBackgroundColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
@@ -305,11 +305,11 @@ namespace SerialDecodingViews {
 			get => _imageView.InterpolationQuality;
 			set {
 				_imageView.InterpolationQuality = value;
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemeArgs IconTheme {
+		public ThemeArgs TextTheme {
 			get => _textColourArgs;
 			set {
 				if ( _textColourArgs == value )
@@ -318,7 +318,7 @@ namespace SerialDecodingViews {
 				_textColourArgs = value;
 				_textColourCG.Dispose();
 				_textColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
@@ -330,11 +330,11 @@ namespace SerialDecodingViews {
 				if ( _overlayTextColourCG == value )
 					return;
 				_overlayTextColourCG = value;
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemeArgs DisabledTheme {
+		public ThemeArgs HighlightedTextTheme {
 			get => _highlightedTextColourArgs;
 			set {
 				if ( _highlightedTextColourArgs == value )
@@ -343,7 +343,7 @@ namespace SerialDecodingViews {
 				_highlightedTextColourArgs = value;
 				_highlightedTextColourCG.Dispose();
 				_highlightedTextColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
@@ -356,11 +356,11 @@ namespace SerialDecodingViews {
 				_disabledTextColourArgs = value;
 				_disabledTextColourCG.Dispose();
 				_disabledTextColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemeArgs HighlightTheme {
+		public ThemeArgs BorderedTextTheme {
 			get => _borderedTextColourArgs;
 			set {
 				if ( _borderedTextColourArgs == value )
@@ -369,7 +369,7 @@ namespace SerialDecodingViews {
 				_borderedTextColourArgs = value;
 				_borderedTextColourCG.Dispose();
 				_borderedTextColourCG = ThemeColorExtensions.ToCGColor( value );
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
@@ -377,27 +377,27 @@ namespace SerialDecodingViews {
 			get => _enabledIconState;
 			set {
 				_enabledIconState = value;
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemedIconState HoverIconState {
+		public ThemedIconState HighlightedIconState {
 			get => _highlightedIconState;
 			set {
 				_highlightedIconState = value;
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public ThemedIconState PressedIconState {
+		public ThemedIconState DisabledIconState {
 			get => _disabledIconState;
 			set {
 				_disabledIconState = value;
-				OnSelected( State == NSCellStateValue.On );
+				UpdateColors( State == NSCellStateValue.On );
 			}
 		}
 
-		public bool HasBorder {
+		public bool IconHighlighted {
 			get => _hasBorder;
 			set {
 				_hasBorder = value;
@@ -430,7 +430,7 @@ namespace SerialDecodingViews {
 			}
 		}
 
-		public string Caption {
+		public string IconName {
 			get => _imagePath;
 			set {
 				// The icon name is pushed only when it changes, but layout always reruns.
@@ -447,7 +447,7 @@ namespace SerialDecodingViews {
 		/// Size of image vertically and horizontally, if not default to compile sized image dimensions.
 		/// </summary>
 		/// <value>The image size.</value>
-		public CoreGraphics.CGSize ContentSize {
+		public CoreGraphics.CGSize ImageSize {
 			get => _imageSize;
 			set {
 				// An identical size is ignored to avoid a needless layout pass.
@@ -462,7 +462,7 @@ namespace SerialDecodingViews {
 		void Initialize() {
 			_font = AppFonts.SystemFontMedium;
 
-			Layer.BorderWidth = 1; //OnSelected will override this
+			Layer.BorderWidth = 1; //UpdateColors will override this
 			_enabledBorderWidth = 1;
 			Layer.Delegate = _layerDelegate;
 			this.Layer.MasksToBounds = false; //show shadow outside bounds
@@ -488,7 +488,7 @@ namespace SerialDecodingViews {
 			// The subscription is kept so Dispose can end it; otherwise theme changes would keep
 			// reaching a disposed view.
 			m_themeDisposal = Theme.ThemeChanged.Subscribe( ThemeManagerOnThemeChanged );
-			OnSelected( State == NSCellStateValue.On );
+			UpdateColors( State == NSCellStateValue.On );
 			this.AddSubview( _imageView );
 		}
 
@@ -508,19 +508,19 @@ namespace SerialDecodingViews {
 				return;
 
 			var metrics = new LayoutMetrics();
-			metrics.BottomCorner = ImagePosition == NSCellImagePosition.ImageBelow
+			metrics.IsImageAboveOrBelow = ImagePosition == NSCellImagePosition.ImageBelow
 				|| ImagePosition == NSCellImagePosition.ImageAbove;
-			metrics.TopCorner = ImagePosition == NSCellImagePosition.ImageLeft
+			metrics.IsImageBeside = ImagePosition == NSCellImagePosition.ImageLeft
 				|| ImagePosition == NSCellImagePosition.ImageRight
 				|| ImagePosition == NSCellImagePosition.ImageLeading
 				|| ImagePosition == NSCellImagePosition.ImageTrailing;
 			nfloat imageWidth = 0;
 			nfloat imageHeight = 0;
-			metrics.heightOffset = 0;
+			metrics.availableHeight = 0;
 			var frameWidth = Frame.Width;
 			var font = Font;
 
-			// Without an explicit ContentSize, the pixel size is divided by the backing scale.
+			// Without an explicit ImageSize, the pixel size is divided by the backing scale.
 			// Example: a 48 px image at scale 2 lays out as 24 points. With no window the divisor
 			// is 1.
 			if ( _imageView?.Image != null ) {
@@ -537,8 +537,8 @@ namespace SerialDecodingViews {
 
 			// Only for image above or below: the vertical room left after the image and a fixed
 			// table margin.
-			if ( metrics.BottomCorner )
-				metrics.heightOffset = Bounds.Height - imageHeight - ConstantTable.a( 12 );
+			if ( metrics.IsImageAboveOrBelow )
+				metrics.availableHeight = Bounds.Height - imageHeight - ConstantTable.a( 12 );
 
 			string text;
 			if ( IsCompact ) {
@@ -548,7 +548,7 @@ namespace SerialDecodingViews {
 				if ( Alignment == NSTextAlignment.Left || Alignment == NSTextAlignment.Right )
 					text = TextFitExtensions.TruncateWithEllipsis( Title, ref font, Frame.Width - (nfloat) ConstantTable.c( 51 ),
 						Frame.Height, TextPadding, TruncatesTail, LineBreakMode );
-				else if ( metrics.TopCorner )
+				else if ( metrics.IsImageBeside )
 					text = TextFitExtensions.TruncateWithEllipsis( Title, ref font, Frame.Width - imageWidth,
 						Frame.Height, TextPadding, TruncatesTail, LineBreakMode );
 				else
@@ -560,7 +560,7 @@ namespace SerialDecodingViews {
 				_textLayer.SetFont( font );
 				_textLayer.FontSize = font.PointSize;
 			} else if ( ConstrainsWidth ) {
-				text = TextFitExtensions.FitToWidth( Title, Font, frameWidth, metrics.heightOffset, LineBreakMode );
+				text = TextFitExtensions.FitToWidth( Title, Font, frameWidth, metrics.availableHeight, LineBreakMode );
 			} else {
 				text = TextFitExtensions.WordWrap( Title, Font, frameWidth );
 			}
@@ -568,7 +568,7 @@ namespace SerialDecodingViews {
 			// Measured with the possibly shrunk font so the layer frame matches what is drawn.
 			var attributes = new NSStringAttributes { Font = font };
 			var textSize = NSStringDrawing.StringSize( text, attributes );
-			metrics.intrinsic = new CGRect( 0, 0, textSize.Width, textSize.Height );
+			metrics.textFrame = new CGRect( 0, 0, textSize.Width, textSize.Height );
 			var imageFrame = new CGRect( 0, 0, imageWidth, imageHeight );
 			// Both gaps are the leftover space after image and text, divided by a table constant
 			// and rounded to whole points.
@@ -581,52 +581,52 @@ namespace SerialDecodingViews {
 			_intrinsicSize = textSize;
 			InvalidateIntrinsicContentSize();
 
-			// GetInverseForCenter throws NotSupportedException unless the image is above, below or
+			// GetVerticalCentreOffset throws NotSupportedException unless the image is above, below or
 			// beside the text. So ShadowsEnabled must not be combined with any other
 			// ImagePosition.
-			nfloat centreOffset = ShadowsEnabled ? GetInverseForCenter( ref metrics ) : 0;
+			nfloat centreOffset = ShadowsEnabled ? GetVerticalCentreOffset( ref metrics ) : 0;
 
 			switch ( ImagePosition ) {
 				case NSCellImagePosition.ImageLeft:
-					metrics.intrinsic.Y = (float) Math.Round( (double) ( ( Bounds.Height - textSize.Height )/2 ) );
+					metrics.textFrame.Y = (float) Math.Round( (double) ( ( Bounds.Height - textSize.Height )/2 ) );
 					imageFrame.Y = (nfloat) Math.Round( (double) ( ( Bounds.Height - imageFrame.Height )/2 ) );
 					imageFrame.X = horizontalGap;
-					metrics.intrinsic.X = Bounds.Width - textSize.Width - ConstantTable.a( 12 );
+					metrics.textFrame.X = Bounds.Width - textSize.Width - ConstantTable.a( 12 );
 					break;
 
 				case NSCellImagePosition.ImageRight:
-					metrics.intrinsic.Y = (float) Math.Round( (double) ( ( Bounds.Height - textSize.Height )/2 ) );
-					metrics.intrinsic.X = 2;
+					metrics.textFrame.Y = (float) Math.Round( (double) ( ( Bounds.Height - textSize.Height )/2 ) );
+					metrics.textFrame.X = 2;
 					imageFrame.Y = (nfloat) Math.Round( (double) ( ( Bounds.Height - imageFrame.Height )/2 ) );
 					imageFrame.X = Bounds.Width - imageFrame.Width - horizontalGap;
 					break;
 
 				case NSCellImagePosition.ImageBelow:
-					metrics.intrinsic.Y = 2;
+					metrics.textFrame.Y = 2;
 					imageFrame.X = (nfloat) Math.Round( (double) ( ( Bounds.Width - imageFrame.Width )/2 ) );
-					metrics.intrinsic.X = (nfloat) Math.Round( (double) ( ( Bounds.Width - textSize.Width )/2 ) );
+					metrics.textFrame.X = (nfloat) Math.Round( (double) ( ( Bounds.Width - textSize.Width )/2 ) );
 					imageFrame.Y = Bounds.Height - verticalGap - imageFrame.Height - centreOffset;
 					break;
 
 				case NSCellImagePosition.ImageAbove:
 					imageFrame.Y = ConstantTable.a( 8 );
 					imageFrame.X = (nfloat) Math.Round( (double) ( ( Bounds.Width - imageFrame.Width )/2 ) );
-					metrics.intrinsic.X = (nfloat) Math.Round( (double) ( ( Bounds.Width - textSize.Width )/2 ) );
-					metrics.intrinsic.Y = imageFrame.Y + imageFrame.Height + 2 + centreOffset;
+					metrics.textFrame.X = (nfloat) Math.Round( (double) ( ( Bounds.Width - textSize.Width )/2 ) );
+					metrics.textFrame.Y = imageFrame.Y + imageFrame.Height + 2 + centreOffset;
 					break;
 
 				case NSCellImagePosition.ImageLeading:
-					metrics.intrinsic.Y = (float) Math.Round( (double) ( ( Bounds.Height - textSize.Height )/2 ) );
+					metrics.textFrame.Y = (float) Math.Round( (double) ( ( Bounds.Height - textSize.Height )/2 ) );
 					var spacing = ConstantTable.a( 16 );
 					switch ( Alignment ) {
 						case NSTextAlignment.Left:
-							metrics.intrinsic.X = imageFrame.Width + spacing;
+							metrics.textFrame.X = imageFrame.Width + spacing;
 							break;
 						case NSTextAlignment.Center:
-							metrics.intrinsic.X = ( Bounds.Width - imageFrame.Width - textSize.Width )/2 + imageFrame.Width;
+							metrics.textFrame.X = ( Bounds.Width - imageFrame.Width - textSize.Width )/2 + imageFrame.Width;
 							break;
 						case NSTextAlignment.Right:
-							metrics.intrinsic.X = Bounds.Width - spacing - textSize.Width;
+							metrics.textFrame.X = Bounds.Width - spacing - textSize.Width;
 							break;
 					}
 					imageFrame.Y = (nfloat) Math.Round( (double) ( ( Bounds.Height - imageFrame.Height )/2 ) );
@@ -634,24 +634,24 @@ namespace SerialDecodingViews {
 					break;
 
 				case NSCellImagePosition.ImageTrailing:
-					metrics.intrinsic.Y = (float) Math.Round( (double) ( ( Bounds.Height - textSize.Height )/2 ) );
-					metrics.intrinsic.X = 2;
+					metrics.textFrame.Y = (float) Math.Round( (double) ( ( Bounds.Height - textSize.Height )/2 ) );
+					metrics.textFrame.X = 2;
 					imageFrame.Y = (nfloat) Math.Round( (double) ( ( Bounds.Height - imageFrame.Height )/2 ) );
 					imageFrame.X = Bounds.Width - imageFrame.Width;
 					break;
 
 				default:
-					metrics.intrinsic.Y = (float) Math.Round( (double) ( ( Bounds.Height - textSize.Height )/2 ) );
+					metrics.textFrame.Y = (float) Math.Round( (double) ( ( Bounds.Height - textSize.Height )/2 ) );
 					imageFrame.Y = (float) Math.Round( (double) ( ( Bounds.Height - imageFrame.Height )/2 ) );
 					imageFrame.X = (float) Math.Round( (double) ( ( Bounds.Width - imageFrame.Width )/2 ) );
-					metrics.intrinsic.X = (float) Math.Round( (double) ( ( Bounds.Width - textSize.Width )/2 ) );
+					metrics.textFrame.X = (float) Math.Round( (double) ( ( Bounds.Width - textSize.Width )/2 ) );
 					// Left or right text alignment is honoured only when there is no image;
 					// otherwise the text stays centred.
 					if ( _imageView?.Image == null ) {
 						if ( Alignment == NSTextAlignment.Left )
-							metrics.intrinsic.X = ConstantTable.a( 12 );
+							metrics.textFrame.X = ConstantTable.a( 12 );
 						else if ( Alignment == NSTextAlignment.Right )
-							metrics.intrinsic.X = Bounds.Width - textSize.Width - ConstantTable.a( 12 );
+							metrics.textFrame.X = Bounds.Width - textSize.Width - ConstantTable.a( 12 );
 					}
 					break;
 			}
@@ -659,7 +659,7 @@ namespace SerialDecodingViews {
 			if ( _imageView != null )
 				_imageView.Frame = imageFrame;
 
-			((CALayer) _textLayer).Frame = metrics.intrinsic;
+			((CALayer) _textLayer).Frame = metrics.textFrame;
 		}
 
 		/// <summary>
@@ -714,9 +714,9 @@ namespace SerialDecodingViews {
 			_highlightedTextColourCG = ThemeColorExtensions.ToCGColor( _highlightedTextColourArgs );
 
 			// Colours are rebuilt on the calling thread, but reapplying them to the layers is
-			// routed through the synchronizer's main-thread invoke, because OnSelected touches
+			// routed through the synchronizer's main-thread invoke, because UpdateColors touches
 			// AppKit and Core Animation objects.
-			_appArgs.InvokeOnMainThread( VBCallBackInvoke );
+			_synchronizer.InvokeOnMainThread( VBCallBackInvoke );
 		}
 
 		void RemoveAnimation() {
@@ -771,7 +771,7 @@ namespace SerialDecodingViews {
 		/// background, text and icon. Background and border animate over PressedDuration when
 		/// selected, otherwise over NormalDuration; the text colour is set without animation.
 		/// </summary>
-		void OnSelected( bool isSelected ) {
+		void UpdateColors( bool isSelected ) {
 			var animateTime = isSelected ? PressedDuration : NormalDuration;
 			var backgroundColour = GetControlBGColour( Enabled, isSelected, _bordered );
 			var borderColour = !Enabled
@@ -798,14 +798,14 @@ namespace SerialDecodingViews {
 				? NSCellStateValue.On
 				: NSCellStateValue.Off;
 
-			// Returns early when the state is unchanged, so PrimaryConstant fires only on a real
+			// Returns early when the state is unchanged, so StateChanged fires only on a real
 			// change.
 			if ( state == State )
 				return;
 
 			State = state;
-			OnSelected( State == NSCellStateValue.On );
-			PrimaryConstant?.Invoke( this, State );
+			UpdateColors( State == NSCellStateValue.On );
+			StateChanged?.Invoke( this, State );
 		}
 
 		public override NSView HitTest( CGPoint aPoint ) {
@@ -816,9 +816,9 @@ namespace SerialDecodingViews {
 
 		/// <summary>
 		/// Press tracking: MouseDown flips the state and starts tracking. MouseExited flips it back
-		/// and stops tracking. MouseUp flips it again only when ForcesRedraw is set. Example: Off,
-		/// press gives On, release with ForcesRedraw gives Off again and raises Clicked. Without
-		/// ForcesRedraw the button stays On after release.
+		/// and stops tracking. MouseUp flips it again only when IsMomentary is set. Example: Off,
+		/// press gives On, release with IsMomentary gives Off again and raises Clicked. Without
+		/// IsMomentary the button stays On after release.
 		/// </summary>
 		public override void MouseDown( NSEvent theEvent ) {
 			if ( Enabled && !_isMouseInside ) {
@@ -852,7 +852,7 @@ namespace SerialDecodingViews {
 				return;
 
 			_isMouseInside = false;
-			if ( ForcesRedraw )
+			if ( IsMomentary )
 				ApplyState( State != NSCellStateValue.On );
 
 			Clicked?.Invoke( this, new EventArgs() );
@@ -908,19 +908,19 @@ namespace SerialDecodingViews {
 		}
 
 		/// <summary>
-		/// Half the space left below the text for image above or below. Example: heightOffset 30
+		/// Half the space left below the text for image above or below. Example: availableHeight 30
 		/// and text height 14 give 8.
 		/// </summary>
-		static nfloat GetInverseForCenter( ref LayoutMetrics cow ) {
-			if ( !( cow.BottomCorner | cow.TopCorner ) ) {
+		static nfloat GetVerticalCentreOffset( ref LayoutMetrics cow ) {
+			if ( !( cow.IsImageAboveOrBelow | cow.IsImageBeside ) ) {
 				throw new NotSupportedException();
 			}
 
-			return ( cow.heightOffset - cow.intrinsic.Height )/2;
+			return ( cow.availableHeight - cow.textFrame.Height )/2;
 		}
 
 		void VBCallBackInvoke() {
-			OnSelected( State == NSCellStateValue.On );
+			UpdateColors( State == NSCellStateValue.On );
 		}
 
 		/// <summary>
@@ -928,10 +928,10 @@ namespace SerialDecodingViews {
 		/// room below the text and the text layer frame.
 		/// </summary>
 		struct LayoutMetrics {
-			public bool BottomCorner;
-			public bool TopCorner;
-			public nfloat heightOffset;
-			public CGRect intrinsic;
+			public bool IsImageAboveOrBelow;
+			public bool IsImageBeside;
+			public nfloat availableHeight;
+			public CGRect textFrame;
 		}
 	}
 }

@@ -46,10 +46,10 @@ namespace SerialDecodingViews
                 Title = "Null",
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
-                IconTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(18),
-                DisabledTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(18),
-                ShadowThemeProperty = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(20),
-                AccentTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(20),
+                TextTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(18),
+                HighlightedTextTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(18),
+                BackgroundTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(20),
+                HighlightedBackgroundTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(20),
                 PressedDuration = ConstantTable.d(3),
                 NormalDuration = ConstantTable.d(3),
                 Font = AppFonts.SystemFont
@@ -228,29 +228,29 @@ namespace SerialDecodingViews
                 this.AddConstraint(this.checkedConstraint);
                 base.BackgroundTheme = this.CheckedTheme;
                 base.BorderTheme = this.CheckedTheme;
-                this.button.IconTheme = this.CheckedTheme;
-                this.button.DisabledTheme = this.CheckedTheme;
+                this.button.TextTheme = this.CheckedTheme;
+                this.button.HighlightedTextTheme = this.CheckedTheme;
                 this.button.Title = this.CheckedTitle;
-                this.button.Caption = this.checkedIconName;
+                this.button.IconName = this.checkedIconName;
             }
             else
             {
-                // Unlike the checked branch, DisabledTheme is not reassigned here, so it keeps its
+                // Unlike the checked branch, HighlightedTextTheme is not reassigned here, so it keeps its
                 // previous value.
                 this.AddConstraint(this.uncheckedConstraint);
                 base.BackgroundTheme = this.UncheckedTheme;
                 base.BorderTheme = this.UncheckedTheme;
-                this.button.IconTheme = this.UncheckedTheme;
+                this.button.TextTheme = this.UncheckedTheme;
                 this.button.Title = this.UncheckedTitle;
-                this.button.Caption = this.uncheckedIconName;
+                this.button.IconName = this.uncheckedIconName;
             }
 
             // Runs after the state branch so the disabled themes override whatever that branch
             // set.
             if (!this.enabled)
             {
-                this.button.IconTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(21);
-                this.button.DisabledTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(21);
+                this.button.TextTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(21);
+                this.button.HighlightedTextTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(21);
                 base.BackgroundTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(33);
                 base.BorderTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(33);
             }

@@ -10,11 +10,11 @@ namespace SerialDecodingViews
     {
         public ThemedControl() : base(new PlainIconImage("", 0, 0))
         {
-            ShadowThemeProperty = (ThemeArgs)ConstantTable.a(62);
-            DisabledTheme = (ThemeArgs)ConstantTable.a(67);
-            AccentTheme = (ThemeArgs)ConstantTable.a(68);
-            IconTheme = (ThemeArgs)ConstantTable.a(61);
-            SecondaryTheme = (ThemeArgs)ConstantTable.a(66);
+            BackgroundTheme = (ThemeArgs)ConstantTable.a(62);
+            HighlightedTextTheme = (ThemeArgs)ConstantTable.a(67);
+            HighlightedBackgroundTheme = (ThemeArgs)ConstantTable.a(68);
+            TextTheme = (ThemeArgs)ConstantTable.a(61);
+            DisabledBackgroundTheme = (ThemeArgs)ConstantTable.a(66);
         }
     }
 }

@@ -136,15 +136,15 @@ namespace SerialDecodingViews
             var button = new BaseIconItem()
             {
                 Title = string.Empty,
-                Caption = item.IconResourceId,
+                IconName = item.IconResourceId,
                 BorderWidth = 0,
-                ContentSize = toolStripButtonSize,
+                ImageSize = toolStripButtonSize,
                 ImagePosition = NSCellImagePosition.ImageAbove,
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                ShadowThemeProperty = Theme_ToolStripContainerView,
-                AccentTheme = Theme_ToolStripStackView,
-                IconTheme = Theme_ToolStripScrollView,
-                DisabledTheme = Theme_ToolStripSettingsIconView,
+                BackgroundTheme = Theme_ToolStripContainerView,
+                HighlightedBackgroundTheme = Theme_ToolStripStackView,
+                TextTheme = Theme_ToolStripScrollView,
+                HighlightedTextTheme = Theme_ToolStripSettingsIconView,
                 RoundedCornerRadius = IndicatorStyle.FontSizeSmall,
                 Font = AppFonts.SystemFontSmall
             };
@@ -158,14 +158,14 @@ namespace SerialDecodingViews
             // or not.
             if (item.HasScrollbar)
             {
-                button.AccentTheme = Theme_ToolStripContainerView;
-                button.ShadowThemeProperty = Theme_ToolStripContainerView;
-                button.SecondaryTheme = Theme_ToolStripContainerView;
-                button.IconTheme = ThemeArgs.Transparent;
-                button.DisabledTheme = ThemeArgs.Transparent;
+                button.HighlightedBackgroundTheme = Theme_ToolStripContainerView;
+                button.BackgroundTheme = Theme_ToolStripContainerView;
+                button.DisabledBackgroundTheme = Theme_ToolStripContainerView;
+                button.TextTheme = ThemeArgs.Transparent;
+                button.HighlightedTextTheme = ThemeArgs.Transparent;
                 button.DisabledTextTheme = ThemeArgs.Transparent;
                 button.NormalIconState = ThemedIconState.Highlighted;
-                button.HoverIconState = ThemedIconState.Highlighted;
+                button.HighlightedIconState = ThemedIconState.Highlighted;
             }
 
             buttonsByItem.Add(item, button);
@@ -269,7 +269,7 @@ namespace SerialDecodingViews
             {
                 if (!string.IsNullOrEmpty(caption))
                 {
-                    button.Caption = caption;
+                    button.IconName = caption;
                 }
             }
         }

@@ -36,19 +36,19 @@ namespace SerialDecodingViews
 
 			// Up themes mark the selected value and Down themes mark the others.
 			// ReverseUISelection repeats this check and must stay in step with it.
-			IconTheme = object.Equals(t, _viewModel.Current)
+			TextTheme = object.Equals(t, _viewModel.Current)
 				? ThemeArgs.PopUpTextFieldTextUp
 				: ThemeArgs.PopUpTextFieldTextDown;
-			DisabledTheme = ThemeArgs.PopUpTextFieldTextUp;
-			ShadowThemeProperty = object.Equals(t, _viewModel.Current)
+			HighlightedTextTheme = ThemeArgs.PopUpTextFieldTextUp;
+			BackgroundTheme = object.Equals(t, _viewModel.Current)
 				? ThemeArgs.PopUpTextFieldUp
 				: ThemeArgs.PopUpTextFieldDown;
-			AccentTheme = ThemeArgs.PopUpTextFieldUp;
+			HighlightedBackgroundTheme = ThemeArgs.PopUpTextFieldUp;
 			BorderTheme = object.Equals(t, _viewModel.Current)
 				? ThemeArgs.PopUpTextFieldUp
 				: ThemeArgs.PopUpTextFieldDown;
 
-			HoverBorderTheme = ThemeArgs.PopUpTextFieldDown;
+			HighlightedBorderTheme = ThemeArgs.PopUpTextFieldDown;
 
 			Font = AppFonts.SystemFontMedium;
 
@@ -82,14 +82,14 @@ namespace SerialDecodingViews
 
 		private void ReverseUISelection()
 		{
-			IconTheme = object.Equals(_value, _viewModel.Current)
+			TextTheme = object.Equals(_value, _viewModel.Current)
 				? ThemeArgs.PopUpTextFieldTextUp
 				: ThemeArgs.PopUpTextFieldTextDown;
-			ShadowThemeProperty = object.Equals(_value, _viewModel.Current)
+			BackgroundTheme = object.Equals(_value, _viewModel.Current)
 				? ThemeArgs.PopUpTextFieldUp
 				: ThemeArgs.PopUpTextFieldDown;
 			// Border and shadow always share the same selected or unselected theme.
-			BorderTheme = ShadowThemeProperty;
+			BorderTheme = BackgroundTheme;
 		}
 
 		protected override void Dispose(bool disposing)

@@ -33,7 +33,7 @@ namespace SerialDecodingViews
             this.Title = "";
             this.BorderWidth = 0;
 
-            this.ContentSize = new CGSize(ConstantTable.GetFloat(49), ConstantTable.GetFloat(49));
+            this.ImageSize = new CGSize(ConstantTable.GetFloat(49), ConstantTable.GetFloat(49));
             this.ImagePosition = (NSCellImagePosition)(long)ConstantTable.GetInt32(3);
  
             this.ChangeTheme();
@@ -79,12 +79,12 @@ namespace SerialDecodingViews
             // A selected but disabled star falls back to the unselected icon.
             if (this.isSelected)
             {
-                if (this.Enabled) this.Caption = this.slctIconName;
-                else this.Caption = this.strkIconName;
+                if (this.Enabled) this.IconName = this.slctIconName;
+                else this.IconName = this.strkIconName;
             }
             else
             {
-                this.Caption = this.strkIconName;
+                this.IconName = this.strkIconName;
             }
         }
     }

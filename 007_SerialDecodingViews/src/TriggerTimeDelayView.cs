@@ -45,9 +45,9 @@ namespace SerialDecodingViews
                 Title = "", 
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 BorderTheme = ThemeArgs.ButtonContent,
-                HoverBorderTheme = ThemeArgs.ComponentContentActive,
-                ShadowThemeProperty = ThemeArgs.ComponentNormal,
-                AccentTheme = ThemeArgs.ComponentActive,
+                HighlightedBorderTheme = ThemeArgs.ComponentContentActive,
+                BackgroundTheme = ThemeArgs.ComponentNormal,
+                HighlightedBackgroundTheme = ThemeArgs.ComponentActive,
                 Font = AppFonts.SystemFont
             };
 
@@ -91,7 +91,7 @@ namespace SerialDecodingViews
 
         private void OnViewModelCurrentValueChanged(bool value)
         {
-            _themedButton.ShadowThemeProperty = value ? ThemeArgs.ComponentActive : ThemeArgs.ComponentNormal;
+            _themedButton.BackgroundTheme = value ? ThemeArgs.ComponentActive : ThemeArgs.ComponentNormal;
             _themedButton.BorderTheme = value ? ThemeArgs.ComponentContentActive : ThemeArgs.ButtonContent;
         }
 

@@ -20,7 +20,7 @@ namespace SerialDecodingViews
 		void Initialise()
 		{
 			this.TranslatesAutoresizingMaskIntoConstraints = false;
-			this.ContentSize = new CoreGraphics.CGSize(16, 15);
+			this.ImageSize = new CoreGraphics.CGSize(16, 15);
 			this.BorderWidth = 0;
 			this.AddConstraints(new[] {
 				NSLayoutConstraint.Create(this, NSLayoutAttribute.Width, NSLayoutRelation.Equal, 1f, 67),
@@ -47,7 +47,7 @@ namespace SerialDecodingViews
 			// The group name is set through the localisation binding, which is disposed with the
 			// other subscriptions.
 			this.disposables.Add(Velbebex.MVVM.Cocoa.CocoaLocalisationExtensions.Localize(this, Velbebex.Helpers.Probes.HardwareGroupLocalizations.ToResourceString(this.viewModel.HardwareGroup)));
-			this.Caption = Velbebex.Helpers.Probes.HardwareGroupLocalizations.ToImageResourceString(this.viewModel.HardwareGroup);
+			this.IconName = Velbebex.Helpers.Probes.HardwareGroupLocalizations.ToImageResourceString(this.viewModel.HardwareGroup);
 		}
 
 
@@ -55,17 +55,17 @@ namespace SerialDecodingViews
 		{
 			// Only the selected button draws a border, and the shadow and border use the same
 			// theme value in both states.
-			this.HasBorder = isSelected;
+			this.IconHighlighted = isSelected;
 			if (isSelected)
 			{
-				this.ShadowThemeProperty = Velbebex.Services.Themes.ThemeArgs.ProbeButtonSelectedBorder;
-				this.IconTheme = Velbebex.Services.Themes.ThemeArgs.ProbeButtonSelectedIcon;
+				this.BackgroundTheme = Velbebex.Services.Themes.ThemeArgs.ProbeButtonSelectedBorder;
+				this.TextTheme = Velbebex.Services.Themes.ThemeArgs.ProbeButtonSelectedIcon;
 				this.BorderTheme = Velbebex.Services.Themes.ThemeArgs.ProbeButtonSelectedBorder;
 			}
 			else
 			{
-				this.ShadowThemeProperty = Velbebex.Services.Themes.ThemeArgs.ProbeButtonBorder;
-				this.IconTheme = Velbebex.Services.Themes.ThemeArgs.ProbeButtonIcon;
+				this.BackgroundTheme = Velbebex.Services.Themes.ThemeArgs.ProbeButtonBorder;
+				this.TextTheme = Velbebex.Services.Themes.ThemeArgs.ProbeButtonIcon;
 				this.BorderTheme = Velbebex.Services.Themes.ThemeArgs.ProbeButtonBorder;
 			}
 		}

@@ -255,10 +255,10 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.Zoom_Undo_alpha_104x64",
-                ContentSize = new CGSize(49, 49),
+                IconName = "IconsImages.Zoom_Undo_alpha_104x64",
+                ImageSize = new CGSize(49, 49),
                 BorderWidth = 0,
-                ShadowThemeProperty = ThemeArgs.FgColour07
+                BackgroundTheme = ThemeArgs.FgColour07
             };
 
             root.AddSubview(_undoButton);
@@ -267,10 +267,10 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.Zoom_ResetView_alpha_104x64",
-                ContentSize = new CGSize(49, 49),
+                IconName = "IconsImages.Zoom_ResetView_alpha_104x64",
+                ImageSize = new CGSize(49, 49),
                 BorderWidth = 0,
-                ShadowThemeProperty = ThemeArgs.FgColour07
+                BackgroundTheme = ThemeArgs.FgColour07
             };
 
             root.AddSubview(_resetViewButton);
@@ -372,8 +372,8 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.Zoom_UpButtonPlus_alpha_40x40",
-                ContentSize = new CGSize(51, 51),
+                IconName = "IconsImages.Zoom_UpButtonPlus_alpha_40x40",
+                ImageSize = new CGSize(51, 51),
                 RoundedCornerRadius = 26 / 2,
             };
 
@@ -381,8 +381,8 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.Zoom_DownButtonMinus_alpha_40x40",
-                ContentSize = new CGSize(51, 51),
+                IconName = "IconsImages.Zoom_DownButtonMinus_alpha_40x40",
+                ImageSize = new CGSize(51, 51),
                 RoundedCornerRadius = 26 / 2,
             };
 
@@ -433,8 +433,8 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.Zoom_DownButtonMinus_alpha_40x40",
-                ContentSize = new CGSize(51, 51),
+                IconName = "IconsImages.Zoom_DownButtonMinus_alpha_40x40",
+                ImageSize = new CGSize(51, 51),
                 RoundedCornerRadius = 26 / 2,
             };
 
@@ -442,8 +442,8 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.Zoom_UpButtonPlus_alpha_40x40",
-                ContentSize = new CGSize(51, 51),
+                IconName = "IconsImages.Zoom_UpButtonPlus_alpha_40x40",
+                ImageSize = new CGSize(51, 51),
                 RoundedCornerRadius = 26 / 2,
             };
 
@@ -501,8 +501,8 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.Zoom_DownButtonMinus_alpha_40x40",
-                ContentSize = new CGSize(51, 51),
+                IconName = "IconsImages.Zoom_DownButtonMinus_alpha_40x40",
+                ImageSize = new CGSize(51, 51),
                 RoundedCornerRadius = 26 / 2,
                 Font = AppFonts.SystemFontLarge
             };
@@ -513,8 +513,8 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.Zoom_UpButtonPlus_alpha_40x40",
-                ContentSize = new CGSize(51, 51),
+                IconName = "IconsImages.Zoom_UpButtonPlus_alpha_40x40",
+                ImageSize = new CGSize(51, 51),
                 RoundedCornerRadius = 26 / 2,
                 Font = AppFonts.SystemFontLarge
             };
@@ -525,10 +525,10 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.Zoom_Undo_alpha_104x64",
-                ContentSize = new CGSize(49, 49),
+                IconName = "IconsImages.Zoom_Undo_alpha_104x64",
+                ImageSize = new CGSize(49, 49),
                 BorderWidth = 0,
-                ShadowThemeProperty = ThemeArgs.FgColour07
+                BackgroundTheme = ThemeArgs.FgColour07
             };
 
             _compactView.AddSubview(_compactUndoButton);
@@ -537,10 +537,10 @@ namespace SerialDecodingViews
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = "",
-                Caption = "IconsImages.Zoom_ResetView_alpha_104x64",
-                ContentSize = new CGSize(49, 49),
+                IconName = "IconsImages.Zoom_ResetView_alpha_104x64",
+                ImageSize = new CGSize(49, 49),
                 BorderWidth = 0,
-                ShadowThemeProperty = ThemeArgs.FgColour07
+                BackgroundTheme = ThemeArgs.FgColour07
             };
 
             _compactView.AddSubview(_compactResetViewButton);

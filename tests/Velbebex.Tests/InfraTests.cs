@@ -78,7 +78,7 @@ namespace Velbebex.Tests
         [Fact]
         public void ThemedButtonTakesItsColoursAgainWhenTheThemeChanges()
         {
-            var button = new ThemedButton3 { ShadowThemeProperty = ThemeArgs.ButtonBackground };
+            var button = new ThemedButton3 { BackgroundTheme = ThemeArgs.ButtonBackground };
             var before = button.Layer.BackgroundColor;
             var theme = Theme.CurrentTheme;
             try
@@ -250,7 +250,7 @@ namespace Velbebex.Tests
             // may overhang each edge by a handle.
             Assert.Equal(new CGRect(-5, 179, 210, 126), popup.Frame);
 
-            var close = FirstButton(popup, button => button.Caption == "IconsImages.close_alpha_16x16");
+            var close = FirstButton(popup, button => button.IconName == "IconsImages.close_alpha_16x16");
             close.MouseDown(null);
             close.MouseUp(null);
             Assert.True(popup.Hidden);

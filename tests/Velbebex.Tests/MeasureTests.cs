@@ -610,7 +610,7 @@ namespace Velbebex.Tests
         public void ZoomingInTurnsTheUndoButtonsOnAndUndoingTurnsThemOff()
         {
             var zoom = new MainWindowViewModel().Graph.ZoomOverviewViewModel;
-            var undo = Descendants<ThemedButton3>(new ZoomOverviewView(zoom)).Where(b => b.Caption == "IconsImages.Zoom_Undo_alpha_104x64").ToArray();
+            var undo = Descendants<ThemedButton3>(new ZoomOverviewView(zoom)).Where(b => b.IconName == "IconsImages.Zoom_Undo_alpha_104x64").ToArray();
 
             Assert.Equal(2, undo.Count(b => !b.Enabled));
             zoom.ZoomInX.Execute(null);

@@ -107,8 +107,8 @@ namespace Velbebex.Tests
 
             Assert.Equal(2, choices.Count);
             Assert.Equal("SPI", editor.Decoder.Protocol.Name);
-            Assert.True(choices[1].HasBorder);
-            Assert.False(choices[0].HasBorder);
+            Assert.True(choices[1].IconHighlighted);
+            Assert.False(choices[0].IconHighlighted);
         }
 
         [Fact]
