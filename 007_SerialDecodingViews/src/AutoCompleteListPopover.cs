@@ -63,13 +63,13 @@ namespace SerialDecodingViews
 				FocusRingType = NSFocusRingType.None,
 				Font = AppFonts.AutoCompleteListBoxFont,
 				Hidden = !IsSearchable,
-				BackgroundTheme = InputFieldTopInset,
+				InsetTop = InputFieldTopInset,
 				Selectable = true,
 				StringValue = string.Empty
 			};
 			((ThemedTextField2)inputField_).TextTheme = ThemeArgs.Pop6;
 			inputField_.TranslatesAutoresizingMaskIntoConstraints = false;
-			inputField_.KeyReleased = false;
+			inputField_.HasValidationIcon = false;
 			inputField_.WantsLayer = true;
 			compositeDisposable_.Add (inputField_);
 			popoverView_.Layer.BackgroundColor = ThemeColorExtensions.ToNSColor (ThemeArgs.Pop1).CGColor;
@@ -80,8 +80,8 @@ namespace SerialDecodingViews
 				ViewModel.FilterString = ViewModel.SelectedItem.Name;
 			}
 			// Keeps the field on one line and lets long text scroll inside it.
-			inputField_.FocusReceived.Scrollable = true;
-			inputField_.FocusReceived.UsesSingleLineMode = true;
+			inputField_.InsetCell.Scrollable = true;
+			inputField_.InsetCell.UsesSingleLineMode = true;
 			if (inputField_.Layer != null) {
 				inputField_.Layer.BorderColor = ThemeColorExtensions.ToCGColor (ThemeArgs.Accent16);
 				inputField_.Layer.BorderWidth = 1f;
@@ -244,11 +244,11 @@ namespace SerialDecodingViews
 				Enabled = true,
 				Font = AppFonts.AutoCompleteListBoxFont,
 				LineBreakMode = NSLineBreakMode.ByWordWrapping,
-				TextTheme = SpacingMetrics.LeadingInset,
-				BackgroundTheme = CellVerticalInset,
+				InsetLeft = SpacingMetrics.LeadingInset,
+				InsetTop = CellVerticalInset,
 				InsetRight = SpacingMetrics.LeadingInset,
 				InsetBottom = CellVerticalInset,
-				KeyReleased = true,
+				HasValidationIcon = true,
 				StringValue = item.Name,
 				WantsLayer = true,
 				Layer = { CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge, BorderColor = ThemeColorExtensions.ToCGColor (ThemeArgs.Accent16), BorderWidth = 1 }

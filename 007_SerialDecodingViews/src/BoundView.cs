@@ -11,7 +11,7 @@ namespace SerialDecodingViews
 {
 	public class BoundView<T> : NSView where T : ViewModelBase
 	{
-		private readonly CompositeDisposable BackingStorage;
+		private readonly CompositeDisposable _disposables;
 		private readonly T _viewModel;
 
 		private readonly int _numberOfColumns;
@@ -22,7 +22,7 @@ namespace SerialDecodingViews
 		/// </summary>
 		private BindingSelector<T> _layoutManager;
 
-		private Boolean _hacked;
+		private Boolean _isActive;
 		public event EventHandler SubviewChanged;
 
 		/// <summary>
@@ -30,20 +30,20 @@ namespace SerialDecodingViews
 		/// </summary>
 		public BindingMode Layout { get; }
 
-		public Boolean IsHighlighted
+		public Boolean IsActive
 		{
-			get => _hacked;
+			get => _isActive;
 			set
 			{
 				// Listeners and buttons are told only when the value actually changes, so setting
 				// the same value twice raises no event.
-				if (value != _hacked)
+				if (value != _isActive)
 				{
-					_hacked = value;
+					_isActive = value;
 					// The event fires before the buttons get the new value, so handlers still see
 					// the old button themes.
 					SubviewChanged?.Invoke(this, EventArgs.Empty);
-					SetHacked(value);
+					SetIsActive(value);
 				}
 			}
 		}
@@ -52,8 +52,8 @@ namespace SerialDecodingViews
 
 		public BoundView(T viewModel, BindingMode layout = BindingMode.LayoutByRows, Int32 numberOfColumns = Int32.MaxValue)
 		{
-			BackingStorage = new CompositeDisposable();
-			_hacked = false;
+			_disposables = new CompositeDisposable();
+			_isActive = false;
 			_viewModel = viewModel;
 			TranslatesAutoresizingMaskIntoConstraints = false;
 			_numberOfColumns = numberOfColumns;
@@ -100,7 +100,7 @@ namespace SerialDecodingViews
 			Relayout();
 			AddSubview(newPressButton);
 
-			newPressButton.WidthChanged += AnEvent;
+			newPressButton.WidthChanged += OnButtonWidthChanged;
 			return newPressButton;
 		}
 		#endregion
@@ -111,7 +111,7 @@ namespace SerialDecodingViews
 		/// A button's width change only triggers a constraint update and does not rebuild the
 		/// layout; the width argument is unused.
 		/// </summary>
-		private void AnEvent(int foo ) => UpdateConstraints();
+		private void OnButtonWidthChanged(int foo ) => UpdateConstraints();
 
 		/// <summary>
 		/// Remove any current constraints and adds new ones.
@@ -126,11 +126,11 @@ namespace SerialDecodingViews
 			AddConstraints(_layoutManager.GetConstraints(this, Subviews));
 		}
 
-		private void SetHacked(bool hackedMode)
+		private void SetIsActive(bool hackedMode)
 		{
 			var listOfPressButtons = Subviews.OfType<ThemedButton2>();
 			// Only ThemedButton2 subviews follow the setting; other subviews are left as they are.
-			foreach (var pb in listOfPressButtons) pb.IsDarkTheme = hackedMode;
+			foreach (var pb in listOfPressButtons) pb.IsActive = hackedMode;
 
 		}
 		#endregion
@@ -147,10 +147,10 @@ namespace SerialDecodingViews
 					pb.RemoveFromSuperview();
 					// The handler is detached before disposal so a width change from a disposing
 					// button cannot reach this view.
-					pb.WidthChanged -= AnEvent;
+					pb.WidthChanged -= OnButtonWidthChanged;
 					pb.Dispose();
 				}
-				BackingStorage.Dispose();
+				_disposables.Dispose();
 			} 
 			// Let the base class do its own bookkeeping.
 			base.Dispose (disposing); 

@@ -13,12 +13,12 @@ namespace SerialDecodingViews
 		private static readonly ThemedCGImageIconProvider iconProvider = global::Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<ThemedCGImageIconProvider>("VelbebexIoC.DefaultInstanceName");
 
 		/// <summary>
-		/// Renders through the shared themed provider, passing InterpolationQuality so an optional
+		/// Renders through the shared themed provider, passing Tint so an optional
 		/// colour reaches the image.
 		/// </summary>
 		protected override CGImage RenderImage(string iconName, ThemedIconState state)
 		{
-			return iconProvider.GetImage(iconName, state, base.InterpolationQuality);
+			return iconProvider.GetImage(iconName, state, base.Tint);
 		}
 	}
 }

@@ -115,7 +115,7 @@ namespace SerialDecodingViews
 
         private void OnIsAvailableChanged(bool isAvailable)
         {
-            this.comboButton.IsHighlighted = isAvailable;
+            this.comboButton.IsActive = isAvailable;
         }
 
         bool isPrimary = true;

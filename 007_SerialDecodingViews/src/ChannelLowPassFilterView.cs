@@ -135,7 +135,7 @@ namespace SerialDecodingViews
 		/// </summary>
 		private void OnAvailabilityChanged(bool isAvailable)
 		{
-			toggleView.IsHighlighted = isAvailable;
+			toggleView.IsActive = isAvailable;
 			UpdateControls(viewModel.Enabled, isAvailable);
 		}
 

@@ -30,7 +30,7 @@ namespace SerialDecodingViews
 		private NSFont m_Font;
 		private ISynchronizedCollection<SynchronizedChoiceItemViewModelBase> m_SynchronizedCollection;
 
-		private bool m_States;
+		private bool m_IsActive;
 		private IDisposable m_Subscription;
 
 		#endregion
@@ -82,18 +82,18 @@ namespace SerialDecodingViews
 			base.SetFrameSize(newSize);
 		}
 
-		public bool IsHighlighted
+		public bool IsActive
 		{
 			get
 			{
-				return m_States;
+				return m_IsActive;
 			}
 
 			set
 			{
-				if (m_States != value)
+				if (m_IsActive != value)
 				{
-					m_States = value;
+					m_IsActive = value;
 
 					if (Changed != null)
 					{
@@ -101,7 +101,7 @@ namespace SerialDecodingViews
 					}
 
 					// Listeners are told of the change before the buttons are updated.
-					ApplyHighlight(value);
+					ApplyIsActive(value);
 				}
 			}
 		}
@@ -146,7 +146,7 @@ namespace SerialDecodingViews
 
 		#region Methods
 
-		public void ApplyHighlight(bool state)
+		public void ApplyIsActive(bool state)
 		{
 			foreach (var button in Subviews.OfType<ChoiceItemButton>())
 			{

@@ -148,7 +148,7 @@ namespace SerialDecodingViews
 		private void SetIsActive(bool isActive) {
 			foreach (var subview in Subviews.OfType<ThemedButton2>())
 			{
-				subview.IsDarkTheme = isActive;
+				subview.IsActive = isActive;
 			}
 		}
 

@@ -117,13 +117,13 @@ namespace SerialDecodingViews
                 m_ViewModel.AttachMethodUp(() => m_ViewModel.SelectionLength, OnSelectionLengthChanged));
             m_CompositeDisposable.Add(
                 Observable.FromEvent<NSRange>(
-                    handler => m_TextView.TextTheme += handler,
-                    handler => m_TextView.TextTheme -= handler)
+                    handler => m_TextView.SelectedRangeChanged += handler,
+                    handler => m_TextView.SelectedRangeChanged -= handler)
                     .Subscribe(OnSelectionChanged));
             m_CompositeDisposable.Add(
                 Observable.FromEvent<string>(
-                    handler => m_TextView.BackgroundTheme += handler,
-                    handler => m_TextView.BackgroundTheme -= handler)
+                    handler => m_TextView.TextChanged += handler,
+                    handler => m_TextView.TextChanged -= handler)
                     .Subscribe(OnTextChanged));
 
             m_CompositeDisposable.Add(CommandBindingExtensions.BindCommand(m_ClearButton, m_ViewModel.ClearFormulaCommand));

@@ -147,6 +147,6 @@ namespace SerialDecodingViews
     /// Availability only changes the highlight of the On/Off buttons; the buttons stay bound and
     /// clickable either way.
     /// </summary>
-    private void SetAvailable(bool isAvailable) => this.buttons.IsHighlighted = isAvailable;
+    private void SetAvailable(bool isAvailable) => this.buttons.IsActive = isAvailable;
   }
 }

@@ -22,11 +22,11 @@ namespace SerialDecodingViews
             _cellInsets = new InsetTextCell();
             // The padded cell must be installed before any padding is set, since the padding
             // properties write straight to it.
-            base.Cell = FocusReceived;
+            base.Cell = InsetCell;
         }
 
         /// <summary>
-        /// The extra size changes only while KeyReleased is true, becoming zero width and the sum
+        /// The extra size changes only while HasValidationIcon is true, becoming zero width and the sum
         /// of the top and bottom paddings; otherwise the previous value stays.
         /// </summary>
         private void UpdateIntrinsicContentSize()
@@ -41,16 +41,16 @@ namespace SerialDecodingViews
         public override CGSize IntrinsicContentSize
         {
             // CGSize addition sums widths and heights, so with Top 3 and Bottom 3 while
-            // KeyReleased is true, the height grows by 6.
+            // HasValidationIcon is true, the height grows by 6.
             get { return base.IntrinsicContentSize + _intrinsicContentSize; }
         }
 
-        public InsetTextCell FocusReceived
+        public InsetTextCell InsetCell
         {
             get { return _cellInsets; }
         }
 
-        public bool KeyReleased
+        public bool HasValidationIcon
         {
             get { return _hasValidationIcon; }
             set
@@ -60,42 +60,42 @@ namespace SerialDecodingViews
             }
         }
 
-        public nfloat TextTheme
+        public nfloat InsetLeft
         {
-            get { return FocusReceived.Left; }
+            get { return InsetCell.Left; }
             set
             {
-                FocusReceived.Left = value;
+                InsetCell.Left = value;
                 UpdateIntrinsicContentSize();
             }
         }
 
-        public nfloat BackgroundTheme
+        public nfloat InsetTop
         {
-            get { return FocusReceived.Top; }
+            get { return InsetCell.Top; }
             set
             {
-                FocusReceived.Top = value;
+                InsetCell.Top = value;
                 UpdateIntrinsicContentSize();
             }
         }
 
         public nfloat InsetRight
         {
-            get { return FocusReceived.Right; }
+            get { return InsetCell.Right; }
             set
             {
-                FocusReceived.Right = value;
+                InsetCell.Right = value;
                 UpdateIntrinsicContentSize();
             }
         }
 
         public nfloat InsetBottom
         {
-            get { return FocusReceived.Bottom; }
+            get { return InsetCell.Bottom; }
             set
             {
-                FocusReceived.Bottom = value;
+                InsetCell.Bottom = value;
                 UpdateIntrinsicContentSize();
             }
         }
@@ -106,7 +106,7 @@ namespace SerialDecodingViews
             {
                 // The cell is created and owned by this field, so it is disposed here, before the
                 // base dispose.
-                FocusReceived.Dispose();
+                InsetCell.Dispose();
             }
 
             base.Dispose(disposing);

@@ -45,7 +45,7 @@ namespace SerialDecodingViews
                 LineBreakMode = NSLineBreakMode.TruncatingMiddle
             };
             this.icon = new CachedIconImage("IconsImages.MathChannel_Sigma_alpha_80x80", UpDownGroupMetrics.SmallImageHeightAndWidth, UpDownGroupMetrics.SmallImageHeightAndWidth) {
-                TranslatesAutoresizingMaskIntoConstraints = false, InterpolationQuality = viewModel.Colour
+                TranslatesAutoresizingMaskIntoConstraints = false, Tint = viewModel.Colour
             };
             // The transparent button hosts the icon and label, so a click anywhere on the row is a
             // button activation.
@@ -109,11 +109,11 @@ namespace SerialDecodingViews
         /// </summary>
         private Color Colour {
             get {
-                return icon.InterpolationQuality.Value;
+                return icon.Tint.Value;
             }
 
             set {
-                icon.InterpolationQuality = new Nullable<Color>(value);
+                icon.Tint = new Nullable<Color>(value);
             }
         }
 

@@ -83,9 +83,9 @@ namespace SerialDecodingViews {
       // Sets the initial enabled state, since the binding alone may only react to later CanExecute
       // changes.
       _favouriteButton.SetEnabled (_viewModel.PressFavourite.CanExecute (null));
-      // Keeps the star's PrimaryConstant in step with IsFavourite, so a filled star reflects the
+      // Keeps the star's IsSelected in step with IsFavourite, so a filled star reflects the
       // favourite state.
-      _stackViewDisposables.Add (_favouriteButton.AttachPropertyUp (_viewModel, () => _favouriteButton.PrimaryConstant, () => _viewModel.IsFavourite));
+      _stackViewDisposables.Add (_favouriteButton.AttachPropertyUp (_viewModel, () => _favouriteButton.IsSelected, () => _viewModel.IsFavourite));
       // Read once here; later CanExecute changes of PressButton do not update this flag.
       _toolButton.IsButtonEnabled = _viewModel.PressButton.CanExecute (null);
       // Each Clicked event of the tool button runs PressButton; disposing the subscription

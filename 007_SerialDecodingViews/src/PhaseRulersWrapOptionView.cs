@@ -90,7 +90,7 @@ namespace SerialDecodingViews
 
         void SetHighlighted(bool highlighted)
         {
-            toggleButton.IsHighlighted = highlighted;
+            toggleButton.IsActive = highlighted;
         }
 
         protected override void Dispose(bool disposing)

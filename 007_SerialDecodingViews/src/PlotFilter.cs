@@ -40,21 +40,21 @@ namespace SerialDecodingViews
             // cleared before any drawing, so the outline is built entirely from the points below.
             NSBezierPath nsBezierPath1 = NSBezierPath.FromRect(graph_bounds);
             CGPoint topLeft = new CGPoint(graph_bounds.Left, graph_bounds.Top);
-            // Vertical corner points are offset by normalStyleKey and horizontal ones by
-            // selectedStyleKey. For bounds (0,0,100,40), normalStyleKey 4 and selectedStyleKey 6:
+            // Vertical corner points are offset by verticalCornerInset and horizontal ones by
+            // horizontalCornerInset. For bounds (0,0,100,40), verticalCornerInset 4 and horizontalCornerInset 6:
             // topLeftVertical is (0,4), topLeftHorizontal is (6,0) and bottomRightVertical is
             // (100,36).
-            CGPoint topLeftVertical = new CGPoint(topLeft.X, topLeft.Y + (nfloat)this.normalStyleKey);
-            CGPoint topLeftHorizontal = new CGPoint(topLeft.X + (nfloat)this.selectedStyleKey, topLeft.Y);
+            CGPoint topLeftVertical = new CGPoint(topLeft.X, topLeft.Y + (nfloat)this.verticalCornerInset);
+            CGPoint topLeftHorizontal = new CGPoint(topLeft.X + (nfloat)this.horizontalCornerInset, topLeft.Y);
             CGPoint topRight = new CGPoint(graph_bounds.Right, graph_bounds.Top);
-            CGPoint topRightVertical = new CGPoint(topRight.X, topRight.Y + (nfloat)this.normalStyleKey);
-            CGPoint topRightHorizontal = new CGPoint(topRight.X - (nfloat)this.selectedStyleKey, topRight.Y);
+            CGPoint topRightVertical = new CGPoint(topRight.X, topRight.Y + (nfloat)this.verticalCornerInset);
+            CGPoint topRightHorizontal = new CGPoint(topRight.X - (nfloat)this.horizontalCornerInset, topRight.Y);
             CGPoint bottomLeft = new CGPoint(graph_bounds.Left, graph_bounds.Bottom);
-            CGPoint bottomLeftHorizontal = new CGPoint(bottomLeft.X + (nfloat)this.selectedStyleKey, bottomLeft.Y);
-            CGPoint bottomLeftVertical = new CGPoint(bottomLeft.X, bottomLeft.Y - (nfloat)this.normalStyleKey);
+            CGPoint bottomLeftHorizontal = new CGPoint(bottomLeft.X + (nfloat)this.horizontalCornerInset, bottomLeft.Y);
+            CGPoint bottomLeftVertical = new CGPoint(bottomLeft.X, bottomLeft.Y - (nfloat)this.verticalCornerInset);
             CGPoint bottomRight = new CGPoint(graph_bounds.Right, graph_bounds.Bottom);
-            CGPoint bottomRightHorizontal = new CGPoint(bottomRight.X - (nfloat)this.selectedStyleKey, bottomRight.Y);
-            CGPoint bottomRightVertical = new CGPoint(bottomRight.X, bottomRight.Y - (nfloat)this.normalStyleKey);
+            CGPoint bottomRightHorizontal = new CGPoint(bottomRight.X - (nfloat)this.horizontalCornerInset, bottomRight.Y);
+            CGPoint bottomRightVertical = new CGPoint(bottomRight.X, bottomRight.Y - (nfloat)this.verticalCornerInset);
             nsBezierPath1.LineWidth = new nfloat(1);
             nsBezierPath1.LineJoinStyle = NSLineJoinStyle.Round;
             nsBezierPath1.LineCapStyle = NSLineCapStyle.Square;
@@ -138,17 +138,17 @@ namespace SerialDecodingViews
         {
             NSBezierPath nsBezierPath1 = NSBezierPath.FromRect(graph_bounds);
             CGPoint topLeft = new CGPoint(graph_bounds.Left, graph_bounds.Top);
-            CGPoint topLeftVertical = new CGPoint(topLeft.X, topLeft.Y + (nfloat)this.normalStyleKey);
-            CGPoint topLeftHorizontal = new CGPoint(topLeft.X + (nfloat)this.selectedStyleKey, topLeft.Y);
+            CGPoint topLeftVertical = new CGPoint(topLeft.X, topLeft.Y + (nfloat)this.verticalCornerInset);
+            CGPoint topLeftHorizontal = new CGPoint(topLeft.X + (nfloat)this.horizontalCornerInset, topLeft.Y);
             CGPoint topRight = new CGPoint(graph_bounds.Right, graph_bounds.Top);
-            CGPoint topRightVertical = new CGPoint(topRight.X, topRight.Y + (nfloat)this.normalStyleKey);
-            CGPoint topRightHorizontal = new CGPoint(topRight.X - (nfloat)this.selectedStyleKey, topRight.Y);
+            CGPoint topRightVertical = new CGPoint(topRight.X, topRight.Y + (nfloat)this.verticalCornerInset);
+            CGPoint topRightHorizontal = new CGPoint(topRight.X - (nfloat)this.horizontalCornerInset, topRight.Y);
             CGPoint bottomLeft = new CGPoint(graph_bounds.Left, graph_bounds.Bottom);
-            CGPoint bottomLeftHorizontal = new CGPoint(bottomLeft.X + (nfloat)this.selectedStyleKey, bottomLeft.Y);
-            CGPoint bottomLeftVertical = new CGPoint(bottomLeft.X, bottomLeft.Y - (nfloat)this.normalStyleKey);
+            CGPoint bottomLeftHorizontal = new CGPoint(bottomLeft.X + (nfloat)this.horizontalCornerInset, bottomLeft.Y);
+            CGPoint bottomLeftVertical = new CGPoint(bottomLeft.X, bottomLeft.Y - (nfloat)this.verticalCornerInset);
             CGPoint bottomRight = new CGPoint(graph_bounds.Right, graph_bounds.Bottom);
-            CGPoint bottomRightHorizontal = new CGPoint(bottomRight.X - (nfloat)this.selectedStyleKey, bottomRight.Y);
-            CGPoint bottomRightVertical = new CGPoint(bottomRight.X, bottomRight.Y - (nfloat)this.normalStyleKey);
+            CGPoint bottomRightHorizontal = new CGPoint(bottomRight.X - (nfloat)this.horizontalCornerInset, bottomRight.Y);
+            CGPoint bottomRightVertical = new CGPoint(bottomRight.X, bottomRight.Y - (nfloat)this.verticalCornerInset);
             nsBezierPath1.LineWidth = new nfloat(1);
             nsBezierPath1.LineJoinStyle = NSLineJoinStyle.Round;
             nsBezierPath1.LineCapStyle = NSLineCapStyle.Square;

@@ -358,7 +358,7 @@ namespace SerialDecodingViews
 
         private void OnStateChanged(ProbeMatchItemState probeMatchItemState)
         {
-            statusIcon.InterpolationQuality = GetTextColor(probeMatchItemState);
+            statusIcon.Tint = GetTextColor(probeMatchItemState);
             statusIcon.IconName = GetImageResourceForState(probeMatchItemState);
             // The alternate title is hidden only when no probe is available. Every other state
             // shows it.

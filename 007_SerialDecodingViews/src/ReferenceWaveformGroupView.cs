@@ -63,7 +63,7 @@ namespace SerialDecodingViews
 			_myGroupColourSwatch = new CachedIconImage("IconsImages.General_RefWaveformAddedChannel_alpha_64x64", UpDownGroupMetrics.SmallImageHeightAndWidth, UpDownGroupMetrics.SmallImageHeightAndWidth)
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				InterpolationQuality = this._myGroupViewModel.Colour
+				Tint = this._myGroupViewModel.Colour
 			};
 
 			// Transparent so the button draws none of its own chrome; only the swatch and label
@@ -213,13 +213,13 @@ namespace SerialDecodingViews
 		#region Properties
 
 		/// <summary>
-		/// Setter and getter both go through the swatch's InterpolationQuality, which carries the
+		/// Setter and getter both go through the swatch's Tint, which carries the
 		/// group colour here.
 		/// </summary>
 		private Color Colour
 		{
-			get => _myGroupColourSwatch.InterpolationQuality.Value;
-			set => _myGroupColourSwatch.InterpolationQuality = value;
+			get => _myGroupColourSwatch.Tint.Value;
+			set => _myGroupColourSwatch.Tint = value;
 		}
 
 		/// <summary>

@@ -8,10 +8,10 @@ using Velbebex.MVVM.Cocoa;
 namespace SerialDecodingViews;
 
 public class SelectableTextField : ThemedTextField2 {
-	public event Action<nint> FocusReceived;
-	public event Action<nint> KeyReleased;
-	public event Action<NSRange> TextTheme;
-	public event Action<string> BackgroundTheme;
+	public event Action<nint> SelectionStartChanged;
+	public event Action<nint> SelectionLengthChanged;
+	public event Action<NSRange> SelectedRangeChanged;
+	public event Action<string> TextChanged;
 
 	private CompositeDisposable disposable;
 
@@ -47,10 +47,10 @@ public class SelectableTextField : ThemedTextField2 {
 			bool hasPosition = (value.Location != current.Location);
 			bool hasLength = (value.Length != current.Length);
 			if (hasPosition) {
-				FocusReceived?.Invoke(value.Location);
+				SelectionStartChanged?.Invoke(value.Location);
 			}
 			if (hasLength) {
-				KeyReleased?.Invoke(value.Length);
+				SelectionLengthChanged?.Invoke(value.Length);
 			}
 			if (hasPosition || hasLength) {
 				_selectionPosition = value.Location;
@@ -61,7 +61,7 @@ public class SelectableTextField : ThemedTextField2 {
 				} else {
 					CurrentEditor.SelectedRange = value;
 				}
-				TextTheme?.Invoke(value);
+				SelectedRangeChanged?.Invoke(value);
 			}
 		}
 	}
@@ -117,10 +117,10 @@ public class SelectableTextField : ThemedTextField2 {
 
 	private void TextEditor_DidChangeSelection(object sender, NSTextViewDidChangeSelectionEventArgs e) {
 		// Reports the editor's range; the cached fields are not updated here.
-		TextTheme?.Invoke(SelectedRange);
+		SelectedRangeChanged?.Invoke(SelectedRange);
 	}
 
 	private void TextEditor_DidChange(object sender, NSNotificationEventArgs e) {
-		BackgroundTheme?.Invoke(StringValue);
+		TextChanged?.Invoke(StringValue);
 	}
 }

@@ -175,7 +175,7 @@ namespace SerialDecodingViews
             // These assignments copy the current enabled flags once. Without them, the controls
             // would keep their construction-time state until the view model next reports a change.
             // For example, the hysteresis text box is created with IsEnabled false.
-            _invertButton.IsHighlighted = _viewModel.InvertEnabled;
+            _invertButton.IsActive = _viewModel.InvertEnabled;
             _thresholdTextBox.IsEnabled = _viewModel.ThresholdEnabled;
             _thresholdButton.IsEnabled = _viewModel.ThresholdEnabled;
             _hysteresisTextBox.IsEnabled = _viewModel.HysteresisEnabled;
@@ -330,7 +330,7 @@ namespace SerialDecodingViews
 
         private void OnInvertEnabledChanged(bool value)
         {
-            _invertButton.IsHighlighted = value;
+            _invertButton.IsActive = value;
         }
 
         /// <summary>

@@ -72,9 +72,9 @@ namespace SerialDecodingViews
 
         private readonly int padding;
 
-        protected int normalStyleKey = IndicatorStyle.FontSizeLarge;
+        protected int verticalCornerInset = IndicatorStyle.FontSizeLarge;
 
-        protected int selectedStyleKey = IndicatorStyle.FontSizeLarge;
+        protected int horizontalCornerInset = IndicatorStyle.FontSizeLarge;
 
         private ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>();
         private Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>();
@@ -85,7 +85,7 @@ namespace SerialDecodingViews
 
         #region Backing Fields
 
-        private bool isDarkTheme = true;
+        private bool isActive = true;
         private string resourceKey;
         private int borderWidth = 0;
 
@@ -286,19 +286,19 @@ namespace SerialDecodingViews
             }
         }
 
-        public bool IsDarkTheme
+        public bool IsActive
         {
             get
             {
-                return isDarkTheme;
+                return isActive;
             }
 
             set
             {
-                if (isDarkTheme == value)
+                if (isActive == value)
                     return;
 
-                isDarkTheme = value;
+                isActive = value;
                 UpdateColors();
                 NeedsDisplay = true;
             }
@@ -548,7 +548,7 @@ namespace SerialDecodingViews
             fillColor.SetFill();
             outlinePath.Fill();
 
-            if (isDarkTheme)
+            if (isActive)
                 primaryBorderColor.SetStroke();
             else
                 secondaryBorderColor.SetStroke();
@@ -588,8 +588,8 @@ namespace SerialDecodingViews
         /// <param name="theEvent">Mouse Event from the operating system</param>
         public override void MouseDown(NSEvent theEvent)
         {
-            // Presses are ignored while the button is disabled or while isDarkTheme is false.
-            if (!isEnabled || !isDarkTheme)
+            // Presses are ignored while the button is disabled or while isActive is false.
+            if (!isEnabled || !isActive)
                 return;
 
             // base.MouseDown runs AppKit's tracking until the mouse is released. Clicked is
@@ -664,9 +664,9 @@ namespace SerialDecodingViews
         /// </summary>
         private void UpdateColors()
         {
-            // The normal colour pair is used only when the button is enabled and isDarkTheme is
+            // The normal colour pair is used only when the button is enabled and isActive is
             // true. Every other state uses the alternate colours.
-            if (isEnabled && isDarkTheme)
+            if (isEnabled && isActive)
             {
                 if (isSelected)
                 {

@@ -302,9 +302,9 @@ namespace SerialDecodingViews {
 		}
 
 		public Color? Tint {
-			get => _imageView.InterpolationQuality;
+			get => _imageView.Tint;
 			set {
-				_imageView.InterpolationQuality = value;
+				_imageView.Tint = value;
 				UpdateColors( State == NSCellStateValue.On );
 			}
 		}

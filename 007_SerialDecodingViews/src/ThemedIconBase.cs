@@ -56,7 +56,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		public Color? InterpolationQuality
+		public Color? Tint
 		{
 			get
 			{

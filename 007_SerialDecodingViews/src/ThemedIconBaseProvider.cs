@@ -17,7 +17,7 @@ namespace SerialDecodingViews
         /// </summary>
         protected override CGImage RenderImage(string resourceKey, ThemedIconState state)
         {
-            return cache.GetImage(resourceKey, state, this.InterpolationQuality);
+            return cache.GetImage(resourceKey, state, this.Tint);
         }
 
         private static readonly OptionsPanelTabIconProvider cache = VelbebexIoC.Default.Resolve<OptionsPanelTabIconProvider>("VelbebexIoC.DefaultInstanceName");

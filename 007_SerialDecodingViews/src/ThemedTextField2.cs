@@ -16,15 +16,15 @@ using System;
           private readonly IDisposable m_themeChangedSubscription;
           private EventHandler m_becomeFirstResponder;
           private EventHandler<NSKey> m_KeyUp;
-          private ThemeArgs m_background;
-          private NSColor m_bNSColor;
-          private ThemeArgs m_foreground;
-          private NSColor m_fNSColor;
+          private ThemeArgs m_textTheme;
+          private NSColor m_backgroundNSColor;
+          private ThemeArgs m_backgroundTheme;
+          private NSColor m_textNSColor;
 
           public ThemedTextField2()
           {
-              m_background = ThemeArgs.TextField_AlternativeForeground;
-              m_foreground = ThemeArgs.TextField_AlternativeBackground;
+              m_textTheme = ThemeArgs.TextField_AlternativeForeground;
+              m_backgroundTheme = ThemeArgs.TextField_AlternativeBackground;
 
               Editable = false;
 
@@ -98,20 +98,20 @@ using System;
 
           public ThemeArgs TextTheme
           {
-              get => m_background;
+              get => m_textTheme;
               set
               {
-                  m_background = value;
+                  m_textTheme = value;
                   SetupColours();
               }
           }
 
           public ThemeArgs BackgroundTheme
           {
-              get => m_foreground;
+              get => m_backgroundTheme;
               set
               {
-                  m_foreground = value;
+                  m_backgroundTheme = value;
                   SetupColours();
               }
           }
@@ -140,11 +140,11 @@ using System;
 
           private void SetupColours()
           {
-              m_fNSColor = ThemeColorExtensions.ToNSColor(m_background);
-              TextColor = m_fNSColor;
+              m_textNSColor = ThemeColorExtensions.ToNSColor(m_textTheme);
+              TextColor = m_textNSColor;
 
-              m_bNSColor = ThemeColorExtensions.ToNSColor(m_foreground);
-              BackgroundColor = m_bNSColor;
+              m_backgroundNSColor = ThemeColorExtensions.ToNSColor(m_backgroundTheme);
+              BackgroundColor = m_backgroundNSColor;
           }
 
           protected override void Dispose(bool disposing)

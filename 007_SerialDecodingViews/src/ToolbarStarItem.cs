@@ -10,15 +10,15 @@ namespace SerialDecodingViews
     /// </summary>
     public class ToolbarStarItem : ThemedButton3
     {
-        private string strkIconName;
-        private string slctIconName;
+        private string unselectedIconName;
+        private string selectedIconName;
         private ISynchronizer synchronizer;
         private bool isSelected;
 
         public ToolbarStarItem()
         {
-            this.strkIconName = "Toolbars.StarUnselect.Image";
-            this.slctIconName = "Toolbars.Star.Image";
+            this.unselectedIconName = "Toolbars.StarUnselect.Image";
+            this.selectedIconName = "Toolbars.Star.Image";
 
             synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
             // The synchronizer must be resolved before Create, because Create ends in ChangeTheme,
@@ -43,7 +43,7 @@ namespace SerialDecodingViews
         /// Setting the same value again does nothing, so the icon is not redrawn for unchanged
         /// input.
         /// </summary>
-        public bool PrimaryConstant
+        public bool IsSelected
         {
             get
             {
@@ -79,12 +79,12 @@ namespace SerialDecodingViews
             // A selected but disabled star falls back to the unselected icon.
             if (this.isSelected)
             {
-                if (this.Enabled) this.IconName = this.slctIconName;
-                else this.IconName = this.strkIconName;
+                if (this.Enabled) this.IconName = this.selectedIconName;
+                else this.IconName = this.unselectedIconName;
             }
             else
             {
-                this.IconName = this.strkIconName;
+                this.IconName = this.unselectedIconName;
             }
         }
     }

@@ -59,7 +59,7 @@ namespace SerialDecodingViews
             _Bindings.Add(_Label_TriggerSource.Localize("Triggers.TriggerSource"));
             // The highlight follows IsAvailable, so the grid only looks enabled when the option is
             // available.
-            _Bindings.Add(_PopUpButton_TriggerSource.AttachPropertyUp(() => _PopUpButton_TriggerSource.IsHighlighted,
+            _Bindings.Add(_PopUpButton_TriggerSource.AttachPropertyUp(() => _PopUpButton_TriggerSource.IsActive,
                 _ViewModel, () => _ViewModel.IsAvailable));
         }   
             

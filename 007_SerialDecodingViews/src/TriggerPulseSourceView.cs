@@ -77,8 +77,8 @@ namespace SerialDecodingViews
 		private void RegisterBindings()
 		{
 			_disposables.Add(_sourceCombo.Localize("Triggers.TriggerSource"));
-			// Drives the grid's IsHighlighted from the view model's IsAvailable.
-			_disposables.Add(_conditionCombo.AttachPropertyUp(() => _conditionCombo.IsHighlighted, _triggerSources, () => _triggerSources.IsAvailable));
+			// Drives the grid's IsActive from the view model's IsAvailable.
+			_disposables.Add(_conditionCombo.AttachPropertyUp(() => _conditionCombo.IsActive, _triggerSources, () => _triggerSources.IsAvailable));
 
 		}
 
