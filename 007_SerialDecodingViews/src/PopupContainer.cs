@@ -46,14 +46,14 @@ namespace SerialDecodingViews
         NSLayoutConstraint c_fw;
         NSLayoutConstraint c_fh;
 
-        bool c_describesTop;
-        bool c_describesLeft;
-        bool c_describesRight;
-        bool c_describesBottom;
+        bool c_pinTop;
+        bool c_pinLeft;
+        bool c_pinRight;
+        bool c_pinBottom;
         NSLayoutConstraint c_top, c_left, c_right, c_bottom; // Outer constraints.
 
         readonly CompositeDisposable disposables = new CompositeDisposable();
-        string _sectionID;
+        string _sectionId;
 
         public event Action Moved;
         public event Action Expanded;
@@ -88,7 +88,7 @@ namespace SerialDecodingViews
 
             titleBar = new PopupContent(true, false, true)
             {
-                o = (nfloat)(int)titleBarHeight,
+                HeaderSize = (nfloat)(int)titleBarHeight,
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 WantsLayer = true
             };
@@ -180,11 +180,11 @@ namespace SerialDecodingViews
             left.DragMoved += OnLeftDragged;
             topLeft.DragMoved += OnTopLeftDragged;
 
-            titleBar.d += OnTitleBarCloseRequested;
-            titleBar.a += OnTitleBarDragged;
-            titleBar.g += RefreshPosition;
-            titleBar.i += Collapse;
-            titleBar.h += Expand;
+            titleBar.Closing += OnTitleBarCloseRequested;
+            titleBar.Dragged += OnTitleBarDragged;
+            titleBar.Minimized += RefreshPosition;
+            titleBar.CollapseRequested += Collapse;
+            titleBar.Restored += Expand;
         }
 
         void UnsubscribeEvents()
@@ -216,17 +216,17 @@ namespace SerialDecodingViews
             left.DragMoved -= OnLeftDragged;
             topLeft.DragMoved -= OnTopLeftDragged;
 
-            titleBar.d -= OnTitleBarCloseRequested;
-            titleBar.a -= OnTitleBarDragged;
-            titleBar.g -= RefreshPosition;
-            titleBar.i -= Collapse;
-            titleBar.h -= Expand;
+            titleBar.Closing -= OnTitleBarCloseRequested;
+            titleBar.Dragged -= OnTitleBarDragged;
+            titleBar.Minimized -= RefreshPosition;
+            titleBar.CollapseRequested -= Collapse;
+            titleBar.Restored -= Expand;
         }
 
         public string DisplayText
         {
-            get { return titleBar.n; }
-            set { titleBar.n = value; }
+            get { return titleBar.Title; }
+            set { titleBar.Title = value; }
         }
 
         public bool IsActive
@@ -263,18 +263,18 @@ namespace SerialDecodingViews
             {
                 // Unpinning while flipped expands first, so the panel is never left unpinned in
                 // the flipped state.
-                if (!value && IsFlipped)
+                if (!value && IsMinimized)
                     Expand();
                 _isPinned = value;
-                titleBar.s = value;
+                titleBar.IsLocked = value;
             }
         }
 
-        public bool IsSelected { get { return titleBar.u; } }
-        public bool IsBordered { get { return titleBar.t; } set { titleBar.t = value; } }
-        public bool IsFlipped { get { return titleBar.j; } set { titleBar.j = value; } }
-        public bool IsDimmed { get { return titleBar.k; } }
-        public bool IsBlurred { get { return titleBar.l; } set { titleBar.l = value; } }
+        public bool IsGrabbed { get { return titleBar.IsGrabbed; } }
+        public bool IsBordered { get { return titleBar.IsBordered; } set { titleBar.IsBordered = value; } }
+        public bool IsMinimized { get { return titleBar.IsMinimized; } set { titleBar.IsMinimized = value; } }
+        public bool IsDimmed { get { return titleBar.IsDimmed; } }
+        public bool IsBlurred { get { return titleBar.IsBlurred; } set { titleBar.IsBlurred = value; } }
 
         public bool IsInteractive
         {
@@ -305,7 +305,7 @@ namespace SerialDecodingViews
             set
             {
                 _isModal = value;
-                titleBar.q = value;
+                titleBar.IsModal = value;
             }
         }
 
@@ -331,57 +331,57 @@ namespace SerialDecodingViews
         /// </summary>
         public int Index { get { return _index; } set { if (_index == value) return; _index = value; RefreshFrame(); } }
 
-        public nfloat LeadingOffset { get { return c_top.Constant; } set { c_top.Constant = value; } }
-        public nfloat TrailingOffset { get { return c_left.Constant; } set { c_left.Constant = value; } }
-        public nfloat TopOffset { get { return c_right.Constant; } set { c_right.Constant = value; } }
+        public nfloat TopOffset { get { return c_top.Constant; } set { c_top.Constant = value; } }
+        public nfloat LeftOffset { get { return c_left.Constant; } set { c_left.Constant = value; } }
+        public nfloat RightOffset { get { return c_right.Constant; } set { c_right.Constant = value; } }
         public nfloat BottomOffset { get { return c_bottom.Constant; } set { c_bottom.Constant = value; } }
 
-        public bool PinLeading { get { return c_describesTop; } set {
-                c_describesTop = value;
+        public bool PinTop { get { return c_pinTop; } set {
+                c_pinTop = value;
                 if (Superview == null) return;
                 // While detached only the flag is stored, and ViewDidMoveToSuperview adds the
                 // constraint later. A pinned edge also blocks resizing from that side.
                 bool contained = Superview.Constraints.Contains(c_top);
-                if (contained && !c_describesTop)
+                if (contained && !c_pinTop)
                     Superview.RemoveConstraint(c_top);
 
-                if (c_describesTop)
+                if (c_pinTop)
                     Superview.AddConstraint(c_top);
             }
         }
 
-        public bool PinTrailing { get { return c_describesLeft; } set {
-                c_describesLeft = value;
+        public bool PinLeft { get { return c_pinLeft; } set {
+                c_pinLeft = value;
                 if (Superview == null) return;
                 bool contained = Superview.Constraints.Contains(c_left);
-                if (contained && !c_describesLeft)
+                if (contained && !c_pinLeft)
                     Superview.RemoveConstraint(c_left);
 
-                if (c_describesLeft)
+                if (c_pinLeft)
                     Superview.AddConstraint(c_left);
             }
         }
 
-        public bool PinTop { get { return c_describesRight; } set {
-                c_describesRight = value;
+        public bool PinRight { get { return c_pinRight; } set {
+                c_pinRight = value;
                 if (Superview == null) return;
                 bool contained = Superview.Constraints.Contains(c_right);
-                if (contained && !c_describesRight)
+                if (contained && !c_pinRight)
                     Superview.RemoveConstraint(c_right);
 
-                if (c_describesRight)
+                if (c_pinRight)
                     Superview.AddConstraint(c_right);
             }
         }
 
-        public bool PinBottom { get { return c_describesBottom; } set {
-                c_describesBottom = value;
+        public bool PinBottom { get { return c_pinBottom; } set {
+                c_pinBottom = value;
                 if (Superview == null) return;
                 bool contained = Superview.Constraints.Contains(c_bottom);
-                if (contained && !c_describesBottom)
+                if (contained && !c_pinBottom)
                     Superview.RemoveConstraint(c_bottom);
 
-                if (c_describesBottom)
+                if (c_pinBottom)
                     Superview.AddConstraint(c_bottom);
             }
         }
@@ -407,10 +407,10 @@ namespace SerialDecodingViews
                 NeedsUpdateConstraints = true;
             } }
 
-        public nfloat DragOffsetX { get { return collapsedWidth; } set { collapsedWidth = value; } }
-        public nfloat DragOffsetY { get { return collapsedHeight; } set { collapsedHeight = value; } }
+        public nfloat CollapsedWidth { get { return collapsedWidth; } set { collapsedWidth = value; } }
+        public nfloat CollapsedHeight { get { return collapsedHeight; } set { collapsedHeight = value; } }
         public bool IsTracking { get { return _isTracking; } }
-        public string HeaderText { get { return _sectionID; } set { _sectionID = value; } }
+        public string SectionId { get { return _sectionId; } set { _sectionId = value; } }
 
         /// <summary>
         /// Eight handle views form a ring around the edges, each chained to its neighbours. Their
@@ -463,7 +463,7 @@ namespace SerialDecodingViews
             yield return NSLayoutConstraint.Create(left, NSLayoutAttribute.Width, NSLayoutRelation.Equal, topLeft, NSLayoutAttribute.Width, 1, 0);
 
             // When open, the title bar sits inside the handle ring above the body. When flipped,
-            // it fills down to the bottom strip at width titleBar.p instead of the body's width.
+            // it fills down to the bottom strip at width titleBar.Width instead of the body's width.
             if (IsOpen)
             {
                 yield return NSLayoutConstraint.Create(titleBar, NSLayoutAttribute.Left, NSLayoutRelation.Equal, left, NSLayoutAttribute.Right, 1, 0);
@@ -471,10 +471,10 @@ namespace SerialDecodingViews
                 yield return NSLayoutConstraint.Create(titleBar, NSLayoutAttribute.Right, NSLayoutRelation.Equal, right, NSLayoutAttribute.Left, 1, 0);
                 yield return NSLayoutConstraint.Create(titleBar, NSLayoutAttribute.Height, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, titleBarHeight);
 
-                if (IsFlipped)
+                if (IsMinimized)
                 {
                     yield return NSLayoutConstraint.Create(titleBar, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, bottom, NSLayoutAttribute.Top, 1, 0);
-                    yield return NSLayoutConstraint.Create(titleBar, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, titleBar.p);
+                    yield return NSLayoutConstraint.Create(titleBar, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, titleBar.Width);
                 }
                 else
                 {
@@ -483,7 +483,7 @@ namespace SerialDecodingViews
                     yield return NSLayoutConstraint.Create(frame, NSLayoutAttribute.Top, NSLayoutRelation.Equal, titleBar, NSLayoutAttribute.Bottom, 1, 0);
                 }
             }
-            else if (IsFlipped)
+            else if (IsMinimized)
             {
                 // When closed and flipped, the top and bottom strips meet, so the view has no body
                 // height left.
@@ -494,7 +494,7 @@ namespace SerialDecodingViews
                 yield return NSLayoutConstraint.Create(frame, NSLayoutAttribute.Top, NSLayoutRelation.Equal, top, NSLayoutAttribute.Bottom, 1, 0);
             }
 
-            if (!IsFlipped)
+            if (!IsMinimized)
             {
                 yield return NSLayoutConstraint.Create(frame, NSLayoutAttribute.Right, NSLayoutRelation.Equal, right, NSLayoutAttribute.Left, 1, 0);
 
@@ -513,7 +513,7 @@ namespace SerialDecodingViews
 
         public void Dismiss()
         {
-            titleBar.i();
+            titleBar.CollapseRequested();
             Hidden = false;
         }
 
@@ -525,10 +525,10 @@ namespace SerialDecodingViews
         public void RefreshPosition()
         {
             CGRect bounds = Frame;
-            // snapX is how far the origin moves right so the title bar, of width titleBar.p, ends
+            // snapX is how far the origin moves right so the title bar, of width titleBar.Width, ends
             // up at the old right edge. Handle strips on both sides are excluded when active. For
             // example, width 210, bar 40 and extent 5 give 160.
-            nfloat snapX = bounds.Width - titleBar.p;
+            nfloat snapX = bounds.Width - titleBar.Width;
             snapX -= IsActive ? 2 * resizeExtent : 0;
 
             bounds = frame.Frame;
@@ -570,10 +570,10 @@ namespace SerialDecodingViews
 
         public void Collapse()
         {
-            // The collapsed size comes from DragOffsetX and DragOffsetY, which are stored in
+            // The collapsed size comes from CollapsedWidth and CollapsedHeight, which are stored in
             // collapsedWidth and collapsedHeight.
-            c_fw.Constant = DragOffsetX;
-            c_fh.Constant = DragOffsetY;
+            c_fw.Constant = CollapsedWidth;
+            c_fh.Constant = CollapsedHeight;
             UpdateLayout(false);
 
             Closed?.Invoke();
@@ -607,9 +607,9 @@ namespace SerialDecodingViews
 
             nfloat applyX = IsActive ? c_fw.Constant : ThemedBody.Frame.Width;
             // The size change is subtracted from the origin so the right and top edges stay where
-            // they were. For a previously hidden body the title bar width titleBar.p is the
+            // they were. For a previously hidden body the title bar width titleBar.Width is the
             // baseline. For example, growing from 40 to 200 wide moves x left by 160.
-            nfloat diffX = applyX - (widthVariable > -1 ? widthVariable : titleBar.p);
+            nfloat diffX = applyX - (widthVariable > -1 ? widthVariable : titleBar.Width);
 
             nfloat applyY = IsActive ? c_fh.Constant : ThemedBody.Frame.Height;
             // A hidden body counted as zero height, so the full new height is applied downward.
@@ -657,7 +657,7 @@ namespace SerialDecodingViews
             dragX = Frame.X + dx;
             dragY = Frame.Y - dy;
             SetFrameOrigin(new CGPoint(dragX, dragY));
-            titleBar.m();
+            titleBar.ResetGrabPoint();
             // After moving, the panel is clamped back inside the superview.
             RefreshFrame();
         }
@@ -682,7 +682,7 @@ namespace SerialDecodingViews
 
             // When flipped, the whole view's width counts. Otherwise the caller's width is used if
             // useWidth is set, or else the body's current width.
-            nfloat applyWidth = IsFlipped ? Frame.Width : (useWidth ? width : ThemedBody.Frame.Width);
+            nfloat applyWidth = IsMinimized ? Frame.Width : (useWidth ? width : ThemedBody.Frame.Width);
 
             CGPoint origin = Frame.Location;
             nfloat x;
@@ -699,7 +699,7 @@ namespace SerialDecodingViews
             // When flipped, the panel may drop below the superview until only the title bar's
             // height remains inside. Otherwise the bottom handle strip may overhang by
             // resizeExtent.
-            nfloat minY = IsFlipped ? -Frame.Height + titleBar.Frame.Height - resizeExtent : -resizeExtent;
+            nfloat minY = IsMinimized ? -Frame.Height + titleBar.Frame.Height - resizeExtent : -resizeExtent;
 
             origin = Frame.Location;
             nfloat y;
@@ -719,7 +719,7 @@ namespace SerialDecodingViews
             nfloat innerMargin = margin - resizeExtent;
             ClampToSuperview();
 
-            nfloat width = IsFlipped ? Frame.Width : ThemedBody.Frame.Width;
+            nfloat width = IsMinimized ? Frame.Width : ThemedBody.Frame.Width;
 
             CGPoint origin = Frame.Location;
             nfloat x;
@@ -730,7 +730,7 @@ namespace SerialDecodingViews
             else
                 x = Frame.Location.X;
 
-            nfloat minY = IsFlipped ? -Frame.Height + titleBar.Frame.Height + outerMargin : innerMargin;
+            nfloat minY = IsMinimized ? -Frame.Height + titleBar.Frame.Height + outerMargin : innerMargin;
 
             origin = Frame.Location;
             nfloat y;
@@ -794,13 +794,13 @@ namespace SerialDecodingViews
 
                 // Only the edges whose Pin flag is set are added. The others keep their constants
                 // for later pinning.
-                if (c_describesTop)
+                if (c_pinTop)
                     Superview.AddConstraint(c_top);
-                if (c_describesLeft)
+                if (c_pinLeft)
                     Superview.AddConstraint(c_left);
-                if (c_describesRight)
+                if (c_pinRight)
                     Superview.AddConstraint(c_right);
-                if (c_describesBottom)
+                if (c_pinBottom)
                     Superview.AddConstraint(c_bottom);
                 return;
             }
@@ -850,7 +850,7 @@ namespace SerialDecodingViews
                 return;
             // Clamping is skipped while flipped, inactive or pressed, so an active drag is not
             // fought.
-            if (!IsActive || IsFlipped || IsPressed)
+            if (!IsActive || IsMinimized || IsPressed)
                 return;
 
             nfloat overflowX = Superview.Frame.Width - Frame.X - Frame.Width;
@@ -950,7 +950,7 @@ namespace SerialDecodingViews
         /// <summary> Moves the left edge, keeping the right edge in place. </summary>
         bool ResizeLeft(nfloat position)
         {
-            if (PinTrailing)
+            if (PinLeft)
                 return false;
 
             pendingWidthDelta += position;
@@ -1006,7 +1006,7 @@ namespace SerialDecodingViews
         /// <summary> Moves the top edge. </summary>
         bool ResizeTop(nfloat position)
         {
-            if (Superview == null || PinLeading)
+            if (Superview == null || PinTop)
                 return false;
 
             // The upper limit for the top edge is the superview height less Index, plus
@@ -1049,7 +1049,7 @@ namespace SerialDecodingViews
         /// <summary> Moves the right edge. </summary>
         bool ResizeRight(nfloat position)
         {
-            if (Superview == null || PinTop)
+            if (Superview == null || PinRight)
                 return false;
 
             pendingWidthDelta += position;

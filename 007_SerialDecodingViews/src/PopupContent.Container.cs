@@ -5,24 +5,24 @@ namespace SerialDecodingViews
 {
 	/// <summary>
 	/// The title bar as a PopupContainer uses it: the container adds its handlers to the callbacks
-	/// and may call them itself (i collapses it).
+	/// and may call them itself (CollapseRequested collapses it).
 	/// </summary>
 	public partial class PopupContent
 	{
 		/// <summary>Close asked.</summary>
-		public Action d;
+		public Action Closing;
 
 		/// <summary>The bar dragged by (x, y downwards) since the last move.</summary>
-		public Action<nfloat, nfloat> a;
+		public Action<nfloat, nfloat> Dragged;
 
 		/// <summary>Minimise asked: the container shrinks to its bar.</summary>
-		public Action g;
+		public Action Minimized;
 
 		/// <summary>Collapse.</summary>
-		public Action i;
+		public Action CollapseRequested;
 
 		/// <summary>Restore asked.</summary>
-		public Action h;
+		public Action Restored;
 
 		/// <summary>
 		/// A bar showing the close, lock and minimise buttons as asked.
@@ -32,49 +32,39 @@ namespace SerialDecodingViews
 			closeButton.Hidden = !canClose;
 			CanLock = canLock;
 			CanMinimize = canMinimize;
-			CloseRequested += () => d?.Invoke();
-			Resized += (x, y) => a?.Invoke(x, y);
+			CloseRequested += () => Closing?.Invoke();
+			Resized += (x, y) => Dragged?.Invoke(x, y);
 			MinimizeRequested += () =>
 			{
 				IsMinimized = true;
-				g?.Invoke();
+				Minimized?.Invoke();
 			};
 			RestoreRequested += () =>
 			{
 				IsMinimized = false;
-				h?.Invoke();
+				Restored?.Invoke();
 			};
-			Grabbed += () => u = true;
-			Released += () => u = false;
+			Grabbed += () => IsGrabbed = true;
+			Released += () => IsGrabbed = false;
 		}
 
-		public string n { get => Title; set => Title = value; }
-
-		public nfloat o { get => HeaderSize; set => HeaderSize = value; }
-
-		/// <summary>Pinned, shown as locked.</summary>
-		public bool s { get => IsLocked; set => IsLocked = value; }
-
-		/// <summary>Flipped: shrunk to the bar, shown as minimised.</summary>
-		public bool j { get => IsMinimized; set => IsMinimized = value; }
-
 		/// <summary>Held while the bar is grabbed.</summary>
-		public bool u { get; private set; }
+		public bool IsGrabbed { get; private set; }
 
-		public bool t { get; set; }
+		public bool IsBordered { get; set; }
 
-		public bool k { get; private set; }
+		public bool IsDimmed { get; private set; }
 
-		public bool l { get; set; }
+		public bool IsBlurred { get; set; }
 
-		public bool q { get; set; }
+		public bool IsModal { get; set; }
 
-		public nfloat p => Frame.Width;
+		public nfloat Width => Frame.Width;
 
 		/// <summary>
 		/// The container has moved under the pointer: later drags count from where it is now.
 		/// </summary>
-		public void m()
+		public void ResetGrabPoint()
 		{
 			grabPoint = dragPoint;
 		}

@@ -150,8 +150,8 @@ namespace SerialDecodingViews
             ThemedBody.BorderWidth = 1;
             ContentWidth = 300;
             ContentHeight = 260;
-            DragOffsetX = 300;
-            DragOffsetY = 36;
+            CollapsedWidth = 300;
+            CollapsedHeight = 36;
             IsPinned = true;
             IsBordered = true;
 
