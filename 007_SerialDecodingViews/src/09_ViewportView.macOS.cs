@@ -159,7 +159,7 @@ namespace SerialDecodingViews
 
                 _splitters.Remove(splitter);
 
-                split.UseResizeCursor -= ViewportGridSplitter_OnMouseClick;
+                split.SplitterChanged -= OnSplitterChanged;
 
                 split.Dispose();
             }
@@ -183,7 +183,7 @@ namespace SerialDecodingViews
 
                 split.SetViewportSize(FrameSize);
                 
-                split.UseResizeCursor += ViewportGridSplitter_OnMouseClick;
+                split.SplitterChanged += OnSplitterChanged;
 
                 // The indexer overwrites an existing entry for the same splitter without removing
                 // or disposing its old view.
@@ -191,7 +191,7 @@ namespace SerialDecodingViews
             }
         }
 
-        private void ViewportGridSplitter_OnMouseClick(SplitterHandleInfo info)
+        private void OnSplitterChanged(SplitterHandleInfo info)
         {
             var splitter = info.Target;
             
@@ -201,7 +201,7 @@ namespace SerialDecodingViews
 
                     // Pressed places the full-length resize handle at the splitter; the cast
                     // assumes the target is a ResizeHandleControl.
-                    OnMouseClick(((ResizeHandleControl)info.Target).UseResizeCursor, splitter.GetHandleOrigin());
+                    ShowResizeHandle(((ResizeHandleControl)info.Target).IsHorizontal, splitter.GetHandleOrigin());
 
                     return;
                 
@@ -227,15 +227,15 @@ namespace SerialDecodingViews
             }
 
             // Any other state only moves the handle to the splitter's origin.
-            OnMouseClick(splitter.GetHandleOrigin());
+            MoveResizeHandle(splitter.GetHandleOrigin());
         }
 
         /// <summary>
         /// Show the resize handle across the grid, starting at the given point.
         /// </summary>
-        private void OnMouseClick(bool horizontal, Point e)
+        private void ShowResizeHandle(bool horizontal, Point e)
         {
-            _splitterView.UseResizeCursor = horizontal;
+            _splitterView.IsHorizontal = horizontal;
 
             // A horizontally dragged handle spans the grid's full height, otherwise its full
             // width.
@@ -243,10 +243,10 @@ namespace SerialDecodingViews
 
             AddSubview(_splitterView);
             
-            OnMouseClick(e);
+            MoveResizeHandle(e);
         }
 
-        private void OnMouseClick(Point e)
+        private void MoveResizeHandle(Point e)
         {
             _splitterView.SetFrameOrigin(PointConversionExtensions.ToCGPoint(e));
         }
@@ -312,7 +312,7 @@ namespace SerialDecodingViews
                 }
             }
 
-            return ((ResizeHandleControl)view).UseResizeCursor ? width : height;
+            return ((ResizeHandleControl)view).IsHorizontal ? width : height;
         }
 
         #endregion

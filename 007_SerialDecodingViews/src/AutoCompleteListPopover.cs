@@ -251,7 +251,7 @@ namespace SerialDecodingViews
 				HasValidationIcon = true,
 				StringValue = item.Name,
 				WantsLayer = true,
-				Layer = { CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge, BorderColor = ThemeColorExtensions.ToCGColor (ThemeArgs.Accent16), BorderWidth = 1 }
+				Layer = { CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge, BorderColor = ThemeColorExtensions.ToCGColor (ThemeArgs.Accent16), BorderWidth = 1 }
 			};
 			((ThemedTextField2)name).TextTheme = ThemeArgs.Pop5;
 			// Each cell is as wide as the popover minus the side offset on both sides. For

@@ -27,7 +27,7 @@ namespace SerialDecodingViews
 		/// The probe mode row shows the connected probe, and only while the channel's probe is one
 		/// that reports itself.
 		/// </summary>
-		private string j(object[] args)
+		private string FormatProbeMode(object[] args)
 		{
 			string probe = args[0] as string;
 			bool flag = (args[1] as bool?).GetValueOrDefault() && !string.IsNullOrEmpty(probe);

@@ -205,7 +205,7 @@ namespace SerialDecodingViews
 			{
 				() => this._viewModel.VelbebexConnectProbe,
 				() => this._viewModel.ProbeIsVelbebexConnect
-			}, new Func<object[], string>(this.j)));
+			}, new Func<object[], string>(this.FormatProbeMode)));
 			this._disposables.Add(this._localizer.CultureChanged.Subscribe(new Action<CultureInfo>(this.OnCultureChanged)));
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.IsEnabled, new Action<bool>(this.OnIsEnabledChanged)));
 			this._disposables.Add(this._viewModel.AttachMethodUp(() => this._viewModel.CurrentRange, new Action<Range<EngineeringNumber>>(this.UpdateRange)));

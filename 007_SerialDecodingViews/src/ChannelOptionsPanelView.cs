@@ -258,14 +258,14 @@ namespace SerialDecodingViews
         {
             // The heading resource is formatted with an empty string, so any placeholder in the
             // localized text is filled with nothing.
-            disposables.Add(this.Localize(() => LabelText, "Toolbars.ChannelOptionsPopupHeading",
+            disposables.Add(this.Localize(() => TitleText, "Toolbars.ChannelOptionsPopupHeading",
                 text => string.Format(text, "")));
 
-            // ChannelName is pushed into InputText whenever it changes; the returned subscription
+            // ChannelName is pushed into ValueText whenever it changes; the returned subscription
             // is disposed with the view.
             disposables.Add(_viewModel.AttachMethodUp(() =>
                 _viewModel.ChannelName,
-                s => InputText = s
+                s => ValueText = s
             ));
         }
 

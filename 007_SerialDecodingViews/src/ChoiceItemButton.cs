@@ -121,8 +121,8 @@ namespace SerialDecodingViews {
 		/// </summary>
 		public ChoiceItemButton(SynchronizedChoiceItemViewModelBase viewModel, Func<string, string> titleKeySelector = null, bool leadingBorder = false, bool rounded = false, bool bottomEdge = false, bool topEdge = false, bool rightEdge = false, bool leftEdge = false, int index = 0)
 		{
-			verticalInset = IndicatorStyle.FontSizeLarge;
-			horizontalInset = IndicatorStyle.FontSizeLarge;
+			verticalInset = IndicatorStyle.CornerRadiusLarge;
+			horizontalInset = IndicatorStyle.CornerRadiusLarge;
 			acceptsHits = true;
 			activeBorderColor = ThemeColorExtensions.ToNSColor(ThemeArgs.Fill);
 			activeBorderTheme = ThemeArgs.Fill;
@@ -406,7 +406,7 @@ namespace SerialDecodingViews {
 			// Every corner gets the outer point plus an "Inner" point, offset by horizontalInset
 			// along the horizontal edge, and a point offset by verticalInset vertically. Curves
 			// between these round the corner and straight segments square it. Both insets default
-			// to IndicatorStyle.FontSizeLarge.
+			// to IndicatorStyle.CornerRadiusLarge.
 			CGPoint topLeft = new CGPoint(bounds.Left, bounds.Top);
 			CGPoint topLeftBelow = new CGPoint(topLeft.X, topLeft.Y + verticalInset);
 			CGPoint topLeftInner = new CGPoint(topLeft.X + horizontalInset, topLeft.Y);

@@ -151,7 +151,7 @@ namespace SerialDecodingViews
         /// </summary>
         void ContentForMenu()
         {
-            _separatorsBox = new ThemedView {TranslatesAutoresizingMaskIntoConstraints = false, BackgroundTheme = ThemeArgs.PopupBackground, BorderTheme = ThemeArgs.PopupBorder, BorderWidth = 1, CornerRadius = (nfloat) IndicatorStyle.FontSizeLarge};
+            _separatorsBox = new ThemedView {TranslatesAutoresizingMaskIntoConstraints = false, BackgroundTheme = ThemeArgs.PopupBackground, BorderTheme = ThemeArgs.PopupBorder, BorderWidth = 1, CornerRadius = (nfloat) IndicatorStyle.CornerRadiusLarge};
             _disposables.Add(_separatorsBox);
             // Ten 22-point columns with 2-point spacing: 10*22 + 9*2 = 238, matching the width
             // constraint below.

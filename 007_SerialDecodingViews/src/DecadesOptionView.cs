@@ -106,7 +106,7 @@ namespace SerialDecodingViews
             // Both attachments only react to later changes, so the initial state is copied by hand
             // just below.
             this._bindings.Add(this._viewModel.AttachMethodUp(() => this._viewModel.IsEnabled, this.SetIsEnabled));
-            this._bindings.Add(this._viewModel.AttachMethodUp(() => this._viewModel.DecadesNumber, this.SetDecadeCountEnableState));
+            this._bindings.Add(this._viewModel.AttachMethodUp(() => this._viewModel.DecadesNumber, this.ShowDecadeCount));
             // Without these two assignments the panel would show an empty value and default button
             // state until the first change.
             this._scrollButtons!.IsEnabled = this._viewModel.IsEnabled;
@@ -134,6 +134,6 @@ namespace SerialDecodingViews
         /// <summary>
         /// Despite its name, this only writes the new decade count as text into the value label.
         /// </summary>
-        private void SetDecadeCountEnableState(int i) => this._label!.StringValue = i.ToString();
+        private void ShowDecadeCount(int i) => this._label!.StringValue = i.ToString();
     }
 }

@@ -120,7 +120,7 @@ namespace SerialDecodingViews
         {
             // The label is read once at construction, and nothing here updates it if PortName
             // changes later.
-            LabelText = viewModel.PortName;
+            TitleText = viewModel.PortName;
         }
 
         protected override void Dispose(bool disposing)

@@ -108,7 +108,7 @@ namespace SerialDecodingViews
 		private void UpdateTableTitle ()
 		{
 			// The localized format string receives the group name as its only argument.
-			LabelText = String.Format (localizer.GetString ("DigitalPorts.DigitalGroupTitle"), DGOPViewModel.GroupName);
+			TitleText = String.Format (localizer.GetString ("DigitalPorts.DigitalGroupTitle"), DGOPViewModel.GroupName);
 		}
 	}
 }

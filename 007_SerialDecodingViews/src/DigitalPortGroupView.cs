@@ -76,7 +76,7 @@ namespace SerialDecodingViews
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false
 			};
-			this.scrollButtons.ButtonWidth = (int)IndicatorStyle.FontSizeLarge;
+			this.scrollButtons.ButtonWidth = (int)IndicatorStyle.CornerRadiusLarge;
 			this.scrollButtons.StepsOnScrollWheel = false;
 			this.scrollButtons.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 			this.scrollButtons.RightButton.BezelStyle = NSBezelStyle.RegularSquare;

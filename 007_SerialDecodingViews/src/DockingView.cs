@@ -59,11 +59,11 @@ namespace SerialDecodingViews
 		}
 		private void OnViewsGrab(ViewsGrabEvent grabEvent)
 		{
-			dockPanel.b(grabEvent.Location, grabEvent.GrabbedObject as MemberHeaderView, grabEvent.GrabbedWindow as NSWindow);
+			dockPanel.TrackHeaderDrag(grabEvent.Location, grabEvent.GrabbedObject as MemberHeaderView, grabEvent.GrabbedWindow as NSWindow);
 		}
 		private void OnViewsMove(ViewsMoveEvent moveEvent)
 		{
-			dockPanel.b(moveEvent.Location, moveEvent.MovedObject as MemberHeaderView, moveEvent.MovedWindow as NSWindow);
+			dockPanel.TrackHeaderDrag(moveEvent.Location, moveEvent.MovedObject as MemberHeaderView, moveEvent.MovedWindow as NSWindow);
 		}
 		private void OnViewsDrop(ViewsDropEvent dropEvent)
 		{

@@ -45,7 +45,7 @@ namespace SerialDecodingViews
               NSLayoutConstraint.Create(this, NSLayoutAttribute.Height, NSLayoutRelation.GreaterThanOrEqual, 1, 45)
               });
       // The corner radius takes its numeric value from the large indicator font size.
-      RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+      RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
       ImageScaling = NSImageScale.None;
       ImagePosition = NSCellImagePosition.ImageLeft;
       IconName = "IconsImages.SerialDecoding_Export_alpha_104x64";

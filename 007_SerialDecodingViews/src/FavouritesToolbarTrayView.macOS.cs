@@ -45,7 +45,7 @@ namespace SerialDecodingViews
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 BorderTheme = (ThemeArgs)272,
                 BorderWidth = 0,
-                CornerRadius = (nfloat)IndicatorStyle.FontSizeSmall
+                CornerRadius = (nfloat)IndicatorStyle.CornerRadiusSmall
             };
             _disposables.Add(_container);
 
@@ -167,7 +167,7 @@ namespace SerialDecodingViews
         {
             var view = _viewLocator.CreateView(item.GetType(), new object[] { item }) as InfoButtonView;
 
-            view.FontSize = (nfloat)IndicatorStyle.FontSizeLarge;
+            view.CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
 
             // Trailing gravity places each new button after the existing trailing ones.
             _stackView.AddView(view, NSStackViewGravity.Trailing);

@@ -62,7 +62,7 @@ namespace SerialDecodingViews
 				TranslatesAutoresizingMaskIntoConstraints = false,
 				ImagePosition = NSCellImagePosition.ImageAbove,
 				BorderWidth = 1.0f,
-				RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge,
+				RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge,
 				IconName = iconName,
 				ImageSize = new CGSize(20L, 19L)
 			};

@@ -485,12 +485,12 @@ namespace SerialDecodingViews
         private void SubscribeKeyEvents()
         {
             _compositeSubscriptions.Add(Observable
-                .FromEvent<NSEvent>(handler => _bandPopup.MouseDownEvent += handler,
-                    handler => _bandPopup.MouseDownEvent -= handler)
+                .FromEvent<NSEvent>(handler => _bandPopup.KeyDownEvent += handler,
+                    handler => _bandPopup.KeyDownEvent -= handler)
                 .Subscribe(OnButtonMouseDown));
             _compositeSubscriptions.Add(Observable
-                .FromEvent<NSEvent>(handler => _bandPopup.MouseUpEvent += handler,
-                    handler => _bandPopup.MouseUpEvent -= handler)
+                .FromEvent<NSEvent>(handler => _bandPopup.KeyUpEvent += handler,
+                    handler => _bandPopup.KeyUpEvent -= handler)
                 .Subscribe(OnButtonMouseUp));
         }
 
@@ -741,7 +741,7 @@ namespace SerialDecodingViews
                 BackgroundTheme = ThemeArgs.AdvancedMeasurementElevatedGreySafeBlack2,
                 BorderTheme = ThemeArgs.BorderLineXXLight2,
                 BorderWidth = 1,
-                CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge
+                CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge
             };
 
             _compositeSubscriptions.Add(_calcRow);

@@ -26,13 +26,13 @@ namespace SerialDecodingViews
       private readonly double originOffset = 0.0;
       private Point? dragStart;
       private Size viewportSize;
-      public event Action<SplitterHandleInfo> UseResizeCursor;
+      public event Action<SplitterHandleInfo> SplitterChanged;
       private ViewportGridSplitterViewModel viewModel;
       /// <summary>
       /// Every assignment raises a Dragging notification, including the one made during
       /// initialization and each change pushed from the view model.
       /// </summary>
-      public double AxisRatio { get => this.axisRatio; private set { this.axisRatio = value; this.UseResizeCursor?.Invoke(new SplitterHandleInfo(this, this.AxisRatio, SplitterHandleState.Dragging)); } }
+      public double AxisRatio { get => this.axisRatio; private set { this.axisRatio = value; this.SplitterChanged?.Invoke(new SplitterHandleInfo(this, this.AxisRatio, SplitterHandleState.Dragging)); } }
       private double axisRatio;
       public double LeadingInset { get => this.leadingInset; set { this.leadingInset = value; } }
       private double leadingInset;
@@ -52,7 +52,7 @@ namespace SerialDecodingViews
       private void Initialize(ViewportGridSplitterViewModel splitterViewModel)
       {
         // A horizontal splitter measures along X; every axis choice below reads this flag.
-        base.UseResizeCursor = this.viewModel.IsHorizontal;
+        base.IsHorizontal = this.viewModel.IsHorizontal;
         this.viewModel.ShouldDispose(this.viewModel.AttachMethodUp(() => this.viewModel.UpperValue, this.OnUpperValueChanged));
         this.viewModel.ShouldDispose(this.viewModel.AttachMethodUp(() => this.viewModel.LowerValue, this.OnLowerValueChanged));
         // Set before the AxisRatioValue subscription exists, so this first value raises only
@@ -76,7 +76,7 @@ namespace SerialDecodingViews
         // sent only for changes from elsewhere.
         if (this.isDragging == false)
         {
-          this.UseResizeCursor?.Invoke(new SplitterHandleInfo(this, this.AxisRatio, SplitterHandleState.Released));
+          this.SplitterChanged?.Invoke(new SplitterHandleInfo(this, this.AxisRatio, SplitterHandleState.Released));
         }
       }
       private double upperValue;
@@ -94,7 +94,7 @@ namespace SerialDecodingViews
         this.viewportSize = size;
         // The handle spans the whole viewport across its axis: the height for a horizontal
         // splitter, otherwise the width.
-        base.Thickness = (base.UseResizeCursor ? this.viewportSize.Height : this.viewportSize.Width);
+        base.Thickness = (base.IsHorizontal ? this.viewportSize.Height : this.viewportSize.Width);
         this.UpdateFrameOrigin();
       }
       public void UpdateFrameOrigin()
@@ -114,7 +114,7 @@ namespace SerialDecodingViews
       }
       private double GetAxisCoordinate(CGPoint point)
       {
-        return (double) (base.UseResizeCursor ? point.X : point.Y);
+        return (double) (base.IsHorizontal ? point.X : point.Y);
       }
       public override void MouseDown(NSEvent theEvent)
       {
@@ -126,7 +126,7 @@ namespace SerialDecodingViews
         }
         this.dragStart = PointConversionExtensions.ToPoint(this.ToSuperviewPoint(theEvent.LocationInWindow));
         this.isDragging = true;
-        this.UseResizeCursor?.Invoke(new SplitterHandleInfo(this, this.AxisRatio, SplitterHandleState.Starting));
+        this.SplitterChanged?.Invoke(new SplitterHandleInfo(this, this.AxisRatio, SplitterHandleState.Starting));
       }
       public override void MouseDragged(NSEvent theEvent)
       {
@@ -137,12 +137,12 @@ namespace SerialDecodingViews
         CGPoint location = this.ToSuperviewPoint(theEvent.LocationInWindow);
         double position = this.GetAxisCoordinate(location);
         // Turns the pointer coordinate into a fraction of the viewport length along the axis.
-        double ratio = ViewportSizeConverter.Map(base.UseResizeCursor ? this.viewportSize.Width : this.viewportSize.Height, 1.0, position);
+        double ratio = ViewportSizeConverter.Map(base.IsHorizontal ? this.viewportSize.Width : this.viewportSize.Height, 1.0, position);
         // Insets are converted to ratios of the same length, e.g. a 20 px inset on a 400 px width
         // gives 0.05.
-        double leadingRatio = base.UseResizeCursor ? this.LeadingInset / this.viewportSize.Width : this.LeadingInset / this.viewportSize.Height;
-        double trailingRatio = base.UseResizeCursor ? this.TrailingInset / this.viewportSize.Width : this.TrailingInset / this.viewportSize.Height;
-        if (base.UseResizeCursor == false)
+        double leadingRatio = base.IsHorizontal ? this.LeadingInset / this.viewportSize.Width : this.LeadingInset / this.viewportSize.Height;
+        double trailingRatio = base.IsHorizontal ? this.TrailingInset / this.viewportSize.Width : this.TrailingInset / this.viewportSize.Height;
+        if (base.IsHorizontal == false)
         {
           // Flips the ratio for a vertical splitter so that it grows upward, matching
           // GetHandleOrigin, which places y at size minus offset.
@@ -164,7 +164,7 @@ namespace SerialDecodingViews
         this.dragStart = default(Point?);
         // Commits the ratio as a user choice before listeners receive Finished.
         this.viewModel.UserSetRatioManually.Execute(null);
-        this.UseResizeCursor?.Invoke(new SplitterHandleInfo(this, this.AxisRatio, SplitterHandleState.Finished));
+        this.SplitterChanged?.Invoke(new SplitterHandleInfo(this, this.AxisRatio, SplitterHandleState.Finished));
       }
       public override void SetFrameSize(CGSize newSize)
       {
@@ -191,12 +191,12 @@ namespace SerialDecodingViews
       }
       public Point GetHandleOrigin()
       {
-        int size = base.UseResizeCursor ? this.viewportSize.Width : this.viewportSize.Height;
+        int size = base.IsHorizontal ? this.viewportSize.Width : this.viewportSize.Height;
         // Converts the ratio to pixels, e.g. ratio 0.25 on a width of 800 places x at 200.
         double offset = ViewportSizeConverter.Map(1.0, (double) size, this.AxisRatio);
-        double x = base.UseResizeCursor ? offset : 0.0;
-        double y = base.UseResizeCursor ? 0.0 : size - offset;
-        if (base.UseResizeCursor)
+        double x = base.IsHorizontal ? offset : 0.0;
+        double y = base.IsHorizontal ? 0.0 : size - offset;
+        if (base.IsHorizontal)
         {
           x -= this.originOffset;
         }

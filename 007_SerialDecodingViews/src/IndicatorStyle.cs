@@ -7,9 +7,9 @@ namespace SerialDecodingViews
 	{
 		public static int PaddingX = ConstantTable.a(111);
 		public static int CornerRadius = ConstantTable.a(12);
-		public static int FontSizeLarge = 4;
-		public static int FontSizeMedium = 2;
-		public static int FontSizeSmall = 0;
+		public static int CornerRadiusLarge = 4;
+		public static int CornerRadiusMedium = 2;
+		public static int CornerRadiusSmall = 0;
 		public static int DefaultSpacing = 8;
 	}
 }

@@ -21,7 +21,7 @@ namespace SerialDecodingViews
         private readonly CGSize size;
         protected ThemedButton3 button;
         private NSImageView imageView;
-        private bool isImageHidden;
+        private bool showsImage;
         protected readonly CompositeDisposable subscriptions = new CompositeDisposable();
 
 
@@ -40,23 +40,23 @@ namespace SerialDecodingViews
         /// Reads and writes the button's corner radius under this name; it does not change the
         /// font.
         /// </summary>
-        public nfloat FontSize
+        public nfloat CornerRadius
         {
             get => button.RoundedCornerRadius;
             set => button.RoundedCornerRadius = value;
         }
 
-        public bool IsImageHidden
+        public bool ShowsImage
         {
-            get { return isImageHidden; }
+            get { return showsImage; }
             set
             {
                 // Skips the work when the value is unchanged.
-                if (isImageHidden == value) return;
-                isImageHidden = value;
+                if (showsImage == value) return;
+                showsImage = value;
                 // The image view's Hidden is set to the negation of this value, so setting
-                // IsImageHidden to true makes the image visible.
-                imageView.Hidden = !isImageHidden;
+                // ShowsImage to true makes the image visible.
+                imageView.Hidden = !showsImage;
             }
         }
 

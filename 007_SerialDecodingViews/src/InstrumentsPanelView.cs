@@ -47,8 +47,8 @@ namespace SerialDecodingViews
 
             _disposable.Add(tableView);
 
-            // LabelText follows the current language and is updated when it changes.
-            _disposable.Add(this.Localize(() => LabelText, "Toolbars.Instruments.Label"));
+            // TitleText follows the current language and is updated when it changes.
+            _disposable.Add(this.Localize(() => TitleText, "Toolbars.Instruments.Label"));
 
             // The bottom edge is a less-or-equal limit, so a short list leaves empty space instead
             // of stretching the cells.

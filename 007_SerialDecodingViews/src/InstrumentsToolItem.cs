@@ -2,7 +2,7 @@ using Velbebex.ViewModels.MoreTools.OptionsPanel;
 
 namespace SerialDecodingViews {
 	/// <summary>
-	/// Only tile here that starts checked, which hides the tool button's image from construction.
+	/// Only tile here that starts checked, which shows the tool button's image from construction.
 	/// </summary>
 	public class InstrumentsToolItem : MoreToolsItemView {
 		public InstrumentsToolItem (InstrumentsToolViewModel viewModel) : base (viewModel, "Toolbars.Instruments.Label", "IconsImages.MoreTools_Instruments_alpha_216x136") {

@@ -129,7 +129,7 @@ namespace SerialDecodingViews
                         BackgroundTheme                                 = ThemeArgs.PanelBorder,
                         BorderTheme                                  = ThemeArgs.PanelBackground,
                         BorderWidth                                    = 1,
-                        CornerRadius                                 = (nfloat)IndicatorStyle.FontSizeLarge,
+                        CornerRadius                                 = (nfloat)IndicatorStyle.CornerRadiusLarge,
                         TranslatesAutoresizingMaskIntoConstraints = false
                     };
 

@@ -12,15 +12,15 @@ namespace SerialDecodingViews
 	{
 		private PopupWindow popupWindow;
 
-		public event System.Action<NSEvent> MouseDownEvent
+		public event System.Action<NSEvent> KeyDownEvent
 		{
-			add { popupWindow.KeyDown2 += value; }
-			remove { popupWindow.KeyDown2 -= value; }
+			add { popupWindow.KeyPressed += value; }
+			remove { popupWindow.KeyPressed -= value; }
 		}
-		public event System.Action<NSEvent> MouseUpEvent
+		public event System.Action<NSEvent> KeyUpEvent
 		{
-			add { popupWindow.KeyUp2 += value; }
-			remove { popupWindow.KeyUp2 -= value; }
+			add { popupWindow.KeyReleased += value; }
+			remove { popupWindow.KeyReleased -= value; }
 		}
 
 		readonly CompositeDisposable _disposables = new CompositeDisposable();
@@ -120,7 +120,7 @@ namespace SerialDecodingViews
 		{
 			var popInButtonView = new ThemedButton3
 			{
-				RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
+				RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusSmall,
 				BorderWidth = 0,
 				IconName = "IconsImages.pop_down_alpha_16x16",
 				Title = "",

@@ -224,7 +224,7 @@ namespace SerialDecodingViews
         {
             // Every localization and command binding is added to disposables, so releasing the
             // panel also detaches it from language changes and from the commands.
-            this.disposables.Add(this.Localize(() => this.LabelText, "Toolbars.MathLibraryOptionsPanelTitle"));
+            this.disposables.Add(this.Localize(() => this.TitleText, "Toolbars.MathLibraryOptionsPanelTitle"));
 
             ControlFactory.LocalizeTextField(this.libraryLoadedLabel, "MathsChannels.LibraryLoaded", this.disposables);
             ControlFactory.LocalizeTextField(this.scaleLabel, "ReferenceWaveforms.VerticalScale", this.disposables);

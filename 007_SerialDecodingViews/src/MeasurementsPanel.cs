@@ -205,7 +205,7 @@ namespace SerialDecodingViews
     private void SetupMeasurementSubscriptions()
     {
       // The panel label is localised, and the subscription is disposed with this view.
-      disposables.Add(this.Localize(() => LabelText, "Measurements.AddMeasurement"));
+      disposables.Add(this.Localize(() => TitleText, "Measurements.AddMeasurement"));
       SubscribeToMeasurements(MeasurementCategory.BasicMeasurements, measurementsOptionsPanelViewModel.BasicMeasurements);
       SubscribeToMeasurements(MeasurementCategory.SpectrumMeasurements, measurementsOptionsPanelViewModel.SpectrumMeasurements);
       SubscribeToMeasurements(MeasurementCategory.AmplitudeMeasurements, measurementsOptionsPanelViewModel.AmplitudeMeasurements);

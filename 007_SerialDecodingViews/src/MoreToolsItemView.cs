@@ -94,12 +94,12 @@ namespace SerialDecodingViews {
     }
 
     /// <summary>
-    /// True means the tool button's image is hidden; the getter and setter map straight onto
-    /// IsImageHidden.
+    /// True means the tool button's image is shown; the getter and setter map straight onto
+    /// ShowsImage.
     /// </summary>
     public bool IsChecked {
-      get => _toolButton.IsImageHidden;
-      set => _toolButton.IsImageHidden = value;
+      get => _toolButton.ShowsImage;
+      set => _toolButton.ShowsImage = value;
     }
 
     /// <summary>

@@ -197,7 +197,7 @@ namespace SerialDecodingViews
         {
             // The localisation binding is kept in the disposables so that it is released when the
             // panel is disposed.
-            this._disposables.Add(this.Localize(() => this.LabelText, "Toolbars.MoreTools.Label"));
+            this._disposables.Add(this.Localize(() => this.TitleText, "Toolbars.MoreTools.Label"));
         }
 
         #endregion

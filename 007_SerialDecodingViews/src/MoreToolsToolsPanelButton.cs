@@ -79,8 +79,8 @@ namespace SerialDecodingViews
         private const string imagename = "IconsImages.MoreTools_Instruments_alpha_216x88";
         public InstrumentsToolsPanelView(Velbebex.ViewModels.MoreTools.ToolsPanel.InstrumentsToolsPanelViewModel viewModel) : base(viewModel, localizedtext, imagename)
         {
-            // Set after the base constructor, so the image set up there is hidden again.
-            IsImageHidden = true;
+            // Set after the base constructor, so the image set up there is shown.
+            ShowsImage = true;
         }
     }
 

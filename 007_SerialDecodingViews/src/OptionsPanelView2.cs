@@ -168,7 +168,7 @@ namespace SerialDecodingViews
 
         private void LocalizeLabel()
         {
-            this.disposables.Add(this.Localize(() => LabelText, LabelKey));
+            this.disposables.Add(this.Localize(() => TitleText, LabelKey));
         }
 
         #endregion Methods

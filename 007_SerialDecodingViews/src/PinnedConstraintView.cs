@@ -80,7 +80,7 @@ namespace SerialDecodingViews
         /// <summary>
         /// margins.
         /// </summary>
-        public NSLayoutConstraint LabelText
+        public NSLayoutConstraint LeftConstraint
         {
             get
             {
@@ -91,7 +91,7 @@ namespace SerialDecodingViews
         /// <summary>
         /// margins.
         /// </summary>
-        public NSLayoutConstraint InputText
+        public NSLayoutConstraint TopConstraint
         {
             get
             {
@@ -102,7 +102,7 @@ namespace SerialDecodingViews
         /// <summary>
         /// background alignment ratio.
         /// </summary>
-        public Point ContentView
+        public Point Alignment
         {
             get
             {

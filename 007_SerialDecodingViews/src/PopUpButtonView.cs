@@ -9,7 +9,7 @@ namespace SerialDecodingViews
 
   public class PopUpButtonView : ThemedView, IDisposable
   {
-    public int InputText
+    public int Height
     {
       // The cast to int drops any fractional part of the constraint constant, so 28.6 reads back
       // as 28.
@@ -22,7 +22,7 @@ namespace SerialDecodingViews
     private nfloat iconFontSize = 28;
     private readonly CompositeDisposable disposables = new CompositeDisposable();
 
-    public event Action LabelText;
+    public event Action Clicked;
 
     public PopUpButtonView()
     {
@@ -30,7 +30,7 @@ namespace SerialDecodingViews
 
       button = new ThemedButton3
       {
-        RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
+        RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusSmall,
         BorderWidth = 0,
         IconName = "IconsImages.pop_up_alpha_16x16",
         Title = "",
@@ -55,7 +55,7 @@ namespace SerialDecodingViews
         sub.TranslatesAutoresizingMaskIntoConstraints = false;
 
       // The view starts at the same 28 as the button, so the button fills it vertically until
-      // InputText changes this height.
+      // Height changes this height.
       heightConstraint = NSLayoutConstraint.Create(this, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, 28);
 
       AddConstraints(new NSLayoutConstraint[]
@@ -71,7 +71,7 @@ namespace SerialDecodingViews
     {
       // Copy the handler to a local so a handler removed between the null check and the call
       // cannot cause a null invocation.
-      var x = LabelText;
+      var x = Clicked;
       if (x is null) return;
       x();
     }

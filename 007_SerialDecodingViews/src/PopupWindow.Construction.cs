@@ -75,7 +75,7 @@ namespace SerialDecodingViews
 			content.MinimizeRequested += Minimize;
 			content.RestoreRequested += Restore;
 			content.CloseRequested += Close;
-			buttonView.LabelText += raiseChanged;
+			buttonView.Clicked += raiseChanged;
 			Delegate = new MainWindowDelegate();
 			(Delegate as MainWindowDelegate).CloseRequested += closeRequested;
 			if (ContentWindow != null)

@@ -333,7 +333,7 @@ namespace SerialDecodingViews
 				windowFooterSize= ConstantTable.Get(28);
 			}
 
-			buttonView.InputText = windowFooterSize;
+			buttonView.Height = windowFooterSize;
 
 			updateDockLayout();
 		}
@@ -684,7 +684,7 @@ namespace SerialDecodingViews
 		/// <summary>
 		/// Occurs after a key is released.
 		/// </summary>
-		public event Action<NSEvent> KeyUp2
+		public event Action<NSEvent> KeyReleased
 		{
 			add
 			{
@@ -699,7 +699,7 @@ namespace SerialDecodingViews
 		/// <summary>
 		/// Occurs after a key is pressed.
 		/// </summary>
-		public event Action<NSEvent> KeyDown2
+		public event Action<NSEvent> KeyPressed
 		{
 			add
 			{
@@ -1099,7 +1099,7 @@ namespace SerialDecodingViews
 
 			content.CloseRequested-=Close;
 
-			buttonView.LabelText-=raiseChanged;
+			buttonView.Clicked-=raiseChanged;
 
 			NSNotificationCenter.DefaultCenter.RemoveObserver(willOrderObserver);
 		}

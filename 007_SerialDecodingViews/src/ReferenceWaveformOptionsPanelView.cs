@@ -91,7 +91,7 @@ namespace SerialDecodingViews
 			// once the panel is closed.
 			bindingEvents.Add(
 				this.Localize(
-					() => LabelText, "Toolbars.ReferenceWaveform.Label"));
+					() => TitleText, "Toolbars.ReferenceWaveform.Label"));
 		}
 
 

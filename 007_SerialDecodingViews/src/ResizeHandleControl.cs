@@ -24,14 +24,14 @@ public class ResizeHandleControl : NSControl
     private NSView _lineSeparator;
     private bool _isMouseHover;
 
-    private bool _useResizeCursor;
+    private bool _isHorizontal;
 
-    public bool UseResizeCursor
+    public bool IsHorizontal
     {
-        get => _useResizeCursor;
+        get => _isHorizontal;
         set
         {
-            _useResizeCursor = value;
+            _isHorizontal = value;
             SetPosition();
         }
     }
@@ -154,7 +154,7 @@ public class ResizeHandleControl : NSControl
 
     private void SetCursor()
     {
-        if (_useResizeCursor)
+        if (_isHorizontal)
         {
             CursorManager.PushCursor(Cursors.SizeWE);
             return;
@@ -167,8 +167,8 @@ public class ResizeHandleControl : NSControl
     {
         // The flag swaps which axis is fixed: with the resize cursor it is 500 wide and Thickness
         // high, otherwise Thickness wide and 500 high.
-        double width = _useResizeCursor ? 500d : Thickness;
-        double height = _useResizeCursor ? Thickness : 500d;
+        double width = _isHorizontal ? 500d : Thickness;
+        double height = _isHorizontal ? Thickness : 500d;
 
         _heightConstraint.Constant = (nfloat) height;
         _widthConstraint.Constant = (nfloat) width;

@@ -119,7 +119,7 @@ namespace SerialDecodingViews
             lockButton = new ThemedButton3
             {
                 BorderWidth = 0,
-                RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
+                RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusSmall,
                 Title = "",
                 ImageSize = new CGSize(ConstantTable.c(19), ConstantTable.c(19))
             };

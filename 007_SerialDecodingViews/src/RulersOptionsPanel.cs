@@ -34,7 +34,7 @@ namespace SerialDecodingViews
 
         private void Localize()
         {
-            _disposables.Add(this.Localize(() => LabelText, "Toolbars.Rulers.Label"));
+            _disposables.Add(this.Localize(() => TitleText, "Toolbars.Rulers.Label"));
         }
 
         private void SetupViews()

@@ -444,7 +444,7 @@ namespace SerialDecodingViews
             this.folderFinderButton.ImagePosition = NSCellImagePosition.ImageLeft;
             this.folderFinderButton.ImageScaling = NSImageScale.ProportionallyUpOrDown;
             this.folderFinderButton.ImageSize = buttonContentSize;
-            this.folderFinderButton.RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+            this.folderFinderButton.RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
             this.folderFinderButton.Alignment = NSTextAlignment.Center;
             if (this.isUploadAvailable)
             {
@@ -454,7 +454,7 @@ namespace SerialDecodingViews
                 this.saveAndUploadButton.ImagePosition = NSCellImagePosition.ImageLeft;
                 this.saveAndUploadButton.ImageScaling = NSImageScale.ProportionallyUpOrDown;
                 this.saveAndUploadButton.ImageSize = buttonContentSize;
-                this.saveAndUploadButton.RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+                this.saveAndUploadButton.RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
                 // The view locator picks the view class from the runtime type of the child view
                 // model. The `as` cast yields null if the located view is not an NSView.
                 this.autoControlView = this.viewLocator.CreateView(this.viewModel.AutoControlVm.GetType(), new object[] { this.viewModel.AutoControlVm }) as NSView;
@@ -465,7 +465,7 @@ namespace SerialDecodingViews
             this.saveButton.ImagePosition = NSCellImagePosition.ImageLeading;
             this.saveButton.ImageScaling = NSImageScale.ProportionallyUpOrDown;
             this.saveButton.ImageSize = buttonContentSize;
-            this.saveButton.RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+            this.saveButton.RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
             this.saveButton.Alignment = NSTextAlignment.Center;
             this.cancelButton = ControlFactory.MakeControl<ThemedButton3>(this.disposables, this.mainPanel, ButtonDimensions.TallButtonHeight, false);
             this.folderLabel = ControlFactory.MakeLabel(this.disposables, this.mainPanel, false);

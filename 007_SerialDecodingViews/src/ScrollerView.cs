@@ -402,8 +402,8 @@ namespace SerialDecodingViews
                 {
                     NSLayoutConstraint.Create(view, NSLayoutAttribute.Left, NSLayoutRelation.GreaterThanOrEqual, contentView, NSLayoutAttribute.Left, 1, 0),
                     NSLayoutConstraint.Create(view, NSLayoutAttribute.Top, NSLayoutRelation.GreaterThanOrEqual, contentView, NSLayoutAttribute.Top, 1, 0),
-                    view.LabelText,
-                    view.InputText
+                    view.LeftConstraint,
+                    view.TopConstraint
                 });
                 view.SetInsets(ViewWidth, ViewHeight);
                 // A duplicate item in one call would make Add throw, since the dictionary key

@@ -54,7 +54,7 @@ namespace SerialDecodingViews
             ImagePosition = NSCellImagePosition.ImageLeft;
             ImageScaling = NSImageScale.None;
             ImageSize = buttonSizeDesired;
-            RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+            RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
             disposable.Add(this.Localize("SerialDecoding.Filter"));
             // Each += is paired with a disposable that removes the handler, so disposing the view
             // detaches it from the button it listens to.
@@ -85,7 +85,7 @@ namespace SerialDecodingViews
             containerView = new ThemedView()
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge,
+                CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge,
                 BorderWidth = 1,
                 DrawsBackground = true,
                 BackgroundTheme = (ThemeArgs)10,

@@ -124,7 +124,7 @@ namespace SerialDecodingViews
 			filterArgsContainer = new ThemedView
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false,
-				CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge,
+				CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge,
 				BorderWidth = 1,
 				DrawsBackground = true,
 				BackgroundTheme = (ThemeArgs)10,

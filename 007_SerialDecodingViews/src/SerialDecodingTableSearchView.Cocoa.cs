@@ -116,7 +116,7 @@ namespace SerialDecodingViews
 			button.TranslatesAutoresizingMaskIntoConstraints = false;
 			button.ImagePosition = NSCellImagePosition.ImageAbove;
 			button.BorderWidth = 1;
-			button.RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+			button.RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
 			button.IconName = caption;
 			button.ImageSize = new CGSize (16, 16);
 

@@ -14,7 +14,7 @@ namespace SerialDecodingViews
         /// first time raising GlyphChanged, so the glyphs offered can be set) and the position is
         /// that of the glyph under the point, None between glyphs; elsewhere it undocks.
         /// </summary>
-        internal void b(Point location, MemberHeaderView header, NSWindow window)
+        internal void TrackHeaderDrag(Point location, MemberHeaderView header, NSWindow window)
         {
             var at = Window == null
                 ? CGPoint.Empty

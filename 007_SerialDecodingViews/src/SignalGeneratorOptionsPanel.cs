@@ -39,7 +39,7 @@ namespace SerialDecodingViews
 		private void SetupBindings()
 		{
 			// The label text follows localization changes until this subscription is disposed.
-			_compositeDisposable.Add(this.Localize(() => LabelText, LabelId));
+			_compositeDisposable.Add(this.Localize(() => TitleText, LabelId));
 
 			// Set up each tab
 			var basicTab = CreateTab(SignalGeneratorBasicHeading, SignalGeneratorBasicTabIcon, _signalGeneratorOptionsPanelViewModel.SignalGeneratorBasicTabViewModel);

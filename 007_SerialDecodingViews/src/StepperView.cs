@@ -83,7 +83,7 @@ namespace SerialDecodingViews
             {
                 Title = "-",
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
+                RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusSmall,
                 BorderWidth = 0,
                 Font = AppFonts.SystemFontSmall
             };
@@ -98,7 +98,7 @@ namespace SerialDecodingViews
             {
                 Title = "+",
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
+                RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusSmall,
                 BorderWidth = 0,
                 Font = AppFonts.SystemFontSmall
             };
@@ -112,7 +112,7 @@ namespace SerialDecodingViews
             {
                 Title = "↑",
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
+                RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusSmall,
                 BorderWidth = 0,
                 Font = AppFonts.SystemFontSmall
             };

@@ -402,7 +402,7 @@ namespace SerialDecodingViews {
 			base.Title = "";
 			WantsLayer = true;
 			this.Layer.MasksToBounds = false;
-			this.Layer.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+			this.Layer.CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
 			this.Layer.BorderWidth = 1;
 			this.Layer.Delegate = this.layerDelegate;
 			this.Layer.BorderColor = AppKit.NSColor.DarkGray.CGColor;

@@ -72,9 +72,9 @@ namespace SerialDecodingViews
 
         private readonly int padding;
 
-        protected int verticalCornerInset = IndicatorStyle.FontSizeLarge;
+        protected int verticalCornerInset = IndicatorStyle.CornerRadiusLarge;
 
-        protected int horizontalCornerInset = IndicatorStyle.FontSizeLarge;
+        protected int horizontalCornerInset = IndicatorStyle.CornerRadiusLarge;
 
         private ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>();
         private Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>();

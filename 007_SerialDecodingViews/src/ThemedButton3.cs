@@ -469,7 +469,7 @@ namespace SerialDecodingViews {
 			_textLayer.TextAlignmentMode = CATextLayerAlignmentMode.Right;
 			_textLayer.Delegate = _layerDelegate;
 			Layer.BorderColor = NSColor.DarkGray.CGColor;
-			Layer.CornerRadius = (nfloat) IndicatorStyle.FontSizeLarge;
+			Layer.CornerRadius = (nfloat) IndicatorStyle.CornerRadiusLarge;
 			Layer.ShadowOffset = CGSize.Empty;
 			// The scale is only known once the view is in a window; DidChangeBackingProperties
 			// sets it later.

@@ -45,7 +45,7 @@ namespace SerialDecodingViews
                 BorderWidth = (nfloat)0,
                 Title = "Null",
                 TranslatesAutoresizingMaskIntoConstraints = false,
-                RoundedCornerRadius = (nfloat)IndicatorStyle.FontSizeSmall,
+                RoundedCornerRadius = (nfloat)IndicatorStyle.CornerRadiusSmall,
                 TextTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(18),
                 HighlightedTextTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(18),
                 BackgroundTheme = (Velbebex.Services.Themes.ThemeArgs)ConstantTable.a(20),

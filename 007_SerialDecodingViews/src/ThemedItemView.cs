@@ -145,7 +145,7 @@ namespace SerialDecodingViews
                 HighlightedBackgroundTheme = Theme_ToolStripStackView,
                 TextTheme = Theme_ToolStripScrollView,
                 HighlightedTextTheme = Theme_ToolStripSettingsIconView,
-                RoundedCornerRadius = IndicatorStyle.FontSizeSmall,
+                RoundedCornerRadius = IndicatorStyle.CornerRadiusSmall,
                 Font = AppFonts.SystemFontSmall
             };
 

@@ -38,7 +38,7 @@ namespace SerialDecodingViews
 			Clicked?.Invoke();
 		}
 
-		public ThemeArgs PrimaryTheme
+		public ThemeArgs TrackTheme
 		{
 			get => _trackThemeArgs;
 			set
@@ -48,7 +48,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		public ThemeArgs SecondaryTheme
+		public ThemeArgs FillTrackTheme
 		{
 			get => _fillTrackThemeArgs;
 			set

@@ -49,7 +49,7 @@ namespace SerialDecodingViews
             }
         }
 
-        public bool Selected
+        public bool DrawsBackground
         {
             set
             {
@@ -106,7 +106,7 @@ namespace SerialDecodingViews
             }
         }
 
-        public bool Highlighted
+        public bool DrawsBorder
         {
             set
             {

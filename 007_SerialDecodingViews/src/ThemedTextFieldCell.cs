@@ -27,7 +27,7 @@ namespace SerialDecodingViews
 			_themeObservable = Theme.ThemeChanged.Subscribe(ThemeChanged);
 		}
 
-		public ThemeArgs PrimaryTheme
+		public ThemeArgs TextTheme
 		{
 			get => _textThemeArgs;
 			set
@@ -38,7 +38,7 @@ namespace SerialDecodingViews
 		}
 
 
-		public ThemeArgs SecondaryTheme
+		public ThemeArgs BackgroundTheme
 		{
 			get => _backthemeArgs ;
 			set

@@ -19,9 +19,9 @@ namespace SerialDecodingViews
     {
         private readonly CompositeDisposable mDisposables;
         private readonly ThemedTextField2 mTitleView;
-        private readonly NSView mValueView;
+        private readonly NSView mContentView;
 
-        private readonly EllipsizedLabel mNameEditor;
+        private readonly EllipsizedLabel mValueLabel;
         private NSLayoutConstraint mTitleOffsetConstraint;
 
         public ThemedTextView()
@@ -31,7 +31,7 @@ namespace SerialDecodingViews
             base.TranslatesAutoresizingMaskIntoConstraints = false;
 
             this.BorderWidth = (nfloat)ConstantTable.c(34);
-            this.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+            this.CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
             this.BorderTheme = (ThemeArgs)ConstantTable.a(150);
             this.BackgroundTheme = (ThemeArgs)ConstantTable.a(85);
 
@@ -56,7 +56,7 @@ namespace SerialDecodingViews
             this.mDisposables.Add(this.mTitleView);
             lLayoutView.AddSubview(this.mTitleView);
 
-            this.mNameEditor = new EllipsizedLabel(AppFonts.SystemFontMedium, ConstantTable.c(8))
+            this.mValueLabel = new EllipsizedLabel(AppFonts.SystemFontMedium, ConstantTable.c(8))
             {
                 Enabled = true,
                 Editable = false,
@@ -70,17 +70,17 @@ namespace SerialDecodingViews
                 TextColor = ThemeColorExtensions.ToNSColor((ThemeArgs)ConstantTable.a(152)),
                 TranslatesAutoresizingMaskIntoConstraints = false,
             };
-            this.mDisposables.Add(this.mNameEditor);
-            lLayoutView.AddSubview(this.mNameEditor);
+            this.mDisposables.Add(this.mValueLabel);
+            lLayoutView.AddSubview(this.mValueLabel);
 
-            this.mValueView = new NSView
+            this.mContentView = new NSView
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
             };
-            this.mDisposables.Add(this.mValueView);
-            this.AddSubview(this.mValueView);
+            this.mDisposables.Add(this.mContentView);
+            this.AddSubview(this.mContentView);
 
-            // Kept in a field so that the InputText setter can change its constant. It starts at a
+            // Kept in a field so that the ValueText setter can change its constant. It starts at a
             // fixed 5-point gap until the first value is set.
             this.mTitleOffsetConstraint = NSLayoutConstraint.Create(this.mTitleView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, lLayoutView, NSLayoutAttribute.Left, 1, 5);
 
@@ -89,11 +89,11 @@ namespace SerialDecodingViews
             lTextField[1] = NSLayoutConstraint.Create(this.mTitleView, (NSLayoutAttribute)(long)ConstantTable.a(14), NSLayoutRelation.Equal, lLayoutView, (NSLayoutAttribute)(long)ConstantTable.a(14), 1, 0);
             // Chains the value label 5 points to the right of the caption, so moving the caption
             // moves both.
-            lTextField[2] = NSLayoutConstraint.Create(this.mNameEditor, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this.mTitleView, NSLayoutAttribute.Right, 1, 5);
+            lTextField[2] = NSLayoutConstraint.Create(this.mValueLabel, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this.mTitleView, NSLayoutAttribute.Right, 1, 5);
             // The value label may only grow up to 5 points short of the header's right edge, and
             // its middle-truncating line break gives way before the caption is squeezed.
-            lTextField[3] = NSLayoutConstraint.Create(this.mNameEditor, NSLayoutAttribute.Right, NSLayoutRelation.LessThanOrEqual, lLayoutView, NSLayoutAttribute.Right, 1, -5);
-            lTextField[4] = NSLayoutConstraint.Create(this.mNameEditor, (NSLayoutAttribute)(long)ConstantTable.a(14), NSLayoutRelation.Equal, lLayoutView, (NSLayoutAttribute)(long)ConstantTable.a(14), 1, 0);
+            lTextField[3] = NSLayoutConstraint.Create(this.mValueLabel, NSLayoutAttribute.Right, NSLayoutRelation.LessThanOrEqual, lLayoutView, NSLayoutAttribute.Right, 1, -5);
+            lTextField[4] = NSLayoutConstraint.Create(this.mValueLabel, (NSLayoutAttribute)(long)ConstantTable.a(14), NSLayoutRelation.Equal, lLayoutView, (NSLayoutAttribute)(long)ConstantTable.a(14), 1, 0);
             lLayoutView.AddConstraints(lTextField);
 
             var lItem1 = new NSLayoutConstraint[8];
@@ -103,10 +103,10 @@ namespace SerialDecodingViews
             // A height with no second item, so the header strip stays fixed and the content area
             // below takes up whatever height is left.
             lItem1[3] = NSLayoutConstraint.Create(lLayoutView, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 0, (nfloat)ConstantTable.a(28));
-            lItem1[4] = NSLayoutConstraint.Create(this.mValueView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, lLayoutView, NSLayoutAttribute.Bottom, 1, 0);
-            lItem1[5] = NSLayoutConstraint.Create(this.mValueView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0);
-            lItem1[6] = NSLayoutConstraint.Create(this.mValueView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0);
-            lItem1[7] = NSLayoutConstraint.Create(this.mValueView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, (nfloat)ConstantTable.a(153));
+            lItem1[4] = NSLayoutConstraint.Create(this.mContentView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, lLayoutView, NSLayoutAttribute.Bottom, 1, 0);
+            lItem1[5] = NSLayoutConstraint.Create(this.mContentView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0);
+            lItem1[6] = NSLayoutConstraint.Create(this.mContentView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0);
+            lItem1[7] = NSLayoutConstraint.Create(this.mContentView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, (nfloat)ConstantTable.a(153));
             lMyView.AddConstraints(lItem1);
         }
 
@@ -121,7 +121,7 @@ namespace SerialDecodingViews
             base.MouseUp(theEvent);
         }
 
-        public string LabelText
+        public string TitleText
         {
             get
             {
@@ -133,22 +133,22 @@ namespace SerialDecodingViews
             }
         }
 
-        public string InputText
+        public string ValueText
         {
             get
             {
-                return this.mNameEditor.StringValue;
+                return this.mValueLabel.StringValue;
             }
             set
             {
-                this.mNameEditor.StringValue = value;
+                this.mValueLabel.StringValue = value;
                 CGRect lFrame = this.Frame;
                 // Centres the caption and value pair: the caption's left gap is half the width
                 // left over. For example, a view 300 wide with a caption 80 wide and a value 100
                 // wide leaves 120, so the gap is 60. The frames are read when the setter runs, so
                 // the value label's width may still be the one from before the new text is laid
                 // out.
-                nfloat dX = lFrame.Width - this.mTitleView.Frame.Width - this.mNameEditor.Frame.Width;
+                nfloat dX = lFrame.Width - this.mTitleView.Frame.Width - this.mValueLabel.Frame.Width;
                 // The gap can go below zero when the caption and value together are wider than the
                 // view, which pushes the caption past the header's left edge.
                 this.mTitleOffsetConstraint.Constant = dX / 2;
@@ -163,7 +163,7 @@ namespace SerialDecodingViews
         {
             get
             {
-                return this.mValueView;
+                return this.mContentView;
             }
         }
 

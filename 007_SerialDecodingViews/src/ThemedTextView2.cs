@@ -16,7 +16,7 @@ namespace SerialDecodingViews
 		private NSColor textColor;
 		private NSColor backgroundColor;
 
-		public ThemeArgs ActiveThemeArgs
+		public ThemeArgs TextTheme
 		{
 			get
 			{
@@ -29,7 +29,7 @@ namespace SerialDecodingViews
 			}
 		}
 
-		public ThemeArgs InactiveThemeArgs
+		public ThemeArgs BackgroundTheme
 		{
 			get
 			{

@@ -106,7 +106,7 @@ namespace SerialDecodingViews
         private void UpdateTitle()
         {
             string text = _localizer.GetString(_viewModel.OptionPanelResourceId);
-            base.LabelText = text;
+            base.TitleText = text;
         }
 
         private TabContainerView CreateTimebaseTab()

@@ -17,10 +17,10 @@ namespace SerialDecodingViews
         #region Private Data Members
 
         private TriggerModeViewModel viewModel;
-        private ThemedTextField2 el;
-        private CollectionGridView<TriggerModeViewModel> em;
-        private NSLayoutConstraint eo;
-        private CompositeDisposable r = new CompositeDisposable();
+        private ThemedTextField2 _label;
+        private CollectionGridView<TriggerModeViewModel> _modeGrid;
+        private NSLayoutConstraint _rightConstraint;
+        private CompositeDisposable _disposables = new CompositeDisposable();
 
         #endregion
 
@@ -44,7 +44,7 @@ namespace SerialDecodingViews
 
         private void InitialiseControls()
         {
-            el = new ThemedTextField2
+            _label = new ThemedTextField2
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Enabled = true,
@@ -56,9 +56,9 @@ namespace SerialDecodingViews
                 Font = AppFonts.SystemFontMedium
             };
 
-            AddSubview(el);
+            AddSubview(_label);
 
-            em = new CollectionGridView<TriggerModeViewModel>(
+            _modeGrid = new CollectionGridView<TriggerModeViewModel>(
                             viewModel,
                             vm => vm.CurrentMode,
                             vm => vm.AvailableModeCollection,
@@ -71,20 +71,20 @@ namespace SerialDecodingViews
                             -1,
                             -1);
 
-            AddSubview(em);
+            AddSubview(_modeGrid);
             // The grid is owned by this view and is disposed together with the localisation
             // subscription.
-            r.Add(em);
+            _disposables.Add(_modeGrid);
 
             AddConstraints(new[]
             {
-                NSLayoutConstraint.Create(el, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 1, 0),
-                NSLayoutConstraint.Create(el, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
-                NSLayoutConstraint.Create(el, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
-                NSLayoutConstraint.Create(em, NSLayoutAttribute.Top, NSLayoutRelation.Equal, el, NSLayoutAttribute.Bottom, 1, 5),
-                NSLayoutConstraint.Create(em, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
-                NSLayoutConstraint.Create(em, NSLayoutAttribute.Right, NSLayoutRelation.LessThanOrEqual, this, NSLayoutAttribute.Right, 1, 0),
-                NSLayoutConstraint.Create(em, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, 0)
+                NSLayoutConstraint.Create(_label, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 1, 0),
+                NSLayoutConstraint.Create(_label, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
+                NSLayoutConstraint.Create(_label, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1, 0),
+                NSLayoutConstraint.Create(_modeGrid, NSLayoutAttribute.Top, NSLayoutRelation.Equal, _label, NSLayoutAttribute.Bottom, 1, 5),
+                NSLayoutConstraint.Create(_modeGrid, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
+                NSLayoutConstraint.Create(_modeGrid, NSLayoutAttribute.Right, NSLayoutRelation.LessThanOrEqual, this, NSLayoutAttribute.Right, 1, 0),
+                NSLayoutConstraint.Create(_modeGrid, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, 0)
             });
 
             // This applies the right-edge rule for the initial mode count, because
@@ -95,7 +95,7 @@ namespace SerialDecodingViews
         private void InitialiseLocalisation()
         {
             // The localisation handle is kept so that Dispose can release it.
-            r.Add(el.Localize("Triggers.TriggerMode"));
+            _disposables.Add(_label.Localize("Triggers.TriggerMode"));
         }
 
         private void InitialiseSubscriptions()
@@ -124,7 +124,7 @@ namespace SerialDecodingViews
             if (disposing)
             {
                 viewModel.AvailableModeCollection.CollectionChanged -= CollectionOfModes_OnCollectionChanged;
-                r.Dispose();
+                _disposables.Dispose();
             }
 
             base.Dispose(disposing);
@@ -139,9 +139,9 @@ namespace SerialDecodingViews
             // The previous right-edge constraint is removed before its replacement is added, so
             // this method never leaves two of them in place. On the first call there is nothing to
             // remove.
-            if (eo != null)
+            if (_rightConstraint != null)
             {
-                RemoveConstraint(eo);
+                RemoveConstraint(_rightConstraint);
             }
 
             // Fewer than three modes pin the grid's right edge to this view's right edge. Three or
@@ -151,8 +151,8 @@ namespace SerialDecodingViews
                 ? NSLayoutRelation.Equal
                 : NSLayoutRelation.LessThanOrEqual;
 
-            eo = NSLayoutConstraint.Create(em, NSLayoutAttribute.Right, relation, this, NSLayoutAttribute.Right, 1, 0);
-            AddConstraint(eo);
+            _rightConstraint = NSLayoutConstraint.Create(_modeGrid, NSLayoutAttribute.Right, relation, this, NSLayoutAttribute.Right, 1, 0);
+            AddConstraint(_rightConstraint);
         }
 
         #endregion

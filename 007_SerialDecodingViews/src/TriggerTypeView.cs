@@ -163,7 +163,7 @@ namespace SerialDecodingViews
 		{
 			// This item shows its label only; the image key is still passed to the base but the
 			// image is hidden.
-			IsImageHidden = true;
+			ShowsImage = true;
 
 			vm.Invalidate();
 		}

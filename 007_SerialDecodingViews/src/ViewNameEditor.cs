@@ -128,8 +128,8 @@ namespace SerialDecodingViews
             // Pushes model name changes into the editor, while OnViewNameChanged carries edits the
             // other way.
             this._disposables.Add(this._viewNameEditor.AttachMethodUp(this._viewNameSource, () => this._viewNameSource.Name, this.OnExternalViewNameChanged));
-            // IsHighlighted follows IsValidViewportName, so true means a valid name.
-            this._disposables.Add(this.AttachPropertyUp(this._viewNameSource, () => this.IsHighlighted, () => this._viewNameSource.IsValidViewportName));
+            // IsNameValid follows IsValidViewportName, so true means a valid name.
+            this._disposables.Add(this.AttachPropertyUp(this._viewNameSource, () => this.IsNameValid, () => this._viewNameSource.IsValidViewportName));
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace SerialDecodingViews
                 this._viewNameEditor.StringValue = value;
         }
 
-        private bool IsHighlighted
+        private bool IsNameValid
         {
             get => this.isHighlighted;
             set

@@ -146,7 +146,7 @@ namespace SerialDecodingViews
         /// </summary>
         private void Subscribe()
         {
-            this.disposables.Add(this.Localize(() => this.LabelText, "Viewports.Title"));
+            this.disposables.Add(this.Localize(() => this.TitleText, "Viewports.Title"));
             this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.DecoderToggleIsVisible, this.OnDecoderToggleIsVisibleChanged));
             this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.DigitalToggleIsVisible, this.OnDigitalToggleIsVisibleChanged));
         }

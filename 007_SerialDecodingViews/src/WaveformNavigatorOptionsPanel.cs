@@ -37,7 +37,7 @@ namespace SerialDecodingViews
         {
             // The returned subscription is kept in _disposables so the title stops tracking
             // language changes once the panel is disposed.
-            _disposables.Add(this.Localize(() => LabelText, "Toolbars.WaveformNavigator.Label"));
+            _disposables.Add(this.Localize(() => TitleText, "Toolbars.WaveformNavigator.Label"));
         }
 
         private void SetupViews()

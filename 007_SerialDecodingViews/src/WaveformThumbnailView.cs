@@ -202,7 +202,7 @@ namespace SerialDecodingViews
         {
             _infoPanel.BorderTheme = ThemeArgs.ChromeContainer2;
             _infoPanel.BorderWidth = 1.0f;
-            _infoPanel.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+            _infoPanel.CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace SerialDecodingViews
             // offset, 2 against 1. The IsEnabled value is the same in both.
             _infoPanel.BorderTheme = ThemeArgs.PanelLabelOnWhite;
             _infoPanel.BorderWidth = 2.0f;
-            _infoPanel.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+            _infoPanel.CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
         }
 
         /// <summary>
@@ -346,7 +346,7 @@ namespace SerialDecodingViews
         {
             if (_isDisposed == false)
             {
-                this.ContentView = position;
+                this.Alignment = position;
             }
         }
 

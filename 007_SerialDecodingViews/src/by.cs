@@ -42,7 +42,7 @@ namespace SerialDecodingViews
       // colour.
       _rangeEntry.WantsLayer = true;
       _rangeEntry.Layer.BorderWidth = 1;
-      _rangeEntry.Layer.CornerRadius = (nfloat)IndicatorStyle.FontSizeLarge;
+      _rangeEntry.Layer.CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
       _rangeEntry.Layer.BorderColor = ThemeColorExtensions.ToCGColor(Theme.Highlight4());
       AddConstraints();
     }

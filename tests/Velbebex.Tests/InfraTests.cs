@@ -307,9 +307,9 @@ namespace Velbebex.Tests
                 panel.DockChanged += args => docked.Add(args.Position);
 
                 // The panel's centre is at 300, 300 on the screen; the left glyph 34 points left.
-                panel.b(new Point(266, 300), header, window);
+                panel.TrackHeaderDrag(new Point(266, 300), header, window);
                 panel.RaiseDockChanged(header);
-                panel.b(new Point(266, 266), header, window);
+                panel.TrackHeaderDrag(new Point(266, 266), header, window);
                 panel.RaiseDockChanged(header);
 
                 Assert.Equal(new[] { DockPosition.Left }, docked);

@@ -102,7 +102,7 @@ namespace UsbMonitoring {
                 UsbInfo usb = null;
                 uint locationId = 0;
 
-                if (AddDevice(usbService, ref usb, ref locationId))
+                if (TryReadDevice(usbService, ref usb, ref locationId))
                     connectedUsbs.Add(usb);
             }
 
@@ -142,7 +142,7 @@ namespace UsbMonitoring {
 
         internal IObservable<IUsbEvent> GetEvents() => subject;
 
-        bool AddDevice(
+        bool TryReadDevice(
             IntPtr service, ref UsbInfo pUsb, ref uint pLocationId) {
                 IntPtr pluginInterface = IntPtr.Zero;
                 Int32 score = 0;
@@ -221,7 +221,7 @@ namespace UsbMonitoring {
                 UsbInfo pUsb = null;
                 uint pLocationId = 0;
 
-                if (AddDevice(usbService, ref pUsb, ref pLocationId) && pLocationId != 0) {
+                if (TryReadDevice(usbService, ref pUsb, ref pLocationId) && pLocationId != 0) {
                     bool added = false;
                     lock(previousDevicesLock) {
                         if (!previousDevices.Keys.Contains(pLocationId)) {
@@ -241,10 +241,10 @@ namespace UsbMonitoring {
         }
 
         static void AnyUsbDeparted(IntPtr refCon, IntPtr iterator) {
-            GetInstance().ConstantProvider(iterator, true);
+            GetInstance().ProcessRemovedDevices(iterator, true);
         }
 
-        protected void ConstantProvider(IntPtr iterator, bool fireEvents = true) {
+        protected void ProcessRemovedDevices(IntPtr iterator, bool fireEvents = true) {
             if (!IoKitNative.IOIteratorIsValid(iterator)) return;
 
             // The iterator returns any stopped services. It has to be drained
@@ -276,7 +276,7 @@ namespace UsbMonitoring {
                 UsbInfo pUsb = null;
                 uint pLocationId = 0;
 
-                if (AddDevice(usbService, ref pUsb, ref pLocationId)) {
+                if (TryReadDevice(usbService, ref pUsb, ref pLocationId)) {
                     if (pLocationId != 0)
                         currentLocationIds.Add(pLocationId);
                 }
@@ -338,7 +338,7 @@ namespace UsbMonitoring {
             if (removeDeviceResult == IoReturn.Success && result == IoReturn.Success) {
                 // Arm the iterators.
                 ProcessAddedDevices(usbDeviceAdded, false);
-                ConstantProvider(usbDeviceRemoved, false);
+                ProcessRemovedDevices(usbDeviceRemoved, false);
 
                 // Run the run loop to start receiving notifications.
                 CFRunLoop.Current.Run();
