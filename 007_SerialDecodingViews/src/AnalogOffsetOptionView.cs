@@ -79,7 +79,7 @@ namespace SerialDecodingViews
 
             var scrollButtons = new ScrollButtons(numericContainer, true)
             { TranslatesAutoresizingMaskIntoConstraints = false, ButtonWidth = ConstantTable.a(24) };
-            ((ThemedView)scrollButtons).CornerRadius = 4;
+            scrollButtons.CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
             incr_decr = scrollButtons;
 
             incr_decr.RightButton.BezelStyle = NSBezelStyle.RegularSquare;

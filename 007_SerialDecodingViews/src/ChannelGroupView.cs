@@ -53,7 +53,7 @@ namespace SerialDecodingViews
 			this.TranslatesAutoresizingMaskIntoConstraints = false;
 			base.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
 			base.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
-			((ThemedView)this).CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
+			this.CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
 			this._infoButton = new InfoPopoverButton(ChannelUnavailableStatusConverter.GetMessageResourceId(this._viewModel.ChannelUnavailableStatus), ChannelUnavailableStatusConverter.GetIconResourceId(this._viewModel.ChannelUnavailableStatus))
 			{
 				TranslatesAutoresizingMaskIntoConstraints = false

@@ -111,16 +111,14 @@ namespace SerialDecodingViews
 		/// </summary>
 		private CGColor GetStatusColor(ChannelConnectDetectStatus status)
 		{
-			bool flag = status == ChannelConnectDetectStatus.Passed;
 			CGColor result;
-			if (flag)
+			if (status == ChannelConnectDetectStatus.Passed)
 			{
 				result = this.passedColor;
 			}
 			else
 			{
-				bool flag2 = status == ChannelConnectDetectStatus.Failed;
-				if (flag2)
+				if (status == ChannelConnectDetectStatus.Failed)
 				{
 					result = this.failedColor;
 				}

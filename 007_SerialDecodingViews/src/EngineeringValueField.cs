@@ -85,7 +85,7 @@ namespace SerialDecodingViews
         /// <param name="theEvent">The key event arguments.</param>
         public override void KeyUp(NSEvent theEvent)
         {
-            if (theEvent.KeyCode == 0x24 || theEvent.KeyCode == 0x4C)
+            if ((NSKey)theEvent.KeyCode == NSKey.Return || (NSKey)theEvent.KeyCode == NSKey.KeypadEnter)
             {
                 // Return or keypad enter commits the entered value straight away
                 requireCommand = false;
@@ -95,7 +95,7 @@ namespace SerialDecodingViews
 
             // Escape leaves the bound value untouched and only rewrites the text; any pending
             // pause commit is cancelled first.
-            if (theEvent.KeyCode == 0x35)
+            if ((NSKey)theEvent.KeyCode == NSKey.Escape)
             {
                 // Escape discards the entered text and shows the bound value again
                 requireCommand = false;

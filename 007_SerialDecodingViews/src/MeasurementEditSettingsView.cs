@@ -309,7 +309,7 @@ namespace SerialDecodingViews
                 ValueConverters.FormatEngineeringNumber));
 
             var buttons = new ScrollButtons(hysteresisInput, true) { TranslatesAutoresizingMaskIntoConstraints = false, };
-            ((ThemedView)buttons).CornerRadius = (nfloat)IndicatorStyle.DefaultSpacing;
+            buttons.CornerRadius = (nfloat)IndicatorStyle.DefaultSpacing;
             // Both buttons are a fixed 16 points wide, with square bezels so they sit flush beside
             // the input.
             buttons.ButtonWidth = 16;

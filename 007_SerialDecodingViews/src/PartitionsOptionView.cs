@@ -61,7 +61,7 @@ namespace SerialDecodingViews
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 ButtonWidth = UpDownGroupMetrics.ButtonWidth
             };
-            ((ThemedView)buttons).CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
+            buttons.CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
             _partitionsStepper = buttons;
             _disposable.Add(_partitionsStepper);
 

@@ -68,7 +68,7 @@ namespace SerialDecodingViews
 				TranslatesAutoresizingMaskIntoConstraints = false,
 				ButtonWidth = UpDownGroupDimensions.ButtonWidth,
 			};
-			((ThemedView)scrollButtons).CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
+			scrollButtons.CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
 			stepper = scrollButtons;
 
 			disposables.Add(stepper);

@@ -63,7 +63,7 @@ namespace SerialDecodingViews
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 ButtonWidth = Velbebex.Services.Definitions.UpDownGroupDimensions.ButtonWidth
             };
-            ((ThemedView)buttons).CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
+            buttons.CornerRadius = (nfloat)IndicatorStyle.CornerRadiusLarge;
             _control = buttons;
             _disposable.Add(_control);
 

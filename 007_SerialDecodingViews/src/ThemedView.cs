@@ -57,8 +57,7 @@ namespace SerialDecodingViews
 			// Copied to a local so a handler removed on another thread between the null check and
 			// the call cannot cause a null invocation.
 			Action<CGSize> sizeChanged = this._sizeChanged;
-			bool flag = sizeChanged != null;
-			if (flag)
+			if (sizeChanged != null)
 			{
 				// Listeners are told before the base frame changes, so during the callback the
 				// view still reports its old size.
@@ -206,8 +205,7 @@ namespace SerialDecodingViews
 			if (disposing)
 			{
 				IDisposable disposable = this._disposable;
-				bool flag = disposable != null;
-				if (flag)
+				if (disposable != null)
 				{
 					// Ends the theme subscription so the static ThemeChanged source no longer
 					// holds this view alive.
@@ -219,16 +217,13 @@ namespace SerialDecodingViews
 
 		private void TryUpdateBackground()
 		{
-			bool flag = this.Layer != null;
-			if (flag)
+			if (this.Layer != null)
 			{
-				bool isHover = this._isHover;
-				if (isHover)
+				if (this._isHover)
 				{
 					this.Layer.BackgroundColor = (this._hover ? this._hoverBrushColor : this._unHoverBrushColor);
 				}
-				bool isFocus = this._isFocus;
-				if (isFocus)
+				if (this._isFocus)
 				{
 					this.Layer.BorderColor = this._focusBrushColor;
 				}

@@ -62,7 +62,7 @@ namespace SerialDecodingViews
 		private void SetupView()
 		{
 			base.ButtonWidth = 20;
-			((ThemedView)this).CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
+			this.CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
 			RightButton.BezelStyle = NSBezelStyle.RegularSquare;
 			LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 

@@ -64,7 +64,7 @@ namespace SerialDecodingViews
         private void BuildLayout()
         {
             ButtonWidth = ConstantTable.a(24);
-            ((ThemedView)this).CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
+            this.CornerRadius = (nfloat)IndicatorStyle.CornerRadius;
             TranslatesAutoresizingMaskIntoConstraints = ConstantTable.a(0) != 0;
 
             RightButton.BezelStyle = (NSBezelStyle)ConstantTable.a(1);

@@ -138,7 +138,7 @@ namespace SerialDecodingViews
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 ButtonWidth = 24,
             };
-            ((ThemedView)scrollButtons).CornerRadius = (nfloat)IndicatorStyle.DefaultSpacing;
+            scrollButtons.CornerRadius = (nfloat)IndicatorStyle.DefaultSpacing;
             this.scrollbar = scrollButtons;
 
             this.scrollbar.RightButton.BezelStyle = NSBezelStyle.RegularSquare;

@@ -97,9 +97,7 @@ namespace SerialDecodingViews
         public override void KeyDown(NSEvent theEvent)
         {
             // Escape closes the dialog.
-            const ushort escapeKey = 53;
-            // Key code 53 is the Escape key on macOS keyboards.
-            if (theEvent.KeyCode == escapeKey)
+            if ((NSKey)theEvent.KeyCode == NSKey.Escape)
             {
                 _viewModel.CloseCommand.Execute(null);
             }
