@@ -46,7 +46,7 @@ namespace Velbebex.Tests
             Velbebex.Interop.Common.Bootstrap.RegisterDrawing();
             Velbebex.GarraRio.Bootstrap.CreateDeviceController();
             Velbebex.ViewModels.Bootstrap.RegisterModelTypes();
-            // The views of these jobs, as Bootstrapper.RegisterViewModels maps them.
+            // The views of the file dialogs, as Bootstrapper.RegisterViewModels maps them.
             locator.Register<RecentFilesDialogViewModel, RecentFilesWindow>();
             locator.Register<RecentFileItemViewModel, RecentFileItemButton>();
             locator.Register<SaveFileProcessViewModel, SaveFileWindow>();
