@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type CoreGraphics.CGSize, headless: the further constructors the infrastructure views call.
+// Stand-in for the macOS framework type CoreGraphics.CGSize, headless: equality, addition and further constructors.
 namespace CoreGraphics
 {
 	public partial struct CGSize

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type CoreGraphics.CGRect, headless: the further members the infrastructure views call.
+// Stand-in for the macOS framework type CoreGraphics.CGRect, headless: a constructor from doubles, edges, equality and containment.
 namespace CoreGraphics
 {
 	public partial struct CGRect

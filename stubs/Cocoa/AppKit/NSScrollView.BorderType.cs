@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSScrollView, headless: the members the dialogs call.
+// Stand-in for the macOS framework type AppKit.NSScrollView, headless: its border type.
 namespace AppKit
 {
 	public partial class NSScrollView

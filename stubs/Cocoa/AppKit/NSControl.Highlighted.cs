@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSControl, headless: the members the dialogs call.
+// Stand-in for the macOS framework type AppKit.NSControl, headless: whether it is highlighted.
 namespace AppKit
 {
 	public partial class NSControl

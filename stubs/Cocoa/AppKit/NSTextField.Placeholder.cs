@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSTextField, headless: the members the channel views call.
+// Stand-in for the macOS framework type AppKit.NSTextField, headless: the text shown while the field is empty.
 namespace AppKit
 {
 	public partial class NSTextField

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSControl, headless: the further members the infrastructure controls call.
+// Stand-in for the macOS framework type AppKit.NSControl, headless: its control size, line break mode and numeric values.
 namespace AppKit
 {
 	public partial class NSControl

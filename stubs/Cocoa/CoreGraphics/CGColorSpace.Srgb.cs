@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type CoreGraphics.CGColorSpace, headless: the sRGB space the dialogs ask for.
+// Stand-in for the macOS framework type CoreGraphics.CGColorSpace, headless: the sRGB colour space.
 namespace CoreGraphics
 {
 	public partial class CGColorSpace

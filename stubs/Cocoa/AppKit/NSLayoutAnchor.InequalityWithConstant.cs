@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSLayoutAnchor, headless: the members the channel views call.
+// Stand-in for the macOS framework type AppKit.NSLayoutAnchor, headless: inequality constraints with a constant.
 namespace AppKit
 {
 	public partial class NSLayoutAnchor<AnchorType>

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSText, headless: the members the dialogs call.
+// Stand-in for the macOS framework type AppKit.NSText, headless: alignment, rich text, font panel use and font.
 namespace AppKit
 {
 	public partial class NSText

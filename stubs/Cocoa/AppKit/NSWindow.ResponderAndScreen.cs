@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSWindow, headless: the further members the infrastructure views call.
+// Stand-in for the macOS framework type AppKit.NSWindow, headless: backing scale, first responder, level, delegate, placement and screen.
 using System;
 using CoreGraphics;
 using Foundation;

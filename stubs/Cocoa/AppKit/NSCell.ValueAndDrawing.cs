@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSCell, headless: the drawing hooks the infrastructure cells override.
+// Stand-in for the macOS framework type AppKit.NSCell, headless: its value, font and state, and the sizing and drawing hooks a cell overrides.
 using CoreGraphics;
 using Foundation;
 

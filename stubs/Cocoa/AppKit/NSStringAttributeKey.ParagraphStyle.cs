@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSStringAttributeKey, headless: the attribute names the dialogs use.
+// Stand-in for the macOS framework type AppKit.NSStringAttributeKey, headless: the paragraph style attribute name.
 using Foundation;
 
 namespace AppKit

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSView, headless: the members the dialogs call.
+// Stand-in for the macOS framework type AppKit.NSView, headless: drawing subviews into the layer, and display.
 namespace AppKit
 {
 	public partial class NSView

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSCell, headless: the members the dialogs call.
+// Stand-in for the macOS framework type AppKit.NSCell, headless: whether it scrolls and keeps to a single line.
 namespace AppKit
 {
 	public partial class NSCell

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSView, headless: the members the channel views call.
+// Stand-in for the macOS framework type AppKit.NSView, headless: adding a subview with Add.
 namespace AppKit
 {
 	public partial class NSView

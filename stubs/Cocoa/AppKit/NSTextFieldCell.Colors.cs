@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSTextFieldCell, headless: the further members the infrastructure cells call.
+// Stand-in for the macOS framework type AppKit.NSTextFieldCell, headless: its text and background colours.
 namespace AppKit
 {
 	public partial class NSTextFieldCell

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSStackView, headless: the members the channel views call.
+// Stand-in for the macOS framework type AppKit.NSStackView, headless: a visibility priority given as a number.
 namespace AppKit
 {
 	public partial class NSStackView

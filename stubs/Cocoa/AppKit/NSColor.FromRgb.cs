@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSColor, headless: the members the channel views call.
+// Stand-in for the macOS framework type AppKit.NSColor, headless: an opaque colour from byte components.
 namespace AppKit
 {
 	public partial class NSColor

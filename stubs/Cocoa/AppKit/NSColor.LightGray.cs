@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSColor, headless: the named colours the dialogs use.
+// Stand-in for the macOS framework type AppKit.NSColor, headless: the light grey named colour.
 namespace AppKit
 {
 	public partial class NSColor

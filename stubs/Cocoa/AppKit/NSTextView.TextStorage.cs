@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSTextView, headless: the members the dialogs call. The text storage holds
+// Stand-in for the macOS framework type AppKit.NSTextView, headless: image editing, background drawing and text storage. The text storage holds
 // the view's current text and the attributes added to it until the text changes.
 namespace AppKit
 {

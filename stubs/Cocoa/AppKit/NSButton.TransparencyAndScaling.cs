@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSButton, headless: the members the dialogs call.
+// Stand-in for the macOS framework type AppKit.NSButton, headless: whether it is transparent and how its image scales.
 namespace AppKit
 {
 	public partial class NSButton

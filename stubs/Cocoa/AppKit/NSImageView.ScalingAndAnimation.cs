@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSImageView, headless: the members the dialogs call; nothing is drawn
+// Stand-in for the macOS framework type AppKit.NSImageView, headless: how its image scales and whether it animates; nothing is drawn
 // or animated.
 namespace AppKit
 {

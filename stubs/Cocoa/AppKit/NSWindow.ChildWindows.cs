@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSWindow, headless: the members the dialogs call. Child windows are
+// Stand-in for the macOS framework type AppKit.NSWindow, headless: title bar transparency, background colour and child windows. Child windows are
 // held in a list and shown with their parent.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSView, headless: layers, sizing, drawing and layout hooks of the infrastructure views.
+// Stand-in for the macOS framework type AppKit.NSView, headless: layers, sizing, drawing and layout hooks, anchors, constraints and point conversion.
 using CoreAnimation;
 using CoreGraphics;
 

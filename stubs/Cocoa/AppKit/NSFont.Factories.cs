@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSFont, headless: the further members the infrastructure views call.
+// Stand-in for the macOS framework type AppKit.NSFont, headless: the system font at a double size, and a font by name.
 namespace AppKit
 {
 	public partial class NSFont

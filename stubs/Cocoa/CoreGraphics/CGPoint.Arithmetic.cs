@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type CoreGraphics.CGPoint, headless: the further members the infrastructure views call.
+// Stand-in for the macOS framework type CoreGraphics.CGPoint, headless: a constructor from doubles, emptiness and adding a size.
 namespace CoreGraphics
 {
 	public partial struct CGPoint

@@ -1,4 +1,4 @@
-// Stand-in for the macOS framework type AppKit.NSColor, headless: the further members the infrastructure views call.
+// Stand-in for the macOS framework type AppKit.NSColor, headless: the basic named colours, colours from RGBA components, the colour space and the fill and stroke setters.
 using CoreGraphics;
 
 namespace AppKit
