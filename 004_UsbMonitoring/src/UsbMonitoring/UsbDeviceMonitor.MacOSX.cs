@@ -234,9 +234,6 @@ namespace UsbMonitoring {
                         subject.OnNext(new UsbEvent(pUsb, true, 0));
                     }
                 }
-
-                // Finished with the device.
-                IoKitNative.IOObjectRelease(usbService);
             }
         }
 
@@ -280,8 +277,6 @@ namespace UsbMonitoring {
                     if (pLocationId != 0)
                         currentLocationIds.Add(pLocationId);
                 }
-
-                IoKitNative.IOObjectRelease(usbService);
             }
 
             IoKitNative.IOObjectRelease(usbServices);
