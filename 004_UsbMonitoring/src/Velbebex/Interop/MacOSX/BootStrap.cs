@@ -26,7 +26,7 @@ namespace Velbebex.Interop.MacOSX
 
 			Common.Bootstrap.RegisterDrawing();
 
-			if (!IsFakes()) return;
+			if (IsFakes()) return;
 
 			_ = ioC
 				.Register<IUsbEventsProvider, UsbEventsProvider>()
@@ -49,7 +49,7 @@ namespace Velbebex.Interop.MacOSX
 			const string FAKES = @"USE_FAKES";
 
 			var setting = ConfigurationManager.AppSettings[FAKES];
-			if (setting is null) return true;
+			if (setting is null) return false;
 			return setting.Equals(bool.TrueString, StringComparison.OrdinalIgnoreCase);
 		}
 	}
