@@ -176,17 +176,17 @@ namespace Velbebex.WaveformEvents.ViewModel
 
         private IEnumerable<IList<string>> GetLazyRows()
         {
-            lock (_lock)
+            foreach (var i in Enumerable.Range(0, RowCount))
             {
-                foreach (var i in Enumerable.Range(0, RowCount))
+                var row = new List<string>();
+                lock (_lock)
                 {
-                    var row = new List<string>();
                     foreach (var j in Enumerable.Range(0, _columnProperties.Count))
                     {
                         row.Add(this[i, j, ToStringMode.Export]);
                     }
-                    yield return row;
                 }
+                yield return row;
             }
         }
 
