@@ -124,11 +124,11 @@ namespace SerialDecodingViews
                 case NotifyCollectionChangedAction.Add:
                     InsertSplitters(args.NewItems);
                     break;
-                // Reset also goes through OldItems, which a Reset event leaves null; Remove then
-                // iterates null.
+                // A Reset event carries no OldItems, so the splitters that neither collection
+                // still holds are removed instead.
                 case NotifyCollectionChangedAction.Remove:
                 case NotifyCollectionChangedAction.Reset:
-                    Remove(args.OldItems);
+                    Remove(args.OldItems ?? _splitters.Keys.Except(_viewportGrid.HorizontalSplitters.Concat(_viewportGrid.VerticalSplitters)).ToList());
                     break;
                 default:
                     break;

@@ -229,6 +229,9 @@ namespace Velbebex.Tests
             Assert.Single(Tree(docks[1]).OfType<NotesMemberHeaderView>());
             Assert.Single(Tree(grid).OfType<GridSplitterHandleView>());
             Assert.True(docks[1].Frame.Y < docks[0].Frame.Y);
+
+            main.UtilityViewportGridViewModel.ViewportGrid.VerticalSplitters.Clear();
+            Assert.Empty(Tree(grid).OfType<GridSplitterHandleView>());
         }
 
         [Fact]
