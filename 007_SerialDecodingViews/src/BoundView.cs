@@ -94,11 +94,10 @@ namespace SerialDecodingViews
 				customHeight);
 
 			newPressButton.Font = AppFonts.SystemFont;
-			// Relayout runs before the new button is added, so its constraints are built from the
-			// earlier subviews only and the new button is placed on the next Bind; with no
-			// subviews yet it returns early.
-			Relayout();
+			// The new button is added before Relayout, so the constraints are built for every
+			// button, the new one included.
 			AddSubview(newPressButton);
+			Relayout();
 
 			newPressButton.WidthChanged += OnButtonWidthChanged;
 			return newPressButton;

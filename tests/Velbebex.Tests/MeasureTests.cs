@@ -540,6 +540,8 @@ namespace Velbebex.Tests
             Assert.Equal(359, custom.UpperOptionViewModel.BoundaryValue.Value);
             Assert.Equal("turn", custom.UnitOptionViewModel.CurrentUnit);
             Assert.True(phase.WrapOptionViewModel.IsWrapEnabled);
+            var wrap = Descendants<BoundView<PhaseRulersWrapOptionViewModel>>(view).Single();
+            Assert.All(wrap.Subviews, button => Assert.Contains(wrap.Constraints, c => c.FirstItem == button));
         }
 
         [Fact]
