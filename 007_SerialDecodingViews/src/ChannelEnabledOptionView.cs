@@ -36,6 +36,7 @@ namespace SerialDecodingViews
         private void CreateHierarchy()
         {
             this.titleView = new BoundView<ChannelEnabledOptionViewModel>(viewModel, default(BindingMode), 3);
+            AddSubview(this.titleView);
 
             // All four edges are pinned with zero offset, so the bound view always fills this
             // panel.
@@ -45,8 +46,6 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(this.titleView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1f, 0f),
                 NSLayoutConstraint.Create(this.titleView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this, NSLayoutAttribute.Right, 1f, 0f)
             });
-
-            AddSubview(this.titleView);
 
             // Ties titleView's lifetime to this panel, so it is disposed along with it.
             this.disposables.Add(this.titleView);

@@ -130,6 +130,10 @@ namespace SerialDecodingViews
             _thresholdStepper.RightButton.BezelStyle = NSBezelStyle.RegularSquare;
             _thresholdStepper.LeftButton.BezelStyle = NSBezelStyle.RegularSquare;
 
+            // The label and stepper are added as subviews before the constraints that reference
+            // them.
+            AddSubview(_label);
+            AddSubview(_thresholdStepper);
             AddConstraints(new[]
             {
                 NSLayoutConstraint.Create(
@@ -175,11 +179,6 @@ namespace SerialDecodingViews
                     NSLayoutRelation.Equal,
                     1.0f, ConstantTable.a(5))
             });
-
-            // The label and stepper are added as subviews after the constraints that reference
-            // them are created, and both are in place by the end of construction.
-            AddSubview(_label);
-            AddSubview(_thresholdStepper);
         }
 
         private void OnLocalizeControls()

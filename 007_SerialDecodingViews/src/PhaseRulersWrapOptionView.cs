@@ -40,6 +40,9 @@ namespace SerialDecodingViews
                     BindingMode.Default,
                     2
                 );
+            // The label is added as a subview by ControlFactory.MakeLabel, and the toggle here,
+            // before the constraints that reference both.
+            AddSubview(toggleButton);
 
             // constraints
             var constraints = new NSLayoutConstraint[]
@@ -54,9 +57,6 @@ namespace SerialDecodingViews
             };
             this.AddConstraints(constraints);
 
-            // The label is added as a subview by ControlFactory.MakeLabel, and the toggle only
-            // here, even though both are already referenced by the constraints added above.
-            AddSubview(toggleButton);
             // The toggle is owned by this view and released with the other subscriptions when the
             // view is disposed.
             disposables.Add(toggleButton);

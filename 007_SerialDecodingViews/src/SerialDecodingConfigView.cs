@@ -95,6 +95,9 @@ namespace SerialDecodingViews
         private void AddDataSourceView(AnalogSerialDataSourceViewModel dataSource)
         {
             var view = viewLocator.CreateView(dataSource.GetType(), dataSource) as NSView;
+            // Dictionary.Add throws if the same source view model is added twice.
+            dataSourceViews.Add(dataSource, view);
+            dataSourcesStack.AddArrangedSubview(view);
 
             // The stack's alignment is Left, so without these edge constraints each panel would
             // keep its intrinsic width instead of spanning the column.
@@ -103,9 +106,6 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(view, NSLayoutAttribute.Left, NSLayoutRelation.Equal, dataSourcesStack, NSLayoutAttribute.Left, 1, 0),
                 NSLayoutConstraint.Create(view, NSLayoutAttribute.Right, NSLayoutRelation.Equal, dataSourcesStack, NSLayoutAttribute.Right, 1, 0)
             });
-            // Dictionary.Add throws if the same source view model is added twice.
-            dataSourceViews.Add(dataSource, view);
-            dataSourcesStack.AddArrangedSubview(view);
             // Each panel is also held here, so disposing this view disposes any panels still
             // showing.
             disposables.Add(view);
