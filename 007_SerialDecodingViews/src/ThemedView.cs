@@ -101,10 +101,8 @@ namespace SerialDecodingViews
 			set
 			{
 				this._focusBackground = value;
-				this.OnThemeChanged(null);
-				// Set after the recompute, so this redraw leaves the border unchanged; the new
-				// focus colour only shows on the next recompute.
 				this._isFocus = ConstantTable.a(3) != 0;
+				this.OnThemeChanged(null);
 			}
 		}
 
