@@ -31,12 +31,12 @@ namespace SerialDecodingViews
         nfloat rowHeight = RowHeight + IntercellSpacing.Height;
         CGRect rect = default;
         rect.X = 0;
-        rect.Y = clipRect.Y;
         rect.Width = clipRect.GetMaxX();
         rect.Height = rowHeight;
-        // Row parity counts from the top of the clip rectangle, not from table row zero, so stripe
-        // shading follows the clip origin.
-        int row = 0;
+        // Row parity counts from table row zero: the first stripe is the row the clip rectangle
+        // starts in.
+        int row = (int)(clipRect.Y / rowHeight);
+        rect.Y = (rowHeight) * row;
         while (rect.Y < clipRect.GetMaxY())
         {
           if (row % 2 == 0)
@@ -46,9 +46,8 @@ namespace SerialDecodingViews
           NSBezierPath.FromRect(rect).Fill();
 
           row += 1;
-          // For row 1 this gives 0 and for row 2 it gives one pitch, so after the first stripe the
-          // rectangles sit at absolute multiples of the pitch rather than offsets from clipRect.Y.
-          rect.Y = (rowHeight) * row - rowHeight;
+          // The rectangles sit at absolute multiples of the pitch.
+          rect.Y = (rowHeight) * row;
         }
       }
     }
