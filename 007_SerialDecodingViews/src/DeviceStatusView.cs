@@ -124,11 +124,11 @@ namespace SerialDecodingViews
                 case DeviceInstanceState.Closed:
                 case DeviceInstanceState.Disconnected:
                     imageKey = "StopImage";
-                    t = "DeviceInfoUnsupportedLabel";
+                    t = "DeviceInfoNotAvailableLabel";
                     break;
                 case DeviceInstanceState.Unsupported:
                     imageKey = "StopImage";
-                    t = "DeviceInfoNotAvailableLabel";
+                    t = "DeviceInfoUnsupportedLabel";
                     break;
                 case DeviceInstanceState.PowerSupplyUndetected:
                     imageKey = "PowerSupplyImage";
