@@ -37,7 +37,7 @@ namespace SerialDecodingViews
 					break;
 
 				case Cursors.Wait:
-                    raw = GarraRio.Cocoa.Helpers.Cursors.CustomCursors.SizeNsCursor;
+                    raw = GarraRio.Cocoa.Helpers.Cursors.CustomCursors.WaitCursor;
                     break;
 
 				case Cursors.CrossHairs:
