@@ -68,12 +68,12 @@ namespace SerialDecodingViews
 			foreach (var insertableItemsSectionView in _viewModel.Sections
 						.Select(CreateInsertableItemsSectionView).ToList())
 			{
+				_stackView.AddArrangedSubview(insertableItemsSectionView);
+
 				// Section edges are pinned to the stack's left and right so every section fills
 				// the stack's width.
 				AddConstraint(NSLayoutConstraint.Create(insertableItemsSectionView, NSLayoutAttribute.Left,
 					NSLayoutRelation.Equal, _stackView, NSLayoutAttribute.Left, 1.0f, 0.0f));
-
-				_stackView.AddArrangedSubview(insertableItemsSectionView);
 
 				AddConstraint(NSLayoutConstraint.Create(insertableItemsSectionView, NSLayoutAttribute.Right,
 					NSLayoutRelation.Equal, _stackView, NSLayoutAttribute.Right, 1.0f, 0.0f));
@@ -132,10 +132,10 @@ namespace SerialDecodingViews
 
 			_compositeDisposable.Add(accessibleItemsSection);
 
+			stackView.AddArrangedSubview(accessibleItemsSection);
+
 			AddConstraint(NSLayoutConstraint.Create(accessibleItemsSection, NSLayoutAttribute.Left,
 				NSLayoutRelation.Equal, stackView, NSLayoutAttribute.Left, 1.0f, 0.0f));
-
-			stackView.AddArrangedSubview(accessibleItemsSection);
 
 			AddConstraint(NSLayoutConstraint.Create(accessibleItemsSection,
 				NSLayoutAttribute.Right,

@@ -74,6 +74,8 @@ namespace SerialDecodingViews
         {
             _viewportsView = new NSView{TranslatesAutoresizingMaskIntoConstraints = false};
 
+            AddSubview(_viewportsView);
+
             AddConstraints(new[]
             {
                 NSLayoutConstraint.Create(_viewportsView, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this, NSLayoutAttribute.Left, 1, 0),
@@ -81,8 +83,6 @@ namespace SerialDecodingViews
                 NSLayoutConstraint.Create(_viewportsView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 1, 0),
                 NSLayoutConstraint.Create(_viewportsView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, 1, 0)
             });
-
-            AddSubview(_viewportsView);
 
             _disposables.Add(_viewportsView);
         }
