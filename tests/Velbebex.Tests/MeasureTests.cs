@@ -604,7 +604,7 @@ namespace Velbebex.Tests
             graph.MouseDoubleClick.Execute(new MouseInput(new Point(500, 10), MouseButtons.Left | MouseButtons.Down, 0));
             Assert.Equal(ruler.Range.Max.Value / 2, ruler.Second.Value);
             Assert.True(graph.RulersMeasurementViewModel.FrequencyRulerViewModel.AreBothActive);
-            graph.MouseDoubleClick.Execute(new MouseInput(new Point(0, 375), MouseButtons.Left | MouseButtons.Down, 0));
+            graph.MouseDoubleClick.Execute(new MouseInput(new Point(0, 125), MouseButtons.Left | MouseButtons.Down, 0));
             Assert.Equal(graph.RulersMeasurementViewModel.SignalRuler.Range.Max.Value / 2, graph.RulersMeasurementViewModel.SignalRuler.First.Value);
         }
 

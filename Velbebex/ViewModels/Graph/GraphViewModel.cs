@@ -119,13 +119,14 @@ namespace Velbebex.ViewModels.Graph
         }
 
         /// <summary>
-        /// The signal at a height up the graph, within the signal ruler's range.
+        /// The signal at a point down the graph (the view counts Y down from the top), within the
+        /// signal ruler's range.
         /// </summary>
         public EngineeringNumber SignalAt(int y)
         {
             var range = RulersMeasurementViewModel.SignalRuler.Range;
             var share = size.Height > 0 ? Math.Max(0, Math.Min(1, y / (double)size.Height)) : 0;
-            return new EngineeringNumber(range.Min.Value + (range.Max.Value - range.Min.Value) * share, range.Min.Unit);
+            return new EngineeringNumber(range.Max.Value - (range.Max.Value - range.Min.Value) * share, range.Min.Unit);
         }
 
         private void OnMouse(MouseInput input)
