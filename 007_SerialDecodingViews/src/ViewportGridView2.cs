@@ -198,6 +198,7 @@ namespace SerialDecodingViews
             switch (info.State)
             {
                 case SplitterHandleState.Pressed:
+                case SplitterHandleState.Starting:
 
                     // Pressed places the full-length resize handle at the splitter; the cast
                     // assumes the target is a ResizeHandleControl.
@@ -208,6 +209,7 @@ namespace SerialDecodingViews
                 // Released hides the handle, and Changed moves it; both then re-lay out every
                 // viewport so views follow the divider while it is dragged.
                 case SplitterHandleState.Released:
+                case SplitterHandleState.Finished:
 
                     splitter.UpdateFrameOrigin();
 
@@ -218,6 +220,7 @@ namespace SerialDecodingViews
                     return;
                     
                 case SplitterHandleState.Changed:
+                case SplitterHandleState.Dragging:
 
                     splitter.UpdateFrameOrigin();
 

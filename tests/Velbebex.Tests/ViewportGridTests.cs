@@ -230,6 +230,13 @@ namespace Velbebex.Tests
             Assert.Single(Tree(grid).OfType<GridSplitterHandleView>());
             Assert.True(docks[1].Frame.Y < docks[0].Frame.Y);
 
+            var splitter = Tree(grid).OfType<GridSplitterHandleView>().Single();
+            splitter.MouseDown(new NSEvent(NSEventType.LeftMouseDown, new CoreGraphics.CGPoint(400, 300), null, 1));
+            splitter.MouseDragged(new NSEvent(NSEventType.LeftMouseDragged, new CoreGraphics.CGPoint(400, 150), null, 1));
+            splitter.MouseUp(new NSEvent(NSEventType.LeftMouseUp, new CoreGraphics.CGPoint(400, 150), null, 1));
+            Assert.Equal(new CoreGraphics.CGRect(0, 0, 800, 150), docks[1].Frame);
+            Assert.Equal(new CoreGraphics.CGRect(0, 150, 800, 450), docks[0].Frame);
+
             main.UtilityViewportGridViewModel.ViewportGrid.VerticalSplitters.Clear();
             Assert.Empty(Tree(grid).OfType<GridSplitterHandleView>());
         }
