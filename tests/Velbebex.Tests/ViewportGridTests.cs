@@ -227,10 +227,9 @@ namespace Velbebex.Tests
             Assert.Equal(2, docks.Count);
             Assert.Single(Tree(docks[0]).OfType<ViewportGridView>());
             Assert.Single(Tree(docks[1]).OfType<NotesMemberHeaderView>());
-            Assert.Single(Tree(grid).OfType<GridSplitterHandleView>());
+            var splitter = Assert.Single(Tree(grid).OfType<GridSplitterHandleView>());
             Assert.True(docks[1].Frame.Y < docks[0].Frame.Y);
 
-            var splitter = Tree(grid).OfType<GridSplitterHandleView>().Single();
             splitter.MouseDown(new NSEvent(NSEventType.LeftMouseDown, new CoreGraphics.CGPoint(400, 300), null, 1));
             splitter.MouseDragged(new NSEvent(NSEventType.LeftMouseDragged, new CoreGraphics.CGPoint(400, 150), null, 1));
             splitter.MouseUp(new NSEvent(NSEventType.LeftMouseUp, new CoreGraphics.CGPoint(400, 150), null, 1));
