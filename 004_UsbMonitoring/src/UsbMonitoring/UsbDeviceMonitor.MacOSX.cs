@@ -27,6 +27,7 @@ namespace UsbMonitoring {
         private readonly CFUUIDBytes kIOUSBDeviceInterfaceID;
 
         private CFRunLoopSource cfRunLoopSource;
+        private CFRunLoop watchRunLoop;
         private bool isWatching = false;
 
         private readonly ISubject<IUsbEvent> subject = new Subject<IUsbEvent>();
@@ -125,7 +126,8 @@ namespace UsbMonitoring {
         internal void Stop() {
             if (!isWatching) return;
             if (cfRunLoopSource != null) {
-                CFRunLoop.Current.RemoveSource(cfRunLoopSource, CFRunLoop.ModeDefault);
+                // The watcher's run loop, not the caller's, is stopped; Watch then removes the source.
+                watchRunLoop.Stop();
             }
 
             isWatching = false;
@@ -312,6 +314,7 @@ namespace UsbMonitoring {
             IntPtr runLoopSourceHandle = IoKitNative.IONotificationPortGetRunLoopSource(notificationPort);
 
             // Turn it into a CFRunLoopSource and add it to the current run loop.
+            watchRunLoop = CFRunLoop.Current;
             cfRunLoopSource = new CFRunLoopSource(runLoopSourceHandle);
 
             CFRunLoop.Current.AddSource(cfRunLoopSource, CFRunLoop.ModeDefault);
