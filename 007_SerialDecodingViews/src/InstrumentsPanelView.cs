@@ -87,8 +87,8 @@ namespace SerialDecodingViews
                     0.0F));
 
 
-            tableView.Layer.BackgroundColor = ThemeColorExtensions.ToCGColorFromNSColor(NSColor.Red);
             tableView.WantsLayer = true;
+            tableView.Layer.BackgroundColor = ThemeColorExtensions.ToCGColorFromNSColor(NSColor.Red);
         }
 
 
