@@ -431,16 +431,16 @@ namespace SerialDecodingViews
         }
 
         /// <summary>
-        /// The call on the selector runs before the disposing check, so it happens on both the
-        /// explicit and the finalizer path. It runs before the subscriptions are torn down, while
-        /// the selector is still live. The null-conditional covers a dispose that comes before
-        /// CreateViews has assigned the field.
+        /// The selector's popup is dismissed on the explicit path only, as the finalizer thread
+        /// must not touch it. It runs before the subscriptions are torn down, while the selector
+        /// is still live. The null-conditional covers a dispose that comes before CreateViews has
+        /// assigned the field.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            actualSelector?.OnClick();
             if (disposing)
             {
+                actualSelector?.OnClick();
                 // Disposing the composite releases every binding added in CreateBindings and every
                 // view added in CreateViews, in one step. A view added to a parent but not to this
                 // composite would not be freed here.
