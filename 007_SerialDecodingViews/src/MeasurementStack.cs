@@ -450,22 +450,24 @@ namespace SerialDecodingViews
             }
 
             var title = GetTitle();
-            if (!string.IsNullOrEmpty(infoMessage))
+            // Culture changes may arrive off the main thread, but AppKit controls and constraints
+            // must be updated on the main thread.
+            synchronizer.InvokeOnMainThread(() =>
             {
-                var nsstringAttributes = new NSStringAttributes()
+                if (!string.IsNullOrEmpty(infoMessage))
                 {
-                    Font = toggleButton.Font
-                };
-                // 14 points of padding are added around the text. For example, 86 points of text
-                // gives a button width of 100.
-                toggleButtonWidth.Constant = NSStringDrawing.StringSize(title, nsstringAttributes).Width + 14;
-                NeedsUpdateConstraints = true;
-            }
+                    var nsstringAttributes = new NSStringAttributes()
+                    {
+                        Font = toggleButton.Font
+                    };
+                    // 14 points of padding are added around the text. For example, 86 points of
+                    // text gives a button width of 100.
+                    toggleButtonWidth.Constant = NSStringDrawing.StringSize(title, nsstringAttributes).Width + 14;
+                    NeedsUpdateConstraints = true;
+                }
 
-            // Culture changes may arrive off the main thread, but AppKit controls must be updated
-            // on the main thread. The width constant above is already changed on the calling
-            // thread.
-            synchronizer.InvokeOnMainThread(() => { toggleButton.Title = title; });
+                toggleButton.Title = title;
+            });
         }
 
         private string GetTitle()
