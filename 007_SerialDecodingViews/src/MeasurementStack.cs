@@ -114,10 +114,10 @@ namespace SerialDecodingViews
                     1,
                     0),
             });
-            // The rows stack is arranged before the header, so the header sits below the rows in
-            // this vertical stack.
-            AddArrangedSubview(rowsStack);
+            // The header is arranged before the rows stack, so it sits above the rows in this
+            // vertical stack.
             CreateHeader();
+            AddArrangedSubview(rowsStack);
             AddRows(viewModels);
         }
 

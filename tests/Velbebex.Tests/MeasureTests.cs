@@ -75,6 +75,7 @@ namespace Velbebex.Tests
             var adds = Descendants<MeasurementAddView>(view).ToList();
 
             Assert.Equal(System.Enum.GetValues(typeof(MeasurementKind)).Length, adds.Count);
+            Assert.All(Descendants<MeasurementStack>(view), stack => Assert.IsType<ThemedButton3>(stack.ArrangedSubviews[0]));
             Descendants<ChoiceItemButton>(view).ElementAt(2).MouseUp(null);
             adds.Single(a => a.TitleKey == "Measurements.DutyCycle").OnClick();
 
