@@ -83,7 +83,7 @@ namespace SerialDecodingViews
                 case (int)NSModalResponse.Cancel:
                     return DialogResults.Cancel;
                 case (int)NSModalResponse.OK:
-                    string folder = _dialog.Urls.FirstOrDefault().AbsoluteString.Replace(CER_URI, string.Empty);
+                    string folder = _dialog.Urls.FirstOrDefault().Path;
 
                     // The view model's command receives this source so it can report when its work
                     // is done.

@@ -256,6 +256,23 @@ namespace Velbebex.Tests
         }
 
         [Fact]
+        public void SaveDialogsFolderFinderTakesAFolderWithASpaceInItsName()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "saved waveforms")).FullName;
+            using (var program = Start())
+            {
+                Click(program, Show(program), "Toolbars.MoreTools.Label");
+                Click(program, Show(program), "Toolbars.SaveDialog.Label");
+                Click(program, Show(program), "CommonTerms.FolderFinder");
+                program.StandardInput.WriteLine(folder);
+
+                Assert.Contains(Show(program), l => l.EndsWith($"ThemedTextField2 \"{folder}\""));
+                program.StandardInput.WriteLine("quit");
+                Assert.True(program.WaitForExit(30000));
+            }
+        }
+
+        [Fact]
         public void AfterPrintingTheMainWindowIsClearOfItsLightbox()
         {
             using (var program = Start())
