@@ -36,14 +36,14 @@ namespace SerialDecodingViews
 		public TriggerDirectionView(TriggerDirectionViewModel vm)
 		{
 			_viewModel = vm;
-			// Invalidate runs before any binding or observer is set up, so the first layout and
-			// bindings read current state.
-			_viewModel.Invalidate();
 
 			ConfigureComponents();
 			InitConstraints();
 			BindProperties();
 			SetupObservers();
+			// Invalidate runs after the bindings and observers are set up, so they read the
+			// current state.
+			_viewModel.Invalidate();
 		}
 
 		#endregion Constructors

@@ -69,6 +69,9 @@ namespace Velbebex.Tests
             var toolbar = Toolbar<TriggerOptionsToolbarViewModel>(main);
             var panel = (TriggerOptionsPanelViewModel)toolbar.Panel;
 
+            // With the trigger off, the direction grid starts inactive.
+            Click(new TriggerModeView(panel.TriggerModeVM), "Toolbars.TriggerMode.None");
+            Assert.False(Tree(new TriggerDirectionView(panel.TriggerDirectionVM)).OfType<CollectionGridView<TriggerDirectionViewModel>>().Single().IsActive);
             Click(new TriggerModeView(panel.TriggerModeVM), "Toolbars.TriggerMode.Single");
             Click(new TriggerDirectionView(panel.TriggerDirectionVM), "Toolbars.Triggering.Direction.Falling");
 
