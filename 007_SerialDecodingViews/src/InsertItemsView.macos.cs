@@ -114,11 +114,11 @@ namespace SerialDecodingViews
 			string sectionTitleResourceId,
 			NSStackView stackView)
 		{
-			// The title always comes from AdvancedSections, so a match is always found. Only the
-			// first section with that title supplies items.
-			var section = _viewModel.AdvancedSections.FirstOrDefault(
+			// The title always comes from AdvancedSections, so a match is always found. Every
+			// section with that title supplies items.
+			var section = _viewModel.AdvancedSections.Where(
 				vm => vm.TitleResourceId == sectionTitleResourceId)
-				.Items
+				.SelectMany(vm => vm.Items)
 				.SelectMany(vm => vm.InsertableItems);
 
 			var accessibleItemsSection = new MeasurementStack(
