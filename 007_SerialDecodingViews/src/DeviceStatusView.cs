@@ -57,15 +57,17 @@ namespace SerialDecodingViews
             TranslatesAutoresizingMaskIntoConstraints = false;
 
             // Zero-height constraint kept aside; ConstraintActive adds it to collapse the caption
-            // and removes it to restore the fixed height.
+            // and removes it to restore the fixed height, which gives way to it.
             this.lc = NSLayoutConstraint.Create(label, NSLayoutAttribute.Height, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, 0);
+            var height = NSLayoutConstraint.Create(label, NSLayoutAttribute.Height, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, 19);
+            height.Priority = (float)NSLayoutPriority.Required - 1;
 
             // The caption sits 1 point below the top at a fixed 19 points; the icon fills the rest
             // down to 1 point above the bottom and stays square.
             AddConstraints(
                       NSLayoutConstraint.Create(label, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, 1, 1)
                       , NSLayoutConstraint.Create(label, NSLayoutAttribute.CenterX, NSLayoutRelation.Equal, this, NSLayoutAttribute.CenterX, 1, 0)
-                      , NSLayoutConstraint.Create(label, NSLayoutAttribute.Height, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, 19)
+                      , height
 
                 , NSLayoutConstraint.Create(statusImage, NSLayoutAttribute.Top, NSLayoutRelation.Equal, label, NSLayoutAttribute.Bottom, 1, -1)
                 , NSLayoutConstraint.Create(statusImage, NSLayoutAttribute.CenterX, NSLayoutRelation.Equal, this, NSLayoutAttribute.CenterX, 1, 0)
