@@ -23,6 +23,7 @@ namespace SerialDecodingViews
         NSLayoutConstraint lc;
 
         private readonly CompositeDisposable disposables = new CompositeDisposable();
+        private readonly SerialDisposable stateLocalization = new SerialDisposable();
 
         public DeviceStatusView()
         {
@@ -140,10 +141,11 @@ namespace SerialDecodingViews
                     break;
             }
 
-            // Localized image data arrives as a byte array and becomes an NSImage; each call adds
-            // new subscriptions, which are released only on dispose.
-            disposables.Add(this.statusImage.Localize(() => this.statusImage.Image, img => new NSImage(Foundation.NSData.FromArray(img as byte[])), "CommonTerms." + imageKey));
-            disposables.Add(this.label.Localize("CommonTerms." + t));
+            // Localized image data arrives as a byte array and becomes an NSImage; each call
+            // replaces the previous state's subscriptions.
+            stateLocalization.Disposable = new CompositeDisposable(
+                this.statusImage.Localize(() => this.statusImage.Image, img => new NSImage(Foundation.NSData.FromArray(img as byte[])), "CommonTerms." + imageKey),
+                this.label.Localize("CommonTerms." + t));
         }
 
         /// <summary>
@@ -172,8 +174,8 @@ namespace SerialDecodingViews
             if (disposing)
             {
                 label.Dispose();
-                // Disposing the set ends the localization subscriptions added by every
-                // SetDeviceState call.
+                // Disposing ends the localization subscriptions of the last SetDeviceState call.
+                stateLocalization.Dispose();
                 disposables.Dispose();
             }
             base.Dispose(disposing);
