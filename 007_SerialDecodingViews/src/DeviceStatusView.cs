@@ -54,6 +54,7 @@ namespace SerialDecodingViews
 
             AddSubview(label);
             AddSubview(statusImage);
+            disposables.Add(stateLocalization);
 
             TranslatesAutoresizingMaskIntoConstraints = false;
 
@@ -174,8 +175,8 @@ namespace SerialDecodingViews
             if (disposing)
             {
                 label.Dispose();
-                // Disposing ends the localization subscriptions of the last SetDeviceState call.
-                stateLocalization.Dispose();
+                // Disposing the set ends the localization subscriptions of the last
+                // SetDeviceState call.
                 disposables.Dispose();
             }
             base.Dispose(disposing);
